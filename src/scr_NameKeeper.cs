@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class scr_NameKeeper : MonoBehaviour {
+	public string keptName;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[AddComponentMenu("NGUI/Interaction/Key Navigation AutoClick")]
+public class scr_UIKeyNavigationAutoClick : scr_UIKeyNavigationOverride
+{
+}
