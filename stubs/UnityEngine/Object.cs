@@ -1,0 +1,227 @@
+// Stand-in for the engine (UnityEngine): the base of every engine object, with the engine's
+// null rule (a destroyed object equals null), Instantiate, Destroy and the Find calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class Object
+	{
+		static int nextId;
+		readonly int instanceId = ++nextId;
+		string objectName = "";
+		internal bool destroyed;
+
+		public virtual string name { get { return objectName; } set { objectName = value; } }
+		public HideFlags hideFlags { get; set; }
+
+		public int GetInstanceID() { return instanceId; }
+		public override int GetHashCode() { return instanceId; }
+		public override bool Equals(object other) { return this == (other as Object) && (other is Object || other == null); }
+		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+
+		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
+		public static bool operator ==(Object a, Object b)
+		{
+			bool an = IsNull(a), bn = IsNull(b);
+			if (an || bn) return an && bn;
+			return ReferenceEquals(a, b);
+		}
+		public static bool operator !=(Object a, Object b) { return !(a == b); }
+		public static implicit operator bool(Object o) { return !IsNull(o); }
+
+		// Clones: a GameObject with its children, components and field values; references inside
+		// the cloned hierarchy point at the clones.
+		public static Object Instantiate(Object original)
+		{
+			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+			GameObject go = original as GameObject;
+			Component comp = original as Component;
+			if (go == null && comp == null)
+			{
+				Object copy = (Object)original.MemberwiseCloneObject();
+				copy.name = original.name + "(Clone)";
+				return copy;
+			}
+			GameObject source = go ?? comp.gameObject;
+			var map = new Dictionary<Object, Object>();
+			GameObject clone = Cloner.CloneHierarchy(source, null, map);
+			clone.name = source.name + "(Clone)";
+			Cloner.CopyFields(map);
+			clone.ActivateTree();
+			return go != null ? (Object)clone : map[comp];
+		}
+
+		object MemberwiseCloneObject()
+		{
+			Object copy = (Object)MemberwiseClone();
+			typeof(Object).GetField("instanceId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(copy, ++nextId);
+			return copy;
+		}
+
+		public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
+		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
+		{
+			Object o = Instantiate(original);
+			Transform t = TransformOf(o);
+			if (t != null && parent != null) t.SetParent(parent, instantiateInWorldSpace);
+			return o;
+		}
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		{
+			Object o = Instantiate(original);
+			Transform t = TransformOf(o);
+			if (t != null) { t.position = position; t.rotation = rotation; }
+			return o;
+		}
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
+		{
+			Object o = Instantiate(original);
+			Transform t = TransformOf(o);
+			if (t != null) { if (parent != null) t.SetParent(parent, false); t.position = position; t.rotation = rotation; }
+			return o;
+		}
+		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
+		public static T Instantiate<T>(T original, Transform parent, bool worldSpace) where T : Object { return (T)Instantiate((Object)original, parent, worldSpace); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
+
+		static Transform TransformOf(Object o)
+		{
+			if (o is GameObject) return ((GameObject)o).transform;
+			if (o is Component) return ((Component)o).transform;
+			return null;
+		}
+
+		// Destroyed at the end of the frame (or after t seconds).
+		public static void Destroy(Object obj) { Destroy(obj, 0f); }
+		public static void Destroy(Object obj, float t)
+		{
+			if (IsNull(obj)) return;
+			EngineLoop.ScheduleDestroy(obj, t);
+		}
+		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+		{
+			if (IsNull(obj)) return;
+			obj.DestroyNow();
+		}
+		internal virtual void DestroyNow() { destroyed = true; }
+
+		public static void DontDestroyOnLoad(Object target)
+		{
+			Transform t = TransformOf(target);
+			if (t != null) t.root.gameObject.dontDestroyOnLoad = true;
+		}
+
+		public static Object FindObjectOfType(Type type)
+		{
+			foreach (Object o in FindAll(type)) return o;
+			return null;
+		}
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			return new List<Object>(FindAll(type)).ToArray();
+		}
+		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			var list = new List<T>();
+			foreach (Object o in FindAll(typeof(T))) list.Add((T)o);
+			return list.ToArray();
+		}
+
+		static IEnumerable<Object> FindAll(Type type)
+		{
+			foreach (GameObject go in EngineLoop.AllGameObjects())
+			{
+				if (!go.activeInHierarchy) continue;
+				if (type.IsAssignableFrom(typeof(GameObject))) { yield return go; continue; }
+				foreach (Component c in go.components.ToArray())
+					if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
+			}
+		}
+	}
+
+	[Flags]
+	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+
+	// Copies a hierarchy for Instantiate: objects first, then field values with references remapped.
+	static class Cloner
+	{
+		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+		internal static GameObject CloneHierarchy(GameObject source, Transform parent, Dictionary<Object, Object> map)
+		{
+			GameObject clone = new GameObject(source.name, true);
+			clone.SetActiveSilently(source.activeSelf);
+			clone.tag = source.tag;
+			clone.layer = source.layer;
+			map[source] = clone;
+			map[source.transform] = clone.transform;
+			Transform ct = clone.transform;
+			ct.SetParentSilently(parent);
+			ct.localPosition = source.transform.localPosition;
+			ct.localRotation = source.transform.localRotation;
+			ct.localScale = source.transform.localScale;
+			foreach (Component c in source.components)
+			{
+				if (c is Transform || c.destroyed) continue;
+				Component cc = clone.AttachSilently(c.GetType());
+				map[c] = cc;
+			}
+			foreach (Transform child in source.transform.children.ToArray())
+				CloneHierarchy(child.gameObject, ct, map);
+			return clone;
+		}
+
+		internal static void CopyFields(Dictionary<Object, Object> map)
+		{
+			foreach (var pair in map)
+			{
+				Component src = pair.Key as Component;
+				if (src == null || src is Transform) continue;
+				for (Type t = src.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
+				{
+					foreach (FieldInfo f in t.GetFields(Fields))
+					{
+						if (f.IsInitOnly || f.IsLiteral || f.DeclaringType.Assembly == typeof(Object).Assembly && f.DeclaringType.Namespace == "UnityEngine" && IsEngineInternal(f)) continue;
+						f.SetValue(pair.Value, Remap(f.GetValue(src), map));
+					}
+				}
+				((Component)pair.Value).CopyEngineState(src);
+			}
+		}
+
+		static bool IsEngineInternal(FieldInfo f) { return f.DeclaringType == typeof(Behaviour) || f.DeclaringType == typeof(MonoBehaviour); }
+
+		static object Remap(object value, Dictionary<Object, Object> map)
+		{
+			if (value == null) return null;
+			Object uo = value as Object;
+			if (!ReferenceEquals(uo, null))
+			{
+				Object mapped;
+				return map.TryGetValue(uo, out mapped) ? mapped : value;
+			}
+			Type type = value.GetType();
+			if (type.IsArray)
+			{
+				Array a = (Array)value;
+				Array copy = Array.CreateInstance(type.GetElementType(), a.Length);
+				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map), i);
+				return copy;
+			}
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				IList list = (IList)Activator.CreateInstance(type);
+				foreach (object item in (IList)value) list.Add(Remap(item, map));
+				return list;
+			}
+			return value;
+		}
+	}
+}
