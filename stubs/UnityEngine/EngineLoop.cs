@@ -41,6 +41,11 @@ namespace UnityEngine
 			PlayerPrefs.Reload();
 			SceneManagement.SceneManager.Reset();
 			Application.ResetEvents();
+			Input.Reset();
+			Physics.Reset();
+			Screen.Reset();
+			QualitySettings.Reset();
+			Random.InitState(Random.DefaultSeed);
 		}
 
 		/// <summary>Runs frames until Application.Quit or until maxFrames have run. Returns the frames run.</summary>
@@ -62,6 +67,7 @@ namespace UnityEngine
 		public static void Step()
 		{
 			Time.Advance(frameTime);
+			Input.BeginFrame();
 			RunStarts();
 			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time && Time.timeScale > 0f)
 			{
