@@ -105,7 +105,7 @@ public class LoF_AudioUtilities
 
             pbState = 0;
 
-            playingSoundsList[i].eventInstance.getPlaybackState(ref pbState);
+            playingSoundsList[i].eventInstance.getPlaybackState(out pbState);
 
             if (pbState == FMOD.Studio.PLAYBACK_STATE.STOPPED)
                 playingSoundsToRemove.Add(playingSoundsList[i]);
@@ -409,7 +409,7 @@ public class LoF_AudioUtilities
         }
 
         else
-            LoF_AudioUtilities.ERRCHECK(audioItem.eventInstance.getPlaybackState(ref state));
+            LoF_AudioUtilities.ERRCHECK(audioItem.eventInstance.getPlaybackState(out state));
 
         return state;
     }
@@ -438,7 +438,7 @@ public class LoF_AudioUtilities
                 continue;
             }
 
-            eventIns.getPlaybackState(ref state);
+            eventIns.getPlaybackState(out state);
 
             FMOD.Studio.ParameterInstance paramInstance;
 
@@ -465,7 +465,7 @@ public class LoF_AudioUtilities
                 return;
             }
 
-            eventIns.getPlaybackState(ref state);
+            eventIns.getPlaybackState(out state);
 
             if (state == FMOD.Studio.PLAYBACK_STATE.PLAYING)
             {
