@@ -17,7 +17,6 @@ namespace Pathfinding
 		}
 
 		public static explicit operator Vector3(Int3 p) { return new Vector3(p.x / (float)Precision, p.y / (float)Precision, p.z / (float)Precision); }
-		public static explicit operator Int3(Vector3 v) { return new Int3(v); }
 	}
 
 	/// <summary>A cell of a grid graph.</summary>
