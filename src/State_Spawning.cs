@@ -50,7 +50,7 @@ public class State_Spawning : scr_BehaviorState
         base.StartBehavior();
     }
 
-    public override BehaviorUpdateResult UpdateBehavior()
+    public override LoF.BehaviorUpdateResult UpdateBehavior()
     {
         // Normalized progress from 0 to 1; a spawningTime of zero makes this infinite or NaN.
         float deltaTime = (Time.time - _StartTime) / spawningTime;
@@ -59,7 +59,7 @@ public class State_Spawning : scr_BehaviorState
             // The original scale is forced at the end so the final frame lands exactly on it.
             tr.localScale = _OriginalScale;
             EndSpawning();
-            return BehaviorUpdateResult.SUCCESS;
+            return LoF.BehaviorUpdateResult.SUCCESS;
         }
 
         if (useStartingScale
@@ -73,7 +73,7 @@ public class State_Spawning : scr_BehaviorState
             RotateTorwardTarget();
         }
 
-        return BehaviorUpdateResult.RUNNING;
+        return LoF.BehaviorUpdateResult.RUNNING;
     }
 
     //Call in anim event

@@ -22,7 +22,7 @@ public class State_SubStateMachine : scr_BehaviorState
         CurrentBehaviorSet = new HashSet<scr_BehaviorState>();
     }
 
-    public override BehaviorUpdateResult UpdateBehavior()
+    public override LoF.BehaviorUpdateResult UpdateBehavior()
     {
         UpdateCurrentBehavior();
 
@@ -42,7 +42,7 @@ public class State_SubStateMachine : scr_BehaviorState
         }
 
         // Always success ! Until a state in the list is running
-        return BehaviorUpdateResult.SUCCESS;
+        return LoF.BehaviorUpdateResult.SUCCESS;
     }
 
     void UpdateCurrentBehavior()
@@ -54,7 +54,7 @@ public class State_SubStateMachine : scr_BehaviorState
             // in the same pass if CanRun allows.
             if (CurrentBehaviorSet.Contains(behavior))
             {
-                if (behavior.updateResult == BehaviorUpdateResult.FAILURE ||
+                if (behavior.updateResult == LoF.BehaviorUpdateResult.FAILURE ||
                     !behavior.CanRun())
                 {
                     behavior.EndBehavior();

@@ -148,7 +148,7 @@ public class State_Teleportation : scr_BehaviorState
 
             Vector3 forwardForAngle;
 
-            if (headToParameters.headTo == NmesHeadToType.AVATAR_CURRENT && isFront)
+            if (headToParameters.headTo == headToEnum.AvatarOrBait && isFront)
             {
                 // Following the avatar direction
                 forwardForAngle = scr_GOList.Instance.GetCurrentAvatarScript().GetDirection();
@@ -185,7 +185,7 @@ public class State_Teleportation : scr_BehaviorState
         targetPos.y = 1;
 
         Vector3 forwardForAngle;
-        if (headToParameters.headTo == NmesHeadToType.AVATAR_CURRENT && isFront)
+        if (headToParameters.headTo == headToEnum.AvatarOrBait && isFront)
         {
             // Following the avatar direction
             forwardForAngle = scr_GOList.Instance.GetCurrentAvatarScript().GetDirection();

@@ -78,7 +78,7 @@ public class State_Wander : scr_BehaviorState {
 		startPoint.y = 1;		
 		int raycastMask = 1 << (int)LoF.Layer.Obstacle;
 		raycastMask += 1 << (int)LoF.Layer.OuterBoundary;
-		if (_MyParentNmeScript.movingParameters.movementType == LoF.nmeMovementTypeEnum.Ground)
+		if (_MyParentNmeScript.movingParameters.movementType == LoF.nmeMovementTypeEnum.Walking)
 		{
 			// Ground movers also treat inner boundaries as walls; other movement types may cross
 			// them.

@@ -264,7 +264,7 @@ public class scr_Avatar_Rasimov : scr_Avatar
             {
                 if (room.myConfig.HadBoss)
                     scr_StatsManager.Instance.AddStat("RasimovXP_SoulsCollectedInBossRoom", amount);
-                if (room.myConfig.combat == LoF.CombatDifficulty.Easy)
+                if (room.myConfig.combat == LoF.combatType.Easy)
                     scr_StatsManager.Instance.AddStat("RasimovXP_SoulsCollectedInEasyCombat", amount);
             }
         }

@@ -690,7 +690,7 @@ public class scr_CinematicCylinder : MonoBehaviour
 		scr_PanelManager.Instance.EnableBlackScreen(true, 1.0f / whiteScreenDuration);
 		yield return new WaitForSeconds(whiteScreenDuration);
 		// The last level is 3 on Easy and 6 on other difficulties.
-		bool lastLevel = scr_GameManager.levelIndex == (scr_GameManager.Instance.difficulty == DifficultyEnum.Easy?3:6);
+		bool lastLevel = scr_GameManager.levelIndex == (scr_GameManager.Instance.difficulty == Difficulty.NoobMode?3:6);
 		if(!lastLevel)
 			scr_PanelManager.Instance.GetOrAddPanel("BossRuneFound");
 		else

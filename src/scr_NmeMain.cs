@@ -433,7 +433,7 @@ public class scr_NmeMain : scr_Damageable
 
         audioParams.LoadAllSounds();
 
-        if (movingParameters.movementType == LoF.nmeMovementTypeEnum.Ground)
+        if (movingParameters.movementType == LoF.nmeMovementTypeEnum.Walking)
         {
             SetConstraintForGround();
         }
@@ -1598,7 +1598,7 @@ public class scr_NmeMain : scr_Damageable
         {
             LayerMask layerMask = 1 << LoF.Layer.Obstacle;
             layerMask += 1 << LoF.Layer.OuterBoundary;
-            if (movingParameters.movementType == LoF.nmeMovementTypeEnum.Ground)
+            if (movingParameters.movementType == LoF.nmeMovementTypeEnum.Walking)
             {
                 layerMask += 1 << LoF.Layer.InnerBoundary;
             }
@@ -2482,7 +2482,7 @@ public class scr_NmeMain : scr_Damageable
 
     static void ProcessInTutorialDeath(LoF.HitData hitData)
     {
-        if (scr_GameManager.Instance.inTutorial == LoF.InTutorialEnum.None)
+        if (scr_GameManager.Instance.inTutorial == LoF.InTutorialEnum.NotInTutorial)
         {
             return;
         }
@@ -3223,7 +3223,7 @@ public class scr_NmeMain : scr_Damageable
     public void DropLastHitMana(float multiple)
     {
         // Release-candidate builds skip these extra drops.
-        if (scr_GameManager.Instance.buildType == LoF.BuildType.RELEASE_CANDIDATE)
+        if (scr_GameManager.Instance.buildType == LoF.buildTypeEnum.Release)
         {
             return;
         }
@@ -3233,7 +3233,7 @@ public class scr_NmeMain : scr_Damageable
 
     public void DropExtraLoot()
     {
-        if (scr_GameManager.Instance.buildType == LoF.BuildType.RELEASE_CANDIDATE)
+        if (scr_GameManager.Instance.buildType == LoF.buildTypeEnum.Release)
         {
             return;
         }

@@ -1,0 +1,5 @@
+public enum conditionBuffEnum
+{
+	inBuff,
+	notInBuff
+}

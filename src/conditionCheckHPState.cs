@@ -1,0 +1,5 @@
+public enum conditionCheckHPState
+{
+	above,
+	below
+}

@@ -1,0 +1,5 @@
+public enum conditionDistanceEnum
+{
+	in_,
+	out_
+}

@@ -1,0 +1,5 @@
+public enum nmeVersionEnum
+{
+	V1,
+	Tuto
+}

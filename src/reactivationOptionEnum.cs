@@ -1,0 +1,5 @@
+public enum reactivationOptionEnum
+{
+	byName,
+	All
+}
