@@ -682,7 +682,7 @@ public class scr_BehaviorState : MonoBehaviour
 
 	public virtual void TrySearchPath()
 	{
-		if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.LevelState.INIT)
+		if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.inGameState.CardTable)
 		{
 			return;
 		}
@@ -703,7 +703,7 @@ public class scr_BehaviorState : MonoBehaviour
 	
 	protected IEnumerator WaitForRepath()
 	{
-		if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.LevelState.INIT)
+		if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.inGameState.CardTable)
 		{
 			yield break;
 		}

@@ -37,7 +37,7 @@ public class UIConfirmWindow : MonoBehaviour {
 
 		// Rating is stored as "don't show again" even when no store link was opened. Cancel does
 		// not store it.
-		scr_SaveManager.instance.SetBool("RateDontShow", true);
+		scr_SaveManager.instance.SetBool("RateDontShow", true, false);
 		scr_PanelManager.Instance.DeletePanel("WindowRate");
 		callback();
 

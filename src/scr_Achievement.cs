@@ -85,7 +85,7 @@ public class scr_Achievement : IComparable<scr_Achievement>
     /// </summary>
     private int GetRealStatValue()
     {
-        if (period == achievementPeriod.Total)
+        if (period == achievementPeriod.Global)
         {
             if (aggregateStats)
             {

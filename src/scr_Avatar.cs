@@ -399,7 +399,7 @@ public class scr_Avatar : MonoBehaviour {
 
     public void SendStartPlaythroughStats() {
         if (scr_Player.Instance.IsColorSwapUnlocked(currentCharacter)) {
-            int colorIndex = scr_SaveManager.instance.GetInt(currentCharacter + "LastColor");
+            int colorIndex = scr_SaveManager.instance.GetInt(currentCharacter + "LastColor", 0, false);
             if (colorIndex != 0) {
                 scr_StatsManager.Instance.AddStat("PlaythroughStartedWithAlteredSkin");
             }
@@ -762,7 +762,7 @@ public class scr_Avatar : MonoBehaviour {
             // Hard To Kill applies only in combat rooms, or when the room is unknown, and once per
             // reset. It delays death by survivalTime and gives healing a chance to save the
             // avatar.
-            if (!currentRoom || currentRoom.myConfig.roomType == RoomType.Combat) {
+            if (!currentRoom || currentRoom.myConfig.roomType == roomTypeEnum.Combat) {
                 if (!passive.rasimovHardToKill.AlreadyUsed) {
                     HardToKillActivation();
                     StartCoroutine(DelayBeforeDeath(passive.rasimovHardToKill.survivalTime));

@@ -6,7 +6,7 @@ public class scr_Button_GoToTuto : MonoBehaviour
     void OnEnable()
     {
         // The restart-tutorial button only shows once the cards tutorial has been completed.
-        if (!scr_SaveManager.instance.GetBool("CardsTutorialCompleted", false))
+        if (!scr_SaveManager.instance.GetBool("CardsTutorialCompleted", false, false))
         {
             gameObject.SetActive(false);
         }
@@ -23,11 +23,11 @@ public class scr_Button_GoToTuto : MonoBehaviour
 
         // All tutorial progress flags are reset before the scene change so the tutorial replays
         // from its first step.
-        scr_SaveManager.instance.SetBool("ControlsTutorialCompleted", false);
-        scr_SaveManager.instance.SetBool("CardsTutorialCompleted", false);
-        scr_SaveManager.instance.SetBool("TutoNPCPlayed", false);
-        scr_SaveManager.instance.SetString("CardTutorial_CompletedRooms", string.Empty);
-        scr_SaveManager.instance.SetBool("DidYouKnowShown", false);
+        scr_SaveManager.instance.SetBool("ControlsTutorialCompleted", false, false);
+        scr_SaveManager.instance.SetBool("CardsTutorialCompleted", false, false);
+        scr_SaveManager.instance.SetBool("TutoNPCPlayed", false, false);
+        scr_SaveManager.instance.SetString("CardTutorial_CompletedRooms", string.Empty, false);
+        scr_SaveManager.instance.SetBool("DidYouKnowShown", false, false);
 
         // The tutorial is always played as Aeon, whatever hero was selected.
         scr_GOList.Instance.SetAvatar(CharacterEnum.Aeon);

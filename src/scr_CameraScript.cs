@@ -271,7 +271,7 @@ public class scr_CameraScript : MonoBehaviour
 
 	void OnDisable()
 	{
-		if(this._Quitting || (scr_GameManager.Instance && scr_GameManager.Instance.buildType == BuildType.Test))
+		if(this._Quitting || (scr_GameManager.Instance && scr_GameManager.Instance.buildType == buildTypeEnum.Tester))
 			return;
 
 		Debug.Log("CameraScript is being disabled, should never happens");

@@ -23,7 +23,7 @@ public class scr_CharacterButton : MonoBehaviour
                 if (newNotification)
                 {
                     // The "new" badge follows the per-character save key "<character>FirstUnlock".
-                    newNotification.SetActive(scr_SaveManager.instance.GetBool(character + "FirstUnlock", false));
+                    newNotification.SetActive(scr_SaveManager.instance.GetBool(character + "FirstUnlock", false, false));
                 }
                 unlocked = true;
             }

@@ -54,7 +54,7 @@ public class scr_CharacterSelection_Skins : scr_CharacterSelection_Tab
 
     int GetCurrentColorIdx(LoF.CharacterEnum character)
     {
-        return scr_SaveManager.instance.GetInt(character + "LastColor", 0);
+        return scr_SaveManager.instance.GetInt(character + "LastColor", 0, false);
     }
 
 

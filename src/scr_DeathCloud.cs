@@ -1,6 +1,5 @@
 using UnityEngine;
 using LoF;
-using LoF.Extension;
 
 /// <summary>
 /// Poison cloud that applies damage over time to enemies inside its sphere. Damage stops after

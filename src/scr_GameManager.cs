@@ -55,7 +55,7 @@ public class scr_GameManager : MonoBehaviour {
 	/// </summary>
 	public Difficulty difficulty {
 		get {
-			if (inTutorial != LoF.InTutorialEnum.None)
+			if (inTutorial != LoF.InTutorialEnum.NotInTutorial)
 				return Difficulty.NoobMode;
 
 			if( currentDifficulty == Difficulty.NoobMode )
@@ -93,7 +93,7 @@ public class scr_GameManager : MonoBehaviour {
 		get { return _InTutorial; }
 		set { _InTutorial = value; }
 	}
-	LoF.InTutorialEnum _InTutorial = LoF.InTutorialEnum.None;
+	LoF.InTutorialEnum _InTutorial = LoF.InTutorialEnum.NotInTutorial;
 
 	public bool InPostGameOver{get;set;}
 
@@ -357,7 +357,7 @@ public class scr_GameManager : MonoBehaviour {
 
 		if (cheatHardUnlockedForAll) {
 			scr_Analytic.Instance.SetIsCheating();
-			UnlockDifficulty( (int)Difficulty.HardMode , LoF.CharacterEnum.All );
+			UnlockDifficulty( (int)Difficulty.HardcoreMode , LoF.CharacterEnum.All );
 		}
 
 		if( buildType == LoF.buildTypeEnum.Demo ) {
@@ -425,7 +425,7 @@ public class scr_GameManager : MonoBehaviour {
 
 		if (cheatHardUnlockedForAll) {
 			scr_Analytic.Instance.SetIsCheating();
-			UnlockDifficulty( (int)Difficulty.HardMode , LoF.CharacterEnum.All );
+			UnlockDifficulty( (int)Difficulty.HardcoreMode , LoF.CharacterEnum.All );
 		}
 
 		scr_PanelManager.Instance.DeletePanel( "TitleScreen" , true );
@@ -466,7 +466,7 @@ public class scr_GameManager : MonoBehaviour {
 	/// applied twice.
 	/// </summary>
 	public void InitializeUnlocked() {
-		if( inTutorial != LoF.InTutorialEnum.None )
+		if( inTutorial != LoF.InTutorialEnum.NotInTutorial )
 			return;
 
 		scr_PermanentBuffManager.Instance.ResetBuffs();
@@ -805,7 +805,7 @@ public class scr_GameManager : MonoBehaviour {
 
 		var roomPos = room.transform.position;
 
-		if( config.roomType == RoomType.BonusRoom )
+		if( config.roomType == LoF.roomTypeEnum.Combat )
 			scr_Analytic.Instance.EndRoom();
 
 		// This is saved as continueUsed by SaveState.
@@ -892,7 +892,7 @@ public class scr_GameManager : MonoBehaviour {
 	/// Only hard mode can be locked. Any other index is ignored.
 	/// </summary>
 	public void LockDifficulty ( int difficultyIndex , LoF.CharacterEnum character ) {
-		if (difficultyIndex != (int)Difficulty.HardMode) return;
+		if (difficultyIndex != (int)Difficulty.HardcoreMode) return;
 
 		if (_HardUnlockedByCharacter.ContainsKey(character))
 			_HardUnlockedByCharacter[character] = false;
@@ -901,7 +901,7 @@ public class scr_GameManager : MonoBehaviour {
 	}
 
 	public void UnlockDifficulty ( int difficultyIndex , LoF.CharacterEnum character ) {
-		if (difficultyIndex == (int)Difficulty.HardMode) {
+		if (difficultyIndex == (int)Difficulty.HardcoreMode) {
 			if (character != LoF.CharacterEnum.All)
 				UnlockHard(character);
 			else
@@ -918,7 +918,7 @@ public class scr_GameManager : MonoBehaviour {
 		if (cheatHardUnlockedForAll) {
 			scr_Analytic.Instance.SetIsCheating();
 		}
-		else if (difficultyIndex == (int)Difficulty.HardMode && !IsHardUnlocked(character)) {
+		else if (difficultyIndex == (int)Difficulty.HardcoreMode && !IsHardUnlocked(character)) {
 			return;
 		}
 

@@ -120,7 +120,7 @@ using LoF;
 
 		bool IsTutorialVideoSkipped()
 		{
-			if (scr_GameManager.Instance.inTutorial == InTutorial.False) return true;
+			if (scr_GameManager.Instance.inTutorial == InTutorialEnum.NotInTutorial) return true;
 
 			if (scr_VideoManager.Instance.HasBeenSkipped)
 			{

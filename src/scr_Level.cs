@@ -133,7 +133,7 @@ public class scr_Level : scr_GameState {
 		
 		scr_GameManager.Instance.StartCoroutine(StartLevelCo());
 		
-		if(scr_GameManager.Instance.buildType == LoF.BuildType.Development && !scr_Panel_TesterTitleScreen.scriptedSequenceActive) {
+		if(scr_GameManager.Instance.buildType == LoF.buildTypeEnum.Tester && !scr_Panel_TesterTitleScreen.scriptedSequenceActive) {
 			scr_Pooler.instance.EnsureMinimums(3);
 			scr_Pooler.instance.EnsureMinimums(6, false);
 		} else {
@@ -355,7 +355,7 @@ public class scr_Level : scr_GameState {
 			&& Input.touchCount <=0
 			&& !p.GetButtonDown("Accept")
 			&& !scr_DevManager.Instance.Skip
-			&& scr_GameManager.Instance.buildType != LoF.BuildType.Development) {
+			&& scr_GameManager.Instance.buildType != LoF.buildTypeEnum.Tester) {
 
 			yield return null;
 		}
@@ -557,7 +557,7 @@ public class scr_Level : scr_GameState {
 			_GoldCardType = scr_GoldCardManager.Instance.GetAffectedCard(_RessourceChallengeToggle);
 		}
 		
-		if(scr_GameManager.Instance.buildType == LoF.BuildType.Development) {
+		if(scr_GameManager.Instance.buildType == LoF.buildTypeEnum.Tester) {
 			_GoldCardType = 4;
 		}
 		

@@ -3223,7 +3223,7 @@ public class scr_NmeMain : scr_Damageable
     public void DropLastHitMana(float multiple)
     {
         // Release-candidate builds skip these extra drops.
-        if (scr_GameManager.Instance.buildType == LoF.BuildType.RELEASE_CANDIDATE)
+        if (scr_GameManager.Instance.buildType == LoF.buildTypeEnum.Release)
         {
             return;
         }
@@ -3233,7 +3233,7 @@ public class scr_NmeMain : scr_Damageable
 
     public void DropExtraLoot()
     {
-        if (scr_GameManager.Instance.buildType == LoF.BuildType.RELEASE_CANDIDATE)
+        if (scr_GameManager.Instance.buildType == LoF.buildTypeEnum.Release)
         {
             return;
         }

@@ -413,7 +413,7 @@ public class scr_PanelManager : MonoBehaviour
         _PanelLevelScript.ActivateCardListObject(true);
         // The aggro info is hidden unless the level is still running inside an Arena room; a
         // missing room counts as not Arena and also hides it.
-        if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.LevelState.Finish || scr_GOList.Instance.GetCurrentRoom() == null || scr_GOList.Instance.GetCurrentRoomScript().myConfig.roomType != LoF.RoomType.Arena)
+        if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.inGameState.VictoryScreen || scr_GOList.Instance.GetCurrentRoom() == null || scr_GOList.Instance.GetCurrentRoomScript().myConfig.roomType != LoF.roomTypeEnum.Combat)
         {
             yield return new WaitForEndOfFrame();
             _PanelLevel.gameObject.GetComponent<scr_AggroPanel>().HideAggroInfo();

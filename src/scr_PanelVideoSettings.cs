@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Lof.Api;
 using LoF;
 using UnityEngine;
 

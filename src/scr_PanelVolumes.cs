@@ -1,5 +1,4 @@
 using System.Collections;
-using LoF.Api;
 using LoF;
 using UnityEngine;
 

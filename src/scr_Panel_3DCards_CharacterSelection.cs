@@ -53,7 +53,7 @@ public class scr_Panel_3DCards_CharacterSelection : MonoBehaviour {
 		_InitialPos = tweenPanelLeft.transform.localPosition;
 
 		// RESET CARD SELECTION OF LAST SESSION
-		CharacterEnum lastSelected = (CharacterEnum)scr_SaveManager.instance.GetInt("LastCharacterSelected", 0);
+		CharacterEnum lastSelected = (CharacterEnum)scr_SaveManager.instance.GetInt("LastCharacterSelected", 0, false);
 		switch (lastSelected) {
 			case CharacterEnum.Aeon: ControllerSelectAeon(); break;
 			case CharacterEnum.BigMo: ControllerSelectBigMo(); break;
@@ -165,12 +165,12 @@ public class scr_Panel_3DCards_CharacterSelection : MonoBehaviour {
 		_UnlockedBigmo = scr_GameManager.Instance.IsCharacterUnlocked(CharacterEnum.BigMo);
 		_UnlockedMukai = scr_GameManager.Instance.IsCharacterUnlocked(CharacterEnum.Mukai);
 		_UnlockedRasimov = scr_GameManager.Instance.IsCharacterUnlocked(CharacterEnum.Rasimov);
-		_FirstBigmo =  scr_SaveManager.instance.GetBool("BigMoFirstReveal", false);
-		scr_SaveManager.instance.SetBool("BigMoFirstReveal", false);
-		_FirstMukai = scr_SaveManager.instance.GetBool("MukaiFirstReveal", false);
-		scr_SaveManager.instance.SetBool("MukaiFirstReveal", false);
-		_FirstRasimov = scr_SaveManager.instance.GetBool("RasimovFirstReveal", false);
-		scr_SaveManager.instance.SetBool("RasimovFirstReveal", false);
+		_FirstBigmo =  scr_SaveManager.instance.GetBool("BigMoFirstReveal", false, false);
+		scr_SaveManager.instance.SetBool("BigMoFirstReveal", false, false);
+		_FirstMukai = scr_SaveManager.instance.GetBool("MukaiFirstReveal", false, false);
+		scr_SaveManager.instance.SetBool("MukaiFirstReveal", false, false);
+		_FirstRasimov = scr_SaveManager.instance.GetBool("RasimovFirstReveal", false, false);
+		scr_SaveManager.instance.SetBool("RasimovFirstReveal", false, false);
 	}
 
 	/// <summary>
@@ -387,7 +387,7 @@ public class scr_Panel_3DCards_CharacterSelection : MonoBehaviour {
 
 		LoF_AudioUtilities.PlaySFX(LoF_AudioManager.Instance.uiSFX.menuButton, false );
 		
-		scr_SaveManager.instance.SetInt("LastCharacterSelected", (int)CharacterEnum.Aeon);
+		scr_SaveManager.instance.SetInt("LastCharacterSelected", (int)CharacterEnum.Aeon, false);
 		
 		if (scr_GameManager.Instance.CanStartTutorial()) {
 			StartCoroutine(SelectNewCharacter(CharacterEnum.Aeon));
@@ -409,8 +409,8 @@ public class scr_Panel_3DCards_CharacterSelection : MonoBehaviour {
 		if (!_UnlockedBigmo) {
 			//empty
 		} else {
-			scr_SaveManager.instance.SetInt("LastCharacterSelected", (int)CharacterEnum.BigMo);
-			if (scr_SaveManager.instance.GetBool(CharacterEnum.BigMo+"FirstUnlock", false)) {
+			scr_SaveManager.instance.SetInt("LastCharacterSelected", (int)CharacterEnum.BigMo, false);
+			if (scr_SaveManager.instance.GetBool(CharacterEnum.BigMo+"FirstUnlock", false, false)) {
 				StartCoroutine(SelectNewCharacter(CharacterEnum.BigMo));
 			} else {
 				StartCoroutine(SelectCharacter(CharacterEnum.BigMo));
@@ -432,8 +432,8 @@ public class scr_Panel_3DCards_CharacterSelection : MonoBehaviour {
 		if (!_UnlockedMukai) {
 			//empty
 		} else {
-			scr_SaveManager.instance.SetInt("LastCharacterSelected", (int)CharacterEnum.Mukai);
-			if (scr_SaveManager.instance.GetBool(CharacterEnum.Mukai+"FirstUnlock", false)) {
+			scr_SaveManager.instance.SetInt("LastCharacterSelected", (int)CharacterEnum.Mukai, false);
+			if (scr_SaveManager.instance.GetBool(CharacterEnum.Mukai+"FirstUnlock", false, false)) {
 				StartCoroutine(SelectNewCharacter(CharacterEnum.Mukai));
 			} else {
 				StartCoroutine(SelectCharacter(CharacterEnum.Mukai));
@@ -454,8 +454,8 @@ public class scr_Panel_3DCards_CharacterSelection : MonoBehaviour {
 		if (!_UnlockedRasimov) {
 			//empty
 		} else {
-			scr_SaveManager.instance.SetInt("LastCharacterSelected", (int)CharacterEnum.Rasimov);
-			if (scr_SaveManager.instance.GetBool(CharacterEnum.Rasimov+"FirstUnlock", false)) {
+			scr_SaveManager.instance.SetInt("LastCharacterSelected", (int)CharacterEnum.Rasimov, false);
+			if (scr_SaveManager.instance.GetBool(CharacterEnum.Rasimov+"FirstUnlock", false, false)) {
 				StartCoroutine(SelectNewCharacter(CharacterEnum.Rasimov));
 			} else {
 				StartCoroutine(SelectCharacter(CharacterEnum.Rasimov));

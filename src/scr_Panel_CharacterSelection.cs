@@ -138,7 +138,7 @@ public class scr_Panel_CharacterSelection : MonoBehaviour
             scr_GameManager.Instance.UnlockCharacter(CharacterEnum.Aeon, true);
         }
 
-        SetSelectedDifficulty(scr_SaveManager.instance.GetInt("LastDifficultyPlayed", 1));
+        SetSelectedDifficulty(scr_SaveManager.instance.GetInt("LastDifficultyPlayed", 1, false));
 
         CheckForPlaySection();
 
@@ -184,7 +184,7 @@ public class scr_Panel_CharacterSelection : MonoBehaviour
             _Tweening = false;
 
             // Value 0 is the fallback character when nothing has been played yet.
-            currCharSelected = (CharacterEnum)scr_SaveManager.instance.GetInt("LastCharacterPlayed", 0);
+            currCharSelected = (CharacterEnum)scr_SaveManager.instance.GetInt("LastCharacterPlayed", 0, false);
 
             if (_CardsScript != null)
             {
@@ -271,11 +271,11 @@ public class scr_Panel_CharacterSelection : MonoBehaviour
     private void Init()
     {
         //--- if the character has been recently unlocked, show the Character tab
-        if(scr_SaveManager.instance.GetBool(currCharSelected + "FirstUnlock", false))
+        if(scr_SaveManager.instance.GetBool(currCharSelected + "FirstUnlock", false, false))
         {
             // The flag is cleared once read so the Character tab is forced only on the first visit
             // after an unlock.
-            scr_SaveManager.instance.SetBool(currCharSelected + "FirstUnlock", false);
+            scr_SaveManager.instance.SetBool(currCharSelected + "FirstUnlock", false, false);
             _CurrTab = CharacterSelectionTab.Character;
         }
 
@@ -298,9 +298,9 @@ public class scr_Panel_CharacterSelection : MonoBehaviour
             // Key is character, fate name and suffix joined, e.g. a character "Aeon" with fate "X"
             // gives "AeonXFirstUnlock".
             tag = currCharSelected + fate.uniqueName + "FirstUnlock";
-            if (scr_SaveManager.instance.GetBool(tag, true))
+            if (scr_SaveManager.instance.GetBool(tag, true, false))
             {
-                scr_SaveManager.instance.SetBool(tag, false);
+                scr_SaveManager.instance.SetBool(tag, false, false);
             }
         }
     }
@@ -329,7 +329,7 @@ public class scr_Panel_CharacterSelection : MonoBehaviour
         if (hardUnlocked)
         {
             // Viewing an unlocked hard mode clears its first-unlock flag.
-            scr_SaveManager.instance.SetBool(currCharSelected + "HardFirstUnlock", false);
+            scr_SaveManager.instance.SetBool(currCharSelected + "HardFirstUnlock", false, false);
             for (int i = 0; i < diffSection.hardButton.levelProgressionStars.Count; ++i)
             {
                 bool complete = scr_StatsManager.Instance.GetStat("LevelCompleteInHardMode_" + (i + 1), achievementPeriod.Global, currCharSelected) > 0;
@@ -410,7 +410,7 @@ public class scr_Panel_CharacterSelection : MonoBehaviour
         {
             newIconSection.tabSkinIcon.SetActive(false);
             string tabKey = "newSkinUnlockFor" + currCharSelected;
-            scr_SaveManager.instance.SetBool(tabKey, true);
+            scr_SaveManager.instance.SetBool(tabKey, true, false);
         }
     }
 
@@ -561,7 +561,7 @@ public class scr_Panel_CharacterSelection : MonoBehaviour
             // reads.
             string fateTabKey = "newFateShown_" + currCharSelected + "_" + fateList[i].uniqueName;
 
-            if(FateManager.Instance.IsFateUnlocked(fateList[i]) && !scr_SaveManager.instance.GetBool(fateTabKey, false))
+            if(FateManager.Instance.IsFateUnlocked(fateList[i]) && !scr_SaveManager.instance.GetBool(fateTabKey, false, false))
             {
                 newIconSection.tabStoryIcon.SetActive(true);
             }
@@ -574,7 +574,7 @@ public class scr_Panel_CharacterSelection : MonoBehaviour
         if(scr_Player.Instance.IsColorSwapUnlocked(currCharSelected))
         {
             string tabKey = "newSkinUnlockFor" + currCharSelected;
-            if (!scr_SaveManager.instance.GetBool(tabKey, false))
+            if (!scr_SaveManager.instance.GetBool(tabKey, false, false))
             {
                 newIconSection.tabSkinIcon.SetActive(true);
             }
@@ -616,9 +616,9 @@ public class scr_Panel_CharacterSelection : MonoBehaviour
 
         // Runs after SetCharacter, so currCharSelected is already the new character whose flag is
         // cleared.
-        if(scr_SaveManager.instance.GetBool(currCharSelected + "FirstUnlock", false))
+        if(scr_SaveManager.instance.GetBool(currCharSelected + "FirstUnlock", false, false))
         {
-            scr_SaveManager.instance.SetBool(currCharSelected + "FirstUnlock", false);
+            scr_SaveManager.instance.SetBool(currCharSelected + "FirstUnlock", false, false);
         }
     }
 
@@ -653,9 +653,9 @@ public class scr_Panel_CharacterSelection : MonoBehaviour
             _CardsScript.SwitchSelectedCharacter(tempChar);
         }
 
-        if (scr_SaveManager.instance.GetBool(currCharSelected + "FirstUnlock", false))
+        if (scr_SaveManager.instance.GetBool(currCharSelected + "FirstUnlock", false, false))
         {
-            scr_SaveManager.instance.SetBool(currCharSelected + "FirstUnlock", false);
+            scr_SaveManager.instance.SetBool(currCharSelected + "FirstUnlock", false, false);
         }
     }
 
@@ -860,7 +860,7 @@ public class scr_Panel_CharacterSelection : MonoBehaviour
         //set all fates to be shown as not first unlock, if the player can choose one in this level
         SetAllFatesUnlockOff();
 
-        scr_SaveManager.instance.SetInt("LastCharacterPlayed", (int)currCharSelected);
+        scr_SaveManager.instance.SetInt("LastCharacterPlayed", (int)currCharSelected, false);
 
         // Every panel is deleted before the difficulty and video steps, so these must not depend
         // on this panel's widgets.
@@ -872,15 +872,15 @@ public class scr_Panel_CharacterSelection : MonoBehaviour
         {
             case "Button_Easy":
                 scr_GameManager.Instance.ChangeDifficulty(0, currCharSelected);
-                scr_SaveManager.instance.SetInt("LastDifficultyPlayed", 0);
+                scr_SaveManager.instance.SetInt("LastDifficultyPlayed", 0, false);
                 break;
             case "Button_Normal":
                 scr_GameManager.Instance.ChangeDifficulty(1, currCharSelected);
-                scr_SaveManager.instance.SetInt("LastDifficultyPlayed", 1);
+                scr_SaveManager.instance.SetInt("LastDifficultyPlayed", 1, false);
                 break;
             case "Button_Hard":
                 scr_GameManager.Instance.ChangeDifficulty(2, currCharSelected);
-                scr_SaveManager.instance.SetInt("LastDifficultyPlayed", 2);
+                scr_SaveManager.instance.SetInt("LastDifficultyPlayed", 2, false);
                 break;
         }
 
@@ -891,13 +891,13 @@ public class scr_Panel_CharacterSelection : MonoBehaviour
         // The background video plays once per fate, only in Release builds, not when skipping, and
         // never from the easy button.
         if (scr_GameManager.Instance.buildType == buildTypeEnum.Release && !scr_DevManager.Instance.Skip
-            && fate != null && !scr_SaveManager.instance.GetBool(fate.uniqueName + "_Watched", false)
+            && fate != null && !scr_SaveManager.instance.GetBool(fate.uniqueName + "_Watched", false, false)
             && sender.name != "Button_Easy")
         {
             // BGEnd removes itself from the delegate list so it runs only once.
             scr_VideoManager.Instance.Add_EndVideo_DelegateAction(BGEnd);
             scr_VideoManager.Instance.PlayVideoByindex(true, fate.videoIndex);
-            scr_SaveManager.instance.SetBool(fate.uniqueName + "_Watched", true);
+            scr_SaveManager.instance.SetBool(fate.uniqueName + "_Watched", true, false);
         }
         else
         {

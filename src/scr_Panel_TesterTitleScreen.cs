@@ -169,7 +169,7 @@ public class scr_Panel_TesterTitleScreen : MonoBehaviour {
 		scr_PanelManager.Instance.DeletePanel("TesterTitleScreen", true);
 		scr_PanelManager.Instance.DeleteAllPanel();
 		scr_GameManager.Instance.buildType = LoF.buildTypeEnum.Release;
-		scr_GameManager.Instance.AssignTitleScreen();
+		scr_GameManager.Instance.AssignTitleScreen(false);
 	}
 
 	public void Next() {
@@ -195,7 +195,7 @@ public class scr_Panel_TesterTitleScreen : MonoBehaviour {
 		scr_PanelManager.Instance.DeleteAllPanel();
 		yield return new WaitForSecondsRealtime(1.0f);
 		scr_GameManager.Instance.buildType = LoF.buildTypeEnum.Release;
-		scr_GameManager.Instance.AssignTitleScreen();
+		scr_GameManager.Instance.AssignTitleScreen(false);
 
 		while (!scr_PanelManager.Instance.GetPanel("3DCards_CharacterSelection") || !scr_PanelManager.Instance.GetPanel("3DCards_CharacterSelection").GetComponentInChildren<scr_Panel_3DCards_CharacterSelection>().buttonAeon.gameObject.activeInHierarchy) {
 			yield return null;

@@ -195,7 +195,7 @@ public class scr_PermanentBuff
                 // The maximum health is recomputed on the current avatar, not on the avatar passed
                 // in. Healing happens only inside a level.
                 scr_GOList.Instance.GetCurrentAvatarScript().ResetMaxHealth();
-                if (scr_GameManager.Instance.currentGameState.currentLevelState == inGameState.Level)
+                if (scr_GameManager.Instance.currentGameState.currentLevelState == inGameState.Room)
                 {
                     avatar.Heal(healthGiven);
                 }

@@ -202,7 +202,7 @@ public class scr_Player : MonoBehaviour {
 
 			// Outside tutorials there is a longer pause before the black screen. Tutorials fade
 			// over 1s and wait for it.
-			if( scr_GameManager.Instance.inTutorial == InTutorialEnum.None ) {
+			if( scr_GameManager.Instance.inTutorial == InTutorialEnum.NotInTutorial ) {
 				yield return new WaitForSeconds( 2f );
 				scr_PanelManager.Instance.EnableBlackScreen( true, true );
 			} else {

@@ -127,7 +127,7 @@ public class scr_RenderSettings : MonoBehaviour {
         if (scr_GameManager.Instance.currentGameState == null)
             return 0.5f;
 
-        if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.LevelState.Title)
+        if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.inGameState.NotInLevel)
         {
             return brightnessPerLevel[0];
         }

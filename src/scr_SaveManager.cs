@@ -935,7 +935,7 @@ public class scr_SaveState
 	        return false;
         }
 
-        if (scr_GameManager.Instance.inTutorial != TutorialStatus.NoTuto)
+        if (scr_GameManager.Instance.inTutorial != InTutorialEnum.NotInTutorial)
         {
 	        return false;
         }

@@ -282,7 +282,7 @@ public class scr_ScoreManager : MonoBehaviour
 
     public void SaveHighScore()
     {
-        scr_SaveManager.instance.SetFloat("HighScore", HighPoint);
+        scr_SaveManager.instance.SetFloat("HighScore", HighPoint, false);
     }
 
     /// <summary>
@@ -304,7 +304,7 @@ public class scr_ScoreManager : MonoBehaviour
         scores = new List<int>();
 
         // If no high score has been saved yet, defaultHighScore is used.
-        HighPoint = scr_SaveManager.instance.GetFloat("HighScore", defaultHighScore); 
+        HighPoint = scr_SaveManager.instance.GetFloat("HighScore", defaultHighScore, false); 
 
         int i = 0;
         while (PlayerPrefs.HasKey("email" + i))

@@ -71,7 +71,7 @@ public class scr_StatsManager : MonoBehaviour
         {
             // While any tutorial mode is active, stats flagged disableOnTutorial ignore changes
             // entirely, so achievements are not checked either.
-            if (stats.disableOnTutorial && scr_GameManager.Instance.inTutorial != TutorialMod.NONE) return;
+            if (stats.disableOnTutorial && scr_GameManager.Instance.inTutorial != InTutorialEnum.NotInTutorial) return;
 
             value += addedValue;
             if (_Saved)
@@ -94,7 +94,7 @@ public class scr_StatsManager : MonoBehaviour
 
         public void SetValue(int newValue, StatOverride overrideRule, CharacterEnum character)
         {
-            if (stats.disableOnTutorial && scr_GameManager.Instance.inTutorial != TutorialMod.NONE) return;
+            if (stats.disableOnTutorial && scr_GameManager.Instance.inTutorial != InTutorialEnum.NotInTutorial) return;
 
             // Any rule other than KeepNew or Max is treated as Min.
             if (overrideRule == StatOverride.KeepNew)
@@ -222,15 +222,15 @@ public class scr_StatsManager : MonoBehaviour
         }
         // The install date is saved once on first run and parsed back with DateTime.Parse in the
         // current culture. This must match the ToString format used when saving.
-        if (scr_SaveManager.instance.GetBool("InstallDateSaved"))
+        if (scr_SaveManager.instance.GetBool("InstallDateSaved", false, false))
         {
-            _InstallTime = DateTime.Parse(scr_SaveManager.instance.GetString("InstallDate"));
+            _InstallTime = DateTime.Parse(scr_SaveManager.instance.GetString("InstallDate", false));
         }
         else
         {
             _InstallTime = DateTime.Now;
-            scr_SaveManager.instance.SetString("InstallDate", _InstallTime.ToString());
-            scr_SaveManager.instance.SetBool("InstallDateSaved", true);
+            scr_SaveManager.instance.SetString("InstallDate", _InstallTime.ToString(), false);
+            scr_SaveManager.instance.SetBool("InstallDateSaved", true, false);
         }
         _instance = this;
         DontDestroyOnLoad(gameObject);

@@ -1518,7 +1518,7 @@ public class scr_TalentTree : MonoBehaviour
             }
         }
 
-        if (scr_GameManager.Instance.buildType == BuildType.Alpha && priorityDisplay)
+        if (scr_GameManager.Instance.buildType == buildTypeEnum.Tester && priorityDisplay)
         {
             return priorityDisplay;
         }

@@ -1,0 +1,77 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The lobby between towers: its scene is loaded, the lobby intro plays on the first visit, then
+/// the avatar is placed and can walk to the table that leads to the next tower.
+/// </summary>
+public class scr_Lobby : scr_GameState
+{
+	bool _FromTutorial;
+
+	public scr_Lobby() : this(false)
+	{
+	}
+
+	/// <summary>
+	/// fromTutorial ends the tutorial as the lobby starts.
+	/// </summary>
+	public scr_Lobby(bool fromTutorial)
+	{
+		name = "Lobby";
+		UIname = "Level";
+
+		currentGlobalState = LoF.globalState.inGame;
+		currentLevelState = LoF.inGameState.Lobby;
+
+		_FromTutorial = fromTutorial;
+	}
+
+	public override void Start()
+	{
+		base.Start();
+		if (_FromTutorial)
+			scr_GameManager.Instance.inTutorial = LoF.InTutorialEnum.NotInTutorial;
+		scr_GameManager.Instance.StartCoroutine(LoadLobby());
+	}
+
+	IEnumerator LoadLobby()
+	{
+		// Asked before the scene's intro starts, since starting marks it as played.
+		bool introWillPlay = scr_Intro.WillPlay();
+		yield return SceneManager.LoadSceneAsync("Lobby");
+
+		// The intro calls LoadLobbyStep2 itself when it ends.
+		if (!introWillPlay || Object.FindObjectOfType<scr_Intro>() == null)
+			LoadLobbyStep2();
+	}
+
+	/// <summary>
+	/// The lobby is ready: the avatar is put at the lobby's spawn point, the run is saved and the
+	/// loading screen can go.
+	/// </summary>
+	public void LoadLobbyStep2()
+	{
+		wrp_SpawnPoint spawn = Object.FindObjectOfType<wrp_SpawnPoint>();
+		if (spawn != null)
+			scr_GOList.Instance.GetCurrentAvatarScript().tr.position = spawn.transform.position;
+
+		scr_GOList.Instance.GetPlayerScript().EnableChar(true);
+		scr_GOList.Instance.GetCameraScript().SetForLobby();
+		scr_PanelManager.Instance.EnableBlackScreen(false);
+
+		scr_SaveManager.instance.SaveCurrentState();
+		scr_GameManager.Instance.m_LobbyLoaded = true;
+	}
+
+	public static void GoToNextTower()
+	{
+		scr_GameManager.Instance.currentGameState = new scr_Level((LoF.levelsTypeEnum)(scr_GameManager.levelIndex + 1));
+	}
+
+	public override bool UseControl()
+	{
+		return true;
+	}
+}

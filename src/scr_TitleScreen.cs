@@ -1,0 +1,46 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The title screen state: its panel, from which a run, the tutorial or the lobby is started.
+/// </summary>
+public class scr_TitleScreen : scr_GameState
+{
+	/// <summary>
+	/// reloadScene brings the title scene back, as when coming back from a run.
+	/// </summary>
+	public scr_TitleScreen(bool reloadScene)
+	{
+		name = "TitleScreen";
+		UIname = "TitleScreen";
+
+		currentGlobalState = LoF.globalState.SplashScreen;
+		currentLevelState = LoF.inGameState.NotInLevel;
+
+		if (reloadScene)
+			SceneManager.LoadScene("Start", LoadSceneMode.Single);
+	}
+
+	/// <summary>
+	/// Starts the tutorial from the beginning, as a new run.
+	/// </summary>
+	public static void GotoTutorial()
+	{
+		scr_SaveManager.instance.DeleteSaveState();
+		scr_GameManager.Instance.PrepareNewGame();
+		scr_GameManager.Instance.currentGameState = new scr_TutorialState();
+	}
+
+	/// <summary>
+	/// Starts a run in the lobby: a new one, or the saved one when loadingSave is set.
+	/// </summary>
+	public static void GoToLobby(bool loadingSave = false)
+	{
+		if (!loadingSave)
+			scr_SaveManager.instance.DeleteSaveState();
+
+		scr_GameManager.Instance.PrepareNewGame();
+		scr_GameManager.Instance.StartTimer();
+		scr_GameManager.GoToLobby();
+	}
+}
