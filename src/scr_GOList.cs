@@ -68,7 +68,13 @@ public class scr_GOList : MonoBehaviour
 		}
 		_instance = this;
 		DontDestroyOnLoad(gameObject);
+	}
 
+	/// <summary>
+	/// The cameras not set in the inspector are found by name once the scene is up.
+	/// </summary>
+	void Start()
+	{
 		if (uiCamera2d == null) uiCamera2d = GameObject.Find("UICamera2D");
 		if (uiCamera3d == null) uiCamera3d = GameObject.Find("UICamera3D");
 		if (uiCamera3dFX == null) uiCamera3dFX = GameObject.Find("UICamera3DFX");

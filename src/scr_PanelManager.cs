@@ -411,8 +411,8 @@ public class scr_PanelManager : MonoBehaviour
     {
         yield return new WaitForEndOfFrame();
         _PanelLevelScript.ActivateCardListObject(true);
-        // The aggro info is hidden unless the level is still running inside an Arena room; a
-        // missing room counts as not Arena and also hides it.
+        // The aggro info is hidden unless the level is still running inside a combat room; a
+        // missing room counts as not combat and also hides it.
         if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.inGameState.VictoryScreen || scr_GOList.Instance.GetCurrentRoom() == null || scr_GOList.Instance.GetCurrentRoomScript().myConfig.roomType != LoF.roomTypeEnum.Combat)
         {
             yield return new WaitForEndOfFrame();
