@@ -84,7 +84,7 @@ namespace LoF
 				break;
 			case achievementCondition.MinusEqual:
 				met = value <= goal;
-				progress = met ? 1d : (double)Mathf.Max(goal, 0) / value;
+				progress = met ? 1d : value <= 0 ? 0d : (double)Mathf.Max(goal, 0) / value;
 				break;
 			default:
 				met = value >= goal;
