@@ -682,7 +682,11 @@ public class scr_BehaviorState : MonoBehaviour
 
 	public virtual void TrySearchPath()
 	{
+<<<<<<< HEAD
 		if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.inGameState.NotInLevel)
+=======
+		if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.inGameState.CardTable)
+>>>>>>> own-a1
 		{
 			return;
 		}
@@ -703,7 +707,11 @@ public class scr_BehaviorState : MonoBehaviour
 	
 	protected IEnumerator WaitForRepath()
 	{
+<<<<<<< HEAD
 		if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.inGameState.NotInLevel)
+=======
+		if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.inGameState.CardTable)
+>>>>>>> own-a1
 		{
 			yield break;
 		}
