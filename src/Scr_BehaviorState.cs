@@ -682,11 +682,7 @@ public class scr_BehaviorState : MonoBehaviour
 
 	public virtual void TrySearchPath()
 	{
-<<<<<<< HEAD
-		if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.inGameState.NotInLevel)
-=======
 		if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.inGameState.CardTable)
->>>>>>> own-a1
 		{
 			return;
 		}
@@ -707,11 +703,7 @@ public class scr_BehaviorState : MonoBehaviour
 	
 	protected IEnumerator WaitForRepath()
 	{
-<<<<<<< HEAD
-		if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.inGameState.NotInLevel)
-=======
 		if (scr_GameManager.Instance.currentGameState.currentLevelState == LoF.inGameState.CardTable)
->>>>>>> own-a1
 		{
 			yield break;
 		}
