@@ -37,7 +37,7 @@ public class scr_Button_GoToTuto : MonoBehaviour
 
         LoF_AudioUtilities.PlaySFX(LoF_AudioManager.Instance.uiSFX.menuSpecialButtonClick);
         LoF_AudioManager.Instance.StopAllMusic();
-        LoF_AudioManager.Instance.Play_TutorialMusic();
+        LoF_AudioManager.Instance.Play_TutorialMusic(0);
 
         scr_PanelManager.Instance.EnableBlackScreen(true);
         scr_TitleScreen.GotoTutorial();

@@ -754,7 +754,7 @@ public class scr_CameraScript : MonoBehaviour
 	{
 		// The light is wanted in level 6 except on its first screen, and in level 5 only in the
 		// lobby.
-		bool needLight = ((scr_GameManager.levelIndex == 6) && (scr_GameManager.Instance.currentGameState.currentLevelState != inGameState.FirstScreen)) || 
+		bool needLight = ((scr_GameManager.levelIndex == 6) && (scr_GameManager.Instance.currentGameState.currentLevelState != inGameState.CardTable)) || 
 						 ((scr_GameManager.levelIndex == 5) && (scr_GameManager.Instance.currentGameState.currentLevelState == inGameState.Lobby));
 		this.SetSpecialLight(needLight);
 	}

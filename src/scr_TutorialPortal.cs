@@ -94,7 +94,7 @@ public class scr_TutorialPortal : MonoBehaviour {
         m_LandingPos.y = 0;
         scr_UserInput.Instance.TargetList = new List<Vector3>();
         scr_UserInput.Instance.TargetList.Add(m_LandingPos);
-        m_AvaScr.SetShadowWalk();
+        m_AvaScr.SetShadowWalk(true);
         m_AvaScr.ChangeAnimationState(LoF.avatarAnimationStateEnum.ShadowWalk);
         m_AvaScr.AddInvincibility(LoF.invincibility.ShadowWalk);
         m_AvaScr.ActivateShadowTrail(true);

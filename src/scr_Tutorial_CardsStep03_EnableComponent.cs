@@ -51,7 +51,7 @@ public class scr_Tutorial_CardsStep03_EnableComponent : MonoBehaviour {
 		yield return new WaitForSeconds(waitTime);
 
 		// The panel is left untouched when the tutorial is not running.
-		if(scr_GameManager.Instance.inTutorial == InTutorialEnum.None) {
+		if(scr_GameManager.Instance.inTutorial == InTutorialEnum.NotInTutorial) {
 			yield break;
 		}
 
