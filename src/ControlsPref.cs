@@ -5,9 +5,7 @@
 [System.Serializable]
 public class ControlsPref
 {
-	public enum Side { Normal, Inverted }
-
-	public Side side;
+	public scr_UserInput.ctrlSideEnum side;
 	public float glyph_YPos_HudMainGrp;
 	public float glyph_YPos_HudIconGrp;
 	public float mobility_YPos_HudMainGrp;

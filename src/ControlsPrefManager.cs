@@ -26,7 +26,7 @@ public class ControlsPrefManager : MonoBehaviour
 		string[] values = data.Split(';');
 		if (values.Length == 5)
 		{
-			ControlsPref.side = (ControlsPref.Side)int.Parse(values[0]);
+			ControlsPref.side = (scr_UserInput.ctrlSideEnum)int.Parse(values[0]);
 			ControlsPref.glyph_YPos_HudMainGrp = float.Parse(values[1], CultureInfo.InvariantCulture);
 			ControlsPref.glyph_YPos_HudIconGrp = float.Parse(values[2], CultureInfo.InvariantCulture);
 			ControlsPref.mobility_YPos_HudMainGrp = float.Parse(values[3], CultureInfo.InvariantCulture);
@@ -61,7 +61,7 @@ public class ControlsPrefManager : MonoBehaviour
 	{
 		scr_UserInput input = scr_UserInput.Instance;
 		input.ResetAdjustableValueToDefault();
-		ControlsPref.side = (ControlsPref.Side)(int)input.defaultCtrlSide;
+		ControlsPref.side = input.defaultCtrlSide;
 		ControlsPref.glyph_YPos_HudMainGrp = input.posForHudComponents.default_YPos_GlyphMainGrp;
 		ControlsPref.glyph_YPos_HudIconGrp = input.posForHudComponents.default_YPos_GlyphIconGrp;
 		ControlsPref.mobility_YPos_HudMainGrp = input.posForHudComponents.default_YPos_MobilityMainGrp;
@@ -70,7 +70,7 @@ public class ControlsPrefManager : MonoBehaviour
 
 	void Apply(bool onStart)
 	{
-		scr_UserInput.Instance.SetControlsSide((scr_UserInput.ctrlSideEnum)(int)ControlsPref.side);
+		scr_UserInput.Instance.SetControlsSide(ControlsPref.side);
 		scr_UserInput.Instance.SetPositionForHudComponents(ControlsPref, onStart);
 	}
 }

@@ -170,7 +170,7 @@ public class scr_PanelLevel : MonoBehaviour
 			adjustableControlsComponents.leftInvertedPowerBar.gameObject.SetActive(false);
 			adjustableControlsComponents.rightInvertedPowerBar.gameObject.SetActive(false);
 		}
-		else if(ControlsPrefManager.Instance.ControlsPref.side ==  ControlsPref.Side.Normal)
+		else if(ControlsPrefManager.Instance.ControlsPref.side ==  scr_UserInput.ctrlSideEnum.Normal)
 		{
 					ControlsOffset = adjustableControlsComponents.normalControls_GroupOffset;
 			adjustableControlsComponents.leftNormalPowerBar.gameObject.SetActive(true);
@@ -192,10 +192,10 @@ public class scr_PanelLevel : MonoBehaviour
 		adjustableControlsComponents.glyphGroup.transform.localPosition = new Vector3( adjustableControlsComponents.glyphGroup.transform.localPosition.x, ControlsPrefManager.Instance.ControlsPref.glyph_YPos_HudMainGrp + ControlsOffset, adjustableControlsComponents.glyphGroup.transform.localPosition.z );
 		// The icon groups use fixed heights: 75 for the normal side and -120 for the inverted
 		// side.
-		adjustableControlsComponents.glyphIconGroup.transform.localPosition = new Vector3( adjustableControlsComponents.glyphIconGroup.transform.localPosition.x, ControlsPrefManager.Instance.ControlsPref.side == ControlsPref.Side.Normal ? 75 : -120, adjustableControlsComponents.glyphIconGroup.transform.localPosition.z );
+		adjustableControlsComponents.glyphIconGroup.transform.localPosition = new Vector3( adjustableControlsComponents.glyphIconGroup.transform.localPosition.x, ControlsPrefManager.Instance.ControlsPref.side == scr_UserInput.ctrlSideEnum.Normal ? 75 : -120, adjustableControlsComponents.glyphIconGroup.transform.localPosition.z );
 
 		adjustableControlsComponents.mobilityGroup.transform.localPosition = new Vector3( adjustableControlsComponents.mobilityGroup.transform.localPosition.x, ControlsPrefManager.Instance.ControlsPref.mobility_YPos_HudMainGrp + ControlsOffset, adjustableControlsComponents.mobilityGroup.transform.localPosition.z );
-		adjustableControlsComponents.mobilityIconGroup.transform.localPosition = new Vector3( adjustableControlsComponents.mobilityIconGroup.transform.localPosition.x, ControlsPrefManager.Instance.ControlsPref.side == ControlsPref.Side.Normal ? 75 : -120, adjustableControlsComponents.mobilityIconGroup.transform.localPosition.z );
+		adjustableControlsComponents.mobilityIconGroup.transform.localPosition = new Vector3( adjustableControlsComponents.mobilityIconGroup.transform.localPosition.x, ControlsPrefManager.Instance.ControlsPref.side == scr_UserInput.ctrlSideEnum.Normal ? 75 : -120, adjustableControlsComponents.mobilityIconGroup.transform.localPosition.z );
 
 		if(scr_GameManager.Instance.inTutorial == InTutorialEnum.ControlsTutorial)
 		{
@@ -208,8 +208,8 @@ public class scr_PanelLevel : MonoBehaviour
 		}
 
 		// Ajuste botones Cancel a Color
-		adjustableControlsComponents.leftCancelSprite.transform.localPosition = new Vector3(adjustableControlsComponents.leftCancelSprite.transform.localPosition.x, ControlsPrefManager.Instance.ControlsPref.side == ControlsPref.Side.Normal ? adjustableControlsComponents.normalControls_CancelButton_Ypos : adjustableControlsComponents.invertedControls_CancelButton_Ypos, adjustableControlsComponents.leftCancelSprite.transform.localPosition.z);
-		adjustableControlsComponents.rightCancelSprite.transform.localPosition = new Vector3(adjustableControlsComponents.rightCancelSprite.transform.localPosition.x, ControlsPrefManager.Instance.ControlsPref.side == ControlsPref.Side.Normal ? adjustableControlsComponents.normalControls_CancelButton_Ypos : adjustableControlsComponents.invertedControls_CancelButton_Ypos, adjustableControlsComponents.rightCancelSprite.transform.localPosition.z);
+		adjustableControlsComponents.leftCancelSprite.transform.localPosition = new Vector3(adjustableControlsComponents.leftCancelSprite.transform.localPosition.x, ControlsPrefManager.Instance.ControlsPref.side == scr_UserInput.ctrlSideEnum.Normal ? adjustableControlsComponents.normalControls_CancelButton_Ypos : adjustableControlsComponents.invertedControls_CancelButton_Ypos, adjustableControlsComponents.leftCancelSprite.transform.localPosition.z);
+		adjustableControlsComponents.rightCancelSprite.transform.localPosition = new Vector3(adjustableControlsComponents.rightCancelSprite.transform.localPosition.x, ControlsPrefManager.Instance.ControlsPref.side == scr_UserInput.ctrlSideEnum.Normal ? adjustableControlsComponents.normalControls_CancelButton_Ypos : adjustableControlsComponents.invertedControls_CancelButton_Ypos, adjustableControlsComponents.rightCancelSprite.transform.localPosition.z);
 		
 		var level = scr_ResourceManager.Instance.currentLevel;
 		// With a card table, the hard-mode indicator is set only after the table's DelayStuff
@@ -926,7 +926,7 @@ public class scr_PanelLevel : MonoBehaviour
 
 		// PC uses its own sprite. Otherwise the normal or inverted sprite is chosen by the control
 		// side.
-		UISprite FX = isPC ? fxContainers.glyphPowerSensorFX_PC : ControlsPrefManager.Instance.ControlsPref.side == ControlsPref.Side.Normal ? fxContainers.glyphPowerSensorFX_Normal : fxContainers.glyphPowerSensorFX_Inverted;
+		UISprite FX = isPC ? fxContainers.glyphPowerSensorFX_PC : ControlsPrefManager.Instance.ControlsPref.side == scr_UserInput.ctrlSideEnum.Normal ? fxContainers.glyphPowerSensorFX_Normal : fxContainers.glyphPowerSensorFX_Inverted;
 
 		FX.gameObject.SetActive(true);
 
@@ -958,7 +958,7 @@ public class scr_PanelLevel : MonoBehaviour
 			return;
 		}
 
-		UISprite FX = isPC ? fxContainers.mobilityPowerSensorFX_PC : ControlsPrefManager.Instance.ControlsPref.side == ControlsPref.Side.Normal ? fxContainers.mobilityPowerSensorFX_Normal : fxContainers.mobilityPowerSensorFX_Inverted;
+		UISprite FX = isPC ? fxContainers.mobilityPowerSensorFX_PC : ControlsPrefManager.Instance.ControlsPref.side == scr_UserInput.ctrlSideEnum.Normal ? fxContainers.mobilityPowerSensorFX_Normal : fxContainers.mobilityPowerSensorFX_Inverted;
 		
 		
 		FX.gameObject.SetActive(true);
