@@ -8,9 +8,9 @@ public class scr_Avatar : MonoBehaviour {
     private scr_Player _Player;
     protected scr_UserInput _InputManager;
     [System.NonSerialized]
-    public CharLevel goalToUnlock = null;
+    public CharLevel goalToUnlock;
     [System.NonSerialized]
-    public CharLevel goalToUnlockSkins = null;
+    public CharLevel goalToUnlockSkins;
     [System.NonSerialized]
     public int goalToUnlockHard = 0;
     public CharacterEnum currentCharacter;
@@ -315,7 +315,7 @@ public class scr_Avatar : MonoBehaviour {
         bonusMobilityCharge = 0;
         bonusRelicCharge = 0;
         _LastRoomWherePowerWasUsed = -1;
-        if (scr_GameManager.Instance.inTutorial != InTutorialEnum.NoTuto) {
+        if (scr_GameManager.Instance.inTutorial != InTutorialEnum.NotInTutorial) {
             keys = startingTutoKey;
             mana = startingTutoMana;
             powers = startingTutoPower;
@@ -540,7 +540,7 @@ public class scr_Avatar : MonoBehaviour {
             Die(true);
         }
 
-        if (scr_GameManager.Instance.currentGameState.currentLevelState == inGameState.pauseInGame) {
+        if (scr_InGamePauseButton.onPause) {
             if (Input.GetKeyDown(KeyCode.RightControl)) {
                 scr_PanelManager.Instance.GetOrAddPanel("ControlsSettingsForController");
             }
@@ -784,7 +784,7 @@ public class scr_Avatar : MonoBehaviour {
         // The run's save state is removed before the tutorial branch, so any death ends a
         // resumable run.
         scr_SaveManager.instance.DeleteSaveState();
-        if (scr_GameManager.Instance.inTutorial == InTutorialEnum.NoTuto) {
+        if (scr_GameManager.Instance.inTutorial == InTutorialEnum.NotInTutorial) {
             if (currentCharacter == CharacterEnum.BigMo) {
                 LoF_AudioUtilities.PlaySFX(audioParameters.death_BigMo);
             }
@@ -1364,7 +1364,7 @@ public class scr_Avatar : MonoBehaviour {
     public virtual void FireBasicAttack() {
         attack.pulse.BasicAttackShot(this);
         scr_StatsManager.Instance.AddStat("BasicAttackFired");
-        if (scr_GameManager.Instance.inTutorial != InTutorialEnum.NoTuto) {
+        if (scr_GameManager.Instance.inTutorial != InTutorialEnum.NotInTutorial) {
             scr_TutorialManager.Instance.amountOfBasicShootedThisPhase++;
         }
     }
@@ -1429,7 +1429,7 @@ public class scr_Avatar : MonoBehaviour {
     }
 
     public void UseTPCharge() {
-        if (scr_GameManager.Instance.inTutorial != InTutorialEnum.NoTuto) {
+        if (scr_GameManager.Instance.inTutorial != InTutorialEnum.NotInTutorial) {
             scr_TutorialManager.Instance.amountOfMobilityShootedThisPhase++;
         }
         ShadowWalkChargeInUse = false;
@@ -1479,7 +1479,7 @@ public class scr_Avatar : MonoBehaviour {
         isLastRelicCharge = false;
         // Every glyph cast during any tutorial adds to the failed-glyph count; the controls
         // tutorial additionally counts it as shot.
-        if (scr_GameManager.Instance.inTutorial != InTutorialEnum.NoTuto) {
+        if (scr_GameManager.Instance.inTutorial != InTutorialEnum.NotInTutorial) {
             scr_TutorialManager.Instance.amountOfFailedGlyphThisPhase++;
         }
         if (scr_GameManager.Instance.inTutorial == InTutorialEnum.ControlsTutorial) {
@@ -1543,7 +1543,7 @@ public class scr_Avatar : MonoBehaviour {
         // shown.
         if (canUse && useCurrentMousePos && !_IsShadowWalking) {
             _InputManager.InitiateTapTarget(LoF.chargesType.MobilityCharges, false, 1);
-            _InputManager.AddMouseAsTap();
+            _InputManager.AddMouseAsTap(false);
             canUse = MobilityPowerUpdate();
         }
         else if (canUse) {
@@ -1655,7 +1655,7 @@ public class scr_Avatar : MonoBehaviour {
         }
         else {
             _InputManager.InitiateTapTarget(LoF.chargesType.MobilityCharges, false, 1);
-            _InputManager.AddMouseAsTap(false, isWall: false);
+            _InputManager.AddMouseAsTap(false, needWall: false);
             MobilityPowerUpdate();
         }
     }
@@ -1856,7 +1856,7 @@ public class scr_Avatar : MonoBehaviour {
         }
         // For 0.2 s after a basic attack, the avatar keeps facing the cursor.
         if (!scr_PerformanceManager.instance.BehaveLikeIOS && Time.time < _LastBasicAttackTime + 0.2f && lookDir == Vector3.zero) {
-            lookDir = _InputManager.GetTouchPosition() - tr.position;
+            lookDir = _InputManager.GetTouchPosition(true) - tr.position;
         }
 
         UpdateRotation(dir, lookDir);
@@ -3415,7 +3415,7 @@ public class scr_Avatar : MonoBehaviour {
     }
 
     protected virtual void PlayShadowWalkWoosh() {
-        if (!mobility.dmgThrough.IsActive || (scr_GameManager.Instance.inTutorial != InTutorialEnum.NoTuto)) {
+        if (!mobility.dmgThrough.IsActive || (scr_GameManager.Instance.inTutorial != InTutorialEnum.NotInTutorial)) {
             LoF_AudioUtilities.PlaySFX(LoF_AudioManager.Instance.powers.shadowwalks.woosh);
         }
     }

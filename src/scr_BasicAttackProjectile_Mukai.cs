@@ -73,7 +73,7 @@ public class scr_BasicAttackProjectile_Mukai : scr_BasicAttackProjectile
 		{
 			// The angle is captured once, so every shot reflected by this slash uses the same
 			// direction.
-			_AttackAngle = base.transform.forward.Angle();
+			_AttackAngle = Utils.GetHorizontalAngle(Vector3.forward, base.transform.forward);
 		}
 		// With extra range active, every sphere and the slash effect are pushed forward along the
 		// dummy's facing by the added range.

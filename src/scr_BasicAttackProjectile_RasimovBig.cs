@@ -54,7 +54,7 @@ public class scr_BasicAttackProjectile_RasimovBig : scr_BasicAttackProjectile
 	}
 	protected override HitData GetObstacleHitData()
 	{
-		return new HitData(shouldBehit: true, GetDamage(), useSpecialDeath: false);
+		return new HitData(iscrit: true, GetDamage(), isSees: false);
 	}
 	protected override bool IsPiercing()
 	{

@@ -184,13 +184,13 @@ public class scr_BoomerangProjectile : scr_Projectile
 			{
 				return;
 			}
-			HitData hitData = new HitData(shouldBehit: true, basicParam.Damage, basicParam.pushBack, basicParam.specialDeath, basicParam.explosiveDeath, default(Vector3), pushback, damageName);
+			HitData hitData = new HitData(iscrit: true, basicParam.Damage, basicParam.pushBack, basicParam.specialDeath, basicParam.explosiveDeath, default(Vector3), pushback, damageName);
 			Nme_BuffItem buff = new Nme_BuffItem_DoT("Boomerang" + _Id, hitData, _DelayBetweenDamage, 0.1f);
 			componentInParent.AddBuff(buff);
 		}
 		else if (other.tag == "destructible")
 		{
-			HitData value = new HitData(shouldBehit: true, basicParam.Damage, basicParam.pushBack, basicParam.specialDeath, basicParam.explosiveDeath, default(Vector3), null, damageName);
+			HitData value = new HitData(iscrit: true, basicParam.Damage, basicParam.pushBack, basicParam.specialDeath, basicParam.explosiveDeath, default(Vector3), null, damageName);
 			other.SendMessageUpwards("ReceiveDamage", value, SendMessageOptions.DontRequireReceiver);
 		}
 	}

@@ -77,7 +77,7 @@ public class scr_Repulsor : MonoBehaviour {
                 dir = dir / magnitude;
 
                 // Player projectiles use playerForce and all others use nmeForce.
-                float force = Mathf.Lerp(0f, 1f, forceOverDist.Evaluate(1f - (magnitude / maxDist))) * ( proj.projType == ProjectileType.Player ? playerForce : nmeForce );
+                float force = Mathf.Lerp(0f, 1f, forceOverDist.Evaluate(1f - (magnitude / maxDist))) * ( proj.projType == enm_ProjectileType.Player ? playerForce : nmeForce );
 
                 proj.Affect((dir * force) * Time.deltaTime);
             }
