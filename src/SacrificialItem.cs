@@ -37,7 +37,7 @@ using LoF;
 				price -= scr_PowerInfoManager.instance.passive.rasimovEasySacrifice.sacrificialAltarDiscount;
 			}
 
-			if (type == sacrificialItemType.relic)
+			if (type == sacrificialItemType.Glyph)
 			{
 				// affectedLevels is indexed by levelIndex - 1, so levelIndex must be at least 1
 				// here or the lookup throws.

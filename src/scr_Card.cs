@@ -1323,7 +1323,7 @@ public class scr_Card : MonoBehaviour
            (config.roomType == roomTypeEnum.Glyph && config.special == specialRoom.Glyph_Upgrade))
         {
             scr_GameManager.Instance.currentGameState.currentLevelState = inGameState.UpgradeCard;
-            LoF_AudioManager.Instance.Play_Music(LoF_AudioManager.Instance.musics.upgradeScreen, "upgrade_status");
+            LoF_AudioManager.Instance.Play_Music(LoF_AudioManager.Instance.musics.upgradeScreen, "upgrade_status", 0);
             StartCoroutine(_Level.EnterUpgradeRoom(config));
             if (scr_GameManager.Instance.inTutorial == InTutorialEnum.CardsTutorial)
             {
@@ -1382,7 +1382,7 @@ public class scr_Card : MonoBehaviour
                         }
                         else
                         {
-                            LoF_AudioManager.Instance.Play_Music(LoF_AudioManager.Instance.musics.upgradeScreen, "upgrade_status");
+                            LoF_AudioManager.Instance.Play_Music(LoF_AudioManager.Instance.musics.upgradeScreen, "upgrade_status", 0);
                         }
                         break;
 

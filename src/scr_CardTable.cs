@@ -116,7 +116,7 @@ public class scr_CardTable : MonoBehaviour
 
         StartCoroutine(BuildCardArray(rowNb));
 
-        if ((scr_GameManager.Instance.difficulty != Difficulty.Easy) &&
+        if ((scr_GameManager.Instance.difficulty != Difficulty.NoobMode) &&
             (scr_GameManager.Instance.inTutorial != LoF.InTutorialEnum.CardsTutorial) &&
             (!scr_SaveManager.instance.saveStateLoading))
         {
@@ -282,7 +282,7 @@ public class scr_CardTable : MonoBehaviour
             {
                 yield return new WaitForSeconds(.5f);
                 bossCard.overrideShowBossRune = true;
-                bossCard.StartChangedFX();
+                bossCard.StartChangedFX(true);
                 yield return new WaitForSeconds(.05f);
                 bossCard.ResetCardTextures();
             }
@@ -838,7 +838,7 @@ public class scr_CardTable : MonoBehaviour
 
         card.overrideShowBossRune = true;
         card.ResetCard();
-        card.StartChangedFX();
+        card.StartChangedFX(true);
     }
 
 

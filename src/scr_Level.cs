@@ -477,7 +477,7 @@ public class scr_Level : scr_GameState {
 		
 		// This extra slot is for the resource or challenge room assigned later on non-Normal
 		// difficulty, so the table has a card for it.
-		if(scr_GameManager.Instance.difficulty != Difficulty.Normal) {
+		if(scr_GameManager.Instance.difficulty != Difficulty.NormalMode) {
 			numberOfSpecialRoom++;
 		}
 		
@@ -573,7 +573,7 @@ public class scr_Level : scr_GameState {
 		
 		// assignresource challenge
 		
-		if(scr_GameManager.Instance.difficulty != Difficulty.Normal) {
+		if(scr_GameManager.Instance.difficulty != Difficulty.NormalMode) {
 			if(_RessourceChallengeToggle) {
 				AssignRessourceRoom(1);
 			} else {
@@ -661,7 +661,7 @@ public class scr_Level : scr_GameState {
 		// Only on non-Normal difficulty. After more than 10 misses any non-boss-rune combat room
 		// is given a Small reward to hold the key. Loops forever if the only combat room holds the
 		// boss rune.
-		while(scr_GameManager.Instance.difficulty != Difficulty.Normal) {
+		while(scr_GameManager.Instance.difficulty != Difficulty.NormalMode) {
 			int index = Random.Range(0, combatRooms.Count);
 			if(combatRooms[index].reward != LoF.rewardType.None && !combatRooms[index].containBossRune) {
 				combatRooms[index].containGlyphKey = true;
@@ -855,7 +855,7 @@ public class scr_Level : scr_GameState {
 		
 		for(int i = 0; i < 2; i++) {
 			scr_RoomConfig room = GetEmptyRoom();
-			room.roomType = (i == 0) ? LoF.roomTypeEnum.Skips : LoF.roomTypeEnum.Skips;
+			room.roomType = (i == 0) ? LoF.roomTypeEnum.Skip : LoF.roomTypeEnum.Skip;
 			room.special = (i == 0) ? LoF.specialRoom.Skip : LoF.specialRoom.Skip;
 			
 			room.hidden = i == 0;
@@ -1151,7 +1151,7 @@ public class scr_Level : scr_GameState {
 		combatRooms.Add(roomConfigList.Find(pred4));
 		_EmptyRoomIndexList.Remove(0);
 		combatRooms[0].roomType = LoF.roomTypeEnum.Combat;
-		if(levelIndex == 1 && scr_GameManager.Instance.difficulty == Difficulty.Normal) {
+		if(levelIndex == 1 && scr_GameManager.Instance.difficulty == Difficulty.NormalMode) {
 			combatRooms[0].SetRoomDifficulty(0);
 		} else {
 			combatRooms[0].SetRoomDifficulty(Random.Range(0, 2));
@@ -1182,7 +1182,7 @@ public class scr_Level : scr_GameState {
 			scr_ChallengeData.ModifierDifficulty dif = scr_ChallengeData.instance.GetDifficulty(scr_DevManager.Instance.roomModifier);
 			if(scr_DevManager.Instance.debugForcedModifier) {
 				List<ModifierReward> possibleRewards = 
-					dif == scr_ChallengeData.ModifierDifficulty.None ? null :
+					dif == scr_ChallengeData.ModifierDifficulty.Beneficial ? null :
 					dif == scr_ChallengeData.ModifierDifficulty.Mild ? scr_ChallengeData.instance.rewardsMild :
 					dif == scr_ChallengeData.ModifierDifficulty.Tough ? scr_ChallengeData.instance.rewardsTough :
 					scr_ChallengeData.instance.rewardsChtulhu;

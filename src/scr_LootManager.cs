@@ -75,7 +75,7 @@ public class scr_LootManager : MonoBehaviour {
             if (!scr_DevManager.Instance.cheatMode)
                 return;
 
-            Vector3 mousePos = scr_UserInput.Instance.GetTouchPosition(Input.mousePosition);
+            Vector3 mousePos = scr_UserInput.Instance.GetTouchPosition(Input.mousePosition, false);
 
             SpawnLoot(lootType.Mana, mousePos, 100, 2);
             SpawnLoot(lootType.Mana, mousePos, 100, 2);
