@@ -24,12 +24,12 @@ public class scr_Loot : scr_Poolable
 	public GameObject lootedFX;
 	public int maxLootedFxPerFrame = 3;
 
-	protected Transform _Tr;
+	Transform _Tr;
 	bool _Throw;
 	bool _Landed;
 	float _VacuumRatio;
 
-	protected virtual void OnEnable()
+	void OnEnable()
 	{
 		_Tr = transform;
 		_Throw = true;
