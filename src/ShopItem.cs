@@ -16,7 +16,7 @@ using LoF;
     public class ShopItem
     {
 		public int id;
-		public PriceType priceType;
+		public resourceType priceType;
 		public bool isGold;
 		public shopAltarItemType type;
 		public int qty;
@@ -29,7 +29,7 @@ using LoF;
 			bought = true;
 		}
 
-		public ShopItem(int itemID, int[] textEntry, PriceType priceType, bool setGold = false)
+		public ShopItem(int itemID, int[] textEntry, resourceType priceType, bool setGold = false)
 		{
 			id = itemID;
 			this.priceType = priceType;
@@ -44,7 +44,7 @@ using LoF;
 			bought = false;
 
 			//scale price according to level
-			if (priceType == PriceType.Mana)
+			if (priceType == resourceType.Mana)
 			{
 				// Floor factor (levelIndex + 3) / 4 is 1 on floor 1 and 2.25 on floor 6; e.g.
 				// price 20, multiplier 1, floor 3 gives 20 * 1 * 6 / 4 = 30.
@@ -59,7 +59,7 @@ using LoF;
 			}
 
 			//round off price
-			if (priceType != PriceType.Health)
+			if (priceType != resourceType.Health)
 			{
 				// Rounds to the nearest multiple of 5, so 29 becomes 30 and 2 becomes 0; only
 				// health prices get the floor of 1.
@@ -75,7 +75,7 @@ using LoF;
 				relic = scr_PowerInfoManager.instance.relics.ChooseRelicAndTier();
 			}	
 
-			if (priceType == PriceType.Karma)
+			if (priceType == resourceType.Karma)
 			{
 					scr_Analytic.Instance.OfferedKarmaItem();
 			}

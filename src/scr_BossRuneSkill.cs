@@ -148,7 +148,7 @@ public class scr_BossRuneSkill : MonoBehaviour
             tempPower = powers[node.powerInternalName];
             // A child counts only through its first parent. Children marked Unavailable, Tier3 or
             // Active keep their status.
-            if (node.parentList.Count > 0 && skillNodeDict[node.parentList[0]].powerInternalName == skill.internalName && tempPower.currentStatus != aptitudeStateEnum.Unavailable && tempPower.currentStatus != aptitudeStateEnum.Tier3 && tempPower.currentStatus != aptitudeStateEnum.Active)
+            if (node.parentList.Count > 0 && skillNodeDict[node.parentList[0]].powerInternalName == skill.internalName && tempPower.currentStatus != aptitudeStateEnum.Unavailable && tempPower.currentStatus != aptitudeStateEnum.Locked && tempPower.currentStatus != aptitudeStateEnum.Active)
             {
                 tempPower.currentStatus = aptitudeStateEnum.Purchasable;
             }

@@ -36,7 +36,7 @@ public class scr_PanelCard : MonoBehaviour {
         m_CanUpdate = true;
         // The panel removes itself once every character is unlocked or any tutorial is running.
         if (scr_GameManager.Instance.IsCharacterUnlocked(CharacterEnum.All) ||
-            scr_GameManager.Instance.inTutorial != InTutorialEnum.None)
+            scr_GameManager.Instance.inTutorial != InTutorialEnum.NotInTutorial)
         {
             Destroy(gameObject);
         }

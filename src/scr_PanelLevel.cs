@@ -79,7 +79,7 @@ public class scr_PanelLevel : MonoBehaviour
 
 	public void SetMasterKey()
 	{
-		if(scr_GameManager.Instance.inTutorial == InTutorialEnum.No)
+		if(scr_GameManager.Instance.inTutorial == InTutorialEnum.NotInTutorial)
 		{
 			// With the master key active, it replaces both regular key slots. In a tutorial, only
 			// the master key is hidden and the key slots are left as they are.
@@ -226,7 +226,7 @@ public class scr_PanelLevel : MonoBehaviour
 	public void SetManaShown()
 	{
 		// In any tutorial the mana widgets are left untouched.
-		if(scr_GameManager.Instance.inTutorial != InTutorialEnum.No)
+		if(scr_GameManager.Instance.inTutorial != InTutorialEnum.NotInTutorial)
 		{
 			return;
 		}
@@ -721,7 +721,7 @@ public class scr_PanelLevel : MonoBehaviour
 		int levelIndex = scr_GameManager.levelIndex;
 		int GO_OR_RE;
 
-		if(scr_GameManager.Instance.currentGameState.currentLevelState == levelState.inTower)
+		if(scr_GameManager.Instance.currentGameState.currentLevelState == inGameState.CardTable)
 			GO_OR_RE = 1;
 		else
 			GO_OR_RE = 0;

@@ -1421,7 +1421,7 @@ public class scr_PanelManager : MonoBehaviour
     {
         // A value cannot equal both enum members, so this condition is always true and every
         // category is queued.
-        if (uptype != aptitudeCategoryEnum.Character || uptype != aptitudeCategoryEnum.Relic)
+        if (uptype != aptitudeCategoryEnum.Default || uptype != aptitudeCategoryEnum.Relic)
         {
             if (powerName == "TimeSlow") print("PutPowerOnPending: "+fromPermBuff);
             PendingPower tempPower = new PendingPower(uptype, powerName, powerCategory, fromBossGift, fromPermBuff);
@@ -1431,7 +1431,7 @@ public class scr_PanelManager : MonoBehaviour
 
     public void PutPowerOnPendingDelete(aptitudeCategoryEnum uptype, string powerName, string powerCategory)
     {
-        if (uptype != aptitudeCategoryEnum.Character || uptype != aptitudeCategoryEnum.Relic)
+        if (uptype != aptitudeCategoryEnum.Default || uptype != aptitudeCategoryEnum.Relic)
         {
             PendingPower tempPower = new PendingPower(uptype, powerName, powerCategory, false, false);
             _PendingPowerDeleteList.Add(tempPower);

@@ -72,13 +72,13 @@ public class scr_PanelVolumes : MonoBehaviour
         // Skip-tutorial is shown during a tutorial or when one can still be started.
         skipTutoIos.SetActive(scr_GameManager.Instance.inTutorial != LoF.InTutorialEnum.NotInTutorial || scr_GameManager.Instance.CanStartTutorial());
         skipTutoPC.SetActive(scr_GameManager.Instance.inTutorial != LoF.InTutorialEnum.NotInTutorial || scr_GameManager.Instance.CanStartTutorial());
-        languageSelectionIos.SetActive(scr_GameManager.Instance.currentGameState.currentGlobalState == StateEnum.Menu || scr_GameManager.Instance.inTutorial != LoF.InTutorialEnum.NotInTutorial);
-        languageSelectionPc.SetActive(scr_GameManager.Instance.currentGameState.currentGlobalState == StateEnum.Menu || scr_GameManager.Instance.inTutorial != LoF.InTutorialEnum.NotInTutorial);
+        languageSelectionIos.SetActive(scr_GameManager.Instance.currentGameState.currentGlobalState == globalState.SplashScreen || scr_GameManager.Instance.inTutorial != LoF.InTutorialEnum.NotInTutorial);
+        languageSelectionPc.SetActive(scr_GameManager.Instance.currentGameState.currentGlobalState == globalState.SplashScreen || scr_GameManager.Instance.inTutorial != LoF.InTutorialEnum.NotInTutorial);
 
         resumeButton.SetActive(false);
 
         // In a tutorial outside the menu, show resume and quit and hide back.
-        if (scr_GameManager.Instance.inTutorial != LoF.InTutorialEnum.NotInTutorial&& scr_GameManager.Instance.currentGameState.currentGlobalState != StateEnum.Menu)
+        if (scr_GameManager.Instance.inTutorial != LoF.InTutorialEnum.NotInTutorial&& scr_GameManager.Instance.currentGameState.currentGlobalState != globalState.SplashScreen)
         {
             SetForTuto();
         }

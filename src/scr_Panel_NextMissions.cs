@@ -118,7 +118,7 @@ public class scr_Panel_NextMissions : MonoBehaviour
         _CurrentLevel = GetCharacterLevel();
         // The panel closes itself for demo builds, when missions are disabled, from character
         // level 13, or during the tutorial.
-        if(scr_GameManager.Instance.buildType == buildTypeEnum.Demo || scr_DevManager.Instance.disableMission || _CurrentLevel >= 13 || scr_GameManager.Instance.inTutorial != inTutorialEnum.NotInTutorial)
+        if(scr_GameManager.Instance.buildType == buildTypeEnum.Demo || scr_DevManager.Instance.disableMission || _CurrentLevel >= 13 || scr_GameManager.Instance.inTutorial != InTutorialEnum.NotInTutorial)
         {
             Close();
             return;
@@ -301,7 +301,7 @@ public class scr_Panel_NextMissions : MonoBehaviour
             || scr_PanelManager.Instance.onCardTranslation 
             || scr_PanelManager.Instance.imInTalentTree 
             || (scr_PanelManager.Instance.OnCameraEvent && !_DuringMinimize)
-            || _SpecialMessagePopped || scr_GameManager.Instance.inTutorial != inTutorialEnum.NotInTutorial
+            || _SpecialMessagePopped || scr_GameManager.Instance.inTutorial != InTutorialEnum.NotInTutorial
             || scr_PanelManager.Instance.GetPanel("LoadingScreen") != null || scr_PanelManager.Instance.GetPanel("Loading") != null
             || !trapsEvent;
 

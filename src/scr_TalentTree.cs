@@ -121,7 +121,7 @@ public class scr_TalentTree : MonoBehaviour
 
         // Pause and resume buttons are shown outside tutorials, or when the relic section is
         // displayed.
-        bool pauseButtonActive = scr_GameManager.Instance.inTutorial == InTutorialEnum.None || talentMan_Params.displayedSection == TalentTree_SectionEnum.Relic;
+        bool pauseButtonActive = scr_GameManager.Instance.inTutorial == InTutorialEnum.NotInTutorial || talentMan_Params.displayedSection == TalentTree_SectionEnum.Relic;
         SetResumeButton(pauseButtonActive);
         SetBackToPauseButton(pauseButtonActive);
     }
@@ -1518,7 +1518,7 @@ public class scr_TalentTree : MonoBehaviour
             }
         }
 
-        if (scr_GameManager.Instance.buildType == BuildType.Alpha && priorityDisplay)
+        if (scr_GameManager.Instance.buildType == buildTypeEnum.Tester && priorityDisplay)
         {
             return priorityDisplay;
         }

@@ -1,0 +1,38 @@
+// Stand-in for NGUI's UIPlayTween, which the NGUI stand-in lacks (branch own-b needs it for the
+// talent tree's tween players). On click it plays the tweens of its target (its own object when
+// none is set), with those of the children when includeChildren is set, and runs onFinished once
+// they have all finished.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIPlayTween : MonoBehaviour
+{
+	public GameObject tweenTarget;
+	public bool includeChildren;
+	public List<EventDelegate> onFinished = new List<EventDelegate>();
+
+	UITweener[] mTweens = new UITweener[0];
+	int mActive;
+
+	void OnClick() { Play(true); }
+
+	public void Play(bool forward)
+	{
+		GameObject go = tweenTarget != null ? tweenTarget : gameObject;
+		mTweens = includeChildren ? go.GetComponentsInChildren<UITweener>() : go.GetComponents<UITweener>();
+		mActive = mTweens.Length;
+		foreach (UITweener tween in mTweens)
+		{
+			EventDelegate.Add(tween.onFinished, OnTweenFinished);
+			tween.Play(forward);
+		}
+		if (mActive == 0) EventDelegate.Execute(onFinished);
+	}
+
+	void OnTweenFinished()
+	{
+		if (--mActive > 0) return;
+		foreach (UITweener tween in mTweens) EventDelegate.Remove(tween.onFinished, OnTweenFinished);
+		EventDelegate.Execute(onFinished);
+	}
+}
