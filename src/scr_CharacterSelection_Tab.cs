@@ -3,8 +3,9 @@ using LoF;
 using UnityEngine;
 
 /// <summary>
-/// Base of the character selection tabs. A tab shows the current character; it slides in from the
-/// side it comes from, and slides out and hides when deselected. Subclasses fill it in Init.
+/// Base of the character selection tabs. A tab shows the current character. Coming from a tab on
+/// the left it slides in from the right (and the other way round); deselected, it slides out to the
+/// side given and hides. Subclasses fill it in Init.
 /// </summary>
 public class scr_CharacterSelection_Tab : MonoBehaviour
 {
@@ -24,7 +25,7 @@ public class scr_CharacterSelection_Tab : MonoBehaviour
 	{
 		SwitchCharacter(character);
 		if (gameObject.activeInHierarchy)
-			Slide(isFromLeft ? -slideDistance : slideDistance, 0f, false);
+			Slide(isFromLeft ? slideDistance : -slideDistance, 0f, false);
 	}
 
 	public virtual void Deselect(bool isLeft)

@@ -13,7 +13,7 @@ public class scr_Panel_MenuWrapper : MonoBehaviour
 
 	void OnEnable()
 	{
-		if (_Counted)
+		if (_Counted || scr_PanelManager.Instance == null)
 			return;
 
 		_Counted = true;
