@@ -1,5 +1,4 @@
-// Stand-in for NGUI's UIPlayTween, which the NGUI stand-in lacks (branch own-b needs it for the
-// talent tree's tween players). On click it plays the tweens of its target (its own object when
+// Stand-in for NGUI: UIPlayTween. On click it plays the tweens of its target (its own object when
 // none is set), with those of the children when includeChildren is set, and runs onFinished once
 // they have all finished.
 using System.Collections.Generic;
