@@ -17,7 +17,7 @@ public class LoF_AudioList_UISFX : LoF_AudioList
 	public LoF_AudioItem bulletTimeGlyphs = Event("UI/bulletTimeGlyphs", true);
 	public LoF_AudioItem bulletTimeShadowWalk = Event("UI/bulletTimeShadowWalk", true);
 	public LoF_AudioItem loadingScreen_TapToContinue = Event("UI/loadingScreen_TapToContinue");
-	public LoF_AudioItem missions = Event("UI/missions");
+	public Missions missions = new Missions();
 	public LoF_AudioItem achievement_RedeemToken = Event("UI/achievement_RedeemToken");
 	public LoF_AudioItem maxHealthIncrease = Event("UI/maxHealthIncrease");
 	public LoF_AudioItem characterCard_Unlock_BigMo = Event("UI/characterCard_Unlock_BigMo");
@@ -52,4 +52,16 @@ public class LoF_AudioList_UISFX : LoF_AudioList
 	public LoF_AudioItem upgradeScreen_EquipGlyph_Silver = Event("UI/upgradeScreen_EquipGlyph_Silver");
 	public LoF_AudioItem upgradeScreen_EquipGlyph_Gold = Event("UI/upgradeScreen_EquipGlyph_Gold");
 	public LoF_AudioItem UpgradeScreen_GlyphTranslation = Event("UI/UpgradeScreen_GlyphTranslation");
+
+	/// <summary>
+	/// Mission panel and reward sounds.
+	/// </summary>
+	[System.Serializable]
+	public class Missions : LoF_AudioList
+	{
+		public LoF_AudioItem mission_increment = Event("UI/missions/mission_increment");
+		public LoF_AudioItem mission_swap = Event("UI/missions/mission_swap");
+		public LoF_AudioItem popup_reward = Event("UI/missions/popup_reward");
+		public LoF_AudioItem reward_highlight = Event("UI/missions/reward_highlight");
+	}
 }

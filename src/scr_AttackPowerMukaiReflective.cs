@@ -11,12 +11,10 @@ public class scr_AttackPowerMukaiReflective : scr_Power
 	/// </summary>
 	public void ProcessProjectile(scr_Projectile projectile, float angle)
 	{
-		if (projectile.owner == LoF.projectileOwnerType.byAvatar)
+		if (projectile.projType == enm_ProjectileType.Player)
 			return;
 
-		projectile.tr.rotation = Quaternion.Euler(0f, angle, 0f);
-		projectile.mainDirection = projectile.tr.forward;
 		projectile.rotateTowardTarget = false;
-		projectile.owner = LoF.projectileOwnerType.byAvatar;
+		projectile.Reflect(Quaternion.Euler(0f, angle, 0f) * Vector3.forward, "Mukai");
 	}
 }

@@ -5,7 +5,7 @@ public class scr_DisableOutOfTuto : MonoBehaviour {
     /// Checked every frame, so leaving the tutorial hides the object on the next frame.
     /// </summary>
     void Update () {
-		if (!scr_GameManager.Instance.inTutorial) {
+		if (scr_GameManager.Instance.inTutorial == LoF.InTutorialEnum.NotInTutorial) {
 			gameObject.SetActive(false);
 		}
 	}
