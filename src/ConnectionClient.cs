@@ -19,6 +19,9 @@ public  class ConnectionClient
 
 	bool _connected;
 
+	// where the request is sent; a test points it at this machine
+	public static IPAddress requestAddress = IPAddress.Broadcast;
+
 	public ConnectionClient()
 	{	
 		Debug.Log ("ConnectionClient created");
@@ -44,7 +47,7 @@ public  class ConnectionClient
 			string ip = start + myIp.Length.ToString ("00") + GetMyIPAddress ();
 			Debug.Log ("message sent :" + ip);
 			byte[] message = Encoding.UTF8.GetBytes (ip);
-			_udpBroadcast.Send (message, message.Length, new IPEndPoint (IPAddress.Broadcast, 11111));
+			_udpBroadcast.Send (message, message.Length, new IPEndPoint (requestAddress, 11111));
 			System.Threading.Thread.Sleep (500);
 
 		}
