@@ -65,13 +65,17 @@ public class Job17_ConnectionClientTests : GameTest
 		}
 	}
 
+	// The protocol's token, read off the request the client sends ("<token>_REQUEST...").
+	string token;
+
 	IPEndPoint StartSearch()
 	{
 		client = new ConnectionClient();
 		client.Connect();
 		IPEndPoint from;
 		string request = ReceiveRequest(true, 5000, out from);
-		Assert.StartsWith("LEAPOFFATE_REQUEST", request);
+		Assert.Contains("_REQUEST", request);
+		token = request.Substring(0, request.IndexOf("_REQUEST"));
 		Assert.Equal(11111, from.Port);
 		return from;
 	}
@@ -80,7 +84,7 @@ public class Job17_ConnectionClientTests : GameTest
 	public void RequestAnsweredWithTheLoopbackAddressConnectsToIt()
 	{
 		IPEndPoint clientEndPoint = StartSearch();
-		Reply(clientEndPoint, "LEAPOFFATE_REPLY09127.0.0.1");
+		Reply(clientEndPoint, token + "_REPLY09127.0.0.1");
 
 		Assert.True(server.Server.Poll(5000000, SelectMode.SelectRead), "no TCP connection on 11112");
 		using (TcpClient accepted = server.AcceptTcpClient())
@@ -98,9 +102,8 @@ public class Job17_ConnectionClientTests : GameTest
 	public void BadRepliesAreIgnoredAndDisconnectStopsTheSearch()
 	{
 		IPEndPoint clientEndPoint = StartSearch();
-		foreach (string reply in new[] { "LEAPOFFATE_REPLX09127.0.0.1", "LEAPOFFATE_REP", "LEAPOFFATE_REPLY9",
-			"LEAPOFFATE_REPLYx9127.0.0.1", "LEAPOFFATE_REPLY00", "LEAPOFFATE_REPLY10127.0.0.1" })
-			Reply(clientEndPoint, reply);
+		foreach (string reply in new[] { "_REPLX09127.0.0.1", "_REP", "_REPLY9", "_REPLYx9127.0.0.1", "_REPLY00", "_REPLY10127.0.0.1" })
+			Reply(clientEndPoint, token + reply);
 		Thread.Sleep(500);
 		Assert.Null(client.GetServerConnection());
 		Assert.False(server.Pending());
