@@ -1,19 +1,16 @@
 // What the boot scenes hold, built as the engine would load them: each object inactive while its
-// components are added and their references set, then activated (Awake, OnEnable). Classes that
-// are not in the game's build yet are named in the log and left out.
-using System;
-using System.Reflection;
+// components are added and their references set, then activated (Awake, OnEnable).
 using UnityEngine;
 
-static class BootScenes
+public static class BootScenes
 {
 	public const string FirstScene = "Loader";
-	static readonly Assembly game = Assembly.Load("Assembly-CSharp");
 
 	public static void Register()
 	{
 		EngineLoop.sceneBuilders[FirstScene] = BuildLoader;
 		EngineLoop.sceneBuilders["LOADSCENE"] = BuildLoadingScene;
+		EngineLoop.sceneBuilders["Start"] = () => BuildStartScene();
 	}
 
 	// The first scene: the loader with its three panels, hidden by its Awake.
@@ -21,10 +18,10 @@ static class BootScenes
 	{
 		GameObject loader = new GameObject("Loader");
 		loader.SetActive(false);
-		Component script = Add(loader, "scr_minimalistLoader");
-		Set(script, "downloaderPrompt", Child(loader, "DownloaderPrompt"));
-		Set(script, "background", Child(loader, "Background"));
-		Set(script, "error", Child(loader, "Error"));
+		scr_minimalistLoader script = loader.AddComponent<scr_minimalistLoader>();
+		script.downloaderPrompt = Child(loader, "DownloaderPrompt");
+		script.background = Child(loader, "Background");
+		script.error = Child(loader, "Error");
 		loader.SetActive(true);
 	}
 
@@ -34,13 +31,96 @@ static class BootScenes
 		GameObject root = new GameObject("UI Root");
 		GameObject manager = new GameObject("LoadingSceneManager");
 		manager.SetActive(false);
-		Component script = Add(manager, "scr_loadingSceneManager");
-		GameObject video = new GameObject("VideoManager");
-		Set(script, "videoManager", Add(video, "scr_VideoManager"));
-		Set(script, "UIRoot", root);
-		Set(script, "fontCacherPrefab", Prefab("FontCacher"));
-		Set(script, "panelLoadingPrefab", Prefab("Panel_Loading"));
+		scr_loadingSceneManager script = manager.AddComponent<scr_loadingSceneManager>();
+		script.videoManager = new GameObject("VideoManager").AddComponent<scr_VideoManager>();
+		script.UIRoot = root;
+		script.fontCacherPrefab = Prefab("FontCacher");
+		script.panelLoadingPrefab = Prefab("Panel_Loading");
 		manager.SetActive(true);
+	}
+
+	/// <summary>
+	/// The Start scene: the game manager and the managers that the boot finds through their
+	/// Instance, with the prefabs they instantiate (the four heroes, the rewards manager); the game
+	/// camera; the UI root with the panel manager, the off-screen indicators and the HUD sticks. The
+	/// panels that the boot asks for are put in the Resources. Returns the game manager.
+	/// </summary>
+	public static scr_GameManager BuildStartScene(LoF.buildTypeEnum buildType = LoF.buildTypeEnum.Release)
+	{
+		GameObject main = new GameObject("Main");
+		main.SetActive(false);
+		main.AddComponent<scr_main>();
+		Child(main, "SaveManager").AddComponent<scr_SaveManager>();
+		Child(main, "PerformanceManager").AddComponent<scr_PerformanceManager>();
+		Child(main, "DevManager").AddComponent<scr_DevManager>();
+		Child(main, "Analytic").AddComponent<scr_Analytic>();
+		Child(main, "GOList").AddComponent<scr_GOList>();
+		Child(main, "ResourceManager").AddComponent<scr_ResourceManager>();
+		Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
+		Child(main, "StatsManager").AddComponent<scr_StatsManager>();
+		Child(main, "PermanentBuffManager").AddComponent<scr_PermanentBuffManager>();
+		scr_Player player = Child(main, "Player").AddComponent<scr_Player>();
+		player.rewardManagerPrefab = Prefab("RewardsManager");
+		player.rewardManagerPrefab.AddComponent<scr_LevelUnlockManager>();
+		player.aeonPrefab = Avatar<scr_Avatar_Aeon>("Aeon").gameObject;
+		player.bigMoPrefab = Avatar<scr_Avatar_BigMo>("BigMo").gameObject;
+		scr_Avatar_Mukai mukai = Avatar<scr_Avatar_Mukai>("Mukai");
+		player.mukaiPrefab = mukai.gameObject;
+		mukai.attackSpirit = Child(mukai.gameObject, "AttackSpirit");
+		mukai.attackSpirit.AddComponent<scr_MukaiAttackSpirit>().link = Child(mukai.attackSpirit, "Link");
+		player.rasimovPrefab = Avatar<scr_Avatar_Rasimov>("Rasimov").gameObject;
+		Child(main, "UserInput").AddComponent<scr_UserInput>();
+		Child(main, "ControlsPrefManager").AddComponent<ControlsPrefManager>();
+		LoF_AudioManager audio = Child(main, "AudioManager").AddComponent<LoF_AudioManager>();
+		audio.volumeParameters.musicIDString = "{7c1e5a0e-4f5d-4c3b-9a51-0a6f3b2d9e01}";
+		audio.volumeParameters.sfxIDString = "{7c1e5a0e-4f5d-4c3b-9a51-0a6f3b2d9e02}";
+		Child(main, "RenderSettings").AddComponent<scr_RenderSettings>();
+		scr_GameManager game = Child(main, "GameManager").AddComponent<scr_GameManager>();
+		game.buildType = buildType;
+
+		GameObject camera = Child(main, "GameCamera");
+		camera.AddComponent<Camera>();
+		scr_CameraScript cameraScript = camera.AddComponent<scr_CameraScript>();
+		cameraScript.cursor = camera.AddComponent<scr_Cursor>();
+		cameraScript.cursor.cursor = Child(camera, "Cursor").AddComponent<UISprite>();
+
+		GameObject ui = new GameObject("UI Root");
+		ui.SetActive(false);
+		scr_PanelManager panels = Child(ui, "PanelManager").AddComponent<scr_PanelManager>();
+		panels.container2d = Child(ui, "Container2D");
+		panels.sidebars = Child(ui, "Sidebars").AddComponent<scr_Panel_Cinematic>();
+		panels.sidebars.gameObject.AddComponent<UIPanel>();
+		panels.sidebars.forSideBars = true;
+		scr_OffScreen_Indicator_Manager indicators = Child(ui, "OffScreenIndicators").AddComponent<scr_OffScreen_Indicator_Manager>();
+		indicators.indicatorContainer = indicators.gameObject;
+		indicators.indicatorPrefab = Prefab("Indicator");
+		indicators.indicatorPrefab.AddComponent<scr_OffScreen_Indicator>();
+		Controller(ui, "LeftController");
+		Controller(ui, "RightController");
+		foreach (string panel in new[] { "Loading", "TitleScreen", "Continue", "TesterTitleScreen" })
+			Resources.assets["Panels/Panel_" + panel] = Prefab("Panel_" + panel).AddComponent<UIPanel>().gameObject;
+
+		main.SetActive(true);
+		ui.SetActive(true);
+		return game;
+	}
+
+	// An avatar prefab: the hero's script and its animator.
+	static T Avatar<T>(string name) where T : scr_Avatar
+	{
+		GameObject avatar = Prefab(name);
+		T script = avatar.AddComponent<T>();
+		script.animator = avatar.AddComponent<Animator>();
+		return script;
+	}
+
+	// A HUD stick: its background and knob.
+	static void Controller(GameObject ui, string name)
+	{
+		GameObject stick = Child(ui, name);
+		ControllerScript script = stick.AddComponent<ControllerScript>();
+		script.background = stick.AddComponent<UISprite>();
+		script.knob = Child(stick, "Knob").AddComponent<UISprite>();
 	}
 
 	static GameObject Child(GameObject parent, string name)
@@ -58,25 +138,8 @@ static class BootScenes
 		{
 			prefabs = new GameObject("[prefabs]");
 			prefabs.SetActive(false);
-			UnityEngine.Object.DontDestroyOnLoad(prefabs);
+			Object.DontDestroyOnLoad(prefabs);
 		}
 		return Child(prefabs, name);
-	}
-
-	static Component Add(GameObject go, string typeName)
-	{
-		Type type = game.GetType(typeName);
-		if (type == null)
-		{
-			Debug.LogWarning("[host] " + typeName + " is not in the game's build yet");
-			return null;
-		}
-		return go.AddComponent(type);
-	}
-
-	static void Set(Component component, string field, object value)
-	{
-		if (component == null) return;
-		component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
 	}
 }

@@ -1,5 +1,6 @@
 // The start: plays the engine's part for the boot scenes and runs the stand-in's frame loop until
-// the game quits or the frame count given as the first argument is reached.
+// the game quits or the frame count given as the first argument is reached. Each change of the
+// game state or of the panels shown is logged.
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -11,8 +12,24 @@ static class Program
 		int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
 		BootScenes.Register();
 		SceneManager.Load(BootScenes.FirstScene, LoadSceneMode.Single);
-		int run = EngineLoop.Run(frames);
+		int run = 0;
+		string shown = State();
+		while (!EngineLoop.quitRequested && run < frames)
+		{
+			EngineLoop.Step();
+			run++;
+			if (State() != shown)
+				Debug.Log("[host] frame " + run + ": " + (shown = State()));
+		}
 		Debug.Log("[host] stopped after " + run + " frames (" + (EngineLoop.quitRequested ? "quit" : "frame count reached") + "), scene " + SceneManager.GetActiveScene().name);
 		return 0;
+	}
+
+	static string State()
+	{
+		scr_GameManager game = scr_GameManager.Instance;
+		if (game == null || game.currentGameState == null)
+			return "no game state";
+		return "game state " + game.currentGameState.GetType().Name + ", panels " + string.Join(" ", scr_PanelManager.Instance.panels.ConvertAll(panel => panel.name));
 	}
 }

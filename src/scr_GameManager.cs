@@ -14,9 +14,9 @@ public class scr_GameManager : MonoBehaviour {
   public Action onGameRestart = () => { };
 
    // When property in not null : true, when application gain focus, false when it's lost focus
-  public event Action<bool> OnApplicationFocusChange;
+  public event Action<bool> OnApplicationFocusChange = focus => { };
 
-  public event Action<bool> OnApplicationFocusChangeAudioManager;
+  public event Action<bool> OnApplicationFocusChangeAudioManager = focus => { };
  #endregion events
 
   private static scr_GameManager _instance;
@@ -199,8 +199,6 @@ public class scr_GameManager : MonoBehaviour {
 
 		// Events fire only when the focus value changes, not on every frame.
 		if( last != _HasFocus){
-			// Invoke throws when no handler is subscribed, so these events need a listener before
-			// the first focus change. The audio one is hooked up in Start.
 			OnApplicationFocusChange.Invoke( _HasFocus );
 			OnApplicationFocusChangeAudioManager.Invoke( _HasFocus );
 		}
@@ -211,7 +209,7 @@ public class scr_GameManager : MonoBehaviour {
 			OnApplicationFocusChange.Invoke(focusStatus);
 			OnApplicationFocusChangeAudioManager.Invoke(focusStatus);
 		}
-		_HasFocus = focusStatus;
+		_HasFocus = _UnityFocus = focusStatus;
 	}
 
 	/// <summary>
@@ -223,7 +221,7 @@ public class scr_GameManager : MonoBehaviour {
 			OnApplicationFocusChange.Invoke(!pauseStatus);
 			OnApplicationFocusChangeAudioManager.Invoke(!pauseStatus);
 		}
-		_HasFocus = !pauseStatus ;
+		_HasFocus = _UnityFocus = !pauseStatus ;
 	}
 
 

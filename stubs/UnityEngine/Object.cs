@@ -224,4 +224,48 @@ namespace UnityEngine
 			return value;
 		}
 	}
+
+	// The engine's serializer gives a scene's or prefab's script the fields it serializes (public or
+	// [SerializeField]): a list, array or [Serializable] class of the project is never null, nested
+	// down to a depth limit.
+	static class Serializer
+	{
+		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		const int MaxDepth = 7;
+
+		internal static void FillDefaults(object target, int depth = 0)
+		{
+			if (depth >= MaxDepth) return;
+			for (Type t = target.GetType(); t != null && t.Assembly != typeof(Object).Assembly && t != typeof(object); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(Fields))
+				{
+					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+					object value = f.GetValue(target);
+					if (value == null)
+					{
+						value = Create(f.FieldType);
+						if (value == null) continue;
+						f.SetValue(target, value);
+					}
+					if (IsCustomClass(value.GetType())) FillDefaults(value, depth + 1);
+				}
+			}
+		}
+
+		static object Create(Type type)
+		{
+			if (type.IsArray) return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+			if (!IsCustomClass(type) || type.IsAbstract || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
+			return Activator.CreateInstance(type, true);
+		}
+
+		static bool IsCustomClass(Type type)
+		{
+			return type.IsClass && type.IsSerializable && !type.IsGenericType && !typeof(Object).IsAssignableFrom(type)
+				&& !typeof(Delegate).IsAssignableFrom(type) && type.Assembly != typeof(object).Assembly && type.Assembly != typeof(Object).Assembly
+				&& (type.Namespace == null || !type.Namespace.StartsWith("System"));
+		}
+	}
 }
