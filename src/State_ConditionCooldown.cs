@@ -79,9 +79,8 @@ public class State_ConditionCooldown : State_MainCondition {
 			validTime += d;
 			d *= state.GetParent().SlowdownRatio;
 			validTime -= d;
-
-			_LastCheck = Time.time;
 		}
+		_LastCheck = Time.time;
 
 		return (Time.time >= validTime);
 	}

@@ -110,7 +110,7 @@ public class State_Teleportation : scr_BehaviorState
 
         if (_IsValidDestination)
         {
-            _MyParentNmeScript.RemoveBuff("chain");
+            _MyParentNmeScript.RemoveBuff("Chain");
             transform.position = _Destination;
             _CanTeleport = false;
 

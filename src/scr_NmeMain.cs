@@ -636,7 +636,7 @@ public class scr_NmeMain : scr_Damageable
         if (healthParameters.useTwoHealthBar)
         {
             if (healthParameters.secondHealthBar && !healthParameters.secondHealthBar.Equals(null) &&
-                healthParameters.secondHealthBar.gameObject.activeSelf == activate)
+                healthParameters.secondHealthBar.gameObject.activeSelf != activate)
             {
                 healthParameters.secondHealthBar.gameObject.SetActive(activate);
 
@@ -1020,9 +1020,9 @@ public class scr_NmeMain : scr_Damageable
                     {
                         currentBehavior = currentBehavior.resetCooldownParams.stateToReset;
                         currentBehavior.StartBehavior();
-                        // This break skips the fallback assignment below, so the reset target
+                        // Returning skips the fallback assignment below, so the reset target
                         // stays current.
-                        break;
+                        return;
                     }
                 }
             }
@@ -2291,15 +2291,15 @@ public class scr_NmeMain : scr_Damageable
         }
 
         // A Hunted buff makes the death count as a last hit even without a special impact.
-        for (int i = 0; i < buffParameters.buffList.Count; i++)
+        // Ending a buff removes it (and the buffs it owns) from buffList, so the first one is
+        // ended until none is left.
+        while (buffParameters.buffList.Count > 0)
         {
-            if (buffParameters.buffList[i].buffType == LoF.nmeBuffTypeEnum.Hunted)
+            if (buffParameters.buffList[0].buffType == LoF.nmeBuffTypeEnum.Hunted)
             {
                 lastHit = true;
             }
-            // Ending a buff may remove it from buffList during this loop. The index loop does not
-            // guard against that.
-            buffParameters.buffList[i].EndBuff(this);
+            buffParameters.buffList[0].EndBuff(this);
         }
 
         foreach (var markers in _Markers.Values)

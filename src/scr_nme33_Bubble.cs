@@ -243,9 +243,7 @@ public class scr_nme33_Bubble : MonoBehaviour
     {
         if (other.CompareTag("projectile"))
         {
-            // Exit uses GetComponent, while enter uses GetComponentInParent, so a basic projectile
-            // whose collider sits on a child is found on entry but not here.
-            scr_BasicAttackProjectile basicProj = other.GetComponent<scr_BasicAttackProjectile>();
+            scr_BasicAttackProjectile basicProj = other.GetComponentInParent<scr_BasicAttackProjectile>();
             if (basicProj)
             {
                 basicProj.slowDownRatio = 1;

@@ -1,8 +1,9 @@
 // Stand-in for the engine (UnityEngine): colliders, CharacterController, Rigidbody, Collision and
-// ContactPoint. Nothing is simulated: colliders give their world shape and bounds to the Physics
-// queries; a Rigidbody keeps its state and AddForce changes its velocity; CharacterController.Move
-// moves the transform without colliding. Collision and trigger messages are sent by whoever needs
-// them (the game's code or a test), with Collision and ContactPoint as plain data.
+// ContactPoint. Nothing collides: colliders give their world shape and bounds to the Physics
+// queries; a Rigidbody keeps its state, AddForce changes its velocity and the physics step moves it
+// by its velocity; CharacterController.Move moves the transform without colliding. The physics
+// step sends the trigger messages (Physics.SendTriggers); collision messages are sent by whoever
+// needs them (the game's code or a test), with Collision and ContactPoint as plain data.
 using System;
 using System.Collections.Generic;
 
@@ -159,10 +160,24 @@ namespace UnityEngine
 	}
 
 	/// <summary>The state of a physics body, kept and read back. Forces change the velocity at once
-	/// (continuous modes as over one fixed step); nothing integrates it into the position.</summary>
+	/// (continuous modes as over one fixed step); each physics step moves a body that is not
+	/// kinematic by its velocity. Nothing collides, so there is no gravity to hold up.</summary>
 	public class Rigidbody : Component
 	{
 		const float SleepThreshold = 0.005f;
+		static readonly List<Rigidbody> all = new List<Rigidbody>();
+
+		internal override void OnBound() { all.Add(this); }
+
+		/// <summary>The physics step: the bodies that are not kinematic, on active objects, move by
+		/// their velocity over the step.</summary>
+		internal static void Simulate(float step)
+		{
+			all.RemoveAll(b => b.destroyed);
+			foreach (Rigidbody b in all.ToArray())
+				if (!b.destroyed && !b.m_IsKinematic && b.gameObject.activeInHierarchy && b.m_Velocity != Vector3.zero)
+					b.transform.position += b.m_Velocity * step;
+		}
 		Vector3 m_Velocity;
 		float m_Mass = 1f, m_Drag;
 		bool m_UseGravity = true, m_IsKinematic;

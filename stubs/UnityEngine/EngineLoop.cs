@@ -73,6 +73,8 @@ namespace UnityEngine
 			{
 				Time.BeginFixed();
 				foreach (MonoBehaviour mb in Live()) Call(mb, "FixedUpdate");
+				Rigidbody.Simulate(Time.fixedDeltaTime);
+				Physics.SendTriggers();
 				Resume(Phase.Fixed);
 				Time.EndFixed();
 			}

@@ -189,7 +189,7 @@ namespace UnityEngine
 					foreach (FieldInfo f in t.GetFields(Fields))
 					{
 						if (f.IsInitOnly || f.IsLiteral || f.DeclaringType.Assembly == typeof(Object).Assembly && f.DeclaringType.Namespace == "UnityEngine" && IsEngineInternal(f)) continue;
-						f.SetValue(pair.Value, Remap(f.GetValue(src), map));
+						f.SetValue(pair.Value, Remap(f.GetValue(src), map, 0));
 					}
 				}
 				((Component)pair.Value).CopyEngineState(src);
@@ -198,7 +198,7 @@ namespace UnityEngine
 
 		static bool IsEngineInternal(FieldInfo f) { return f.DeclaringType == typeof(Behaviour) || f.DeclaringType == typeof(MonoBehaviour); }
 
-		static object Remap(object value, Dictionary<Object, Object> map)
+		static object Remap(object value, Dictionary<Object, Object> map, int depth)
 		{
 			if (value == null) return null;
 			Object uo = value as Object;
@@ -212,14 +212,25 @@ namespace UnityEngine
 			{
 				Array a = (Array)value;
 				Array copy = Array.CreateInstance(type.GetElementType(), a.Length);
-				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map), i);
+				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map, depth), i);
 				return copy;
 			}
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				IList list = (IList)Activator.CreateInstance(type);
-				foreach (object item in (IList)value) list.Add(Remap(item, map));
+				foreach (object item in (IList)value) list.Add(Remap(item, map, depth));
 				return list;
+			}
+			// A serializable class of the game's is part of the component's data, as the engine
+			// serializes it (to its depth limit of 10): the clone gets its own copy, whose
+			// references into the hierarchy point at the clones.
+			if (type.IsClass && type.IsSerializable && depth < 10 && !(value is Delegate) && !type.FullName.StartsWith("System."))
+			{
+				object copy = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
+				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(Fields))
+						if (!f.IsLiteral) f.SetValue(copy, Remap(f.GetValue(value), map, depth + 1));
+				return copy;
 			}
 			return value;
 		}

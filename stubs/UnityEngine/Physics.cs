@@ -1,6 +1,7 @@
-// Stand-in for the engine (UnityEngine): Physics queries, RaycastHit and LayerMask. Nothing is
-// simulated: the queries test the active, enabled colliders of the scene against their world
-// shapes (box, sphere, capsule), respecting the layer mask and the maximum distance.
+// Stand-in for the engine (UnityEngine): Physics queries, trigger messages, RaycastHit and
+// LayerMask. Nothing collides: the queries test the active, enabled colliders of the scene against
+// their world shapes (box, sphere, capsule), respecting the layer mask and the maximum distance;
+// the physics step sends the trigger messages of the shapes that overlap.
 using System;
 using System.Collections.Generic;
 
@@ -159,7 +160,54 @@ namespace UnityEngine
 
 		static RaycastHit Overlapped(Vector3 dir) { return new RaycastHit { point = Vector3.zero, normal = -dir, distance = 0f }; }
 
-		internal static void Reset() { Array.Clear(ignoredPairs, 0, ignoredPairs.Length); }
+		// Trigger messages, after each physics step: a trigger and another collider that overlap,
+		// one of them on a body (a Rigidbody of its object or a parent, or a CharacterController),
+		// get OnTriggerEnter, then OnTriggerStay each step while they overlap, then OnTriggerExit.
+		// Each collider's object, and its body's object, receives the other collider.
+
+		static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
+
+		internal static void SendTriggers()
+		{
+			var colliders = new List<Collider>(Candidates(AllLayers));
+			var now = new HashSet<KeyValuePair<Collider, Collider>>();
+			for (int i = 0; i < colliders.Count; i++)
+				for (int j = i + 1; j < colliders.Count; j++)
+				{
+					Collider a = colliders[i], b = colliders[j];
+					if (!a.isTrigger && !b.isTrigger || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
+					Component bodyA = Body(a), bodyB = Body(b);
+					if (bodyA == null && bodyB == null || bodyA == bodyB) continue;
+					if (Geometry.Distance(a.WorldShape(), b.WorldShape()) <= 0f) now.Add(new KeyValuePair<Collider, Collider>(a, b));
+				}
+			foreach (var pair in now)
+				Trigger(pair, touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
+			foreach (var pair in touching)
+				if (!now.Contains(pair) && pair.Key && pair.Value && colliders.Contains(pair.Key) && colliders.Contains(pair.Value))
+					Trigger(pair, "OnTriggerExit");
+			touching = now;
+		}
+
+		static Component Body(Collider c)
+		{
+			if (c is CharacterController) return c;
+			return c.GetComponentInParent<Rigidbody>();
+		}
+
+		static void Trigger(KeyValuePair<Collider, Collider> pair, string message)
+		{
+			Send(pair.Key, message, pair.Value);
+			if (pair.Value && pair.Key) Send(pair.Value, message, pair.Key);
+		}
+
+		static void Send(Collider c, string message, Collider other)
+		{
+			c.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+			Component body = Body(c);
+			if (body != null && body.gameObject != c.gameObject && c) body.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+		}
+
+		internal static void Reset() { Array.Clear(ignoredPairs, 0, ignoredPairs.Length); touching.Clear(); }
 	}
 
 	/// <summary>Layer masks and the layer-name table: the engine's built-in layers, plus the

@@ -64,6 +64,22 @@ namespace UnityEngine
 		/// <summary>Distance from p to the shape, 0 inside.</summary>
 		internal static float Distance(Shape s, Vector3 p) { return (ClosestPoint(s, p) - p).magnitude; }
 
+		/// <summary>Gap between two shapes, 0 or less when they overlap: the cores (a capsule's
+		/// segment, a box) are both convex, so projecting back and forth between them closes on
+		/// their nearest points.</summary>
+		internal static float Distance(Shape s, Shape t)
+		{
+			Vector3 p = s.isBox ? s.center : (s.a + s.b) * 0.5f, q = p;
+			for (int i = 0; i < 16; i++)
+			{
+				q = OnCore(t, p);
+				p = OnCore(s, q);
+			}
+			return (p - q).magnitude - (s.isBox ? 0f : s.radius) - (t.isBox ? 0f : t.radius);
+		}
+
+		static Vector3 OnCore(Shape s, Vector3 p) { return s.isBox ? ClosestPoint(s, p) : ClosestOnSegment(s.a, s.b, p); }
+
 		/// <summary>Slab test of a ray against an axis-aligned box: the entry and exit distances.</summary>
 		static bool RaySlab(Vector3 o, Vector3 d, Vector3 min, Vector3 max, out float enter, out float exit, out int enterAxis)
 		{
