@@ -102,10 +102,6 @@ public class Job5_EnemyTests : GameTest
 		fill.transform.SetParent(bar.transform, false);
 		Add<scr_HealthBar_V2>(bar).fill = fill.transform;
 		misc.healthBarPrefabs = new[] { bar, bar, bar, bar, bar };
-		misc.standardPushback = ScriptableObject.CreateInstance<scr_Pushback>();
-		misc.standardPushback.duration = 5;
-		misc.standardPushback.minimumForceOnNormal = misc.standardPushback.maximumForceOnNormal = 3f;
-		misc.specialPushback = misc.standardPushback;
 
 		GameObject cam = Inactive("Main Camera");
 		cam.AddComponent<Camera>();
@@ -137,7 +133,7 @@ public class Job5_EnemyTests : GameTest
 		player.rasimovPrefab = Avatar<scr_Avatar_Rasimov>("Rasimov");
 
 		GameObject astar = Inactive("A*");
-		astar.AddComponent<AstarPath>();
+		astar.AddComponent<AstarPath>().graphs[0].mask = 1 << LoF.Layer.Obstacle;
 
 		managers.SetActive(true);
 		cam.SetActive(true);
@@ -189,7 +185,8 @@ public class Job5_EnemyTests : GameTest
 		return l;
 	}
 
-	// A room of the level: its ground and its enemy manager with one aggro zone around the middle.
+	// A room of the level: its ground, a wall across x = 5, and its enemy manager with one aggro
+	// zone around the middle.
 	static scr_AggroCylinder Room()
 	{
 		GameObject room = new GameObject("Room");
@@ -198,6 +195,11 @@ public class Job5_EnemyTests : GameTest
 		ground.transform.SetParent(room.transform, false);
 		ground.transform.position = new Vector3(0f, -0.5f, 0f);
 		ground.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
+		GameObject wall = new GameObject("Wall");
+		wall.layer = LoF.Layer.Obstacle;
+		wall.transform.SetParent(room.transform, false);
+		wall.transform.position = new Vector3(5f, 1f, 0f);
+		wall.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 8f);
 		Add<scr_EnemyManager>(Inactive("EnemyManager", room.transform));
 		GameObject zone = new GameObject("AggroZone");
 		zone.transform.SetParent(room.transform.Find("EnemyManager"), false);
@@ -241,14 +243,12 @@ public class Job5_EnemyTests : GameTest
 		trigger.isTrigger = true;
 		trigger.radius = 1f;
 		go.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
-		new GameObject("Model").transform.SetParent(go.transform, false);
-		go.transform.Find("Model").gameObject.AddComponent<Animator>();
+		go.AddComponent<Animator>();
 		nme.healthParameters.healths = new List<float> { 30f, 30f, 30f };
 		nme.movingParameters.speedByDifficulty = Floats(4f);
 		nme.generalParameters.meleeDamageDealedByDifficulty = Ints(1);
 		GameObject ragdoll = Prefab("Enemy_Ragdoll");
 		Add<scr_Ragdoll>(ragdoll);
-		new GameObject("Bone").AddComponent<Rigidbody>().transform.SetParent(ragdoll.transform, false);
 		nme.deathParameters.useRagdoll = true;
 		nme.deathParameters.ragdoll = ragdoll;
 		foreach (Type t in states)
@@ -297,7 +297,10 @@ public class Job5_EnemyTests : GameTest
 
 		nme = Assert.Single(scr_GOList.Instance.nmes);
 		Assert.Equal(zone, nme.myAggroZone);
-		EngineLoop.RunFor(4f);
+		float detour = 0f;
+		for (int i = 0; i < 300; i++, EngineLoop.Step())
+			detour = Mathf.Max(detour, Mathf.Abs(nme.transform.position.z));
+		Assert.True(detour > 4f);
 		Assert.InRange(Distance(nme, avatar), 0f, 6f);
 		Assert.InRange(avatar.health, 1, avatar.startingHealth - 1);
 

@@ -170,15 +170,16 @@ namespace UnityEngine
 		internal static void SendTriggers()
 		{
 			var colliders = new List<Collider>(Candidates(AllLayers));
+			var bodies = colliders.ConvertAll(Body);
+			var shapes = colliders.ConvertAll(c => c.WorldShape());
 			var now = new HashSet<KeyValuePair<Collider, Collider>>();
 			for (int i = 0; i < colliders.Count; i++)
 				for (int j = i + 1; j < colliders.Count; j++)
 				{
 					Collider a = colliders[i], b = colliders[j];
-					if (!a.isTrigger && !b.isTrigger || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
-					Component bodyA = Body(a), bodyB = Body(b);
-					if (bodyA == null && bodyB == null || bodyA == bodyB) continue;
-					if (Geometry.Distance(a.WorldShape(), b.WorldShape()) <= 0f) now.Add(new KeyValuePair<Collider, Collider>(a, b));
+					if (!a.isTrigger && !b.isTrigger || bodies[i] == null && bodies[j] == null || bodies[i] == bodies[j]) continue;
+					if (GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) || !shapes[i].bounds.Intersects(shapes[j].bounds)) continue;
+					if (Geometry.Distance(shapes[i], shapes[j]) <= 0f) now.Add(new KeyValuePair<Collider, Collider>(a, b));
 				}
 			foreach (var pair in now)
 				Trigger(pair, touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
