@@ -33,6 +33,10 @@ public class scr_Lobby : scr_GameState
 		base.Start();
 		if (_FromTutorial)
 			scr_GameManager.Instance.inTutorial = LoF.InTutorialEnum.NotInTutorial;
+		// A run starts in this lobby, a new one or one loaded from its save: the avatar gets its
+		// starting resources, then what the save holds.
+		if (scr_GameManager.levelIndex == 0 || scr_SaveManager.instance.saveStateLoading)
+			scr_GOList.Instance.GetCurrentAvatarScript().StartGame();
 		scr_GameManager.Instance.StartCoroutine(LoadLobby());
 	}
 
@@ -59,7 +63,11 @@ public class scr_Lobby : scr_GameState
 
 		scr_GOList.Instance.GetPlayerScript().EnableChar(true);
 		scr_GOList.Instance.GetCameraScript().SetForLobby();
+		// What covered the screen on the way here (a resumed run covers it with the super black
+		// screen and the slider) is lifted.
 		scr_PanelManager.Instance.EnableBlackScreen(false);
+		scr_PanelManager.Instance.EnableSuperBlackScreen(false);
+		scr_PanelManager.Instance.blackSlider.HideSlider();
 
 		scr_SaveManager.instance.SaveCurrentState();
 		scr_GameManager.Instance.m_LobbyLoaded = true;

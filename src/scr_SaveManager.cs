@@ -554,7 +554,7 @@ public class scr_SaveManager : MonoBehaviour
     {
 	    StaticDeleteSaveState();
 	    Dictionary<string, object> cleanData = new Dictionary<string,object>();
-	    cleanData.Add("DataVersion", scr_SaveManager.SAVED_DATA_VERSION.ToString());
+	    cleanData.Add("DataVersion", scr_SaveManager.SAVED_DATA_VERSION);
 	    SaveDataTofile(cleanData);
     }
 

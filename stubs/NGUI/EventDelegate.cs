@@ -5,37 +5,56 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+[Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
 
-	MonoBehaviour mTarget;
-	Callback mCallback;
+	// A handler on a component is kept as target and method name, as NGUI serializes it, so that a
+	// clone of a prefab calls its own copy of the component; the callback is found again from them.
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
+	[NonSerialized] Callback mCallback;
 
 	public EventDelegate(Callback call) { Set(call); }
 	/// <summary>A handler named by method, as a scene or prefab wires one to a component.</summary>
 	public EventDelegate(MonoBehaviour target, string methodName) { Set(target, methodName); }
 
-	bool isValid { get { return mCallback != null && (ReferenceEquals(mTarget, null) || mTarget != null); } }
+	bool isValid
+	{
+		get
+		{
+			if (mCallback == null && mTarget != null && !string.IsNullOrEmpty(mMethodName)) mCallback = Find(mTarget, mMethodName);
+			return mCallback != null && (ReferenceEquals(mTarget, null) || mTarget != null);
+		}
+	}
 
 	void Set(Callback call)
 	{
 		mCallback = call;
 		mTarget = call == null ? null : call.Target as MonoBehaviour;
+		mMethodName = mTarget == null ? null : call.Method.Name;
 	}
 
 	void Set(MonoBehaviour target, string methodName)
 	{
 		mTarget = target;
+		mMethodName = methodName;
 		mCallback = null;
 		if (ReferenceEquals(target, null) || string.IsNullOrEmpty(methodName)) return;
+		mCallback = Find(target, methodName);
+		if (mCallback == null) Debug.LogError("Could not find method '" + methodName + "' on " + target.GetType());
+	}
+
+	static Callback Find(MonoBehaviour target, string methodName)
+	{
 		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-		for (Type t = target.GetType(); t != null && mCallback == null; t = t.BaseType)
+		for (Type t = target.GetType(); t != null; t = t.BaseType)
 		{
 			MethodInfo m = t.GetMethod(methodName, flags | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-			if (m != null && m.ReturnType == typeof(void)) mCallback = (Callback)Delegate.CreateDelegate(typeof(Callback), target, m);
+			if (m != null && m.ReturnType == typeof(void)) return (Callback)Delegate.CreateDelegate(typeof(Callback), target, m);
 		}
-		if (mCallback == null) Debug.LogError("Could not find method '" + methodName + "' on " + target.GetType());
+		return null;
 	}
 
 	/// <summary>Runs the callback; false when there is nothing valid to run.</summary>
@@ -46,7 +65,7 @@ public class EventDelegate
 		return true;
 	}
 
-	bool Matches(Callback call) { return mCallback != null && mCallback.Equals(call); }
+	bool Matches(Callback call) { return isValid && mCallback.Equals(call); }
 
 	/// <summary>Runs every delegate of the list, in order, over a copy so handlers may edit the list.</summary>
 	public static void Execute(List<EventDelegate> list)

@@ -149,6 +149,44 @@ namespace UnityEngine
 	[Flags]
 	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
+	// What the engine's serializer gives a new component: a serialized field (public or
+	// [SerializeField]) of a serializable class, a list or an array is never null but holds a new
+	// object of that class (nested ones filled too, down to the serializer's depth limit) or an empty
+	// list or array.
+	static class SerializedFields
+	{
+		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		const int MaxDepth = 10;
+
+		internal static void Fill(object target, int depth = 0)
+		{
+			if (depth >= MaxDepth) return;
+			for (Type t = target.GetType(); t != null && t != typeof(object) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(Fields))
+				{
+					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
+					Type type = f.FieldType;
+					bool list = type.IsArray && type.GetArrayRank() == 1 || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+					if (!list && !IsSerializableClass(type)) continue;
+					object value = f.GetValue(target);
+					if (value == null)
+					{
+						try { value = type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type, true); }
+						catch (TargetInvocationException e) { Debug.LogException(e.InnerException); continue; }
+						f.SetValue(target, value);
+					}
+					if (!list) Fill(value, depth + 1);
+				}
+		}
+
+		static bool IsSerializableClass(Type type)
+		{
+			return type.IsClass && !type.IsAbstract && !type.IsGenericType && !type.IsArray && type.IsSerializable
+				&& type != typeof(string) && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
+				&& type.Assembly != typeof(object).Assembly && type.GetConstructor(Fields, null, Type.EmptyTypes, null) != null;
+		}
+	}
+
 	// Copies a hierarchy for Instantiate: objects first, then field values with references remapped.
 	static class Cloner
 	{
@@ -198,7 +236,7 @@ namespace UnityEngine
 
 		static bool IsEngineInternal(FieldInfo f) { return f.DeclaringType == typeof(Behaviour) || f.DeclaringType == typeof(MonoBehaviour); }
 
-		static object Remap(object value, Dictionary<Object, Object> map)
+		static object Remap(object value, Dictionary<Object, Object> map, int depth = 0)
 		{
 			if (value == null) return null;
 			Object uo = value as Object;
@@ -212,14 +250,26 @@ namespace UnityEngine
 			{
 				Array a = (Array)value;
 				Array copy = Array.CreateInstance(type.GetElementType(), a.Length);
-				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map), i);
+				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map, depth), i);
 				return copy;
 			}
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				IList list = (IList)Activator.CreateInstance(type);
-				foreach (object item in (IList)value) list.Add(Remap(item, map));
+				foreach (object item in (IList)value) list.Add(Remap(item, map, depth));
 				return list;
+			}
+			if (type.IsClass && type.IsSerializable && type != typeof(string) && type.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(type))
+			{
+				// A serializable object is part of the component: the clone gets its own copy (as
+				// the engine's serializer makes it, down to its depth limit), with the fields copied
+				// and remapped, those marked [NonSerialized] left as the class makes them.
+				if (depth >= 10) return null;
+				object copy = type.GetConstructor(Fields, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(type, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
+				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(Fields))
+						if (!f.IsNotSerialized && !f.IsLiteral && !f.IsInitOnly) f.SetValue(copy, Remap(f.GetValue(value), map, depth + 1));
+				return copy;
 			}
 			return value;
 		}
