@@ -1,6 +1,6 @@
-// Stand-in for the engine (UnityEngine): Resources. No engine assets are here: what the project's
-// Resources folders would hold is put in `assets` by the start program or a test, by path; a load
-// of anything else answers null, as the engine does for an asset that isn't there.
+// Stand-in for the engine (UnityEngine): Resources. No engine assets are here: a load answers what
+// the start program or a test put in `assets` under that path (the prefab a Resources folder would
+// hold), else null, as the engine does for an asset that isn't there.
 using System;
 using System.Collections.Generic;
 
@@ -8,11 +8,11 @@ namespace UnityEngine
 {
 	public static class Resources
 	{
-		/// <summary>The assets of the Resources folders, by path without extension ("Panels/Panel_Loading").</summary>
+		/// <summary>What the Resources folders would hold, by path without extension.</summary>
 		public static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 
 		public static Object Load(string path) { Object asset; return assets.TryGetValue(path, out asset) ? asset : null; }
-		public static Object Load(string path, Type systemTypeInstance) { Object asset = Load(path); return systemTypeInstance.IsInstanceOfType(asset) ? asset : null; }
+		public static Object Load(string path, Type systemTypeInstance) { Object asset = Load(path); return asset != null && systemTypeInstance.IsInstanceOfType(asset) ? asset : null; }
 		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
 		public static Object[] LoadAll(string path) { return LoadAll<Object>(path); }
 		public static T[] LoadAll<T>(string path) where T : Object
