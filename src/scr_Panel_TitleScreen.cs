@@ -3,9 +3,10 @@ using LoF;
 using UnityEngine;
 
 /// <summary>
-/// The title screen page. Picking a character on the 3D cards leaves it: the first pick of Aeon
-/// while the tutorial is still to be played starts the tutorial, any other pick opens the
-/// character selection on that character. The page slides out with exitTween and is deleted.
+/// The title screen page, shown with the 3D character cards. Picking a character on the cards
+/// leaves it: the first pick of Aeon while the tutorial is still to be played starts the
+/// tutorial, any other pick opens the character selection on that character. The page slides out
+/// with exitTween and is deleted; the cards stay for the character selection.
 /// </summary>
 public class scr_Panel_TitleScreen : MonoBehaviour
 {
@@ -14,6 +15,11 @@ public class scr_Panel_TitleScreen : MonoBehaviour
 	public GameObject optionsList;
 
 	private bool _Leaving;
+
+	void Start()
+	{
+		scr_PanelManager.Instance.GetOrAddPanel("3DCards_CharacterSelection");
+	}
 
 	/// <summary>
 	/// Turns the title buttons off while another page (options, credits) is open over the title.

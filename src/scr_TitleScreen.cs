@@ -32,7 +32,8 @@ public class scr_TitleScreen : scr_GameState
 	}
 
 	/// <summary>
-	/// Starts a run in the lobby: a new one, or the saved one when loadingSave is set.
+	/// Starts a run in the lobby: a new one, or the saved one when loadingSave is set. The avatar
+	/// takes its starting resources and powers, or those of the save being loaded.
 	/// </summary>
 	public static void GoToLobby(bool loadingSave = false)
 	{
@@ -40,6 +41,7 @@ public class scr_TitleScreen : scr_GameState
 			scr_SaveManager.instance.DeleteSaveState();
 
 		scr_GameManager.Instance.PrepareNewGame();
+		scr_GOList.Instance.GetCurrentAvatarScript().StartGame();
 		scr_GameManager.Instance.StartTimer();
 		scr_GameManager.GoToLobby();
 	}

@@ -96,9 +96,33 @@ namespace UnityEngine
 				foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
 					if (r != null && GetComponent(r) == null) AttachSilently(r);
 			Component c = (Component)Activator.CreateInstance(type, true);
+			if (c is MonoBehaviour) FillSerialized(c, 0);
 			c.Bind(this);
 			components.Add(c);
 			return c;
+		}
+
+		// As the engine's serializer leaves a script: its serialized fields that are null get an empty
+		// string, array or list, or a new instance of their [Serializable] class (filled in turn).
+		static void FillSerialized(object target, int depth)
+		{
+			const System.Reflection.BindingFlags fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+			if (depth > 7) return;
+			for (Type declaring = target.GetType(); declaring != typeof(MonoBehaviour) && declaring != typeof(object); declaring = declaring.BaseType)
+			foreach (System.Reflection.FieldInfo f in declaring.GetFields(fields))
+			{
+				if (f.IsInitOnly || f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.GetValue(target) != null) continue;
+				Type t = f.FieldType;
+				if (t == typeof(string)) f.SetValue(target, "");
+				else if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
+				else if (t.IsClass && !t.IsAbstract && !t.IsGenericType && t.IsSerializable && t.Assembly != typeof(string).Assembly && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+				{
+					object value = Activator.CreateInstance(t);
+					f.SetValue(target, value);
+					FillSerialized(value, depth + 1);
+				}
+			}
 		}
 
 		public Component AddComponent(Type type)

@@ -198,7 +198,7 @@ namespace UnityEngine
 
 		static bool IsEngineInternal(FieldInfo f) { return f.DeclaringType == typeof(Behaviour) || f.DeclaringType == typeof(MonoBehaviour); }
 
-		static object Remap(object value, Dictionary<Object, Object> map)
+		static object Remap(object value, Dictionary<Object, Object> map, int depth = 0)
 		{
 			if (value == null) return null;
 			Object uo = value as Object;
@@ -212,14 +212,24 @@ namespace UnityEngine
 			{
 				Array a = (Array)value;
 				Array copy = Array.CreateInstance(type.GetElementType(), a.Length);
-				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map), i);
+				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map, depth), i);
 				return copy;
 			}
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				IList list = (IList)Activator.CreateInstance(type);
-				foreach (object item in (IList)value) list.Add(Remap(item, map));
+				foreach (object item in (IList)value) list.Add(Remap(item, map, depth));
 				return list;
+			}
+			// An instance of a [Serializable] class is part of the object's data: the copy gets its own.
+			if (type.IsClass && type.IsSerializable && type.Assembly != typeof(string).Assembly && !typeof(Delegate).IsAssignableFrom(type) && depth < 8)
+			{
+				object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+					? Activator.CreateInstance(type, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
+				for (Type t = type; t != typeof(object); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(Fields))
+						if (!f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized) f.SetValue(copy, Remap(f.GetValue(value), map, depth + 1));
+				return copy;
 			}
 			return value;
 		}
