@@ -11,11 +11,8 @@ using Xunit;
 // for this path, start the game on the data an earlier session left, and click as a player would.
 public class Job2_NewRunTests : GameTest
 {
-	public Job2_NewRunTests() { Application.logMessageReceived += Log; }
-	void Log(string text, string stack, LogType type) { System.IO.File.AppendAllText("/tmp/job2/log.txt", (type != LogType.Log ? type + " " + text + "\n" + (type == LogType.Error ? Environment.StackTrace.Substring(0, 1500) : stack) : text) + "\n"); }
-	public override void Dispose() { Application.logMessageReceived -= Log; base.Dispose(); }
-
 	static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
+	static T Add<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
 	static GameObject Child(GameObject parent, string name)
 	{
 		GameObject child = new GameObject(name);
@@ -23,12 +20,9 @@ public class Job2_NewRunTests : GameTest
 		return child;
 	}
 
+	// The project's assets (prefabs, and what its Resources folders hold) are kept out of the scene
+	// under an inactive holder, so that only their copies run.
 	static GameObject prefabs;
-	static GameObject Prefab(string name)
-	{
-		if (prefabs == null) { prefabs = new GameObject("[prefabs]"); prefabs.SetActive(false); UnityEngine.Object.DontDestroyOnLoad(prefabs); }
-		return Child(prefabs, name);
-	}
 
 	// A panel prefab in the Resources folder, as scr_ResourceManager loads it.
 	static GameObject Panel(string name)
@@ -167,12 +161,12 @@ public class Job2_NewRunTests : GameTest
 		button.onClick.Add(click);
 	}
 
-	static T Add<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
-
 	// The Start scene's managers, camera and UI root, as the scene holds them for this path.
 	static void BuildStartScene()
 	{
-		prefabs = null;
+		prefabs = new GameObject("[assets]");
+		prefabs.SetActive(false);
+		UnityEngine.Object.DontDestroyOnLoad(prefabs);
 		GameObject main = new GameObject("Main");
 		main.SetActive(false);
 		Add<scr_main>(main);
@@ -190,7 +184,7 @@ public class Job2_NewRunTests : GameTest
 		Add<scr_GameManager>(main).buildType = buildTypeEnum.Release;
 		Add<scr_GOList>(main);
 		scr_Player player = Add<scr_Player>(main);
-		player.rewardManagerPrefab = Prefab("RewardManager");
+		player.rewardManagerPrefab = Child(prefabs, "RewardManager");
 		scr_UnlockCharacter unlockBigMo = ScriptableObject.CreateInstance<scr_UnlockCharacter>();
 		unlockBigMo.selectedIndex = (int)CharacterEnum.BigMo;
 		scr_UnlockColorSwap skinsBigMo = ScriptableObject.CreateInstance<scr_UnlockColorSwap>();
@@ -213,7 +207,7 @@ public class Job2_NewRunTests : GameTest
 				if (field.GetValue(manager) is scr_Power)
 					((scr_Power)field.GetValue(manager)).internalName = field.Name;
 		foreach (Type manager in new[] { typeof(LoF_AudioManager), typeof(scr_UserInput), typeof(scr_PermanentBuffManager), typeof(scr_Analytic), typeof(scr_RenderSettings),
-			typeof(FateManager), typeof(scr_VideoManager), typeof(scr_DataManager), typeof(scr_ScoreManager), typeof(scr_ResourceManager),
+			typeof(FateManager), typeof(scr_VideoManager), typeof(scr_ScoreManager), typeof(scr_ResourceManager),
 			typeof(LocalNotificationManager), typeof(ControlsPrefManager) })
 			main.AddComponent(manager);
 		GameObject camera = new GameObject("GameCamera", typeof(Camera));

@@ -58,6 +58,7 @@ public class EventDelegate
 	{
 		mCallback = call;
 		mTarget = call == null ? null : call.Target as MonoBehaviour;
+		mMethodName = ReferenceEquals(mTarget, null) ? null : call.Method.Name;
 	}
 
 	void Set(MonoBehaviour target, string methodName)
