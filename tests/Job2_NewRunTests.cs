@@ -206,8 +206,13 @@ public class Job2_NewRunTests : GameTest
 			foreach (System.Reflection.FieldInfo field in manager.GetType().GetFields())
 				if (field.GetValue(manager) is scr_Power)
 					((scr_Power)field.GetValue(manager)).internalName = field.Name;
+		// BigMo's background video plays before his first run.
+		FateData background = ScriptableObject.CreateInstance<FateData>();
+		background.character = CharacterEnum.BigMo;
+		background.uniqueName = "BigMoBackground";
+		Add<FateManager>(main).backgrounds.Add(background);
 		foreach (Type manager in new[] { typeof(LoF_AudioManager), typeof(scr_UserInput), typeof(scr_PermanentBuffManager), typeof(scr_Analytic), typeof(scr_RenderSettings),
-			typeof(FateManager), typeof(scr_VideoManager), typeof(scr_ScoreManager), typeof(scr_ResourceManager),
+			typeof(scr_VideoManager), typeof(scr_ScoreManager), typeof(scr_ResourceManager),
 			typeof(LocalNotificationManager), typeof(ControlsPrefManager) })
 			main.AddComponent(manager);
 		GameObject camera = new GameObject("GameCamera", typeof(Camera));
@@ -298,7 +303,7 @@ public class Job2_NewRunTests : GameTest
 		UICamera.Click(GameObject.Find("SkinButton (2)"));
 		EngineLoop.RunFor(1);
 		UICamera.Click(UnityEngine.Object.FindObjectOfType<scr_Panel_CharacterSelection>().diffSection.normalButton.gameObject);
-		EngineLoop.RunFor(7);
+		EngineLoop.RunFor(12);
 
 		Assert.IsType<scr_Lobby>(scr_GameManager.Instance.currentGameState);
 		Assert.True(scr_GameManager.Instance.m_LobbyLoaded);
@@ -310,6 +315,7 @@ public class Job2_NewRunTests : GameTest
 		Assert.Equal((int)Difficulty.NormalMode, scr_SaveManager.instance.GetInt("LastDifficultyPlayed", -1, false));
 		Assert.False(scr_SaveManager.instance.GetBool("BigMoFirstUnlock", true, false));
 		Assert.Equal(2, scr_SaveManager.instance.GetInt("BigMoLastColor", 0, false));
+		Assert.True(scr_SaveManager.instance.GetBool("BigMoBackground_Watched", false, false));
 		Assert.Equal(100 - 30, scr_Player.Instance.karma.karma);
 	}
 

@@ -1,6 +1,7 @@
 // Stand-in for the engine (UnityEngine): GameObject, its components, activation and messages.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -106,21 +107,24 @@ namespace UnityEngine
 		// string, array or list, or a new instance of their [Serializable] class (filled in turn).
 		static void FillSerialized(object target, int depth)
 		{
-			const System.Reflection.BindingFlags fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+			const BindingFlags fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 			if (depth > 7) return;
 			for (Type declaring = target.GetType(); declaring != typeof(MonoBehaviour) && declaring != typeof(object); declaring = declaring.BaseType)
-			foreach (System.Reflection.FieldInfo f in declaring.GetFields(fields))
 			{
-				if (f.IsInitOnly || f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.GetValue(target) != null) continue;
-				Type t = f.FieldType;
-				if (t == typeof(string)) f.SetValue(target, "");
-				else if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
-				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
-				else if (t.IsClass && !t.IsAbstract && !t.IsGenericType && t.IsSerializable && t.Assembly != typeof(string).Assembly && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+				foreach (FieldInfo f in declaring.GetFields(fields))
 				{
-					object value = Activator.CreateInstance(t);
-					f.SetValue(target, value);
-					FillSerialized(value, depth + 1);
+					if (f.IsInitOnly || f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.GetValue(target) != null) continue;
+					Type t = f.FieldType;
+					if (t == typeof(string)) f.SetValue(target, "");
+					else if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+					else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
+					else if (t.IsClass && !t.IsAbstract && !t.IsGenericType && t.IsSerializable && t.Assembly != typeof(string).Assembly
+						&& !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+					{
+						object value = Activator.CreateInstance(t);
+						f.SetValue(target, value);
+						FillSerialized(value, depth + 1);
+					}
 				}
 			}
 		}
