@@ -33,10 +33,6 @@ public class scr_Lobby : scr_GameState
 		base.Start();
 		if (_FromTutorial)
 			scr_GameManager.Instance.inTutorial = LoF.InTutorialEnum.NotInTutorial;
-		// A run starts in this lobby, a new one or one loaded from its save: the avatar gets its
-		// starting resources, then what the save holds.
-		if (scr_GameManager.levelIndex == 0 || scr_SaveManager.instance.saveStateLoading)
-			scr_GOList.Instance.GetCurrentAvatarScript().StartGame();
 		scr_GameManager.Instance.StartCoroutine(LoadLobby());
 	}
 
