@@ -40,7 +40,7 @@ public static class BootScenes
 	}
 
 	/// <summary>
-	/// The Start scene: the game manager and the managers that the boot finds through their
+	/// The Start scene: the game manager and the managers that the game finds through their
 	/// Instance, with the prefabs they instantiate (the four heroes, the rewards manager); the game
 	/// camera; the UI root with the panel manager, the off-screen indicators and the HUD sticks. The
 	/// panels that the boot asks for are put in the Resources. Returns the game manager.
@@ -59,6 +59,8 @@ public static class BootScenes
 		Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
 		Child(main, "StatsManager").AddComponent<scr_StatsManager>();
 		Child(main, "PermanentBuffManager").AddComponent<scr_PermanentBuffManager>();
+		Child(main, "ScoreManager").AddComponent<scr_ScoreManager>();
+		Child(main, "NetworkLeaderboard").AddComponent<NetworkLeaderboardManager>();
 		scr_Player player = Child(main, "Player").AddComponent<scr_Player>();
 		player.rewardManagerPrefab = Prefab("RewardsManager");
 		player.rewardManagerPrefab.AddComponent<scr_LevelUnlockManager>();

@@ -11,6 +11,7 @@ public class NetworkLeaderboardManager : MonoBehaviour
 	public static NetworkLeaderboardManager Instance { get { return _instance; } }
 
 	List<KeyValuePair<string, int>> _SentScores = new List<KeyValuePair<string, int>>();
+	public List<KeyValuePair<string, int>> SentScores { get { return _SentScores; } }
 
 	void Awake()
 	{

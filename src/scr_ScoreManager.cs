@@ -302,6 +302,7 @@ public class scr_ScoreManager : MonoBehaviour
     {
         players = new List<string>();
         scores = new List<int>();
+        scoreList.Clear();
 
         // If no high score has been saved yet, defaultHighScore is used.
         HighPoint = scr_SaveManager.instance.GetFloat("HighScore", defaultHighScore, false); 
