@@ -42,8 +42,9 @@ public static class BootScenes
 	/// <summary>
 	/// The Start scene: the game manager and the managers that the boot finds through their
 	/// Instance, with the prefabs they instantiate (the four heroes, the rewards manager); the game
-	/// camera; the UI root with the panel manager, the off-screen indicators and the HUD sticks. The
-	/// panels that the boot asks for are put in the Resources. Returns the game manager.
+	/// camera; the UI root with its camera, the panel manager (its side bars, black slider, filter,
+	/// screen and tooltip), the off-screen indicators and the HUD sticks. The panels that the boot
+	/// asks for are put in the Resources. Returns the game manager.
 	/// </summary>
 	public static scr_GameManager BuildStartScene(LoF.buildTypeEnum buildType = LoF.buildTypeEnum.Release)
 	{
@@ -74,7 +75,8 @@ public static class BootScenes
 		LoF_AudioManager audio = Child(main, "AudioManager").AddComponent<LoF_AudioManager>();
 		audio.volumeParameters.musicIDString = "{7c1e5a0e-4f5d-4c3b-9a51-0a6f3b2d9e01}";
 		audio.volumeParameters.sfxIDString = "{7c1e5a0e-4f5d-4c3b-9a51-0a6f3b2d9e02}";
-		Child(main, "RenderSettings").AddComponent<scr_RenderSettings>();
+		// The ambient brightness of the title, the controls tutorial and each level: neutral.
+		Child(main, "RenderSettings").AddComponent<scr_RenderSettings>().brightnessPerLevel.AddRange(new[] { 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f });
 		scr_GameManager game = Child(main, "GameManager").AddComponent<scr_GameManager>();
 		game.buildType = buildType;
 
@@ -91,6 +93,20 @@ public static class BootScenes
 		panels.sidebars = Child(ui, "Sidebars").AddComponent<scr_Panel_Cinematic>();
 		panels.sidebars.gameObject.AddComponent<UIPanel>();
 		panels.sidebars.forSideBars = true;
+		scr_PanelSideBars sideArt = panels.sidebars.gameObject.AddComponent<scr_PanelSideBars>();
+		sideArt.leftBar = Child(ui, "LeftBar").AddComponent<UITexture>();
+		sideArt.rightBar = Child(ui, "RightBar").AddComponent<UITexture>();
+		panels.blackSlider = Child(ui, "BlackSlider").AddComponent<scr_Panel_BlackSlider>();
+		panels.blackSlider.slider = Child(panels.blackSlider.gameObject, "Slider").transform;
+		panels.blackFilterPanel = Child(ui, "BlackFilter").AddComponent<UIPanel>();
+		panels.blackScreenPanel = Child(ui, "BlackScreen").AddComponent<UIPanel>();
+		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = 0f;
+		panels.blackFilterFadeInRate = panels.blackFilterFadeOutRate = panels.blackScreenFadeInRate = panels.blackScreenFadeOutRate = 4f;
+		panels.toolTipPanel = Child(ui, "ToolTip").AddComponent<scr_PanelToolTip>();
+		panels.toolTipPanel.content = Child(panels.toolTipPanel.gameObject, "Content");
+		panels.toolTipPanel.label = panels.toolTipPanel.content.AddComponent<UILabel>();
+		panels.toolTipPanel.content.SetActive(false);
+		Child(ui, "UICamera2D").AddComponent<Camera>();
 		scr_OffScreen_Indicator_Manager indicators = Child(ui, "OffScreenIndicators").AddComponent<scr_OffScreen_Indicator_Manager>();
 		indicators.indicatorContainer = indicators.gameObject;
 		indicators.indicatorPrefab = Prefab("Indicator");

@@ -576,9 +576,10 @@ public class scr_PanelManager : MonoBehaviour
             {
 
                 GameObject pnl = panels[i].gameObject;
-                // Removing inside a forward loop shifts the next element into index i, which is
-                // then skipped, so only one of two adjacent duplicates is removed each pass.
+                // Steps back one index after the removal so the element that shifted into slot i
+                // is not skipped.
                 panels.Remove(panels[i]);
+                i--;
                 if (HasMenuWrapper(pnl))
                 {
                     RemoveFocus(pnl);
@@ -595,6 +596,7 @@ public class scr_PanelManager : MonoBehaviour
             {
                 GameObject go = kit3D[i];
                 kit3D.Remove(kit3D[i]);
+                i--;
                 // The kit is destroyed immediately, so a kit with the same name can be added in
                 // this same frame without Get3DKit finding the old one.
                 GameObject.DestroyImmediate(go);
@@ -1503,7 +1505,7 @@ public class scr_PanelManager : MonoBehaviour
             return false;
 
         // for characters we don't know
-        if (scr_GOList.Instance.currentCharacter == 0)
+        if (scr_GOList.Instance.currentCharacter == CharacterEnum.All)
             return false;
 
         // A playthrough count of 1 means the first playthrough with this character.

@@ -198,7 +198,10 @@ namespace UnityEngine
 
 		static bool IsEngineInternal(FieldInfo f) { return f.DeclaringType == typeof(Behaviour) || f.DeclaringType == typeof(MonoBehaviour); }
 
-		static object Remap(object value, Dictionary<Object, Object> map)
+		// A [Serializable] class of the project and NGUI's EventDelegate are copied as the engine's
+		// serializer copies them, with their references remapped; a handler bound to an object of
+		// the copied hierarchy is bound to its copy.
+		static object Remap(object value, Dictionary<Object, Object> map, int depth = 0)
 		{
 			if (value == null) return null;
 			Object uo = value as Object;
@@ -212,17 +215,31 @@ namespace UnityEngine
 			{
 				Array a = (Array)value;
 				Array copy = Array.CreateInstance(type.GetElementType(), a.Length);
-				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map), i);
+				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map, depth), i);
 				return copy;
 			}
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				IList list = (IList)Activator.CreateInstance(type);
-				foreach (object item in (IList)value) list.Add(Remap(item, map));
+				foreach (object item in (IList)value) list.Add(Remap(item, map, depth));
 				return list;
+			}
+			Delegate handler = value as Delegate;
+			Object target = handler == null ? null : handler.Target as Object;
+			if (!ReferenceEquals(target, null) && map.ContainsKey(target) && handler.GetInvocationList().Length == 1)
+				return Delegate.CreateDelegate(type, map[target], handler.Method);
+			if (depth < 7 && (Serializer.IsCustomClass(type) || value is EventDelegate))
+			{
+				object copy = memberwiseClone.Invoke(value, null);
+				for (Type t = type; t != typeof(object); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(Fields))
+						if (!f.IsLiteral) f.SetValue(copy, Remap(f.GetValue(value), map, depth + 1));
+				return copy;
 			}
 			return value;
 		}
+
+		static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 	}
 
 	// The engine's serializer gives a scene's or prefab's script the fields it serializes (public or
@@ -261,7 +278,7 @@ namespace UnityEngine
 			return Activator.CreateInstance(type, true);
 		}
 
-		static bool IsCustomClass(Type type)
+		internal static bool IsCustomClass(Type type)
 		{
 			return type.IsClass && type.IsSerializable && !type.IsGenericType && !typeof(Object).IsAssignableFrom(type)
 				&& !typeof(Delegate).IsAssignableFrom(type) && type.Assembly != typeof(object).Assembly && type.Assembly != typeof(Object).Assembly

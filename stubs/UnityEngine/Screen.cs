@@ -1,6 +1,7 @@
 // Stand-in for the engine (UnityEngine): Screen, Resolution, QualitySettings and SystemInfo. No
 // window is opened: the screen is a 1920x1080 display at 60 Hz whose resolution and quality
-// settings are stored and read back; SystemInfo reports this machine where it can.
+// settings are stored and read back; like the engine, the window's size and mode are kept in the
+// PlayerPrefs and the next start opens with them. SystemInfo reports this machine where it can.
 using System;
 using System.Globalization;
 using System.IO;
@@ -24,12 +25,27 @@ namespace UnityEngine
 		static bool full;
 
 		static Screen() { Reset(); }
-		internal static void Reset() { w = DesktopWidth; h = DesktopHeight; refresh = DesktopRefresh; full = true; }
+		const string WidthKey = "Screenmanager Resolution Width", HeightKey = "Screenmanager Resolution Height", FullKey = "Screenmanager Is Fullscreen mode";
+
+		internal static void Reset()
+		{
+			w = PlayerPrefs.GetInt(WidthKey, DesktopWidth);
+			h = PlayerPrefs.GetInt(HeightKey, DesktopHeight);
+			refresh = DesktopRefresh;
+			full = PlayerPrefs.GetInt(FullKey, 1) == 1;
+		}
+
+		static void Store()
+		{
+			PlayerPrefs.SetInt(WidthKey, w);
+			PlayerPrefs.SetInt(HeightKey, h);
+			PlayerPrefs.SetInt(FullKey, full ? 1 : 0);
+		}
 
 		public static int width { get { return w; } }
 		public static int height { get { return h; } }
 		public static float dpi { get { return 96f; } }
-		public static bool fullScreen { get { return full; } set { full = value; } }
+		public static bool fullScreen { get { return full; } set { full = value; Store(); } }
 
 		/// <summary>The display's mode: the one set while full screen, the desktop's in a window.</summary>
 		public static Resolution currentResolution
@@ -56,6 +72,7 @@ namespace UnityEngine
 			h = Mathf.Max(1, height);
 			refresh = preferredRefreshRate > 0 ? preferredRefreshRate : DesktopRefresh;
 			full = fullscreen;
+			Store();
 		}
 
 		static Resolution Make(int width, int height, int rate) { return new Resolution { width = width, height = height, refreshRate = rate }; }
