@@ -236,6 +236,9 @@ namespace UnityEngine
 
 		static bool IsEngineInternal(FieldInfo f) { return f.DeclaringType == typeof(Behaviour) || f.DeclaringType == typeof(MonoBehaviour); }
 
+		// A [Serializable] class (NGUI's EventDelegate among them) is copied as the engine's
+		// serializer copies it, with its references remapped; a handler bound to an object of the
+		// copied hierarchy is bound to its copy.
 		static object Remap(object value, Dictionary<Object, Object> map, int depth = 0)
 		{
 			if (value == null) return null;
@@ -259,6 +262,10 @@ namespace UnityEngine
 				foreach (object item in (IList)value) list.Add(Remap(item, map, depth));
 				return list;
 			}
+			Delegate handler = value as Delegate;
+			Object target = handler == null ? null : handler.Target as Object;
+			if (!ReferenceEquals(target, null) && map.ContainsKey(target) && handler.GetInvocationList().Length == 1)
+				return Delegate.CreateDelegate(type, map[target], handler.Method);
 			if (type.IsClass && type.IsSerializable && type != typeof(string) && type.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(type))
 			{
 				// A serializable object is part of the component: the clone gets its own copy (as
