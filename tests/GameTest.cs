@@ -21,6 +21,12 @@ public abstract class GameTest : IDisposable
 		dataPath = Path.Combine(Path.GetTempPath(), "lof-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dataPath);
 		Environment.SetEnvironmentVariable("LOF_DATA_PATH", dataPath);
+		NewStart();
+	}
+
+	/// <summary>A new start of the game on the same data folder.</summary>
+	protected static void NewStart()
+	{
 		EngineLoop.Reset();
 		RestoreStatics();
 	}

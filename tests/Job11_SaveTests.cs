@@ -22,7 +22,7 @@ public class Job11_SaveTests : GameTest
 		SaveRunInActTwoLobby(avatar => avatar.health = 1);
 		Application.Quit();
 
-		EngineLoop.Reset();
+		NewStart();
 		StartScene();
 		Assert.Equal(42, scr_SaveManager.instance.GetInt("PlayerDieCount", 0, false));
 		Assert.Equal(0.25f, scr_SaveManager.instance.GetFloat("MusicVolume", 1f, true));
@@ -52,7 +52,7 @@ public class Job11_SaveTests : GameTest
 		SaveRunInActTwoLobby(avatar => avatar.health = dead ? 0 : 2);
 		Application.Quit();
 
-		EngineLoop.Reset();
+		NewStart();
 		StartScene();
 		GameObject panel = GameObject.Find("Panel_Continue");
 		Assert.Equal(!dead, (bool)panel);
@@ -86,7 +86,7 @@ public class Job11_SaveTests : GameTest
 			old.SaveFile();
 			if (version == 0)
 				scr_SaveManager.ResetDatas();
-			EngineLoop.Reset();
+			NewStart();
 		}
 		PlayerPrefs.SetInt("DataVersion", playerPrefsEra ? version : 7);
 		PlayerPrefs.SetString("PlayerPrefKeys", "{\"Count\":3,\"Key0\":\"MusicVolume\",\"Key1\":\"PlayerDieCount\",\"Key2\":\"Karma\"}");
@@ -97,7 +97,7 @@ public class Job11_SaveTests : GameTest
 			PlayerPrefs.SetString("Karma", "{}");
 		}
 		NewSaveManager();
-		EngineLoop.Reset();
+		NewStart();
 
 		scr_SaveManager save = NewSaveManager();
 		Assert.Equal(scr_SaveManager.SAVED_DATA_VERSION, save.GetInt("DataVersion", 0, false));
@@ -185,10 +185,6 @@ public class Job11_SaveTests : GameTest
 	// with the panel manager's screens, and the prefabs they are given; then the game boots.
 	static void StartScene()
 	{
-		// A new start of the program: the statics it had are gone.
-		scr_GameManager.gameQuitting = false;
-		scr_GameManager.levelIndex = scr_GameManager.actIndex = 0;
-		typeof(scr_CardPowerManager).GetField("_ApplicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		GameObject root = new GameObject("Start");
 		root.SetActive(false);
 		Add<scr_SaveManager>(root, "SaveManager");

@@ -1,16 +1,12 @@
 // Job 12, pause and options: the pause button of the HUD over the Start scene booted to the title,
 // the pause, options and video settings panels as their prefabs hold them (in the Resources), and
 // the options read back by the next boot.
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 public class Job12_PauseOptionsTests : GameTest
 {
-	public Job12_PauseOptionsTests() { NewProcess(); }
-	public override void Dispose() { base.Dispose(); NewProcess(); }
-
 	[Fact]
 	public void PausesSetsTheOptionsAndTheNextBootReadsThemBack()
 	{
@@ -44,8 +40,7 @@ public class Job12_PauseOptionsTests : GameTest
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(new[] { "Panel_TitleScreen" }, scr_PanelManager.Instance.panels.ConvertAll(p => p.name));
 
-		EngineLoop.Reset();
-		NewProcess();
+		NewStart();
 		Boot();
 		scr_PerformanceManager performance = scr_PerformanceManager.instance;
 		Assert.Equal(0.4f, LoF_AudioManager.Instance.volumeParameters.GetMusicVolume(), 3);
@@ -174,22 +169,6 @@ public class Job12_PauseOptionsTests : GameTest
 		button.AddComponent<scr_InGamePauseButton>();
 		button.SetActive(true);
 		return button;
-	}
-
-	// A start of the game is a new process: the game's static fields begin again from their
-	// initial values.
-	static void NewProcess()
-	{
-		foreach (System.Type type in typeof(scr_GameManager).Assembly.GetTypes())
-		{
-			if (type.ContainsGenericParameters)
-				continue;
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (!field.IsLiteral)
-					field.SetValue(null, field.FieldType.IsValueType ? System.Activator.CreateInstance(field.FieldType) : null);
-			if (type.TypeInitializer != null)
-				type.TypeInitializer.Invoke(null, null);
-		}
 	}
 
 	static T Panel<T>(string name) where T : Component

@@ -13,7 +13,7 @@ public class Job16_ScoreTests : GameTest
 		AddScore("ann@x", 120);
 		AddScore("bob@x", 450);
 
-		EngineLoop.Reset();
+		NewStart();
 		Boot();
 		AddScore("cid@x", 300);
 		Assert.Equal(new[] { "bob@x:450", "cid@x:300", "ann@x:120" }, scr_ScoreManager.instance.scoreList.ConvertAll(s => s.player + ":" + s.score));
