@@ -1114,6 +1114,7 @@ public class scr_Avatar : MonoBehaviour {
 
         if (invertedControlDuration == 0) {
             SetPermanentInvertedControls();
+            return;
         }
 
         if (_InvertedControls) {
@@ -2059,7 +2060,7 @@ public class scr_Avatar : MonoBehaviour {
         GameObject teleportEnterFX = Instantiate(teleportParameters.enterTeleportFX, tr.position, Quaternion.identity) as GameObject;
         Destroy(teleportEnterFX, 2f);
         Vector3 target = tr.position;
-        int layerMask = Layer.Ground; // Ground
+        int layerMask = 1 << Layer.Ground; // Ground
         RaycastHit hit;
         if (Physics.Raycast(target + Vector3.up * 5, -Vector3.up, out hit, 20f, layerMask)) {
             target.y = hit.point.y;

@@ -198,7 +198,7 @@ public class scr_BaitClone : MonoBehaviour
         scr_StatsManager.Instance.SetStat("CreatureKilledWithOnePower_BaitExplosive", _KillCount, StatOverride.KeepNew);
     }
 
-    void OnColliderEnter(Collider other)
+    void OnTriggerEnter(Collider other)
     {
         if (!_AbsorbProjectile)
             return;

@@ -378,9 +378,7 @@ public class scr_BasicAttackProjectile : scr_Poolable {
 		// stun
 		if(powers.stun.IsActive) {
 			scr_NmeMain nmeScr = otherCollider.GetComponentInParent<scr_NmeMain>();
-			// nmeScr is read here before the null check below, so a collider without scr_NmeMain
-			// fails at this line.
-			float stunChance = nmeScr.generalParameters.creatureType == LoF.creatureTypeEnum.miniboss ? powers.stun.stunChanceMiniBoss : powers.stun.stunChance;
+			float stunChance = nmeScr && nmeScr.generalParameters.creatureType == LoF.creatureTypeEnum.miniboss ? powers.stun.stunChanceMiniBoss : powers.stun.stunChance;
 			if(Random.value < (stunChance * GetParam().percentageRatio) && nmeScr && !nmeScr.Dead && !nmeScr.Equals(null)) {
 				float stunTime = nmeScr.generalParameters.creatureType == LoF.creatureTypeEnum.miniboss ? powers.stun.stunDuration * nmeScr.BossCrowdControlRatio : powers.stun.stunDuration;
 

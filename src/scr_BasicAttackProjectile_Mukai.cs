@@ -49,7 +49,7 @@ public class scr_BasicAttackProjectile_Mukai : scr_BasicAttackProjectile
 		base.Awake();
 		// Enemy projectiles are added to the mask so the overlap picks them up for amplifier or
 		// reflection handling.
-		LayerMask += LoF.Layer.ProjectileEnemy;
+		LayerMask += 1 << LoF.Layer.ProjectileEnemy;
 	}
 	public override Vector3 GetHitPosForPushback()
 	{

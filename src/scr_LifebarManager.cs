@@ -325,7 +325,7 @@ public class scr_LifebarManager : MonoBehaviour
             tween.PlayForward();
         }
 
-        yield return new WaitForSeconds(tween.duration);
+        yield return new WaitForSeconds(tween != null ? tween.duration : 0f);
 
         _FXAlreadyPlaying = false;
     }

@@ -149,7 +149,7 @@ public class scr_RelicStunDart : scr_Relic
             if (pigmy)
                 pigmy.NMEDeath(false, new HitData(false, 0, false, false, false, Vector3.zero, null, null));
 
-            if(!pigmy.Dead)
+            if(pigmy && !pigmy.Dead)
             {
                 MonoBehaviour.Destroy(pigmy);
             }

@@ -1521,7 +1521,7 @@ public class scr_UserInput : MonoBehaviour {
 				ControllerBasicAttack();
 				wasAttacking = true;
 			}
-		} else if (player.GetButton("basicAttack")) {
+		} else if (player.GetButton("BasicAttack")) {
 			ControllerBasicAttack();
 			wasAttacking = true;
 		}
@@ -1639,16 +1639,15 @@ public class scr_UserInput : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Folds an angle toward the -180..180 range by steps of 180, not 360, so the sign can flip:
-	/// 200 becomes 20 and -200 becomes -20. Callers then clamp the result to plus or minus
-	/// _MaxAngle.
+	/// Folds an angle into the -180..180 range: 200 becomes -160 and -200 becomes 160. Callers
+	/// then clamp the result to plus or minus _MaxAngle.
 	/// </summary>
 	float WrapAngle(float a) {
-		for (; a > 180; a -= 180) {
+		for (; a > 180; a -= 360) {
 
 		}
 
-		for (; a < -180; a += 180) {
+		for (; a < -180; a += 360) {
 
 		}
 
@@ -2031,9 +2030,8 @@ public class scr_UserInput : MonoBehaviour {
 
 		var ray = cam.ScreenPointToRay (touchPoint);
 
-		// The second argument of RaycastAll here is the ray length, given the culling mask. Hits
-		// are compared against the button list and must also be active in the hierarchy.
-		RaycastHit[] hitInfos= Physics.RaycastAll (ray, cam.cullingMask);
+		// Hits are compared against the button list and must also be active in the hierarchy.
+		RaycastHit[] hitInfos= Physics.RaycastAll (ray, Mathf.Infinity, cam.cullingMask);
 		for (int i = 0 ; i < hitInfos.Length ; i++) {
 			for (int j = 0 ; j < buttonList.Count ; j++) {
 				if (hitInfos[i].collider.gameObject== buttonList[j] && buttonList[j].activeInHierarchy) {

@@ -1,8 +1,8 @@
 // Stand-in for the engine (UnityEngine): colliders, CharacterController, Rigidbody, Collision and
-// ContactPoint. Nothing is simulated: colliders give their world shape and bounds to the Physics
-// queries; a Rigidbody keeps its state and AddForce changes its velocity; CharacterController.Move
-// moves the transform without colliding. Collision and trigger messages are sent by whoever needs
-// them (the game's code or a test), with Collision and ContactPoint as plain data.
+// ContactPoint. Colliders give their world shape and bounds to the Physics queries and to the
+// physics step (Physics.Simulate), which moves each non-kinematic Rigidbody by its velocity and
+// sends the trigger and collision messages; AddForce changes the velocity; CharacterController.Move
+// moves the transform without colliding. Collision and ContactPoint are plain data.
 using System;
 using System.Collections.Generic;
 
@@ -23,6 +23,8 @@ namespace UnityEngine
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
+		/// <summary>The Rigidbody that moves the collider: on its object or on a parent.</summary>
+		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
 		/// <summary>World-space bounds of the collider; empty while it is disabled or inactive.</summary>
 		public Bounds bounds
@@ -159,7 +161,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>The state of a physics body, kept and read back. Forces change the velocity at once
-	/// (continuous modes as over one fixed step); nothing integrates it into the position.</summary>
+	/// (continuous modes as over one fixed step); the physics step moves the body by it.</summary>
 	public class Rigidbody : Component
 	{
 		const float SleepThreshold = 0.005f;

@@ -36,6 +36,7 @@ namespace UnityEngine
 			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) go.DestroyNow();
 			objects.Clear(); behaviours.Clear(); startQueue.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			sceneBuilders.Clear();
+			Resources.assets.Clear();
 			quitRequested = false;
 			Time.Reset();
 			PlayerPrefs.Reload();
@@ -73,6 +74,7 @@ namespace UnityEngine
 			{
 				Time.BeginFixed();
 				foreach (MonoBehaviour mb in Live()) Call(mb, "FixedUpdate");
+				Physics.Simulate(Time.fixedDeltaTime);
 				Resume(Phase.Fixed);
 				Time.EndFixed();
 			}

@@ -1,6 +1,9 @@
-// Stand-in for the engine (UnityEngine): Physics queries, RaycastHit and LayerMask. Nothing is
-// simulated: the queries test the active, enabled colliders of the scene against their world
-// shapes (box, sphere, capsule), respecting the layer mask and the maximum distance.
+// Stand-in for the engine (UnityEngine): Physics queries, the physics step, RaycastHit and
+// LayerMask. The queries test the active, enabled colliders of the scene against their world
+// shapes (box, sphere, capsule), respecting the layer mask and the maximum distance. The step
+// (Simulate, run by the loop after FixedUpdate) moves each non-kinematic Rigidbody by its velocity
+// and sends the trigger and collision messages of the colliders that touch; bodies are not pushed
+// apart, and gravity is not applied since no contact would hold a body up.
 using System;
 using System.Collections.Generic;
 
@@ -46,6 +49,7 @@ namespace UnityEngine
 
 		/// <summary>Every collider along the ray, nearest first.</summary>
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return All(ray.origin, 0f, ray.direction, maxDistance, DefaultRaycastLayers); }
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return All(ray.origin, 0f, ray.direction, maxDistance, layerMask); }
 
 		// SphereCast: a sphere swept along the direction. SphereCast skips the colliders that the
 		// sphere already overlaps at its start; SphereCastAll returns them with distance 0 and
@@ -159,7 +163,73 @@ namespace UnityEngine
 
 		static RaycastHit Overlapped(Vector3 dir) { return new RaycastHit { point = Vector3.zero, normal = -dir, distance = 0f }; }
 
-		internal static void Reset() { Array.Clear(ignoredPairs, 0, ignoredPairs.Length); }
+		// The physics step
+
+		class Contact { public Collider a, b; public bool trigger; }
+		static Dictionary<long, Contact> contacts = new Dictionary<long, Contact>();
+
+		/// <summary>One physics step of the given length: bodies move, then OnTriggerEnter/Stay/Exit
+		/// (a trigger meets a Rigidbody or a CharacterController) and OnCollisionEnter/Stay/Exit (two
+		/// solid colliders, one on a non-kinematic Rigidbody) go to both colliders' objects and their
+		/// bodies' objects.</summary>
+		public static void Simulate(float step)
+		{
+			foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>())
+				if (!body.isKinematic) body.transform.position += body.velocity * step;
+
+			var now = new Dictionary<long, Contact>();
+			var all = new List<Collider>(Candidates(AllLayers));
+			for (int i = 0; i < all.Count; i++)
+				for (int j = i + 1; j < all.Count; j++)
+				{
+					Collider a = all[i], b = all[j];
+					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+					if (ra == null && rb == null && !(a is CharacterController) && !(b is CharacterController)) continue;
+					if (a.transform.IsChildOf(b.transform) || b.transform.IsChildOf(a.transform) || (ra != null && ra == rb)) continue;
+					if (GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
+					bool trigger = a.isTrigger || b.isTrigger;
+					if (!trigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
+					if (!Geometry.Overlap(a.WorldShape(), b.WorldShape())) continue;
+					now[Key(a, b)] = new Contact { a = a, b = b, trigger = trigger };
+				}
+
+			Dictionary<long, Contact> before = contacts;
+			contacts = now;
+			foreach (var pair in before)
+				if (!now.ContainsKey(pair.Key)) Touch(pair.Value, "Exit");
+			foreach (var pair in now)
+				Touch(pair.Value, before.ContainsKey(pair.Key) ? "Stay" : "Enter");
+		}
+
+		static long Key(Collider a, Collider b) { return ((long)a.GetInstanceID() << 32) | (uint)b.GetInstanceID(); }
+
+		// Each side hears of the other; a side that a message destroyed or turned off hears nothing more.
+		static void Touch(Contact c, string phase)
+		{
+			Send(c.a, c.b, phase, c.trigger);
+			Send(c.b, c.a, phase, c.trigger);
+		}
+
+		static void Send(Collider self, Collider other, string phase, bool trigger)
+		{
+			if (!self || !other || !self.gameObject.activeInHierarchy) return;
+			string message = (trigger ? "OnTrigger" : "OnCollision") + phase;
+			object arg = other;
+			if (!trigger)
+			{
+				Rigidbody rs = self.attachedRigidbody, ro = other.attachedRigidbody;
+				Vector3 relative = (rs != null ? rs.velocity : Vector3.zero) - (ro != null ? ro.velocity : Vector3.zero);
+				Vector3 point = Geometry.ClosestPoint(other.WorldShape(), self.bounds.center);
+				Vector3 normal = self.bounds.center - point;
+				arg = new Collision(other, relative, new ContactPoint(point, normal.sqrMagnitude > 1e-12f ? normal.normalized : Vector3.up, self, other));
+			}
+			self.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+			Rigidbody body = self.attachedRigidbody;
+			if (body != null && body.gameObject != self.gameObject && self)
+				body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+		}
+
+		internal static void Reset() { Array.Clear(ignoredPairs, 0, ignoredPairs.Length); contacts.Clear(); }
 	}
 
 	/// <summary>Layer masks and the layer-name table: the engine's built-in layers, plus the

@@ -111,6 +111,40 @@ namespace UnityEngine
 			return Cast.Hit;
 		}
 
+		/// <summary>Whether two shapes touch: a capsule is its sphere swept along its segment; two
+		/// boxes are tested on their separating axes.</summary>
+		internal static bool Overlap(Shape s, Shape o)
+		{
+			if (s.isBox && o.isBox) return BoxesOverlap(s, o);
+			if (s.isBox) { Shape t = s; s = o; o = t; }
+			Vector3 ab = s.b - s.a;
+			float length = ab.magnitude;
+			if (length < 1e-6f) return Distance(o, s.a) <= s.radius;
+			RaycastHit hit;
+			return Sweep(o, s.a, ab / length, s.radius, length, out hit) != Cast.Miss;
+		}
+
+		static bool BoxesOverlap(Shape a, Shape b)
+		{
+			var axes = new System.Collections.Generic.List<Vector3> { a.ax, a.ay, a.az, b.ax, b.ay, b.az };
+			for (int i = 0; i < 3; i++)
+				for (int j = 3; j < 6; j++)
+				{
+					Vector3 c = Vector3.Cross(axes[i], axes[j]);
+					if (c.sqrMagnitude > 1e-8f) axes.Add(c.normalized);
+				}
+			Vector3 d = b.center - a.center;
+			foreach (Vector3 n in axes)
+				if (Mathf.Abs(Vector3.Dot(d, n)) > Reach(a, n) + Reach(b, n)) return false;
+			return true;
+		}
+
+		// Half the length of a box's projection on the unit axis n.
+		static float Reach(Shape s, Vector3 n)
+		{
+			return s.ext.x * Mathf.Abs(Vector3.Dot(s.ax, n)) + s.ext.y * Mathf.Abs(Vector3.Dot(s.ay, n)) + s.ext.z * Mathf.Abs(Vector3.Dot(s.az, n));
+		}
+
 		static bool Inside(Shape s, Vector3 p)
 		{
 			Vector3 l = s.ToLocal(p);
