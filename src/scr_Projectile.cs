@@ -159,8 +159,16 @@ public class scr_Projectile : MonoBehaviour
 		Destroy(gameObject);
 	}
 
+	/// <summary>
+	/// The hit on an enemy: its damage, and the end of the shot unless it pierces. A shot that
+	/// hurts another way (the boomerang's damage over time) overrides it and flies on.
+	/// </summary>
 	protected virtual void DamageEnnemy(scr_NmeMain ennemy, int damage, Vector3 collisionPos)
 	{
+		if (!piercing)
+		{
+			SelfDestruct();
+		}
 		HitData hitData = new HitData(projType == enm_ProjectileType.Player, damage, basicParam.pushBack, basicParam.specialDeath, basicParam.explosiveDeath, collisionPos, pushback, damageName);
 		if (!ennemy.ReceiveDamage(hitData))
 		{
@@ -187,10 +195,6 @@ public class scr_Projectile : MonoBehaviour
 			}
 			_Hits.Add(nme);
 			DamageEnnemy(nme, basicParam.Damage, tr.position);
-			if (!piercing)
-			{
-				SelfDestruct();
-			}
 			break;
 		case "Player":
 			if (byPlayer)

@@ -35,6 +35,10 @@ public class scr_ProjectileMobilityMissile : scr_Projectile
 
 	protected override void DamageEnnemy(scr_NmeMain ennemy, int damage, Vector3 collisionPos)
 	{
+		if (!piercing)
+		{
+			SelfDestruct();
+		}
 		HitData hitData = new HitData(false, damage, basicParam.pushBack, basicParam.specialDeath, basicParam.explosiveDeath, collisionPos, pushback, damageName, true);
 		if (ennemy.ReceiveDamage(hitData))
 		{

@@ -1,0 +1,464 @@
+// Job 4: the avatar and its powers, from the avatar's Update on the input stand-in's keys and mouse
+// to movement, shots, dashes, damage and death.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using LoF;
+using UnityEngine;
+using Xunit;
+
+public class Job4_AvatarTests : GameTest
+{
+	[Fact]
+	public void AvatarMovesShootsAnEnemyAndDashesOnTheKeysAndMouse()
+	{
+		scr_Avatar avatar = StartScene();
+		Vector3 start = avatar.tr.position;
+		Hold(KeyCode.W, 0.5f);
+		// Up the screen is forward and right on the isometric ground.
+		Vector3 moved = avatar.tr.position - start;
+		Assert.True(moved.x > 1f && Mathf.Abs(moved.x - moved.z) < 0.01f, "moved " + moved);
+
+		// Three shots of 1 damage in half a second, 0.2 s apart, fly to the enemy and hit it.
+		scr_NmeMain nme = Enemy(avatar.tr.position + new Vector3(4f, 0f, 0f), 10f);
+		Aim(nme.tr.position);
+		Hold(KeyCode.Mouse0, 0.5f);
+		EngineLoop.RunFor(0.5f);
+		Assert.Equal(7f, nme.healthParameters.realHealth);
+
+		Vector3 target = avatar.tr.position + new Vector3(-4f, 0f, 0f);
+		Aim(target);
+		Hold(KeyCode.Space, 0f);
+		EngineLoop.RunFor(1f);
+		Assert.Equal(1, avatar.numberOfMobilityCharge);
+		Assert.True((avatar.tr.position - target).magnitude < 0.2f, "at " + avatar.tr.position);
+
+		// The glyph: the boomerang blade is thrown at the enemy and comes back.
+		Aim(nme.tr.position);
+		Hold(KeyCode.Mouse1, 0f);
+		Assert.Equal(0, avatar.numberOfRelicCharge);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<scr_BoomerangProjectile>());
+		EngineLoop.RunFor(3f);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<scr_BoomerangProjectile>());
+		Assert.Equal(5f, nme.healthParameters.realHealth);
+	}
+
+	// With no charge left a dash spends a power point; with none of either it is refused.
+	[Theory]
+	[InlineData(0, false)]
+	[InlineData(1, true)]
+	public void DashWithoutChargeSpendsPowerOrIsRefused(int powers, bool dashes)
+	{
+		scr_Avatar avatar = StartScene();
+		avatar.powers = powers;
+		for (int i = 0; i < 2; i++)
+			Dash(avatar, new Vector3(3f, 0f, 0f));
+		Assert.Equal(0, avatar.numberOfMobilityCharge);
+		Vector3 before = avatar.tr.position;
+		Dash(avatar, new Vector3(3f, 0f, 0f));
+		Assert.Equal(0, avatar.powers);
+		Assert.Equal(dashes, (avatar.tr.position - before).magnitude > 2.8f);
+	}
+
+	// A hit takes health and leaves the avatar invulnerable for a while; the hit that takes the
+	// last health kills it, and a dead avatar no longer moves.
+	[Fact]
+	public void HitsTakeHealthExceptWhileInvulnerableAndKillAtZero()
+	{
+		scr_Avatar avatar = StartScene();
+		avatar.health = 2;
+		Shoot(avatar);
+		Assert.Equal(1, avatar.health);
+		Shoot(avatar);
+		Assert.Equal(1, avatar.health);
+		EngineLoop.RunFor(1f);
+		Shoot(avatar);
+		Assert.Equal(0, avatar.health);
+		Assert.True(avatar.GetDeath());
+		Vector3 at = avatar.tr.position;
+		Hold(KeyCode.W, 0.5f);
+		Assert.Equal(at, avatar.tr.position);
+	}
+
+	static void Hold(KeyCode key, float seconds)
+	{
+		Input.SetKey(key, true);
+		EngineLoop.Step();
+		EngineLoop.RunFor(seconds);
+		Input.SetKey(key, false);
+		EngineLoop.Step();
+	}
+
+	static void Aim(Vector3 ground)
+	{
+		Input.SetMousePosition(scr_GOList.Instance.GetCameraScript().MyCamera.WorldToScreenPoint(ground));
+	}
+
+	static void Dash(scr_Avatar avatar, Vector3 by)
+	{
+		Aim(avatar.tr.position + by);
+		Hold(KeyCode.Space, 0f);
+		EngineLoop.RunFor(0.5f);
+	}
+
+	// An enemy's shot, as its ranged attack fires it, flying into the avatar.
+	static void Shoot(scr_Avatar avatar)
+	{
+		GameObject go = Prefab("EnemyShot");
+		go.layer = Layer.ProjectileEnemy;
+		go.AddComponent<SphereCollider>().isTrigger = true;
+		scr_Projectile shot = Add<scr_Projectile>(go);
+		shot.basicParam = new ProjectileBasicData(10f, 1, false, false, false, 2f);
+		Vector3 from = avatar.tr.position + new Vector3(0f, 1f, -3f);
+		UnityEngine.Object.Instantiate(go, from, Quaternion.LookRotation(Vector3.forward));
+		EngineLoop.RunFor(0.5f);
+	}
+
+	// What the Start scene holds for the avatar's path: the session's managers, the camera and
+	// the avatar prefab; then the avatar is put in a combat room as the level does.
+	static scr_Avatar StartScene()
+	{
+		GameObject avatarPrefab = AeonPrefab();
+
+		GameObject main = new GameObject("Main");
+		main.SetActive(false);
+		Add<scr_main>(main);
+		scr_DevManager dev = Add<scr_DevManager>(Child(main, "DevManager"));
+		// The PC build: the PC interface and the keyboard and mouse controls.
+		dev.forcePcInterface = true;
+		dev.forcePcControls = true;
+		Add<scr_SaveManager>(Child(main, "SaveManager"));
+		// The boot that the game manager's Start runs is job 1's, not on this path.
+		Add<scr_GameManager>(Child(main, "GameManager")).enabled = false;
+		Add<scr_StatsManager>(Child(main, "StatsManager"));
+		Add<scr_GOList>(Child(main, "GOList"));
+		scr_Player player = Add<scr_Player>(Child(main, "Player"));
+		player.rewardManagerPrefab = Prefab("RewardManager");
+		Add<scr_LevelUnlockManager>(player.rewardManagerPrefab);
+		player.aeonPrefab = player.bigMoPrefab = player.mukaiPrefab = player.rasimovPrefab = avatarPrefab;
+		PowerInfoManager(Child(main, "PowerInfoManager"));
+		Add<scr_PerformanceManager>(Child(main, "PerformanceManager"));
+		Add<scr_ResourceManager>(Child(main, "ResourceManager"));
+		Add<scr_ScoreManager>(Child(main, "ScoreManager"));
+		Add<LoF_AudioManager>(Child(main, "AudioManager"));
+		Add<scr_Analytic>(Child(main, "Analytic"));
+		Add<scr_VideoManager>(Child(main, "VideoManager"));
+		Add<ControlsPrefManager>(Child(main, "ControlsPrefManager"));
+		Add<scr_ChallengeData>(Child(main, "ChallengeData"));
+		Add<scr_Pooler>(Child(main, "Pooler")).poolableProjPrefabs.Add(new poolable { prefab = avatarPrefab.GetComponent<scr_Avatar_Aeon>().projectilePrefab });
+		scr_MiscellaneousManager misc = Add<scr_MiscellaneousManager>(Child(main, "MiscellaneousManager"));
+		misc.healthBarPrefabs = new[] { HealthBarPrefab() };
+		Add<scr_BasicAttackGroupProjectile>(Child(main, "BasicAttackGroupProjectile"));
+		PanelManager(Child(main, "PanelManager"));
+		FloatingTextManager(Child(main, "FloatingTextManager"));
+		Add<UIPanel>(Child(main, "Vignette")).gameObject.AddComponent<scr_Vigneting>();
+		UserInput(Child(main, "UserInput"));
+		Camera(Child(main, "Camera"));
+		main.SetActive(true);
+
+		EngineLoop.Step();
+		// A new run, as GameManager.InitializePowerStatus and the character selection start it
+		// (the unlocks and the talent tree are job 2's): powers reset and the avatar's resources.
+		scr_PowerInfoManager powers = scr_PowerInfoManager.instance;
+		powers.relics.InitializeManager(false);
+		foreach (scr_PowerManager manager in new scr_PowerManager[] { powers.mobility, powers.passive, powers.attack })
+		{
+			manager.PreInit();
+			manager.RefreshStatus();
+		}
+		scr_GOList.Instance.GetCurrentAvatarScript().StartGame();
+		scr_GameManager.Instance.currentGameState = new scr_Gym(0);
+		CombatRoom();
+		EngineLoop.RunFor(1f);
+		return scr_GOList.Instance.GetCurrentAvatarScript();
+	}
+
+	// A combat room with its floor, made current as the level does when the avatar enters it.
+	static scr_Room CombatRoom()
+	{
+		GameObject go = new GameObject("Room");
+		go.SetActive(false);
+		GameObject floor = Child(go, "Floor");
+		floor.layer = Layer.Ground;
+		floor.tag = "ground";
+		floor.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
+		floor.transform.position = new Vector3(0f, -0.5f, 0f);
+		scr_Room room = Add<scr_Room>(go);
+		go.SetActive(true);
+		room.myConfig = new scr_RoomConfig(1) { roomType = roomTypeEnum.Combat };
+		scr_GOList.Instance.rooms.Add(room);
+		scr_GOList.Instance.currentActiveRoom = room;
+		return room;
+	}
+
+	// An enemy as its prefab holds it, spawned at a position.
+	static scr_NmeMain Enemy(Vector3 position, float health)
+	{
+		GameObject go = Prefab("Enemy");
+		go.tag = "nme";
+		go.layer = Layer.EnemyGround;
+		go.AddComponent<Rigidbody>();
+		go.AddComponent<CapsuleCollider>();
+		CapsuleCollider hitbox = go.AddComponent<CapsuleCollider>();
+		hitbox.isTrigger = true;
+		hitbox.radius = 0.6f;
+		scr_NmeMain nme = Add<scr_NmeMain>(go);
+		nme.generalParameters.dontShowIndicator = true;
+		nme.behaviorList.Add(Add<scr_BehaviorState>(go));
+		for (int i = 0; i < 4; i++)
+			nme.healthParameters.healths.Add(health);
+		return UnityEngine.Object.Instantiate(go, position, Quaternion.identity).GetComponent<scr_NmeMain>();
+	}
+
+	static GameObject HealthBarPrefab()
+	{
+		GameObject go = Prefab("HealthBar");
+		Add<scr_HealthBar_V2>(go).fill = Child(go, "Fill").transform;
+		return go;
+	}
+
+	static GameObject ProjectilePrefab()
+	{
+		GameObject go = Prefab("AeonProjectile");
+		go.layer = Layer.ProjectileAlly;
+		Rigidbody body = go.AddComponent<Rigidbody>();
+		body.useGravity = false;
+		CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
+		capsule.radius = 0.2f;
+		capsule.height = 0.6f;
+		capsule.direction = 2;
+		Add<scr_BasicAttackProjectile_Aeon>(go);
+		return go;
+	}
+
+	static void PanelManager(GameObject go)
+	{
+		scr_PanelManager panels = Add<scr_PanelManager>(go);
+		panels.container2d = Child(go, "Container2D");
+		panels.sidebars = Add<scr_Panel_Cinematic>(Child(go, "Sidebars"));
+		panels.sidebars.forSideBars = true;
+		Add<UIPanel>(panels.sidebars.gameObject);
+		panels.blackSlider = Add<scr_Panel_BlackSlider>(Child(go, "BlackSlider"));
+		Resources.assets["Panels/Panel_Level"] = LevelPanelPrefab();
+	}
+
+	// The HUD of a room; every reference of the prefab is set.
+	static GameObject LevelPanelPrefab()
+	{
+		GameObject go = Prefab("Panel_Level");
+		Add<UIPanel>(go);
+		scr_PanelLevel level = Add<scr_PanelLevel>(go);
+		Wire(level, go, 0);
+		level.hudGlyphScript = Add<scr_HUDGlyphs>(Child(go, "Glyphs"));
+		level.hudMobilityScript = Add<scr_HUDMobility>(Child(go, "Mobility"));
+		level.hudComponents.resourcesKey.Add(Child(go, "Key1"));
+		level.hudComponents.resourcesKey.Add(Child(go, "Key2"));
+		level.hudMobilityScript.icon = level.hudMobilityScript.gameObject.AddComponent<MeshRenderer>();
+		scr_PromptTarget prompt = Add<scr_PromptTarget>(go);
+		Wire(prompt, go, 0);
+		return go;
+	}
+
+	static void FloatingTextManager(GameObject go)
+	{
+		scr_FloatingTextManager texts = Add<scr_FloatingTextManager>(go);
+		texts.parameters.myPanel = Add<UIPanel>(Child(go, "Panel"));
+		texts.floatingTextPrefab = Prefab("FloatingText");
+		scr_FloatingText text = Add<scr_FloatingText>(texts.floatingTextPrefab);
+		Wire(text, text.gameObject, 0);
+		foreach (resourceType type in Enum.GetValues(typeof(resourceType)))
+			texts.floatingTextType.Add(new FloatingResourcesParameters { myType = type });
+	}
+
+	static void UserInput(GameObject go)
+	{
+		scr_UserInput input = Add<scr_UserInput>(go);
+		input.horizontalAxis.positiveKey = "Right";
+		input.horizontalAxis.negativeKey = "Left";
+		input.verticalAxis.positiveKey = "Up";
+		input.verticalAxis.negativeKey = "Down";
+		input.horizontalAxis.activeWeight = input.verticalAxis.activeWeight = 10f;
+		input.horizontalAxis.deadWeight = input.verticalAxis.deadWeight = 10f;
+		foreach (string side in new[] { "LeftController", "RightController" })
+		{
+			ControllerScript stick = Add<ControllerScript>(Child(go, side));
+			stick.background = Add<UIWidget>(Child(stick.gameObject, "Background"));
+			stick.knob = Add<UIWidget>(Child(stick.gameObject, "Knob"));
+		}
+	}
+
+	static void Camera(GameObject go)
+	{
+		go.AddComponent<Camera>();
+		scr_CameraScript cam = Add<scr_CameraScript>(go);
+		cam.defaultInGameOffset = new Vector3(-10f, 14f, -10f);
+		cam.defaultInGameAngle = new Vector3(45f, 45f, 0f);
+		cam.cursor = Add<scr_Cursor>(Child(go, "Cursor"));
+		cam.cursor.cursor = Add<UISprite>(cam.cursor.gameObject);
+		Wire(cam, go, 0);
+	}
+
+	static void PowerInfoManager(GameObject go)
+	{
+		scr_PowerInfoManager powers = Add<scr_PowerInfoManager>(go);
+		powers.manaPriceByTier = new[] { new Vector2(50f, 100f) };
+		powers.healthPriceByTier = new[] { new Vector2(1f, 2f) };
+		foreach (object manager in new object[] { powers.passive, powers.attack, powers.mobility, powers.relics })
+			foreach (FieldInfo f in manager.GetType().GetFields())
+			{
+				scr_Power power = f.GetValue(manager) as scr_Power;
+				if (power != null)
+				{
+					power.internalName = f.Name;
+					// The materials and effects that a power holds per hero.
+					foreach (FieldInfo g in power.GetType().GetFields())
+						if (g.FieldType == typeof(Material[]))
+							g.SetValue(power, new[] { Mat(), Mat(), Mat(), Mat() });
+				}
+				scr_Relic relic = f.GetValue(manager) as scr_Relic;
+				if (relic != null)
+					relic.internalName = f.Name;
+			}
+		powers.relics.relicDamageBoost = new float[6];
+		scr_RelicBoomerang boomerang = powers.relics.relicBoomerang;
+		boomerang.projectile = Prefab("Boomerang");
+		boomerang.projectile.AddComponent<SphereCollider>().isTrigger = true;
+		Add<scr_BoomerangProjectile>(boomerang.projectile);
+		boomerang.projectileSpeed = 12f;
+		boomerang.damageTier1 = 2;
+		boomerang.minDistanceToBack = 1f;
+		boomerang.delayBetweenDamage = 1f;
+		boomerang.tierForMiniBlade = 3;
+	}
+
+	static GameObject AeonPrefab()
+	{
+		GameObject go = Prefab("Aeon");
+		go.layer = Layer.Character;
+		go.tag = "Player";
+		go.AddComponent<CharacterController>();
+		scr_Avatar_Aeon aeon = Add<scr_Avatar_Aeon>(go);
+		aeon.projectilePrefab = ProjectilePrefab();
+		aeon.currentCharacter = CharacterEnum.Aeon;
+		aeon.playerSpeed = 6f;
+		aeon.startingHealth = 6;
+		aeon.animator = Add<Animator>(Child(go, "Model"));
+		GameObject body = Child(aeon.animator.gameObject, "Body");
+		body.AddComponent<MeshRenderer>();
+		aeon.meshes.Add(body);
+		aeon.originalMat = Mat();
+		aeon._ShootingHand = Child(go, "ShootingHand").transform;
+		aeon.teleportParameters.leftHandDummy = Child(go, "LeftHand");
+		aeon.teleportParameters.rightHandDummy = aeon._ShootingHand.gameObject;
+		aeon.relicMaterialisationShotDummy = aeon.relicMaterialisationSummonDummy = aeon._ShootingHand.gameObject;
+		aeon.mobilityParameters.chargePerRoom = 2;
+		aeon.mobilityParameters.speed = 20f;
+		aeon.mobilityParameters.findSuitableTargetPrecision = 8;
+		aeon.invincibilityTimeOnHit = 1f;
+		aeon.timeChangeSpeed = 2f;
+		aeon.timeChangeSpeedShadowWalk = 2f;
+		aeon.bulletTimeFactor = 0.2f;
+		aeon.basicAttackParameters.delayBetweenShot = 0.2f;
+		aeon.basicAttackParameters.maxRange = 12f;
+		aeon.basicAttackParameters.projectileSpeed = 20f;
+		aeon.basicAttackParameters.damage = 1;
+		return go;
+	}
+
+	// Scene and prefab building: an object is held inactive while its components are added, as a
+	// scene or prefab holds them; a prefab stays under an inactive holder so only its clones run.
+
+	static GameObject prefabs;
+
+	static GameObject Prefab(string name)
+	{
+		if (prefabs == null || !prefabs)
+		{
+			prefabs = new GameObject("[prefabs]");
+			prefabs.SetActive(false);
+		}
+		return Child(prefabs, name);
+	}
+
+	static Material Mat()
+	{
+		return new Material((Shader)null);
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		return child;
+	}
+
+	// A component as a scene or prefab holds it: the engine's serializer leaves no serialized
+	// field of a serializable class, list or array null.
+	static T Add<T>(GameObject go) where T : Component
+	{
+		T c = go.AddComponent<T>();
+		Deserialize(c, 0);
+		return c;
+	}
+
+	static void Deserialize(object obj, int depth)
+	{
+		for (Type t = obj.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) || f.GetValue(obj) != null)
+					continue;
+				object value = Default(f.FieldType, depth);
+				if (value != null)
+					f.SetValue(obj, value);
+			}
+	}
+
+	// Every reference to an object or a component that the prefab leaves unset gets an object of
+	// its own under the prefab, as the prefab's author set them all.
+	static void Wire(object obj, GameObject owner, int depth)
+	{
+		for (Type t = obj.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)))
+					continue;
+				object value = f.GetValue(obj);
+				Type type = f.FieldType;
+				if (value != null && !(value is UnityEngine.Object))
+				{
+					if (depth < 3 && type.IsDefined(typeof(SerializableAttribute), false))
+						Wire(value, owner, depth + 1);
+					continue;
+				}
+				if ((UnityEngine.Object)value)
+					continue;
+				if (type == typeof(GameObject))
+					f.SetValue(obj, Child(owner, f.Name));
+				else if (type == typeof(Transform))
+					f.SetValue(obj, Child(owner, f.Name).transform);
+				else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type.Assembly != typeof(scr_Avatar).Assembly)
+				{
+					Component c = Child(owner, f.Name).AddComponent(type);
+					Deserialize(c, 0);
+					f.SetValue(obj, c);
+				}
+			}
+	}
+
+	static object Default(Type type, int depth)
+	{
+		if (type == typeof(string))
+			return "";
+		if (type.IsArray)
+			return Array.CreateInstance(type.GetElementType(), 0);
+		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			return Activator.CreateInstance(type);
+		if (depth >= 7 || !type.IsClass || type.IsAbstract || typeof(UnityEngine.Object).IsAssignableFrom(type) || !type.IsDefined(typeof(SerializableAttribute), false) || type.GetConstructor(Type.EmptyTypes) == null)
+			return null;
+		object value = Activator.CreateInstance(type);
+		Deserialize(value, depth + 1);
+		return value;
+	}
+}
