@@ -44,6 +44,21 @@ public class Job4_AvatarTests : GameTest
 		Assert.Equal(5f, nme.healthParameters.realHealth);
 	}
 
+	// Each hero's own basic attack: the beam, the slash and the flames.
+	[Theory]
+	[InlineData(CharacterEnum.BigMo)]
+	[InlineData(CharacterEnum.Mukai)]
+	[InlineData(CharacterEnum.Rasimov)]
+	public void EachHerosBasicAttackHurtsTheEnemy(CharacterEnum hero)
+	{
+		scr_Avatar avatar = StartScene(hero);
+		scr_NmeMain nme = Enemy(avatar.tr.position + new Vector3(2f, 0f, 0f), 10f);
+		Aim(nme.tr.position);
+		Hold(KeyCode.Mouse0, 0.5f);
+		EngineLoop.RunFor(0.5f);
+		Assert.True(nme.healthParameters.realHealth < 10f, hero + " left the enemy at " + nme.healthParameters.realHealth);
+	}
+
 	// With no charge left a dash spends a power point; with none of either it is refused.
 	[Theory]
 	[InlineData(0, false)]
@@ -79,6 +94,26 @@ public class Job4_AvatarTests : GameTest
 		Vector3 at = avatar.tr.position;
 		Hold(KeyCode.W, 0.5f);
 		Assert.Equal(at, avatar.tr.position);
+	}
+
+	// Statuses that enemies set: a stun stops the avatar; inverted controls turn its movement
+	// around, for good when given no duration.
+	[Fact]
+	public void StunStopsAndInvertedControlsTurnTheMovement()
+	{
+		scr_Avatar avatar = StartScene();
+		avatar.SetStunned(1f);
+		Vector3 at = avatar.tr.position;
+		Hold(KeyCode.W, 0.5f);
+		Assert.Equal(at, avatar.tr.position);
+		EngineLoop.RunFor(1f);
+
+		avatar.SetInvertedControls(0f);
+		EngineLoop.RunFor(1f);
+		at = avatar.tr.position;
+		Hold(KeyCode.W, 0.5f);
+		Vector3 moved = avatar.tr.position - at;
+		Assert.True(moved.x < -1f && moved.z < -1f, "moved " + moved);
 	}
 
 	static void Hold(KeyCode key, float seconds)
@@ -117,9 +152,8 @@ public class Job4_AvatarTests : GameTest
 
 	// What the Start scene holds for the avatar's path: the session's managers, the camera and
 	// the avatar prefab; then the avatar is put in a combat room as the level does.
-	static scr_Avatar StartScene()
+	static scr_Avatar StartScene(CharacterEnum hero = CharacterEnum.Aeon)
 	{
-		GameObject avatarPrefab = AeonPrefab();
 
 		GameObject main = new GameObject("Main");
 		main.SetActive(false);
@@ -136,7 +170,10 @@ public class Job4_AvatarTests : GameTest
 		scr_Player player = Add<scr_Player>(Child(main, "Player"));
 		player.rewardManagerPrefab = Prefab("RewardManager");
 		Add<scr_LevelUnlockManager>(player.rewardManagerPrefab);
-		player.aeonPrefab = player.bigMoPrefab = player.mukaiPrefab = player.rasimovPrefab = avatarPrefab;
+		player.aeonPrefab = HeroPrefab(CharacterEnum.Aeon);
+		player.bigMoPrefab = HeroPrefab(CharacterEnum.BigMo);
+		player.mukaiPrefab = HeroPrefab(CharacterEnum.Mukai);
+		player.rasimovPrefab = HeroPrefab(CharacterEnum.Rasimov);
 		PowerInfoManager(Child(main, "PowerInfoManager"));
 		Add<scr_PerformanceManager>(Child(main, "PerformanceManager"));
 		Add<scr_ResourceManager>(Child(main, "ResourceManager"));
@@ -146,10 +183,14 @@ public class Job4_AvatarTests : GameTest
 		Add<scr_VideoManager>(Child(main, "VideoManager"));
 		Add<ControlsPrefManager>(Child(main, "ControlsPrefManager"));
 		Add<scr_ChallengeData>(Child(main, "ChallengeData"));
-		Add<scr_Pooler>(Child(main, "Pooler")).poolableProjPrefabs.Add(new poolable { prefab = avatarPrefab.GetComponent<scr_Avatar_Aeon>().projectilePrefab });
+		scr_BasicAttackGroupProjectile group = Add<scr_BasicAttackGroupProjectile>(Child(main, "BasicAttackGroupProjectile"));
+		group.rasimovProjectilePrefab = ProjectilePrefab<scr_BasicAttackProjectile_Rasimov>();
+		scr_Pooler pooler = Add<scr_Pooler>(Child(main, "Pooler"));
+		pooler.poolableProjPrefabs.Add(new poolable { prefab = player.aeonPrefab.GetComponent<scr_Avatar_Aeon>().projectilePrefab });
+		pooler.poolableProjPrefabs.Add(new poolable { prefab = group.rasimovProjectilePrefab });
 		scr_MiscellaneousManager misc = Add<scr_MiscellaneousManager>(Child(main, "MiscellaneousManager"));
 		misc.healthBarPrefabs = new[] { HealthBarPrefab() };
-		Add<scr_BasicAttackGroupProjectile>(Child(main, "BasicAttackGroupProjectile"));
+		misc.standardPushback = misc.specialPushback = ScriptableObject.CreateInstance<scr_Pushback>();
 		PanelManager(Child(main, "PanelManager"));
 		FloatingTextManager(Child(main, "FloatingTextManager"));
 		Add<UIPanel>(Child(main, "Vignette")).gameObject.AddComponent<scr_Vigneting>();
@@ -160,6 +201,7 @@ public class Job4_AvatarTests : GameTest
 		EngineLoop.Step();
 		// A new run, as GameManager.InitializePowerStatus and the character selection start it
 		// (the unlocks and the talent tree are job 2's): powers reset and the avatar's resources.
+		scr_GOList.Instance.currentCharacter = hero;
 		scr_PowerInfoManager powers = scr_PowerInfoManager.instance;
 		powers.relics.InitializeManager(false);
 		foreach (scr_PowerManager manager in new scr_PowerManager[] { powers.mobility, powers.passive, powers.attack })
@@ -332,37 +374,110 @@ public class Job4_AvatarTests : GameTest
 		boomerang.tierForMiniBlade = 3;
 	}
 
-	static GameObject AeonPrefab()
+	// A hero's prefab: the body and its controller, the hands, and the hero's own basic attack.
+	static GameObject HeroPrefab(CharacterEnum hero)
 	{
-		GameObject go = Prefab("Aeon");
+		GameObject go = Prefab(hero.ToString());
 		go.layer = Layer.Character;
 		go.tag = "Player";
 		go.AddComponent<CharacterController>();
-		scr_Avatar_Aeon aeon = Add<scr_Avatar_Aeon>(go);
-		aeon.projectilePrefab = ProjectilePrefab();
-		aeon.currentCharacter = CharacterEnum.Aeon;
-		aeon.playerSpeed = 6f;
-		aeon.startingHealth = 6;
-		aeon.animator = Add<Animator>(Child(go, "Model"));
-		GameObject body = Child(aeon.animator.gameObject, "Body");
+		GameObject hand = Child(go, "ShootingHand");
+		scr_Avatar avatar;
+		BasicAttack attack;
+		switch (hero)
+		{
+		case CharacterEnum.BigMo:
+			scr_Avatar_BigMo bigMo = Add<scr_Avatar_BigMo>(go);
+			bigMo.beam = Add<scr_BasicAttackProjectile_BigMo>(Child(hand, "Beam"));
+			bigMo.beam.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+			bigMo.beam.beam = Child(bigMo.beam.gameObject, "Ray");
+			bigMo.beam.beamCollider = Child(bigMo.beam.gameObject, "RayCollider");
+			CapsuleCollider ray = bigMo.beam.beamCollider.AddComponent<CapsuleCollider>();
+			ray.isTrigger = true;
+			ray.radius = 0.3f;
+			ray.height = 1f;
+			ray.direction = 2;
+			ray.center = new Vector3(0f, 0f, 0.5f);
+			bigMo.basicAttackParameters.dotDamageTiers1 = 1f;
+			bigMo.basicAttackParameters.dotDamageDelayTiers1 = 0.2f;
+			bigMo.basicAttackParameters.maxDistanceTiers1 = 8f;
+			avatar = bigMo;
+			attack = bigMo.basicAttackParameters;
+			break;
+		case CharacterEnum.Mukai:
+			scr_Avatar_Mukai mukai = Add<scr_Avatar_Mukai>(go);
+			mukai.slash = Add<scr_BasicAttackProjectile_Mukai>(Child(hand, "Slash"));
+			SphereCollider reach = mukai.slash.gameObject.AddComponent<SphereCollider>();
+			reach.enabled = false;
+			reach.radius = 1.5f;
+			reach.center = new Vector3(0f, 0f, 1.5f);
+			mukai.slash.sphereColliders = new[] { reach };
+			mukai.slash.slashFxDummy = mukai.slash.transform;
+			mukai.attackSpirit = Child(go, "Spirit");
+			scr_MukaiAttackSpirit spirit = Add<scr_MukaiAttackSpirit>(mukai.attackSpirit);
+			Wire(spirit, mukai.attackSpirit, 0);
+			spirit.avatar = mukai;
+			avatar = mukai;
+			attack = mukai.basicAttackParameters;
+			break;
+		case CharacterEnum.Rasimov:
+			scr_Avatar_Rasimov rasimov = Add<scr_Avatar_Rasimov>(go);
+			rasimov.shadowTrail = Child(go, "ShadowTrail");
+			rasimov.chargingBigMesh = Child(hand, "BigShot");
+			rasimov.chargedBigFx = Child(hand, "BigShotCharged");
+			rasimov.basicAttackParameters.muzzle = Child(hand, "Muzzle").AddComponent<ParticleSystem>();
+			rasimov.baseLevelUpEssence = new[] { 10 };
+			// Only flames: the big shot would take a minute to charge.
+			rasimov.timeBetweenProjectileAcquisition = 60f;
+			avatar = rasimov;
+			attack = rasimov.basicAttackParameters;
+			break;
+		default:
+			scr_Avatar_Aeon aeon = Add<scr_Avatar_Aeon>(go);
+			aeon.projectilePrefab = ProjectilePrefab<scr_BasicAttackProjectile_Aeon>();
+			avatar = aeon;
+			attack = aeon.basicAttackParameters;
+			break;
+		}
+		avatar.currentCharacter = hero;
+		avatar.playerSpeed = 6f;
+		avatar.startingHealth = 6;
+		avatar.animator = Add<Animator>(Child(go, "Model"));
+		GameObject body = Child(avatar.animator.gameObject, "Body");
 		body.AddComponent<MeshRenderer>();
-		aeon.meshes.Add(body);
-		aeon.originalMat = Mat();
-		aeon._ShootingHand = Child(go, "ShootingHand").transform;
-		aeon.teleportParameters.leftHandDummy = Child(go, "LeftHand");
-		aeon.teleportParameters.rightHandDummy = aeon._ShootingHand.gameObject;
-		aeon.relicMaterialisationShotDummy = aeon.relicMaterialisationSummonDummy = aeon._ShootingHand.gameObject;
-		aeon.mobilityParameters.chargePerRoom = 2;
-		aeon.mobilityParameters.speed = 20f;
-		aeon.mobilityParameters.findSuitableTargetPrecision = 8;
-		aeon.invincibilityTimeOnHit = 1f;
-		aeon.timeChangeSpeed = 2f;
-		aeon.timeChangeSpeedShadowWalk = 2f;
-		aeon.bulletTimeFactor = 0.2f;
-		aeon.basicAttackParameters.delayBetweenShot = 0.2f;
-		aeon.basicAttackParameters.maxRange = 12f;
-		aeon.basicAttackParameters.projectileSpeed = 20f;
-		aeon.basicAttackParameters.damage = 1;
+		avatar.meshes.Add(body);
+		avatar.originalMat = Mat();
+		avatar._ShootingHand = hand.transform;
+		avatar.teleportParameters.leftHandDummy = Child(go, "LeftHand");
+		avatar.teleportParameters.rightHandDummy = hand;
+		avatar.relicMaterialisationShotDummy = avatar.relicMaterialisationSummonDummy = hand;
+		avatar.mobilityParameters.chargePerRoom = 2;
+		avatar.mobilityParameters.speed = 20f;
+		avatar.mobilityParameters.findSuitableTargetPrecision = 8;
+		avatar.invincibilityTimeOnHit = 1f;
+		avatar.timeChangeSpeed = 2f;
+		avatar.timeChangeSpeedShadowWalk = 2f;
+		avatar.bulletTimeFactor = 0.2f;
+		avatar.invertedControlsFX = Prefab("Confused");
+		Add<scr_Follower>(avatar.invertedControlsFX);
+		attack.delayBetweenShot = 0.2f;
+		attack.maxRange = 12f;
+		attack.projectileSpeed = 20f;
+		attack.damage = 1;
+		return go;
+	}
+
+	static GameObject ProjectilePrefab<T>() where T : scr_BasicAttackProjectile
+	{
+		GameObject go = Prefab(typeof(T).Name);
+		go.layer = Layer.ProjectileAlly;
+		Rigidbody body = go.AddComponent<Rigidbody>();
+		body.useGravity = false;
+		CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
+		capsule.radius = 0.2f;
+		capsule.height = 0.6f;
+		capsule.direction = 2;
+		Wire(Add<T>(go), go, 0);
 		return go;
 	}
 
