@@ -1,7 +1,6 @@
 // Job 4: the avatar and its powers, from the avatar's Update on the input stand-in's keys and mouse
 // to movement, shots, dashes, damage and death.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using LoF;
@@ -66,7 +65,8 @@ public class Job4_AvatarTests : GameTest
 	public void DashWithoutChargeSpendsPowerOrIsRefused(int powers, bool dashes)
 	{
 		scr_Avatar avatar = StartScene();
-		avatar.powers = powers;
+		// Power points as a pickup gives them.
+		scr_ResourceManager.Instance.SetResourceChanges(resourceType.Power, powers);
 		for (int i = 0; i < 2; i++)
 			Dash(avatar, new Vector3(3f, 0f, 0f));
 		Assert.Equal(0, avatar.numberOfMobilityCharge);
@@ -82,13 +82,12 @@ public class Job4_AvatarTests : GameTest
 	public void HitsTakeHealthExceptWhileInvulnerableAndKillAtZero()
 	{
 		scr_Avatar avatar = StartScene();
-		avatar.health = 2;
-		Shoot(avatar);
-		Assert.Equal(1, avatar.health);
-		Shoot(avatar);
-		Assert.Equal(1, avatar.health);
+		Shoot(avatar, 3);
+		Assert.Equal(3, avatar.health);
+		Shoot(avatar, 3);
+		Assert.Equal(3, avatar.health);
 		EngineLoop.RunFor(1f);
-		Shoot(avatar);
+		Shoot(avatar, 3);
 		Assert.Equal(0, avatar.health);
 		Assert.True(avatar.GetDeath());
 		Vector3 at = avatar.tr.position;
@@ -138,13 +137,13 @@ public class Job4_AvatarTests : GameTest
 	}
 
 	// An enemy's shot, as its ranged attack fires it, flying into the avatar.
-	static void Shoot(scr_Avatar avatar)
+	static void Shoot(scr_Avatar avatar, int damage)
 	{
 		GameObject go = Prefab("EnemyShot");
 		go.layer = Layer.ProjectileEnemy;
 		go.AddComponent<SphereCollider>().isTrigger = true;
 		scr_Projectile shot = Add<scr_Projectile>(go);
-		shot.basicParam = new ProjectileBasicData(10f, 1, false, false, false, 2f);
+		shot.basicParam = new ProjectileBasicData(10f, damage, false, false, false, 2f);
 		Vector3 from = avatar.tr.position + new Vector3(0f, 1f, -3f);
 		UnityEngine.Object.Instantiate(go, from, Quaternion.LookRotation(Vector3.forward));
 		EngineLoop.RunFor(0.5f);
@@ -154,7 +153,6 @@ public class Job4_AvatarTests : GameTest
 	// the avatar prefab; then the avatar is put in a combat room as the level does.
 	static scr_Avatar StartScene(CharacterEnum hero = CharacterEnum.Aeon)
 	{
-
 		GameObject main = new GameObject("Main");
 		main.SetActive(false);
 		Add<scr_main>(main);
@@ -210,6 +208,9 @@ public class Job4_AvatarTests : GameTest
 			manager.RefreshStatus();
 		}
 		scr_GOList.Instance.GetCurrentAvatarScript().StartGame();
+		// The gym, the program's state that puts the avatar in play without a level: it adds the
+		// HUD and enables the avatar. The level's room entry is job 3's; its combat room is made
+		// current here as the level does.
 		scr_GameManager.Instance.currentGameState = new scr_Gym(0);
 		CombatRoom();
 		EngineLoop.RunFor(1f);
