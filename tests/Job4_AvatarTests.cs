@@ -95,6 +95,22 @@ public class Job4_AvatarTests : GameTest
 		Assert.Equal(at, avatar.tr.position);
 	}
 
+	// A mobility power bought in the talent tree turns the dash into a jump that lands on the
+	// target and hurts the enemies around it.
+	[Fact]
+	public void JumpPowerLandsOnTheTargetAndHurtsTheEnemiesAround()
+	{
+		scr_Avatar avatar = StartScene();
+		scr_MobilityManager mobility = scr_PowerInfoManager.instance.mobility;
+		mobility.SetActive(mobility.jump);
+		scr_NmeMain nme = Enemy(avatar.tr.position + new Vector3(4f, 0f, 0f), 10f);
+		Dash(avatar, new Vector3(3f, 0f, 0f));
+		EngineLoop.RunFor(1f);
+		Assert.True((avatar.tr.position - nme.tr.position).magnitude < 1.5f, "at " + avatar.tr.position);
+		Assert.Equal(1, avatar.numberOfMobilityCharge);
+		Assert.Equal(7f, nme.healthParameters.realHealth);
+	}
+
 	// Statuses that enemies set: a stun stops the avatar; inverted controls turn its movement
 	// around, for good when given no duration.
 	[Fact]
@@ -261,20 +277,6 @@ public class Job4_AvatarTests : GameTest
 		return go;
 	}
 
-	static GameObject ProjectilePrefab()
-	{
-		GameObject go = Prefab("AeonProjectile");
-		go.layer = Layer.ProjectileAlly;
-		Rigidbody body = go.AddComponent<Rigidbody>();
-		body.useGravity = false;
-		CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
-		capsule.radius = 0.2f;
-		capsule.height = 0.6f;
-		capsule.direction = 2;
-		Add<scr_BasicAttackProjectile_Aeon>(go);
-		return go;
-	}
-
 	static void PanelManager(GameObject go)
 	{
 		scr_PanelManager panels = Add<scr_PanelManager>(go);
@@ -345,8 +347,6 @@ public class Job4_AvatarTests : GameTest
 	static void PowerInfoManager(GameObject go)
 	{
 		scr_PowerInfoManager powers = Add<scr_PowerInfoManager>(go);
-		powers.manaPriceByTier = new[] { new Vector2(50f, 100f) };
-		powers.healthPriceByTier = new[] { new Vector2(1f, 2f) };
 		foreach (object manager in new object[] { powers.passive, powers.attack, powers.mobility, powers.relics })
 			foreach (FieldInfo f in manager.GetType().GetFields())
 			{
@@ -364,6 +364,12 @@ public class Job4_AvatarTests : GameTest
 					relic.internalName = f.Name;
 			}
 		powers.relics.relicDamageBoost = new float[6];
+		scr_MobilityJump jump = powers.mobility.jump;
+		jump.jumpHeight = 4f;
+		jump.downSpeed = -16f;
+		jump.impactDamage = 3f;
+		jump.impactRadius = 2f;
+		jump.startFX = jump.landFX = Prefab("JumpFX");
 		scr_RelicBoomerang boomerang = powers.relics.relicBoomerang;
 		boomerang.projectile = Prefab("Boomerang");
 		boomerang.projectile.AddComponent<SphereCollider>().isTrigger = true;
@@ -531,8 +537,9 @@ public class Job4_AvatarTests : GameTest
 			}
 	}
 
-	// Every reference to an object or a component that the prefab leaves unset gets an object of
-	// its own under the prefab, as the prefab's author set them all.
+	// The prefab's references to its child objects, engine components and widgets, all set as its
+	// author set them: each unset one gets a child object of its own. The game's own components
+	// are set by hand.
 	static void Wire(object obj, GameObject owner, int depth)
 	{
 		for (Type t = obj.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
