@@ -74,8 +74,7 @@ namespace UnityEngine
 			{
 				Time.BeginFixed();
 				foreach (MonoBehaviour mb in Live()) Call(mb, "FixedUpdate");
-				Rigidbody.Simulate(Time.fixedDeltaTime);
-				Physics.SendTriggers();
+				Physics.Simulate(Time.fixedDeltaTime);
 				Resume(Phase.Fixed);
 				Time.EndFixed();
 			}

@@ -64,21 +64,6 @@ namespace UnityEngine
 		/// <summary>Distance from p to the shape, 0 inside.</summary>
 		internal static float Distance(Shape s, Vector3 p) { return (ClosestPoint(s, p) - p).magnitude; }
 
-		/// <summary>Gap between two shapes, 0 or less when they overlap: the cores (a capsule's
-		/// segment, a box) are both convex, so projecting back and forth between them closes on
-		/// their nearest points.</summary>
-		internal static float Distance(Shape s, Shape t)
-		{
-			Vector3 p = s.isBox ? s.center : (s.a + s.b) * 0.5f, q = p;
-			for (int i = 0; i < 16; i++)
-			{
-				q = OnCore(t, p);
-				p = OnCore(s, q);
-			}
-			return (p - q).magnitude - (s.isBox ? 0f : s.radius) - (t.isBox ? 0f : t.radius);
-		}
-
-		static Vector3 OnCore(Shape s, Vector3 p) { return s.isBox ? ClosestPoint(s, p) : ClosestOnSegment(s.a, s.b, p); }
 
 		/// <summary>Slab test of a ray against an axis-aligned box: the entry and exit distances.</summary>
 		static bool RaySlab(Vector3 o, Vector3 d, Vector3 min, Vector3 max, out float enter, out float exit, out int enterAxis)
@@ -125,6 +110,40 @@ namespace UnityEngine
 			hit.normal = normal;
 			hit.point = o + d * t - normal * r;
 			return Cast.Hit;
+		}
+
+		/// <summary>Whether two shapes touch: a capsule is its sphere swept along its segment; two
+		/// boxes are tested on their separating axes.</summary>
+		internal static bool Overlap(Shape s, Shape o)
+		{
+			if (s.isBox && o.isBox) return BoxesOverlap(s, o);
+			if (s.isBox) { Shape t = s; s = o; o = t; }
+			Vector3 ab = s.b - s.a;
+			float length = ab.magnitude;
+			if (length < 1e-6f) return Distance(o, s.a) <= s.radius;
+			RaycastHit hit;
+			return Sweep(o, s.a, ab / length, s.radius, length, out hit) != Cast.Miss;
+		}
+
+		static bool BoxesOverlap(Shape a, Shape b)
+		{
+			var axes = new System.Collections.Generic.List<Vector3> { a.ax, a.ay, a.az, b.ax, b.ay, b.az };
+			for (int i = 0; i < 3; i++)
+				for (int j = 3; j < 6; j++)
+				{
+					Vector3 c = Vector3.Cross(axes[i], axes[j]);
+					if (c.sqrMagnitude > 1e-8f) axes.Add(c.normalized);
+				}
+			Vector3 d = b.center - a.center;
+			foreach (Vector3 n in axes)
+				if (Mathf.Abs(Vector3.Dot(d, n)) > Reach(a, n) + Reach(b, n)) return false;
+			return true;
+		}
+
+		// Half the length of a box's projection on the unit axis n.
+		static float Reach(Shape s, Vector3 n)
+		{
+			return s.ext.x * Mathf.Abs(Vector3.Dot(s.ax, n)) + s.ext.y * Mathf.Abs(Vector3.Dot(s.ay, n)) + s.ext.z * Mathf.Abs(Vector3.Dot(s.az, n));
 		}
 
 		static bool Inside(Shape s, Vector3 p)
