@@ -1371,7 +1371,7 @@ public class scr_Card : MonoBehaviour
             }
             else
             {
-                LoF_AudioManager.Instance.StartAmbiance(config.roomType, specialRoom.Upgrade);
+                LoF_AudioManager.Instance.StartAmbiance(config.roomType, config.special);
                 switch (config.special)
                 {
 

@@ -62,7 +62,7 @@ public class scr_CardPowerButton : MonoBehaviour
 			Init(type);
 		}
 		//update icons for other frames
-		if (Time.frameCount % 5 == (int)type)
+		if (Time.frameCount % 6 == (int)type)
 		{
 			SetIconSprite();
 		}

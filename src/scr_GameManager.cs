@@ -975,9 +975,12 @@ public class scr_GameManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A character that was never added counts as locked.
+	/// A character that was never added counts as locked. All asks for every hero, as
+	/// UnlockCharacter(All) sets each of them.
 	/// </summary>
 	public bool IsCharacterUnlocked(LoF.CharacterEnum character) {
+		if (character == LoF.CharacterEnum.All)
+			return _UnlockedCharacter.Count == LoF.scr_CharacterUtils.QtyCharacters() && !_UnlockedCharacter.ContainsValue(false);
 		return _UnlockedCharacter.ContainsKey(character) && _UnlockedCharacter[character];
 	}
 

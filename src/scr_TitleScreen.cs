@@ -28,6 +28,7 @@ public class scr_TitleScreen : scr_GameState
 	{
 		scr_SaveManager.instance.DeleteSaveState();
 		scr_GameManager.Instance.PrepareNewGame();
+		DrawRunCards();
 		scr_GameManager.Instance.currentGameState = new scr_TutorialState();
 	}
 
@@ -40,7 +41,19 @@ public class scr_TitleScreen : scr_GameState
 			scr_SaveManager.instance.DeleteSaveState();
 
 		scr_GameManager.Instance.PrepareNewGame();
+		DrawRunCards();
 		scr_GameManager.Instance.StartTimer();
 		scr_GameManager.GoToLobby();
+	}
+
+	/// <summary>
+	/// The towers of the run that hold a gold card, a trap card, a skip or a sacrificial card are
+	/// drawn as the run starts (a continued run draws them again, the save keeping only its tower).
+	/// </summary>
+	static void DrawRunCards()
+	{
+		scr_GoldCardManager.Instance.DistributeGoldCards();
+		scr_TrapCardManager.Instance.DistributeTrapCards();
+		scr_OtherCardManager.Instance.DistributeSpecialCards();
 	}
 }

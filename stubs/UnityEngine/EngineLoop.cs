@@ -36,6 +36,7 @@ namespace UnityEngine
 			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) go.DestroyNow();
 			objects.Clear(); behaviours.Clear(); startQueue.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			sceneBuilders.Clear();
+			Resources.assets.Clear();
 			quitRequested = false;
 			Time.Reset();
 			PlayerPrefs.Reload();
@@ -160,6 +161,9 @@ namespace UnityEngine
 			if (!more) { Finish(c); return; }
 			object y = c.routine.Current;
 			c.Wait(y);
+			// Coroutines waiting for the same moment resume in the order they yielded.
+			coroutines.Remove(c);
+			coroutines.Add(c);
 			IEnumerator nested = y as IEnumerator;
 			if (nested != null)
 			{

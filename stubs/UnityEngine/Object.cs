@@ -198,7 +198,7 @@ namespace UnityEngine
 
 		static bool IsEngineInternal(FieldInfo f) { return f.DeclaringType == typeof(Behaviour) || f.DeclaringType == typeof(MonoBehaviour); }
 
-		static object Remap(object value, Dictionary<Object, Object> map)
+		static object Remap(object value, Dictionary<Object, Object> map, int depth = 0)
 		{
 			if (value == null) return null;
 			Object uo = value as Object;
@@ -212,14 +212,24 @@ namespace UnityEngine
 			{
 				Array a = (Array)value;
 				Array copy = Array.CreateInstance(type.GetElementType(), a.Length);
-				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map), i);
+				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map, depth), i);
 				return copy;
 			}
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				IList list = (IList)Activator.CreateInstance(type);
-				foreach (object item in (IList)value) list.Add(Remap(item, map));
+				foreach (object item in (IList)value) list.Add(Remap(item, map, depth));
 				return list;
+			}
+			// A serialized class held by a component is the clone's own copy, as the engine's
+			// serializer makes it.
+			if (type.IsClass && type.IsSerializable && type.Assembly != typeof(object).Assembly && !(value is Delegate) && depth < 10)
+			{
+				object copy = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
+				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(Fields))
+						if (!f.IsLiteral) f.SetValue(copy, Remap(f.GetValue(value), map, depth + 1));
+				return copy;
 			}
 			return value;
 		}

@@ -1,0 +1,444 @@
+// Job 3: a tower's card table, from the lobby's way to the next tower to the rooms chosen on its
+// cards. The test makes what the Start scene and the table's prefabs hold for this job; the level,
+// its layout, the table, the cards, their rooms and the save are made by the game.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using LoF;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+
+public class Job3_CardTableTests : GameTest
+{
+	[Fact]
+	public void TowerIsDealtSavedRestoredAndALockedRoomOpenedWithAKey()
+	{
+		BuildStartScene(Difficulty.HardcoreMode);
+		Random.InitState(SEED_MAIN);
+		scr_Level level = EnterTower();
+		scr_CardTable table = level.cardTable;
+		List<scr_RoomConfig> layout = level.roomConfigList.FindAll(cfg => cfg.roomID < 1000);
+
+		// A pyramid under card 0, each card under one of the two cards above it.
+		Assert.Equal(0, layout[0].roomID);
+		foreach (scr_RoomConfig cfg in layout.GetRange(1, layout.Count - 1))
+			Assert.Contains(layout, up => Row(up.roomID) == Row(cfg.roomID) - 1 && cfg.roomID - up.roomID >= Row(up.roomID) && cfg.roomID - up.roomID <= Row(cfg.roomID));
+		// Its rooms: the first one a fight; a shop, an upgrade and a locked mystery; on this
+		// difficulty a resource or challenge room and a glyph key in a fight with a reward; one
+		// boss rune in a medium fight from the third row down.
+		Assert.Equal(roomTypeEnum.Combat, layout[0].roomType);
+		foreach (roomTypeEnum special in new[] { roomTypeEnum.Shop, roomTypeEnum.Upgrade, roomTypeEnum.Mystery })
+			Assert.Contains(layout, cfg => cfg.roomType == special);
+		Assert.All(layout.FindAll(cfg => cfg.roomType == roomTypeEnum.Mystery), cfg => Assert.True(cfg.locked));
+		Assert.Single(layout, cfg => cfg.roomType == roomTypeEnum.Ressource || cfg.containChallenge);
+		Assert.InRange(layout.FindAll(cfg => cfg.roomType == roomTypeEnum.Combat && !cfg.containChallenge).Count, 6, 8);
+		scr_RoomConfig key = Assert.Single(layout, cfg => cfg.containGlyphKey);
+		Assert.True(key.roomType == roomTypeEnum.Combat && key.reward != rewardType.None && !key.containBossRune);
+		scr_RoomConfig rune = Assert.Single(layout, cfg => cfg.containBossRune);
+		Assert.True(rune.roomType == roomTypeEnum.Combat && rune.combat == combatType.Medium && rune.roomID >= 3);
+		Assert.All(layout, cfg => Assert.Equal(colorType.lvl1, cfg.colorType));
+
+		// Dealt: a card and a room for each, card 0 face up; three locked glyph cards aside.
+		Assert.Equal(layout.Count, table.cards.Count);
+		Assert.All(table.cards, card => Assert.Equal(card.config.roomID != 0, card.config.faceDown));
+		Assert.All(layout, cfg => Assert.NotNull(scr_GOList.Instance.GetRoomScript(cfg.roomID)));
+		Assert.Equal(3, table.extraCards.FindAll(card => card.config.roomType == roomTypeEnum.Glyph && card.config.locked).Count);
+
+		UICamera.Click(table.FindCard(0).gameObject);
+		EngineLoop.RunFor(3f);
+		Assert.Equal(inGameState.Room, level.currentLevelState);
+		Assert.True(scr_GOList.Instance.GetCurrentRoom().activeSelf);
+		Assert.Equal(0, scr_GOList.Instance.GetCurrentRoomScript().myConfig.roomID);
+
+		// Out through its exit, as the avatar leaves: the two cards under it turn.
+		level.EndCurrentRoom(true, true);
+		EngineLoop.RunFor(3f);
+		Assert.Equal(inGameState.CardTable, level.currentLevelState);
+		Assert.True(table.FindCard(1).config.faceUp && table.FindCard(2).config.faceUp);
+		List<string> saved = Layout(table);
+		WaitForSaveWritten();
+
+		// The run continued from its save: the same table comes back.
+		Assert.True(scr_SaveManager.instance.TryLoadState());
+		scr_GameManager.levelIndex = scr_SaveManager.instance.saveStateLoading.currentLevel - 1;
+		level = EnterTower();
+		Assert.Equal(saved, Layout(level.cardTable));
+
+		scr_Card locked = level.cardTable.FindCard(cfg => cfg.faceUp && cfg.locked && cfg.roomID < 1000);
+		scr_Avatar avatar = scr_GOList.Instance.GetCurrentAvatarScript();
+		avatar.keys = 0;
+		UICamera.Click(locked.gameObject);
+		EngineLoop.RunFor(3f);
+		Assert.True(locked.config.locked);
+		Assert.Equal(inGameState.CardTable, level.currentLevelState);
+
+		avatar.keys = 1;
+		UICamera.Click(locked.gameObject);
+		EngineLoop.RunFor(3f);
+		Assert.Equal(0, avatar.keys);
+		Assert.False(locked.config.locked);
+		Assert.Equal(inGameState.Room, level.currentLevelState);
+		Assert.Same(locked.config, scr_GOList.Instance.GetCurrentRoomScript().myConfig);
+	}
+
+	[Fact]
+	public void CardPowersAreSpentAndTheSkipCardEndsTheTower()
+	{
+		BuildStartScene(Difficulty.NormalMode);
+		Resources.assets["Panels/Panel_PowerButton"] = PowerButton();
+		Resources.assets["Panels/Panel_Confirm"] = Panel("Confirm", typeof(scr_PanelConfirmation));
+		Resources.assets["Panels/Panel_ConfirmUseBossRevealer"] = Panel("ConfirmUseBossRevealer", typeof(scr_PanelConfirmation));
+		Resources.assets["Panels/Panel_BossRuneFound"] = Panel("BossRuneFound", typeof(scr_Panel_BossRuneFound));
+		// This run's first tower holds a skip card, as the run's start drew it.
+		scr_OtherCardManager.Instance.affectedLevels[0].skipsChance = 100;
+		scr_OtherCardManager.Instance.DistributeSpecialCards();
+		Random.InitState(SEED_POWERS);
+		scr_CardTable table = EnterTower().cardTable;
+		scr_CardPowerManager powers = scr_CardPowerManager.instance;
+		// Picked up in earlier rooms.
+		powers.AddPower(cardPower.BypassCard);
+		powers.AddPower(cardPower.Compass);
+		powers.AddPower(cardPower.BossRuneRevealer);
+		EngineLoop.RunFor(1f);
+
+		// The bypass passes over card 0: it greys and the cards under it turn.
+		UICamera.Click(powers.powers[cardPower.BypassCard].gameObject);
+		UICamera.Click(table.FindCard(0).gameObject);
+		EngineLoop.RunFor(2f);
+		Assert.Equal(0, powers.bypassRoomCharge);
+		Assert.False(table.FindCard(0).config.enterable);
+		Assert.True(table.FindCard(1).config.faceUp && table.FindCard(2).config.faceUp);
+
+		// The compass and the revealer act once confirmed.
+		scr_Card rune = table.FindBossRuneCard();
+		Confirm(powers.powers[cardPower.Compass], "Confirm");
+		Assert.Equal(0, powers.compassCardCharge);
+		Assert.True(rune.IsTranlucent());
+		Confirm(powers.powers[cardPower.BossRuneRevealer], "ConfirmUseBossRevealer");
+		Assert.Equal(0, powers.runeRevealerCharge);
+		Assert.True(rune.overrideShowBossRune);
+
+		// The skip card, once confirmed, ends the tower as if its rune were found.
+		Confirm(table.FindCard(cfg => cfg.isSkip && cfg.faceUp), "Confirm");
+		Assert.Equal(1, scr_GameManager.bossRuneFound);
+		Assert.NotNull(scr_PanelManager.Instance.GetPanel("BossRuneFound"));
+	}
+
+	[Fact]
+	public void TrapCardsFollowTheirRules()
+	{
+		BuildStartScene(Difficulty.NormalMode);
+		scr_TrapCardManager traps = scr_TrapCardManager.Instance;
+		scr_RoomConfig mystery = new scr_RoomConfig(1), shop = new scr_RoomConfig(2), upgrade = new scr_RoomConfig(3);
+		mystery.ConfigureMystery(true, 0);
+		upgrade.special = specialRoom.Upgrade;
+		traps.ApplyMysteryMods(mystery);
+		traps.ApplyShopMods(shop);
+		traps.ApplyUpgradeMods(upgrade);
+		Assert.True(mystery.isTrap && shop.isTrap && upgrade.isTrap);
+		Assert.Equal(new[] { specialRoom.Baby, specialRoom.Prison, specialRoom.Upgrade }, new[] { mystery.special, shop.special, upgrade.special });
+
+		// A run whose every tower holds a trap: one of its mystery, upgrade or shop rooms is one.
+		scr_ResourceManager.Instance.trapCardQtyTickets = new[] { 0, 0, 0, 0, 0, 0, 1 };
+		traps.DistributeTrapCards();
+		Random.InitState(SEED_TRAPS);
+		scr_Lobby.GoToNextTower();
+		EngineLoop.RunFor(3f);
+		scr_RoomConfig trap = Assert.Single(((scr_Level)scr_GameManager.Instance.currentGameState).roomConfigList, cfg => cfg.isTrap);
+		Assert.Contains(trap.roomType, new[] { roomTypeEnum.Mystery, roomTypeEnum.Upgrade, roomTypeEnum.Shop });
+		Assert.False(trap.isGold);
+
+		// No trap at all in a hardcore run.
+		scr_GameManager.Instance.currentDifficulty = Difficulty.HardcoreMode;
+		traps.DistributeTrapCards();
+		Assert.False(traps.LevelContainTrapCard(1));
+	}
+
+	// Seeds whose layouts put a locked mystery card, and the skip card, in the second row.
+	const int SEED_MAIN = 5, SEED_POWERS = 6, SEED_TRAPS = 1;
+
+	// From the lobby's table to the next tower, past its loading screen, until its cards are dealt.
+	static scr_Level EnterTower()
+	{
+		scr_Lobby.GoToNextTower();
+		EngineLoop.RunFor(3f);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		scr_Level level = (scr_Level)scr_GameManager.Instance.currentGameState;
+		for (int i = 0; i < 1000 && !(level.cardTable.arrayBuilt && level.cardTable.CardEnterable()); i++)
+			EngineLoop.Step();
+		return level;
+	}
+
+	// A click on a power button or a card, then yes on the confirmation it opens.
+	static void Confirm(Component button, string panel)
+	{
+		UICamera.Click(button.gameObject);
+		EngineLoop.RunFor(1f);
+		UICamera.Click(scr_PanelManager.Instance.GetPanel(panel).GetComponent<scr_PanelConfirmation>().buttonYes.gameObject);
+		EngineLoop.RunFor(2f);
+	}
+
+	static int Row(int id)
+	{
+		int row = 1;
+		while (id >= row * (row + 1) / 2)
+			row++;
+		return row;
+	}
+
+	static List<string> Layout(scr_CardTable table)
+	{
+		List<scr_Card> cards = new List<scr_Card>(table.cards);
+		cards.AddRange(table.extraCards);
+		cards.Sort((a, b) => a.config.roomID.CompareTo(b.config.roomID));
+		return cards.ConvertAll(card => string.Join(" ", card.config.roomID, card.config.roomType, card.config.combat, card.config.reward, card.config.special, card.config.upgrade,
+			card.config.locked, card.config.faceUp, card.config.visited, card.config.containBossRune, card.config.containGlyphKey, card.config.isGold, card.config.isTrap));
+	}
+
+	// The save is written on a thread of its own.
+	static void WaitForSaveWritten()
+	{
+		string path = Path.Combine(Application.persistentDataPath, "Save.State");
+		for (int i = 0; i < 100 && !File.Exists(path); i++)
+		{
+			EngineLoop.Step();
+			System.Threading.Thread.Sleep(10);
+		}
+		System.Threading.Thread.Sleep(200);
+	}
+
+	// What the Start scene holds for a run in the lobby: the session's root and its managers, the
+	// avatar having stood in the lobby.
+	static void BuildStartScene(Difficulty difficulty)
+	{
+		// A fresh session: the card power manager counts itself gone once destroyed, as at quit.
+		typeof(scr_CardPowerManager).GetField("_ApplicationIsQuitting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		scr_GameManager.levelIndex = scr_GameManager.bossRuneFound = 0;
+		main = null;
+		main = Manager<scr_main>("Main").gameObject;
+		Manager<scr_GameManager>("GameManager", g =>
+		{
+			g.buildType = buildTypeEnum.Release;
+			g.currentDifficulty = difficulty;
+			// Its Start is the boot (job 1), which has run before a tower is entered.
+			g.enabled = false;
+		});
+		Manager<scr_DevManager>("DevManager");
+		Manager<scr_SaveManager>("SaveManager");
+		Manager<scr_StatsManager>("StatsManager");
+		Manager<scr_ScoreManager>("ScoreManager", s =>
+		{
+			s.globalMultiplicatorPerLevel = new List<float> { 1, 1, 1, 1, 1, 1 };
+			s.pointPerLevelCompletion = new List<int> { 100, 100, 100, 100, 100, 100 };
+		});
+		Manager<scr_Analytic>("Analytic");
+		Manager<scr_PerformanceManager>("PerformanceManager");
+		Manager<scr_RenderSettings>("RenderSettings", r => r.brightnessPerLevel = new List<float> { .5f, .5f, .5f, .5f, .5f, .5f, .5f });
+		Manager<scr_Pooler>("Pooler");
+		Manager<scr_FloatingTextManager>("FloatingTextManager", f =>
+		{
+			f.floatingTextPrefab = Prefab("FloatingText", typeof(scr_FloatingText));
+			f.floatingTextType.Add(new FloatingResourcesParameters { myType = resourceType.Key });
+		});
+		Manager<scr_LootManager>("LootManager");
+		Manager<scr_OffScreen_Indicator_Manager>("OffScreenIndicators");
+		Manager<LoF_AudioManager>("AudioManager");
+		Manager<scr_UserInput>("UserInput");
+		Manager<scr_PowerInfoManager>("PowerInfoManager", p =>
+		{
+			// Each power of the prefab has its own name.
+			foreach (object manager in new object[] { p.passive, p.mobility, p.attack })
+				foreach (FieldInfo f in manager.GetType().GetFields())
+					if (f.GetValue(manager) is scr_Power)
+						((scr_Power)f.GetValue(manager)).internalName = f.Name;
+		});
+		Manager<scr_ResourceManager>("ResourceManager");
+		Manager<scr_TrapCardManager>("TrapCardManager");
+		Manager<scr_GoldCardManager>("GoldCardManager");
+		Manager<scr_OtherCardManager>("OtherCardManager");
+		// Its scene objects are found by name.
+		Manager<scr_GOList>("GOList", null, false);
+		Manager<scr_CameraScript>("GameCamera", c => c.gameObject.AddComponent<Camera>());
+		Manager<scr_PanelManager>("UI Root", p =>
+		{
+			p.gameObject.AddComponent<UIRoot>();
+			Child(p.gameObject, "UICamera2D").AddComponent<Camera>();
+			Child(p.gameObject, "UICamera3D").AddComponent<Camera>();
+			p.blackScreenFadeInRate = p.blackScreenFadeOutRate = p.superBlackScreenFadeInRate = p.superBlackScreenFadeOutRate = 4f;
+			p.blackFilterFadeInRate = p.blackFilterFadeOutRate = 4f;
+		});
+		Manager<scr_Player>("Player", p =>
+		{
+			p.rewardManagerPrefab = Prefab("RewardManager", typeof(scr_LevelUnlockManager));
+			p.aeonPrefab = p.bigMoPrefab = p.mukaiPrefab = p.rasimovPrefab = Prefab("Avatar", typeof(CharacterController), typeof(scr_Avatar_Aeon));
+		});
+
+		Resources.assets["Panels/Panel_LoadingScreen"] = Panel("LoadingScreen", typeof(scr_LoadingScreen));
+		Resources.assets["Panels/Panel_Level"] = Panel("Level", typeof(scr_PanelLevel));
+		Resources.assets["Panels/Panel_Card"] = Panel("Card", typeof(scr_PanelCard));
+		Resources.assets["Panels/Tower_3DKit"] = TowerKit();
+
+		// What the boot (job 1) loaded, and the avatar shown in the lobby.
+		scr_Player.Instance.LoadData();
+		scr_Player.Instance.EnableChar(true);
+		EngineLoop.Run(2);
+	}
+
+	static GameObject TowerKit()
+	{
+		GameObject kit = Prefab("Tower_3DKit");
+		scr_CardTable table = Wire<scr_CardTable>(kit);
+		table.emptyCard = CardPrefab();
+		table.background.material = new Material((Shader)null);
+		table.extraCardDeck.gameObject.AddComponent<BoxCollider>();
+		table.powerButtonEmplacement = new List<GameObject>();
+		for (int i = 0; i < 5; i++)
+			table.powerButtonEmplacement.Add(Child(kit, "PowerButton" + i));
+		return kit;
+	}
+
+	static GameObject PowerButton()
+	{
+		GameObject prefab = Prefab("Panel_PowerButton", typeof(BoxCollider));
+		scr_CardPowerButton button = Wire<scr_CardPowerButton>(prefab);
+		foreach (GameObject fx in new[] { button.changePushedFX, button.byPassPushedFX, button.compassPushedFX, button.mysteryPushedFX, button.revealerPushedFX })
+		{
+			fx.AddComponent<ParticleSystem>();
+			fx.SetActive(false);
+		}
+		return prefab;
+	}
+
+	static GameObject CardPrefab()
+	{
+		GameObject card = Prefab("Card", typeof(BoxCollider));
+		scr_Card script = Wire<scr_Card>(card);
+		foreach (GameObject face in new[] { script.recto, script.verso, script.translucentRecto })
+		{
+			Material[] materials = new Material[5];
+			for (int i = 0; i < 5; i++)
+				materials[i] = new Material((Shader)null);
+			face.AddComponent<MeshRenderer>().sharedMaterials = materials;
+		}
+		script.card = script.cardAnimator.gameObject;
+		script.card.AddComponent<Animator>();
+		script.glyphLockPrefab = Prefab("GlyphLock");
+		Wire<scr_GlyphCard>(script.glyphLockPrefab).glyphAnimator = script.glyphLockPrefab.AddComponent<Animator>();
+		script.cardIcons_Params.iconsPosition = new Vector3[8];
+		return card;
+	}
+
+	// A manager of the scene, under the session's root: inactive while its fields are set, then
+	// awake.
+	static GameObject main;
+	static T Manager<T>(string name, Action<T> set = null, bool wired = true) where T : Component
+	{
+		GameObject go = main ? Child(main, name) : new GameObject(name);
+		go.SetActive(false);
+		T component = wired ? Wire<T>(go) : go.AddComponent<T>();
+		if (set != null)
+			set(component);
+		go.SetActive(true);
+		return component;
+	}
+
+	// A prefab asset: kept out of the scene under an inactive holder, so that only its clones run.
+	static GameObject prefabs;
+	static GameObject Prefab(string name, params Type[] components)
+	{
+		if (prefabs == null)
+		{
+			prefabs = new GameObject("[prefabs]");
+			prefabs.SetActive(false);
+			Object.DontDestroyOnLoad(prefabs);
+		}
+		GameObject go = Child(prefabs, name);
+		foreach (Type t in components)
+			Wire(go, t);
+		return go;
+	}
+
+	static GameObject Panel(string name, Type script)
+	{
+		GameObject panel = Prefab("Panel_" + name, typeof(UIPanel));
+		Wire(panel, script);
+		return panel;
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		return child;
+	}
+
+	// The parts of the game's own that a wired component gets; any other is left unset.
+	static readonly Type[] parts = { typeof(scr_Cursor), typeof(scr_Panel_BlackSlider), typeof(scr_Panel_Cinematic),
+		typeof(scr_CardDeck), typeof(scr_CardCarpet), typeof(scr_Panel_MenuWrapper), typeof(scr_GlyphKey), typeof(scr_CardAnimator) };
+
+	static T Wire<T>(GameObject go) where T : Component
+	{
+		return (T)Wire(go, typeof(T));
+	}
+
+	// The component as the editor leaves it in a scene or prefab: each object it references is a
+	// child of its own, each serialized class is there, lists are empty.
+	static Component Wire(GameObject go, Type type)
+	{
+		Component component = go.AddComponent(type);
+		if (type.Assembly == typeof(scr_Card).Assembly)
+			Fill(component, go, 0);
+		return component;
+	}
+
+	static void Fill(object target, GameObject go, int depth)
+	{
+		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(target) != null)
+					continue;
+				object value = Made(f.FieldType, f.Name, go, depth);
+				if (value != null)
+					f.SetValue(target, value);
+			}
+	}
+
+	static object Made(Type type, string name, GameObject go, int depth)
+	{
+		if (type == typeof(string))
+			return "";
+		if (type == typeof(GameObject))
+			return Child(go, name);
+		if (typeof(Component).IsAssignableFrom(type))
+		{
+			if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
+				return null;
+			if (type == typeof(Transform))
+				return Child(go, name).transform;
+			bool own = type.Assembly == typeof(scr_Card).Assembly;
+			if (own && Array.IndexOf(parts, type) < 0)
+				return null;
+			Component made = Child(go, name).AddComponent(type);
+			if (own)
+				Fill(made, made.gameObject, depth + 1);
+			return made;
+		}
+		if (type.IsArray)
+			return Array.CreateInstance(type.GetElementType(), 0);
+		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			return Activator.CreateInstance(type);
+		if (type.IsClass && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type) && depth < 3 && type.GetConstructor(Type.EmptyTypes) != null)
+		{
+			object made = Activator.CreateInstance(type);
+			Fill(made, go, depth + 1);
+			return made;
+		}
+		return null;
+	}
+}
