@@ -62,6 +62,9 @@ public static class BootScenes
 		Child(main, "PermanentBuffManager").AddComponent<scr_PermanentBuffManager>();
 		Child(main, "ScoreManager").AddComponent<scr_ScoreManager>();
 		Child(main, "NetworkLeaderboard").AddComponent<NetworkLeaderboardManager>();
+		Child(main, "TrapCardManager").AddComponent<scr_TrapCardManager>();
+		Child(main, "GoldCardManager").AddComponent<scr_GoldCardManager>();
+		Child(main, "OtherCardManager").AddComponent<scr_OtherCardManager>();
 		scr_Player player = Child(main, "Player").AddComponent<scr_Player>();
 		player.rewardManagerPrefab = Prefab("RewardsManager");
 		player.rewardManagerPrefab.AddComponent<scr_LevelUnlockManager>();

@@ -222,6 +222,9 @@ public class Job11_SaveTests : GameTest
 		player.rasimovPrefab = Avatar(CharacterEnum.Rasimov, typeof(scr_Avatar_Rasimov));
 		Add<scr_StatsManager>(root, "StatsManager");
 		Add<scr_ScoreManager>(root, "ScoreManager");
+		Add<scr_TrapCardManager>(root, "TrapCardManager");
+		Add<scr_GoldCardManager>(root, "GoldCardManager");
+		Add<scr_OtherCardManager>(root, "OtherCardManager");
 		scr_PowerInfoManager powers = Add<scr_PowerInfoManager>(root, "PowerInfoManager");
 		powers.manaPriceByTier = powers.healthPriceByTier = new[] { new Vector2(10, 20), new Vector2(20, 40), new Vector2(40, 60), new Vector2(60, 90) };
 		powers.attack.berzerk.materials = new[] { new Material((Shader)null) };

@@ -212,7 +212,7 @@ public class Job2_NewRunTests : GameTest
 		background.uniqueName = "BigMoBackground";
 		Add<FateManager>(main).backgrounds.Add(background);
 		foreach (Type manager in new[] { typeof(LoF_AudioManager), typeof(scr_UserInput), typeof(scr_PermanentBuffManager), typeof(scr_Analytic), typeof(scr_RenderSettings),
-			typeof(scr_VideoManager), typeof(scr_ScoreManager), typeof(scr_ResourceManager),
+			typeof(scr_VideoManager), typeof(scr_ScoreManager), typeof(scr_ResourceManager), typeof(scr_TrapCardManager), typeof(scr_GoldCardManager), typeof(scr_OtherCardManager),
 			typeof(LocalNotificationManager), typeof(ControlsPrefManager) })
 			main.AddComponent(manager);
 		GameObject camera = new GameObject("GameCamera", typeof(Camera));

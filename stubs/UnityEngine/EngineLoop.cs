@@ -162,6 +162,9 @@ namespace UnityEngine
 			if (!more) { Finish(c); return; }
 			object y = c.routine.Current;
 			c.Wait(y);
+			// Coroutines waiting for the same moment resume in the order they yielded.
+			coroutines.Remove(c);
+			coroutines.Add(c);
 			IEnumerator nested = y as IEnumerator;
 			if (nested != null)
 			{
