@@ -43,6 +43,7 @@ namespace UnityEngine
 			Application.ResetEvents();
 			Input.Reset();
 			Physics.Reset();
+			Resources.Reset();
 			Screen.Reset();
 			QualitySettings.Reset();
 			Random.InitState(Random.DefaultSeed);

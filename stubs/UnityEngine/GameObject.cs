@@ -96,6 +96,7 @@ namespace UnityEngine
 				foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
 					if (r != null && GetComponent(r) == null) AttachSilently(r);
 			Component c = (Component)Activator.CreateInstance(type, true);
+			if (c is MonoBehaviour) SerializedDefaults.Fill(c, 0);
 			c.Bind(this);
 			components.Add(c);
 			return c;

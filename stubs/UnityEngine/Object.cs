@@ -149,6 +149,50 @@ namespace UnityEngine
 	[Flags]
 	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
+	// What the engine's serializer gives a script's fields: a serialized field is never null; a
+	// string is empty, an array or list empty, an object of a serializable class made with its own
+	// defaults (to the serializer's depth limit). Object references stay null.
+	static class SerializedDefaults
+	{
+		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+		internal static void Fill(object target, int depth)
+		{
+			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(Fields))
+				{
+					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
+					if (f.GetValue(target) != null) continue;
+					object value = Default(f.FieldType, depth);
+					if (value != null) f.SetValue(target, value);
+				}
+		}
+
+		static object Default(Type type, int depth)
+		{
+			if (type == typeof(string)) return "";
+			if (type.IsArray) return type.GetArrayRank() == 1 && Serialized(type.GetElementType()) ? Array.CreateInstance(type.GetElementType(), 0) : null;
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+				return Serialized(type.GetGenericArguments()[0]) ? Activator.CreateInstance(type) : null;
+			if (depth >= 7 || !type.IsClass || !PlainSerializable(type) || type.GetConstructor(Type.EmptyTypes) == null) return null;
+			object value = Activator.CreateInstance(type);
+			Fill(value, depth + 1);
+			return value;
+		}
+
+		internal static bool PlainSerializable(Type type)
+		{
+			return type.IsDefined(typeof(SerializableAttribute), false) && !type.IsAbstract && !type.IsGenericType
+				&& !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type) && type.Assembly != typeof(object).Assembly;
+		}
+
+		static bool Serialized(Type type)
+		{
+			return type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)
+				|| type.IsValueType && type.IsDefined(typeof(SerializableAttribute), false) || PlainSerializable(type);
+		}
+	}
+
 	// Copies a hierarchy for Instantiate: objects first, then field values with references remapped.
 	static class Cloner
 	{
@@ -196,9 +240,11 @@ namespace UnityEngine
 			}
 		}
 
+		static readonly MethodInfo MemberwiseCopy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
 		static bool IsEngineInternal(FieldInfo f) { return f.DeclaringType == typeof(Behaviour) || f.DeclaringType == typeof(MonoBehaviour); }
 
-		static object Remap(object value, Dictionary<Object, Object> map)
+		static object Remap(object value, Dictionary<Object, Object> map, int depth = 0)
 		{
 			if (value == null) return null;
 			Object uo = value as Object;
@@ -212,14 +258,24 @@ namespace UnityEngine
 			{
 				Array a = (Array)value;
 				Array copy = Array.CreateInstance(type.GetElementType(), a.Length);
-				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map), i);
+				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map, depth), i);
 				return copy;
 			}
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				IList list = (IList)Activator.CreateInstance(type);
-				foreach (object item in (IList)value) list.Add(Remap(item, map));
+				foreach (object item in (IList)value) list.Add(Remap(item, map, depth));
 				return list;
+			}
+			// An object of a serializable class is serialized data: the clone gets its own copy,
+			// its references remapped too (to the serializer's depth limit).
+			if (depth < 7 && type.IsClass && SerializedDefaults.PlainSerializable(type))
+			{
+				object copy = MemberwiseCopy.Invoke(value, null);
+				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(Fields))
+						if (!f.IsLiteral) f.SetValue(copy, Remap(f.GetValue(value), map, depth + 1));
+				return copy;
 			}
 			return value;
 		}

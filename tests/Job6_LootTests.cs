@@ -1,0 +1,319 @@
+// Job 6: loot, destructibles, traps and room end.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using LoF;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+public class Job6_LootTests : GameTest
+{
+	readonly ITestOutputHelper output;
+	public Job6_LootTests(ITestOutputHelper output) { this.output = output; }
+
+	[Fact]
+	public void KilledEnemyDropsManaThatIsPickedUpAndTheEndedRoomLeadsBackToTheTable()
+	{
+		var sw = new System.IO.StringWriter(); var old = Console.Out; Console.SetOut(sw);
+		try {
+		StartScene();
+		EnterFirstRoom();
+		scr_Room room = scr_GOList.Instance.GetCurrentRoomScript();
+		scr_Avatar avatar = scr_GOList.Instance.GetCurrentAvatarScript();
+		scr_CameraScript cam = scr_GOList.Instance.GetCameraScript();
+		Assert.Equal(avatar.tr.position + cam.defaultInGameOffset, cam.transform.position);
+
+		int mana = avatar.mana;
+		Assert.True(room.GetComponentInChildren<scr_NmeMain>().ReceiveDamage(new HitData(false, 5, sourceType: "BasicAttack")));
+		Assert.NotEmpty(room.GetComponentsInChildren<scr_Loot_Mana>());
+		Assert.NotEmpty(cam.CamShakes);
+		EngineLoop.RunFor(1.5f);
+		Console.WriteLine("mana " + avatar.mana + " loots " + room.GetComponentsInChildren<scr_Loot_Mana>().Length + " ended " + room.endButtonActivated);
+		Assert.True(avatar.mana > mana);
+		Assert.Empty(room.GetComponentsInChildren<scr_Loot_Mana>());
+		Assert.True(room.endButtonActivated);
+		Assert.NotNull(room.GetComponentInChildren<scr_Loot_Chest>());
+
+		// the urn breaks and leaves a trap that hurts
+		int health = avatar.health;
+		Assert.True(room.GetComponentInChildren<scr_DestructibleObjects>().ReceiveDamage(new HitData(false, 5)));
+		EngineLoop.RunFor(0.5f);
+		Console.WriteLine("health " + health + " -> " + avatar.health);
+		Assert.True(avatar.health < health);
+
+		// both exit keys held: the avatar teleports out, its clip's event ends the room
+		Input.SetKey(KeyCode.E, true);
+		EngineLoop.RunFor(0.5f);
+		Assert.True(avatar.animator.GetBool("Teleport"));
+		avatar.SendMessage("ActiveTeleportationGroundFX");
+		Input.SetKey(KeyCode.E, false);
+		EngineLoop.RunFor(3);
+		Assert.Equal(inGameState.CardTable, scr_GameManager.Instance.currentGameState.currentLevelState);
+		Assert.False(room.gameObject.activeSelf);
+		Assert.True(scr_ResourceManager.Instance.currentLevel.cardTable.gameObject.activeInHierarchy);
+		} finally { Console.SetOut(old); output.WriteLine(sw.ToString()); }
+	}
+
+	// A new run as the character selection starts it, then the first card of the table.
+	static void EnterFirstRoom()
+	{
+		EngineLoop.Run(20);
+		scr_GameManager.Instance.InitializePowerStatus(CharacterEnum.Aeon);
+		scr_GameManager.Instance.PrepareNewGame();
+		scr_GOList.Instance.GetCurrentAvatarScript().StartGame();
+		scr_Lobby.GoToNextTower();
+		EngineLoop.Run(30);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		EngineLoop.RunFor(6);
+		UICamera.Click(scr_ResourceManager.Instance.currentLevel.cardTable.FindCard(0).gameObject);
+		EngineLoop.RunFor(5);
+	}
+
+	// ---- what the Start scene and the prefabs hold for this job
+
+	static GameObject prefabs;
+	static GameObject Prefab(string name)
+	{
+		if (prefabs == null || !prefabs)
+		{
+			prefabs = new GameObject("[prefabs]");
+			prefabs.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(prefabs);
+		}
+		return Child(prefabs, name);
+	}
+
+	static GameObject Prefab<T>(string name) where T : Component
+	{
+		GameObject go = Prefab(name);
+		Wire(go.AddComponent<T>());
+		return go;
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		return child;
+	}
+
+	static T Add<T>(GameObject parent, string name) where T : Component
+	{
+		return Child(parent, name).AddComponent<T>();
+	}
+
+	// A prefab's references, set as its author would: each reference field left empty gets a child
+	// holding that component (or a bare child for a GameObject), and the game's own scripts made
+	// so are wired in turn.
+	static T Wire<T>(T component, int depth = 2) where T : Component
+	{
+		WireFields(component, component.gameObject, depth);
+		return component;
+	}
+
+	static Component Above(GameObject owner, Type type)
+	{
+		for (Transform t = owner.transform; t != null; t = t.parent)
+			if (t.GetComponent(type) != null) return t.GetComponent(type);
+		return null;
+	}
+
+	static void WireFields(object target, GameObject owner, int depth)
+	{
+		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true) || f.IsNotSerialized || f.IsInitOnly) continue;
+				object value = f.GetValue(target);
+				Type ft = f.FieldType;
+				if (value == null && ft == typeof(GameObject))
+					f.SetValue(target, Child(owner, f.Name));
+				else if (value == null && typeof(Component).IsAssignableFrom(ft) && Above(owner, ft) != null)
+					f.SetValue(target, Above(owner, ft));
+				else if (value == null && typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Transform) && ft != typeof(Camera))
+				{
+					Component c = Child(owner, f.Name).AddComponent(ft);
+					f.SetValue(target, c);
+					if (c is Renderer) ((Renderer)c).sharedMaterial = new Material((Shader)null);
+					if (depth > 1 && ft.Assembly == typeof(scr_Avatar).Assembly) WireFields(c, c.gameObject, depth - 1);
+				}
+				else if (value != null && ft.IsClass && ft.Assembly == typeof(scr_Avatar).Assembly && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && depth > 0)
+					WireFields(value, owner, depth);
+			}
+	}
+
+	static void StartScene()
+	{
+		GameObject main = new GameObject("Main");
+		main.SetActive(false);
+		main.AddComponent<scr_main>();
+		var dev = Add<scr_DevManager>(main, "DevManager");
+		dev.useSpecificRoom = true;
+		dev.forcePcInterface = true;
+		dev.roomForTest = "Job6Room";
+		Add<scr_SaveManager>(main, "SaveManager");
+		Add<scr_PerformanceManager>(main, "PerformanceManager");
+		Add<scr_StatsManager>(main, "StatsManager");
+		Add<scr_GameManager>(main, "GameManager").buildType = buildTypeEnum.Release;
+		Add<scr_GOList>(main, "GOList");
+		Add<scr_DataManager>(main, "DataManager");
+		Add<scr_Analytic>(main, "Analytic");
+		Add<scr_MiscellaneousManager>(main, "MiscellaneousManager").healthBarPrefabs = new[] { Prefab<scr_HealthBar_V2>("HealthBar") };
+		Add<scr_ScoreManager>(main, "ScoreManager").globalMultiplicatorPerLevel.AddRange(new[] { 1f, 1f, 1f, 1f, 1f, 1f });
+		Add<scr_ChallengeData>(main, "ChallengeData");
+		var powers = Add<scr_PowerInfoManager>(main, "PowerInfoManager");
+		powers.manaPriceByTier = powers.healthPriceByTier = new[] { new Vector2(10, 20) };
+		foreach (object manager in new object[] { powers.passive, powers.attack, powers.mobility, powers.relics })
+			foreach (FieldInfo f in manager.GetType().GetFields())
+				if (typeof(scr_Power).IsAssignableFrom(f.FieldType))
+				{
+					scr_Power power = (scr_Power)f.GetValue(manager);
+					power.internalName = f.Name;
+					// one look per hero: materials and effects
+					foreach (FieldInfo a in power.GetType().GetFields())
+						if (a.FieldType == typeof(Material[])) a.SetValue(power, new[] { new Material((Shader)null) });
+						else if (a.FieldType == typeof(GameObject[])) a.SetValue(power, new[] { Prefab(a.Name) });
+				}
+		Add<scr_ResourceManager>(main, "ResourceManager");
+		Add<LoF_AudioManager>(main, "AudioManager");
+		var pooler = Add<scr_Pooler>(main, "Pooler");
+		pooler.poolableGenericPrefabs = new List<poolable>();
+		pooler.poolableProjPrefabs = new List<poolable>();
+		pooler.poolableFXes = new List<poolable>();
+		var loot = Add<scr_LootManager>(main, "LootManager");
+		loot.lootManaLowPerf = loot.lootManaHighPerf = Loot<scr_Loot_Mana>(lootType.Mana);
+		loot.lootHealth = Loot<scr_Loot>(lootType.Health);
+		loot.lootKey = Loot<scr_Loot>(lootType.Key);
+		loot.lootPower = Loot<scr_Loot>(lootType.Power);
+		loot.lootKarma = Loot<scr_Loot>(lootType.Karma);
+		loot.lootBigKarma = Loot<scr_Loot>(lootType.BigKarma);
+		loot.lootMaxHealth = Loot<scr_Loot>(lootType.MaxHealth);
+		loot.chestPrefabs = new List<GameObject> { Loot<scr_Loot_Chest>(lootType.Chest, "lootSmallChest") };
+		Add<scr_PermanentBuffManager>(main, "PermanentBuffManager");
+		Add<scr_OtherCardManager>(main, "OtherCardManager");
+		Add<scr_GoldCardManager>(main, "GoldCardManager");
+		Add<scr_TrapCardManager>(main, "TrapCardManager");
+		Add<scr_CardPowerManager>(main, "CardPowerManager");
+		Add<scr_FloatingTextManager>(main, "FloatingTextManager");
+		var indicators = Wire(Add<scr_OffScreen_Indicator_Manager>(main, "OffScreenIndicatorManager"));
+		indicators.indicatorPrefab = Prefab<scr_OffScreen_Indicator>("Indicator");
+		foreach (IndicatorsTypeEnum type in Enum.GetValues(typeof(IndicatorsTypeEnum)))
+			indicators.itemToDisplay.Add(new scr_OffScreen_Indicator_SubManager { type = type });
+		var player = Add<scr_Player>(main, "Player");
+		player.rewardManagerPrefab = Prefab("RewardManager");
+		player.rewardManagerPrefab.AddComponent<scr_LevelUnlockManager>();
+		player.aeonPrefab = Avatar<scr_Avatar_Aeon>("Aeon", CharacterEnum.Aeon);
+		player.bigMoPrefab = Avatar<scr_Avatar_BigMo>("BigMo", CharacterEnum.BigMo);
+		player.mukaiPrefab = Avatar<scr_Avatar_Mukai>("Mukai", CharacterEnum.Mukai);
+		player.rasimovPrefab = Avatar<scr_Avatar_Rasimov>("Rasimov", CharacterEnum.Rasimov);
+		Add<ControlsPrefManager>(main, "ControlsPrefManager");
+		Wire(Add<scr_UserInput>(main, "UserInput"));
+		Wire(Add<ControllerScript>(main, "LeftController"));
+		Wire(Add<ControllerScript>(main, "RightController"));
+		var panels = Wire(Add<scr_PanelManager>(main, "PanelManager"));
+		panels.sidebars.gameObject.AddComponent<UIPanel>();
+		panels.container3d.transform.localScale = Vector3.one * 0.002f;
+		panels.blackScreenFadeInRate = panels.blackScreenFadeOutRate = panels.superBlackScreenFadeInRate = panels.superBlackScreenFadeOutRate = 4;
+		Child(main, "UICamera3D").AddComponent<Camera>();
+		GameObject cam = Child(main, "GameCamera");
+		cam.AddComponent<Camera>();
+		Wire(cam.AddComponent<scr_CameraScript>()).cinematicBlack.gameObject.SetActive(false);
+		Add<UIPanel>(main, "Vigneting").gameObject.AddComponent<scr_Vigneting>();
+		Add<scr_RenderSettings>(main, "RenderSettings").brightnessPerLevel.AddRange(new float[8]);
+		main.SetActive(true);
+		RoomPrefab();
+		Panel<UIPanel>("Loading");
+		Panel<UIPanel>("TitleScreen");
+		Panel<scr_LoadingScreen>("LoadingScreen");
+		Panel<scr_PanelCard>("Card");
+		Panel<scr_TalentTree>("TalentTree", 1);
+		scr_PanelLevel hud = Panel<scr_PanelLevel>("Level", 3);
+		hud.hudComponents.resourcesKey.AddRange(new[] { Child(prefabs, "Key0"), Child(prefabs, "Key1") });
+		hud.endRoomComponents.leftExitButton.side = controllerType.Left;
+		hud.endRoomComponents.rightExitButton.side = controllerType.Right;
+		hud.endRoomComponents.bothExitButton.side = controllerType.Both;
+		Wire(hud.gameObject.AddComponent<scr_PromptTarget>());
+		Wire(hud.gameObject.AddComponent<scr_AggroPanel>());
+		GameObject tower = Prefab("Tower_3DKit");
+		Resources.assets["Panels/Tower_3DKit"] = tower;
+		scr_CardTable table = Wire(tower.AddComponent<scr_CardTable>());
+		table.emptyCard = Prefab("Card");
+		scr_Card card = Wire(table.emptyCard.AddComponent<scr_Card>());
+		card.glyphLockPrefab = Prefab<scr_GlyphCard>("GlyphLock");
+		card.cardIcons_Params.iconsPosition = new Vector3[8];
+		card.card.AddComponent<Animator>();
+		card.cardAnimator = card.card.AddComponent<scr_CardAnimator>();
+		foreach (GameObject face in new[] { card.recto, card.verso, card.translucentRecto })
+			face.AddComponent<Renderer>().sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) };
+	}
+
+	// A panel prefab of the Resources folder, as the panel manager loads it.
+	static T Panel<T>(string name, int depth = 2) where T : Component
+	{
+		GameObject go = Prefab("Panel_" + name);
+		if (typeof(T) != typeof(UIPanel)) go.AddComponent<UIPanel>();
+		Resources.assets["Panels/Panel_" + name] = go;
+		return Wire(go.AddComponent<T>(), depth);
+	}
+
+	static GameObject Loot<T>(lootType type, string name = null) where T : scr_Loot
+	{
+		GameObject go = Prefab(name ?? "loot" + type);
+		go.AddComponent<T>().lootType = type;
+		return go;
+	}
+
+	// The combat room the first card leads to: an enemy and a breakable urn near the spawn point.
+	static void RoomPrefab()
+	{
+		GameObject room = Prefab("Job6Room");
+		Resources.assets["Rooms/Job6Room"] = room;
+		room.AddComponent<scr_Room>();
+		Child(room, "SpawnPoint").AddComponent<wrp_SpawnPoint>();
+		GameObject nme = Child(room, "Nme");
+		nme.tag = "nme";
+		nme.transform.localPosition = new Vector3(1, 0, 1);
+		nme.AddComponent<Rigidbody>();
+		nme.AddComponent<CapsuleCollider>();
+		scr_NmeMain nmeMain = Wire(nme.AddComponent<scr_NmeMain>());
+		nmeMain.healthParameters.healths.AddRange(new[] { 3f, 3f, 3f });
+		nmeMain.behaviorList.Add(Wire(nme.AddComponent<scr_BehaviorState>()));
+		GameObject urn = Child(room, "Urn");
+		urn.tag = "destructible";
+		urn.layer = Layer.Obstacle;
+		urn.transform.localPosition = new Vector3(-1, 0, 2);
+		urn.AddComponent<BoxCollider>();
+		urn.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+		scr_DestructibleObjects breakable = Wire(urn.AddComponent<scr_DestructibleObjects>());
+		breakable.hp = 2;
+		breakable.fullDestruction = true;
+		breakable.aStarBounds = Vector3.one * 2;
+		breakable.damageParameters.continuousDamages = true;
+		breakable.damageParameters.hiddenTrap.AddComponent<scr_Trap>();
+		breakable.damageParameters.hiddenTrap.AddComponent<SphereCollider>().radius = 3;
+		breakable.damageParameters.hiddenTrap.GetComponent<SphereCollider>().isTrigger = true;
+		scr_Damager trap = breakable.damageParameters.hiddenTrap.AddComponent<scr_Damager>();
+		trap.damageName = "Trap";
+		trap.damageToAvatar = new DifficultyInt { noobMode = 1, normalMode = 1, hardcoreMode = 1 };
+	}
+
+	static GameObject Avatar<T>(string name, CharacterEnum character) where T : scr_Avatar
+	{
+		GameObject go = Prefab(name);
+		go.tag = "Player";
+		T avatar = go.AddComponent<T>();
+		avatar.currentCharacter = character;
+		avatar.animator = go.AddComponent<Animator>();
+		avatar.originalMat = new Material((Shader)null);
+		avatar.startingHealth = 5;
+		avatar.invincibilityTimeOnHit = 1;
+		go.AddComponent<CharacterController>();
+		avatar.meshes.Add(Child(go, "Mesh"));
+		avatar.meshes[0].AddComponent<MeshRenderer>().sharedMaterial = avatar.originalMat;
+		Wire(avatar);
+		return go;
+	}
+}
