@@ -126,9 +126,7 @@ public class EndRoom_Components
             {
                 rightExit_Idle_Dummy.SetActive(false);
 
-                // The right side checks leftExitButton as well, so both sides hang on the left
-                // button's state.
-                rightExit_Active_Dummy.SetActive(leftExitButton.isActiveAndEnabled);
+                rightExit_Active_Dummy.SetActive(rightExitButton.isActiveAndEnabled);
             }
 
         }
@@ -136,7 +134,7 @@ public class EndRoom_Components
         {
             if (rightExit_Idle_Dummy.activeSelf == false || rightExit_Active_Dummy.activeSelf == true)
             {
-                rightExit_Idle_Dummy.SetActive(leftExitButton.isActiveAndEnabled);
+                rightExit_Idle_Dummy.SetActive(rightExitButton.isActiveAndEnabled);
 
                 rightExit_Active_Dummy.SetActive(false);
 

@@ -70,22 +70,16 @@ public class scr_LootManager : MonoBehaviour {
     {
         // CHEAT
 
-        if (Input.GetKey(KeyCode.T))
+        if (Input.GetKey(KeyCode.T) && scr_DevManager.Instance.cheatMode)
         {
-            if (!scr_DevManager.Instance.cheatMode)
-                return;
-
             Vector3 mousePos = scr_UserInput.Instance.GetTouchPosition(Input.mousePosition, false);
 
             SpawnLoot(lootType.Mana, mousePos, 100, 2);
             SpawnLoot(lootType.Mana, mousePos, 100, 2);
         }
 
-        if (Input.GetKeyDown(KeyCode.U))
+        if (Input.GetKeyDown(KeyCode.U) && scr_DevManager.Instance.cheatMode)
         {
-            if (!scr_DevManager.Instance.cheatMode)
-                return;
-
             scr_Loot_Chest[] chests = FindObjectsOfType<scr_Loot_Chest>();
             foreach (scr_Loot_Chest chestScript in chests)
             {

@@ -23,8 +23,8 @@ public class scr_Poolable : MonoBehaviour
 }
 
 /// <summary>
-/// usedInLevel 0 means the minimum is built for every level; isTemp entries are dropped from the
-/// list when the pools are emptied or cleaned.
+/// usedInLevel 0 means the minimum is built for every level; isTemp entries let go of their prefab
+/// when the pools are emptied or cleaned.
 /// </summary>
 [Serializable]
 public class poolable {
@@ -177,8 +177,6 @@ public class scr_Pooler : MonoBehaviour {
             return;
         }
 
-        // Removing an entry shifts the index of every later prefab, while live instances still
-        // carry their old poolIndex.
         for (int i = list.Count - 1; i >= 0; --i)
         {
             if (queueList[i] == null || queueList[i].Equals(null))
@@ -199,10 +197,10 @@ public class scr_Pooler : MonoBehaviour {
                 }
             }
 
+            // The slot stays, so live instances still return to their own queue by poolIndex.
             if (list[i].isTemp)
             {
-                list.RemoveAt(i);
-                queueList.RemoveAt(i);
+                list[i].prefab = null;
             }
         }
     }
@@ -242,8 +240,7 @@ public class scr_Pooler : MonoBehaviour {
 
             if (list[i].isTemp)
             {
-                list.RemoveAt(i);
-                queueList.RemoveAt(i);
+                list[i].prefab = null;
             }
         }
     }
@@ -328,7 +325,7 @@ public class scr_Pooler : MonoBehaviour {
     }
 
     /// <summary>
-    /// FX prefabs not found are added as temporary entries and removed again by the next empty or
+    /// FX prefabs not found are added as temporary entries, let go again by the next empty or
     /// clean.
     /// </summary>
     private int PrefabIndexFX(GameObject fxPrefab)

@@ -5,18 +5,12 @@ using System.Reflection;
 using LoF;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class Job6_LootTests : GameTest
 {
-	readonly ITestOutputHelper output;
-	public Job6_LootTests(ITestOutputHelper output) { this.output = output; }
-
 	[Fact]
 	public void KilledEnemyDropsManaThatIsPickedUpAndTheEndedRoomLeadsBackToTheTable()
 	{
-		var sw = new System.IO.StringWriter(); var old = Console.Out; Console.SetOut(sw);
-		try {
 		StartScene();
 		EnterFirstRoom();
 		scr_Room room = scr_GOList.Instance.GetCurrentRoomScript();
@@ -29,7 +23,6 @@ public class Job6_LootTests : GameTest
 		Assert.NotEmpty(room.GetComponentsInChildren<scr_Loot_Mana>());
 		Assert.NotEmpty(cam.CamShakes);
 		EngineLoop.RunFor(1.5f);
-		Console.WriteLine("mana " + avatar.mana + " loots " + room.GetComponentsInChildren<scr_Loot_Mana>().Length + " ended " + room.endButtonActivated);
 		Assert.True(avatar.mana > mana);
 		Assert.Empty(room.GetComponentsInChildren<scr_Loot_Mana>());
 		Assert.True(room.endButtonActivated);
@@ -39,7 +32,6 @@ public class Job6_LootTests : GameTest
 		int health = avatar.health;
 		Assert.True(room.GetComponentInChildren<scr_DestructibleObjects>().ReceiveDamage(new HitData(false, 5)));
 		EngineLoop.RunFor(0.5f);
-		Console.WriteLine("health " + health + " -> " + avatar.health);
 		Assert.True(avatar.health < health);
 
 		// both exit keys held: the avatar teleports out, its clip's event ends the room
@@ -52,7 +44,64 @@ public class Job6_LootTests : GameTest
 		Assert.Equal(inGameState.CardTable, scr_GameManager.Instance.currentGameState.currentLevelState);
 		Assert.False(room.gameObject.activeSelf);
 		Assert.True(scr_ResourceManager.Instance.currentLevel.cardTable.gameObject.activeInHierarchy);
-		} finally { Console.SetOut(old); output.WriteLine(sw.ToString()); }
+	}
+
+	[Fact]
+	public void HealthStopsAtTheRoomCapAndTheFrameCapIsResetEvenWhileTIsHeld()
+	{
+		StartScene();
+		EngineLoop.Run(20);
+		scr_LootManager loot = scr_LootManager.instance;
+		loot.InitRoom(new GameObject("Room").AddComponent<scr_Room>());
+		Vector3 far = new Vector3(50, 0, 50);
+		for (int i = 0; i < 3; i++) loot.SpawnLoot(lootType.Health, far);
+		loot.SpawnLoot(lootType.Health, far, 0, 2, true, true);
+		Input.SetKey(KeyCode.T, true);
+		for (int i = 0; i < 7; i++) loot.SpawnLoot(lootType.Mana, far);
+		EngineLoop.Run(10);
+		Assert.Equal(10, UnityEngine.Object.FindObjectsOfType<scr_Loot>().Length);
+		Assert.Equal(7, UnityEngine.Object.FindObjectsOfType<scr_Loot_Mana>().Length);
+	}
+
+	[Fact]
+	public void PooledEffectsGoBackToTheirOwnQueueAfterThePoolsAreEmptied()
+	{
+		StartScene();
+		EngineLoop.Run(20);
+		scr_Pooler pooler = scr_Pooler.instance;
+		GameObject a = Prefab("FxA"), b = Prefab("FxB"), c = Prefab("FxC");
+		pooler.InstantiateFXFromPool(a, Vector3.zero, Quaternion.identity);
+		GameObject playing = pooler.InstantiateFXFromPool(b, Vector3.zero, Quaternion.identity, null, 0.5f);
+		pooler.ResetPools();
+		pooler.InstantiateFXFromPool(c, Vector3.zero, Quaternion.identity, null, 0f);
+		EngineLoop.RunFor(1.5f);
+		Assert.False(playing.activeSelf);
+		Assert.StartsWith("FxC", pooler.InstantiateFXFromPool(c, Vector3.zero, Quaternion.identity, null, 0f).name);
+	}
+
+	[Fact]
+	public void ObstacleTakesHitsUntilItBreaksThenFreesItsGraphNodesAndDrops()
+	{
+		StartScene();
+		EngineLoop.Run(20);
+		scr_PowerInfoManager.instance.passive.obstacleLoot.currentStatus = aptitudeStateEnum.Active;
+		scr_PowerInfoManager.instance.passive.obstacleLoot.dropChance = 1;
+		scr_ResourceManager.Instance.obstacleLoot = new[] { new[] { (int)lootType.Mana, 2, 2, 1 } };
+		GameObject urn = UnityEngine.Object.Instantiate(Urn(Prefab("Urn")), new Vector3(0, 0, 8), Quaternion.identity);
+		AstarPath astar = new GameObject("Astar 1").AddComponent<AstarPath>();
+		astar.graphs[0].center = urn.transform.position;
+		astar.graphs[0].width = astar.graphs[0].depth = 8;
+		astar.graphs[0].mask = 1 << Layer.Obstacle;
+		EngineLoop.Step();
+		Func<bool> free = () => astar.GetNearest(urn.transform.position, null).node.Walkable;
+		Assert.False(free());
+		scr_DestructibleObjects breakable = urn.GetComponent<scr_DestructibleObjects>();
+		Assert.False(breakable.ReceiveDamage(new HitData(false, 1)));
+		Assert.True(breakable.ReceiveDamage(new HitData(false, 1)));
+		Assert.False(breakable.ReceiveDamage(new HitData(false, 1)));
+		EngineLoop.RunFor(2);
+		Assert.True(free());
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<scr_Loot_Mana>().Length);
 	}
 
 	// A new run as the character selection starts it, then the first card of the table.
@@ -147,6 +196,9 @@ public class Job6_LootTests : GameTest
 
 	static void StartScene()
 	{
+		// a new start of the game: the statics a quit leaves behind are as at launch
+		scr_GameManager.gameQuitting = false;
+		typeof(scr_CardPowerManager).GetField("_ApplicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		GameObject main = new GameObject("Main");
 		main.SetActive(false);
 		main.AddComponent<scr_main>();
@@ -179,11 +231,9 @@ public class Job6_LootTests : GameTest
 				}
 		Add<scr_ResourceManager>(main, "ResourceManager");
 		Add<LoF_AudioManager>(main, "AudioManager");
-		var pooler = Add<scr_Pooler>(main, "Pooler");
-		pooler.poolableGenericPrefabs = new List<poolable>();
-		pooler.poolableProjPrefabs = new List<poolable>();
-		pooler.poolableFXes = new List<poolable>();
+		Add<scr_Pooler>(main, "Pooler");
 		var loot = Add<scr_LootManager>(main, "LootManager");
+		loot.maxHealthInRoom = new DifficultyInt { noobMode = 2, normalMode = 2, hardcoreMode = 2 };
 		loot.lootManaLowPerf = loot.lootManaHighPerf = Loot<scr_Loot_Mana>(lootType.Mana);
 		loot.lootHealth = Loot<scr_Loot>(lootType.Health);
 		loot.lootKey = Loot<scr_Loot>(lootType.Key);
@@ -220,7 +270,10 @@ public class Job6_LootTests : GameTest
 		Child(main, "UICamera3D").AddComponent<Camera>();
 		GameObject cam = Child(main, "GameCamera");
 		cam.AddComponent<Camera>();
-		Wire(cam.AddComponent<scr_CameraScript>()).cinematicBlack.gameObject.SetActive(false);
+		scr_CameraScript camScript = Wire(cam.AddComponent<scr_CameraScript>());
+		camScript.cinematicBlack.gameObject.SetActive(false);
+		camScript.defaultInGameOffset = new Vector3(-10, 14, -10);
+		camScript.defaultInGameAngle = new Vector3(45, 45, 0);
 		Add<UIPanel>(main, "Vigneting").gameObject.AddComponent<scr_Vigneting>();
 		Add<scr_RenderSettings>(main, "RenderSettings").brightnessPerLevel.AddRange(new float[8]);
 		main.SetActive(true);
@@ -281,10 +334,14 @@ public class Job6_LootTests : GameTest
 		scr_NmeMain nmeMain = Wire(nme.AddComponent<scr_NmeMain>());
 		nmeMain.healthParameters.healths.AddRange(new[] { 3f, 3f, 3f });
 		nmeMain.behaviorList.Add(Wire(nme.AddComponent<scr_BehaviorState>()));
-		GameObject urn = Child(room, "Urn");
+		Urn(Child(room, "Urn")).transform.localPosition = new Vector3(-1, 0, 2);
+	}
+
+	// A breakable urn that leaves a trap (and frees its place on the enemies' graph).
+	static GameObject Urn(GameObject urn)
+	{
 		urn.tag = "destructible";
 		urn.layer = Layer.Obstacle;
-		urn.transform.localPosition = new Vector3(-1, 0, 2);
 		urn.AddComponent<BoxCollider>();
 		urn.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
 		scr_DestructibleObjects breakable = Wire(urn.AddComponent<scr_DestructibleObjects>());
@@ -298,6 +355,7 @@ public class Job6_LootTests : GameTest
 		scr_Damager trap = breakable.damageParameters.hiddenTrap.AddComponent<scr_Damager>();
 		trap.damageName = "Trap";
 		trap.damageToAvatar = new DifficultyInt { noobMode = 1, normalMode = 1, hardcoreMode = 1 };
+		return urn;
 	}
 
 	static GameObject Avatar<T>(string name, CharacterEnum character) where T : scr_Avatar

@@ -233,12 +233,16 @@ namespace UnityEngine
 					foreach (FieldInfo f in t.GetFields(Fields))
 					{
 						if (f.IsInitOnly || f.IsLiteral || f.DeclaringType.Assembly == typeof(Object).Assembly && f.DeclaringType.Namespace == "UnityEngine" && IsEngineInternal(f)) continue;
-						f.SetValue(pair.Value, Remap(f.GetValue(src), map));
+						f.SetValue(pair.Value, Remap(f.GetValue(src), map, Serialized(f) ? 0 : MaxDepth));
 					}
 				}
 				((Component)pair.Value).CopyEngineState(src);
 			}
 		}
+
+		const int MaxDepth = 7;
+
+		static bool Serialized(FieldInfo f) { return (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized; }
 
 		static readonly MethodInfo MemberwiseCopy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
@@ -267,14 +271,14 @@ namespace UnityEngine
 				foreach (object item in (IList)value) list.Add(Remap(item, map, depth));
 				return list;
 			}
-			// An object of a serializable class is serialized data: the clone gets its own copy,
-			// its references remapped too (to the serializer's depth limit).
-			if (depth < 7 && type.IsClass && SerializedDefaults.PlainSerializable(type))
+			// An object of a serializable class in a serialized field is serialized data: the clone
+			// gets its own copy, its references remapped too (to the serializer's depth limit).
+			if (depth < MaxDepth && type.IsClass && SerializedDefaults.PlainSerializable(type))
 			{
 				object copy = MemberwiseCopy.Invoke(value, null);
 				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(Fields))
-						if (!f.IsLiteral) f.SetValue(copy, Remap(f.GetValue(value), map, depth + 1));
+						if (!f.IsLiteral) f.SetValue(copy, Remap(f.GetValue(value), map, Serialized(f) ? depth + 1 : MaxDepth));
 				return copy;
 			}
 			return value;
