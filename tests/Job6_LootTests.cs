@@ -46,6 +46,25 @@ public class Job6_LootTests : GameTest
 		Assert.True(scr_ResourceManager.Instance.currentLevel.cardTable.gameObject.activeInHierarchy);
 	}
 
+	[Theory]
+	[InlineData(lootType.Key)]
+	[InlineData(lootType.CardPowerBypass)]
+	[InlineData(lootType.ExtraCardMystery)]
+	[InlineData(lootType.Relic)]
+	public void PickedUpLootGivesItsKind(lootType type)
+	{
+		StartScene();
+		EnterFirstRoom();
+		scr_Avatar avatar = scr_GOList.Instance.GetCurrentAvatarScript();
+		scr_Relic relic = avatar.relics.GetAllPower()[1];
+		Func<int> owned = () => avatar.keys + scr_CardPowerManager.instance.bypassRoomCharge
+			+ scr_ResourceManager.Instance.currentLevel.cardTable.extraCards.Count + relic.tier;
+		int before = owned();
+		scr_LootManager.instance.SpawnLoot(type, avatar.tr.position, type == lootType.Relic ? relic.GetUniqueId(2) : 0);
+		EngineLoop.RunFor(2);
+		Assert.Equal(type == lootType.Relic ? before + 2 : before + 1, owned());
+	}
+
 	[Fact]
 	public void HealthStopsAtTheRoomCapAndTheFrameCapIsResetEvenWhileTIsHeld()
 	{
@@ -211,11 +230,9 @@ public class Job6_LootTests : GameTest
 		Add<scr_StatsManager>(main, "StatsManager");
 		Add<scr_GameManager>(main, "GameManager").buildType = buildTypeEnum.Release;
 		Add<scr_GOList>(main, "GOList");
-		Add<scr_DataManager>(main, "DataManager");
 		Add<scr_Analytic>(main, "Analytic");
 		Add<scr_MiscellaneousManager>(main, "MiscellaneousManager").healthBarPrefabs = new[] { Prefab<scr_HealthBar_V2>("HealthBar") };
 		Add<scr_ScoreManager>(main, "ScoreManager").globalMultiplicatorPerLevel.AddRange(new[] { 1f, 1f, 1f, 1f, 1f, 1f });
-		Add<scr_ChallengeData>(main, "ChallengeData");
 		var powers = Add<scr_PowerInfoManager>(main, "PowerInfoManager");
 		powers.manaPriceByTier = powers.healthPriceByTier = new[] { new Vector2(10, 20) };
 		foreach (object manager in new object[] { powers.passive, powers.attack, powers.mobility, powers.relics })
@@ -240,14 +257,14 @@ public class Job6_LootTests : GameTest
 		loot.lootPower = Loot<scr_Loot>(lootType.Power);
 		loot.lootKarma = Loot<scr_Loot>(lootType.Karma);
 		loot.lootBigKarma = Loot<scr_Loot>(lootType.BigKarma);
-		loot.lootMaxHealth = Loot<scr_Loot>(lootType.MaxHealth);
+		loot.lootCardPower = Loot<scr_Loot_CardPower>(lootType.CardPowerRandom);
+		loot.lootExtraCard = Loot<scr_Loot_ExtraCard>(lootType.ExtraCardMystery);
+		loot.lootRelic = Loot<scr_Loot_Relic>(lootType.Relic);
 		loot.chestPrefabs = new List<GameObject> { Loot<scr_Loot_Chest>(lootType.Chest, "lootSmallChest") };
 		Add<scr_PermanentBuffManager>(main, "PermanentBuffManager");
 		Add<scr_OtherCardManager>(main, "OtherCardManager");
 		Add<scr_GoldCardManager>(main, "GoldCardManager");
 		Add<scr_TrapCardManager>(main, "TrapCardManager");
-		Add<scr_CardPowerManager>(main, "CardPowerManager");
-		Add<scr_FloatingTextManager>(main, "FloatingTextManager");
 		var indicators = Wire(Add<scr_OffScreen_Indicator_Manager>(main, "OffScreenIndicatorManager"));
 		indicators.indicatorPrefab = Prefab<scr_OffScreen_Indicator>("Indicator");
 		foreach (IndicatorsTypeEnum type in Enum.GetValues(typeof(IndicatorsTypeEnum)))
@@ -282,6 +299,7 @@ public class Job6_LootTests : GameTest
 		Panel<UIPanel>("TitleScreen");
 		Panel<scr_LoadingScreen>("LoadingScreen");
 		Panel<scr_PanelCard>("Card");
+		Panel<scr_CardPowerButton>("PowerButton");
 		Panel<scr_TalentTree>("TalentTree", 1);
 		scr_PanelLevel hud = Panel<scr_PanelLevel>("Level", 3);
 		hud.hudComponents.resourcesKey.AddRange(new[] { Child(prefabs, "Key0"), Child(prefabs, "Key1") });
@@ -289,11 +307,11 @@ public class Job6_LootTests : GameTest
 		hud.endRoomComponents.rightExitButton.side = controllerType.Right;
 		hud.endRoomComponents.bothExitButton.side = controllerType.Both;
 		Wire(hud.gameObject.AddComponent<scr_PromptTarget>());
-		Wire(hud.gameObject.AddComponent<scr_AggroPanel>());
 		GameObject tower = Prefab("Tower_3DKit");
 		Resources.assets["Panels/Tower_3DKit"] = tower;
 		scr_CardTable table = Wire(tower.AddComponent<scr_CardTable>());
 		table.emptyCard = Prefab("Card");
+		for (int i = 0; i < 5; i++) table.powerButtonEmplacement.Add(Child(tower, "PowerSlot" + i));
 		scr_Card card = Wire(table.emptyCard.AddComponent<scr_Card>());
 		card.glyphLockPrefab = Prefab<scr_GlyphCard>("GlyphLock");
 		card.cardIcons_Params.iconsPosition = new Vector3[8];
