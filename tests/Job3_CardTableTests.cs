@@ -216,9 +216,6 @@ public class Job3_CardTableTests : GameTest
 	// avatar having stood in the lobby.
 	static void BuildStartScene(Difficulty difficulty)
 	{
-		// A fresh session: the card power manager counts itself gone once destroyed, as at quit.
-		typeof(scr_CardPowerManager).GetField("_ApplicationIsQuitting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		scr_GameManager.levelIndex = scr_GameManager.bossRuneFound = 0;
 		main = null;
 		main = Manager<scr_main>("Main").gameObject;
 		Manager<scr_GameManager>("GameManager", g =>
@@ -401,10 +398,14 @@ public class Job3_CardTableTests : GameTest
 		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(target) != null)
+				if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
 					continue;
-				object value = Made(f.FieldType, f.Name, go, depth);
-				if (value != null)
+				object value = f.GetValue(target);
+				// A serialized class of the game's that the engine made with the component gets its
+				// references too.
+				if (value != null && f.FieldType.IsClass && f.FieldType.IsSerializable && f.FieldType.Assembly == typeof(scr_Card).Assembly && depth < 3)
+					Fill(value, go, depth + 1);
+				else if (value == null && (value = Made(f.FieldType, f.Name, go, depth)) != null)
 					f.SetValue(target, value);
 			}
 	}
