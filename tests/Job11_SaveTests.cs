@@ -58,8 +58,10 @@ public class Job11_SaveTests : GameTest
 		Assert.Equal(!dead, (bool)panel);
 		if (!dead)
 			UICamera.Click(panel.transform.Find("NoButton").gameObject);
-		EngineLoop.RunFor(1);
+		// The title is assigned four frames after the delete is asked, which the game takes as
+		// time enough for the delete thread.
 		WaitForStateThread();
+		EngineLoop.RunFor(1);
 		Assert.IsType<scr_TitleScreen>(scr_GameManager.Instance.currentGameState);
 		Assert.False(File.Exists(StatePath));
 		Assert.False(GameObject.Find("Panel_Continue"));
