@@ -74,6 +74,7 @@ public static class BootScenes
 		player.rasimovPrefab = Avatar<scr_Avatar_Rasimov>("Rasimov").gameObject;
 		Child(main, "UserInput").AddComponent<scr_UserInput>();
 		Child(main, "ControlsPrefManager").AddComponent<ControlsPrefManager>();
+		Child(main, "MiscellaneousManager").AddComponent<scr_MiscellaneousManager>();
 		LoF_AudioManager audio = Child(main, "AudioManager").AddComponent<LoF_AudioManager>();
 		audio.volumeParameters.musicIDString = "{7c1e5a0e-4f5d-4c3b-9a51-0a6f3b2d9e01}";
 		audio.volumeParameters.sfxIDString = "{7c1e5a0e-4f5d-4c3b-9a51-0a6f3b2d9e02}";

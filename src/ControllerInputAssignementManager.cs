@@ -58,7 +58,7 @@ public class ControllerInputAssignementManager : MonoBehaviour
 
     /// <summary>
     /// Pass false during a temporary reset, such as GetDefaultActionElementMap; the defaults are
-    /// still saved.
+    /// then not saved.
     /// </summary>
     public void ResetToDefault(bool refleshLabels = true)
     {
@@ -66,8 +66,8 @@ public class ControllerInputAssignementManager : MonoBehaviour
         if (refleshLabels)
         {
             RefreshAllAssignementLabel();
+            scr_UserInput.Instance.SaveCustomControllerMap();
         }
-        scr_UserInput.Instance.SaveCustomControllerMap();
     }
 
     public void OnClickDefault()

@@ -65,6 +65,24 @@ public static class scr_InputManager
 	}
 
 	/// <summary>
+	/// Binds the action to the key and saves it. Another action bound to that key loses it
+	/// (KeyCode.None) until it is bound again.
+	/// </summary>
+	public static void SetKey(string action, KeyCode key)
+	{
+		foreach (KeyValuePair<string, KeyBinding> pair in controls)
+		{
+			if (pair.Key != action && pair.Value.primary == key)
+			{
+				pair.Value.primary = KeyCode.None;
+				scr_SaveManager.instance.SetInt(pair.Key + "Prim", (int)KeyCode.None, true);
+			}
+		}
+		controls[action].primary = key;
+		scr_SaveManager.instance.SetInt(action + "Prim", (int)key, true);
+	}
+
+	/// <summary>
 	/// Binds every action to its default key again and saves it.
 	/// </summary>
 	public static void SetDefault()

@@ -121,13 +121,11 @@ public class scr_UIKeyRewired : MonoBehaviour
 
 	    if(key == UICamera.list[0].submitKey0 || key == UICamera.list[0].submitKey1)
         {
-            // The key-held and key-up queries read keyboard key-down for submit and cancel, while
-            // the Rewired side uses held and released state.
-            return Input.GetKeyDown(key) || retMappedAction;
+            return Input.GetKey(key) || retMappedAction;
         }
 		else if(key == UICamera.list[0].cancelKey0 || key == UICamera.list[0].cancelKey1)
         {
-            return Input.GetKeyDown(key) || retMappedAction;
+            return Input.GetKey(key) || retMappedAction;
         }
 		return Input.GetKey(key);
 	}
@@ -155,11 +153,11 @@ public class scr_UIKeyRewired : MonoBehaviour
 
         if (key == UICamera.list[0].submitKey0 || key == UICamera.list[0].submitKey1)
         {
-            return Input.GetKeyDown(key) || retMappedAction;
+            return Input.GetKeyUp(key) || retMappedAction;
         }
         else if (key == UICamera.list[0].cancelKey0 || key == UICamera.list[0].cancelKey1)
         {
-            return Input.GetKeyDown(key) || retMappedAction;
+            return Input.GetKeyUp(key) || retMappedAction;
         }
 
         return Input.GetKeyUp(key);

@@ -2279,6 +2279,7 @@ public class scr_UserInput : MonoBehaviour {
 			// Only one joystick is active: a newly connected pad replaces any others for player 0.
 			player.controllers.ClearAllControllers ();
 			player.controllers.AddController (args.controllerType, args.controllerId, true);
+			CurrentJoystickID = args.controllerId;
 			player.controllers.maps.SetAllMapsEnabled(true);
 		
 			if (!_controllerMapLoaded) {

@@ -78,6 +78,18 @@ namespace Rewired
 			}
 		}
 
+		/// <summary>Forgets the input data, the controllers, the players and the event handlers, as a
+		/// new start of the program does (EngineLoop.Reset calls it).</summary>
+		internal static void Reset()
+		{
+			initialized = false;
+			sampledFrame = -1;
+			nextJoystickId = nextMapId = nextElementMapId = 0;
+			playerList.Clear(); actions.Clear(); actionsByName.Clear(); unknownActionsWarned.Clear();
+			categoryIds.Clear(); layoutIds.Clear(); joysticks.Clear();
+			ControllerConnectedEvent = ControllerPreDisconnectEvent = ControllerDisconnectedEvent = null;
+		}
+
 		/// <summary>One button per key of KeyCode, its id the key's number.</summary>
 		static ControllerElement[] KeyboardElements()
 		{

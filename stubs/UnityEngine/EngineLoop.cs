@@ -46,6 +46,7 @@ namespace UnityEngine
 			Physics.Reset();
 			Screen.Reset();
 			QualitySettings.Reset();
+			Rewired.ReInput.Reset();
 			Random.InitState(Random.DefaultSeed);
 		}
 
