@@ -41,10 +41,10 @@ public static class BootScenes
 
 	/// <summary>
 	/// The Start scene: the game manager and the managers that the game finds through their
-	/// Instance, with the prefabs they instantiate (the four heroes, the rewards manager); the game
-	/// camera; the UI root with its camera, the panel manager (its side bars, black slider, filter,
-	/// screen and tooltip), the off-screen indicators and the HUD sticks. The panels that the boot
-	/// asks for are put in the Resources. Returns the game manager.
+	/// Instance, with the prefabs they instantiate (the four heroes, the rewards manager) and the
+	/// fates with their videos; the game camera; the UI root with its camera, the panel manager (its
+	/// side bars, black slider, filter, screens and tooltip), the off-screen indicators and the HUD
+	/// sticks. The panels that the boot asks for are put in the Resources. Returns the game manager.
 	/// </summary>
 	public static scr_GameManager BuildStartScene(LoF.buildTypeEnum buildType = LoF.buildTypeEnum.Release)
 	{
@@ -57,7 +57,14 @@ public static class BootScenes
 		Child(main, "Analytic").AddComponent<scr_Analytic>();
 		Child(main, "GOList").AddComponent<scr_GOList>();
 		Child(main, "ResourceManager").AddComponent<scr_ResourceManager>();
-		Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
+		// Each power of the power managers has its own name; the prices per tier; the berserk look.
+		scr_PowerInfoManager powers = Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
+		powers.manaPriceByTier = powers.healthPriceByTier = new[] { new Vector2(10, 20), new Vector2(20, 40), new Vector2(40, 60), new Vector2(60, 90) };
+		powers.attack.berzerk.materials = new[] { new Material((Shader)null) };
+		foreach (object manager in new object[] { powers.passive, powers.mobility, powers.attack, powers.relics })
+			foreach (System.Reflection.FieldInfo field in manager.GetType().GetFields())
+				if (field.GetValue(manager) is scr_Power)
+					((scr_Power)field.GetValue(manager)).internalName = field.Name;
 		Child(main, "StatsManager").AddComponent<scr_StatsManager>();
 		Child(main, "PermanentBuffManager").AddComponent<scr_PermanentBuffManager>();
 		Child(main, "ScoreManager").AddComponent<scr_ScoreManager>();
@@ -79,14 +86,34 @@ public static class BootScenes
 		audio.volumeParameters.sfxIDString = "{7c1e5a0e-4f5d-4c3b-9a51-0a6f3b2d9e02}";
 		// The ambient brightness of the title, the controls tutorial and each level: neutral.
 		Child(main, "RenderSettings").AddComponent<scr_RenderSettings>().brightnessPerLevel.AddRange(new[] { 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f });
+		Child(main, "DataManager").AddComponent<scr_DataManager>();
+		Child(main, "CinematicManager").AddComponent<scr_CinematicManager>();
 		scr_GameManager game = Child(main, "GameManager").AddComponent<scr_GameManager>();
 		game.buildType = buildType;
+		// The fates: three ending videos per hero, and the video manager with its movie player.
+		FateManager fates = Child(main, "FateManager").AddComponent<FateManager>();
+		scr_VideoManager videos = Child(main, "VideoManager").AddComponent<scr_VideoManager>();
+		videos.videoPlayer = Child(videos.gameObject, "VideoPlayer").AddComponent<scr_VideoPlayerWindows>();
+		videos.videoPaths = new string[12];
+		for (int i = 0; i < videos.videoPaths.Length; i++)
+		{
+			FateData fate = ScriptableObject.CreateInstance<FateData>();
+			fate.character = (LoF.CharacterEnum)(i / 3);
+			fate.uniqueName = fate.character + "Fate" + (i % 3 + 1);
+			fate.videoIndex = i;
+			videos.videoPaths[i] = "Videos/" + fate.uniqueName + ".mp4";
+			fates.fateList.Add(fate);
+		}
 
 		GameObject camera = Child(main, "GameCamera");
 		camera.AddComponent<Camera>();
 		scr_CameraScript cameraScript = camera.AddComponent<scr_CameraScript>();
 		cameraScript.cursor = camera.AddComponent<scr_Cursor>();
 		cameraScript.cursor.cursor = Child(camera, "Cursor").AddComponent<UISprite>();
+		cameraScript.bulletTimeTorus = Child(camera, "BulletTimeTorus");
+		cameraScript.bulletTimeHighPerf = cameraScript.bulletTimeLowPerf = Child(camera, "BulletTimeFX");
+		cameraScript.level6Light = Prefab("Level6Light");
+		Child(cameraScript.level6Light, "Light").AddComponent<Light>();
 
 		GameObject ui = new GameObject("UI Root");
 		ui.SetActive(false);
@@ -102,8 +129,10 @@ public static class BootScenes
 		panels.blackSlider.slider = Child(panels.blackSlider.gameObject, "Slider").transform;
 		panels.blackFilterPanel = Child(ui, "BlackFilter").AddComponent<UIPanel>();
 		panels.blackScreenPanel = Child(ui, "BlackScreen").AddComponent<UIPanel>();
-		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = 0f;
+		panels.superBlackScreenPanel = Child(ui, "SuperBlackScreen").AddComponent<UIPanel>();
+		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = panels.superBlackScreenPanel.alpha = 0f;
 		panels.blackFilterFadeInRate = panels.blackFilterFadeOutRate = panels.blackScreenFadeInRate = panels.blackScreenFadeOutRate = 4f;
+		panels.superBlackScreenFadeInRate = panels.superBlackScreenFadeOutRate = 4f;
 		panels.toolTipPanel = Child(ui, "ToolTip").AddComponent<scr_PanelToolTip>();
 		panels.toolTipPanel.content = Child(panels.toolTipPanel.gameObject, "Content");
 		panels.toolTipPanel.label = panels.toolTipPanel.content.AddComponent<UILabel>();
@@ -123,12 +152,16 @@ public static class BootScenes
 		return game;
 	}
 
-	// An avatar prefab: the hero's script and its animator.
+	// An avatar prefab: the hero's script (with its hero), its animator, its body and its teleport
+	// effect.
 	static T Avatar<T>(string name) where T : scr_Avatar
 	{
 		GameObject avatar = Prefab(name);
 		T script = avatar.AddComponent<T>();
+		script.currentCharacter = (LoF.CharacterEnum)System.Enum.Parse(typeof(LoF.CharacterEnum), name);
 		script.animator = avatar.AddComponent<Animator>();
+		avatar.AddComponent<CharacterController>();
+		script.teleportParameters.exitTeleportFX = Prefab(name + "TeleportFX");
 		return script;
 	}
 

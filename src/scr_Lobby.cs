@@ -67,6 +67,11 @@ public class scr_Lobby : scr_GameState
 
 		scr_SaveManager.instance.SaveCurrentState();
 		scr_GameManager.Instance.m_LobbyLoaded = true;
+
+		// Back from the last tower of act 1: the avatar teleports out and the act ends. The end of
+		// act 2 is the lobby's ending scene (scr_Ending) on floor 6.
+		if (scr_GameManager.levelIndex == 3 && scr_GameManager.actIndex == 1)
+			scr_GOList.Instance.GetCurrentAvatarScript().StartEndLobbyTeleport();
 	}
 
 	public static void GoToNextTower()

@@ -1,0 +1,204 @@
+// Job 10, act end and ending: the lobby after the last tower of an act ends it (the avatar
+// teleports out, or walks out through the exit-tower scene on floor 6); then the next act's lobby,
+// or the ending: the fate video that FateManager picks and the victory panels.
+using System;
+using LoF;
+using UnityEngine;
+using Xunit;
+
+public class Job10_ActEndTests : GameTest
+{
+	static GameObject prefabs;
+	static GameObject Prefab(string name)
+	{
+		if (!prefabs)
+		{
+			prefabs = new GameObject("[prefabs]");
+			prefabs.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(prefabs);
+		}
+		return Child(prefabs, name);
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		return go;
+	}
+
+	static T Add<T>(GameObject parent, string name) where T : Component
+	{
+		return Child(parent, name).AddComponent<T>();
+	}
+
+	// The lobby scene: the avatar's spawn point and the exit-tower scene of floor 6 (its door, the
+	// NPC at its place per hero, the walk's end, the camera move and the trigger at the door).
+	static void BuildLobby()
+	{
+		GameObject lobby = new GameObject("Lobby");
+		lobby.SetActive(false);
+		Add<wrp_SpawnPoint>(lobby, "SpawnPoint");
+		GameObject end = Child(lobby, "PLaythrough_End@Playthrough_End");
+		scr_Ending ending = Add<scr_Ending>(end, "Ending");
+		ending.doorAnimator = end.AddComponent<Animator>();
+		ending.npc = Child(end, "Npc");
+		ending.npcAnimator = ending.npc.AddComponent<Animator>();
+		ending.disappearFx = Child(end, "DisappearFx");
+		ending.aeonNpcPosition = ending.bigMoNpcPosition = ending.mukaiNpcPosition = ending.rasimovNpcPosition = Child(end, "NpcPosition").transform;
+		ending.destination = Child(end, "Destination").transform;
+		ending.destination.position = new Vector3(0, 0, 8);
+		ending.walkSpeed = 4;
+		ending.camEvent = Add<scr_CameraEvent>(end, "CamEvent");
+		ending.camEvent.steps = new[] { new CameraEvent_Steps { movementWaypoint = Child(end, "CamWaypoint") } };
+		ending.camEvent.lookAt = ending.npc;
+		ending.camEvent.stopByScript = true;
+		BoxCollider door = Add<BoxCollider>(end, "Trigger");
+		door.isTrigger = true;
+		door.transform.position = new Vector3(0, 0, 4);
+		door.gameObject.AddComponent<scr_EndingTrigger>().endingScript = ending;
+		lobby.SetActive(true);
+	}
+
+	// A panel prefab in the Resources.
+	static GameObject Panel(string name)
+	{
+		GameObject panel = Prefab("Panel_" + name);
+		panel.AddComponent<UIPanel>();
+		Resources.assets["Panels/Panel_" + name] = panel;
+		return panel;
+	}
+
+	// The panels that the lobby and the act's end show: the talent tree, the HUD, the subtitles,
+	// and the victory panels: the plain one, and the result screen with its level bar (a node per
+	// socket, a colour and an overdraw per hero).
+	static void Panels()
+	{
+		scr_TalentTree tree = Panel("TalentTree").AddComponent<scr_TalentTree>();
+		tree.passiveTreePrefab = tree.attackTreePrefab = tree.mobilityTreePrefab = Prefab("Tree");
+		Panel("Level");
+		Panel("Victory");
+		scr_SubtitlesManager subs = Panel("NPCSubs").AddComponent<scr_SubtitlesManager>();
+		subs.subtitleLabel = subs.gameObject.AddComponent<UILabel>();
+		scr_PostGameOver result = Panel("PostGameOver").AddComponent<scr_PostGameOver>();
+		result.titleLabel = Add<UILabel>(result.gameObject, "Title");
+		result.rewardLabel = Child(result.gameObject, "RewardLabel");
+		result.leaveButton = Child(result.gameObject, "LeaveButton");
+		scr_LevelBar bar = result.levelBar = Add<scr_LevelBar>(result.gameObject, "LevelBar");
+		bar.lvlCountLabel = Add<UILabel>(bar.gameObject, "Count");
+		bar.bloodSplat = Child(bar.gameObject, "BloodSplat");
+		bar.nodeSocketList.Add(Child(bar.gameObject, "Socket"));
+		scr_LevelNode node = Prefab("LevelNode").AddComponent<scr_LevelNode>();
+		node.rewardSprite = node.selectedSprite2 = node.selectedSprite3 = node.gameObject.AddComponent<UISprite>();
+		node.buttonScale = node.gameObject.AddComponent<UIButtonScale>();
+		node.selectedCircle = Child(node.gameObject, "Selected");
+		bar.nodePrefab = node.gameObject;
+		for (int hero = 0; hero < 4; hero++)
+			bar.coloredOverdraw.Add(Add<ParticleSystem>(bar.gameObject, "Overdraw" + hero).gameObject);
+		bar.characterColors.AddRange(new[] { Color.blue, Color.red, Color.green, Color.magenta, Color.grey });
+	}
+
+	// The game booted to the title (each of the locked fates won by an achievement not yet
+	// finished), then a run started in the lobby with the hero on the difficulty.
+	static void StartRun(CharacterEnum hero, Difficulty difficulty, InTutorialEnum tutorial = InTutorialEnum.NotInTutorial, string lockedFates = "")
+	{
+		BootScenes.BuildStartScene();
+		foreach (string fate in lockedFates.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+		{
+			scr_Achievement achievement = new scr_Achievement(1) { achievementName = fate, goal = 5 };
+			achievement.stats[0].statName = "MissionCompleted";
+			achievement.stats[0].goal = 5;
+			achievement.unlockable1 = (scr_Unlock)ScriptableObject.CreateInstance(typeof(scr_Unlock).Assembly.GetType("scr_UnlockFate"));
+			achievement.unlockable1.selectedIndex = Array.IndexOf(FateManager.Instance.GetAllFateNames(), fate);
+			scr_StatsManager.Instance.achievements.Add(achievement);
+		}
+		EngineLoop.sceneBuilders["Lobby"] = BuildLobby;
+		Panels();
+		// The player's levels as the scene holds them: the missions the first one needs, and the
+		// hero's colours that it brings.
+		scr_UnlockColorSwap colours = ScriptableObject.CreateInstance<scr_UnlockColorSwap>();
+		colours.selectedIndex = (int)hero;
+		scr_Player.Instance.rewardsManager.rewards[(int)hero].Add(colours);
+		scr_Player.Instance.totalMissionsForLevel.Add(3);
+		EngineLoop.RunFor(1);
+		// The cards tutorial's run is set as the tutorial sets it.
+		scr_GameManager.Instance.inTutorial = tutorial;
+		scr_GOList.Instance.SetAvatar(hero);
+		scr_GameManager.Instance.ChangeDifficulty((int)difficulty, hero);
+		scr_GameManager.Instance.InitializePowerStatus(hero);
+		scr_TitleScreen.GoToLobby();
+		EngineLoop.RunFor(2);
+	}
+
+	// The last tower of an act done: the level's end returns to the lobby.
+	static void EndTower(int level)
+	{
+		scr_GameManager.levelIndex = level;
+		scr_GameManager.Instance.ReturnToLobby();
+	}
+
+	// Runs the game for the given seconds; returns the movie that played meanwhile, if any.
+	static string Run(float seconds)
+	{
+		string movie = null;
+		for (float end = Time.unscaledTime + seconds; Time.unscaledTime < end; EngineLoop.Step())
+			if (movie == null && scr_VideoManager.Instance.videoPlayer.MovieInstance != null)
+				movie = scr_VideoManager.Instance.videoPlayer.MovieInstance.path;
+		return movie;
+	}
+
+	// The end of act 2: back in the lobby on floor 6, the avatar walks in at the door of the
+	// exit-tower scene, which walks it out; returns the movie played.
+	static string EndActTwo()
+	{
+		EndTower(6);
+		EngineLoop.RunFor(3);
+		scr_GOList.Instance.GetCurrentAvatarScript().tr.position = new Vector3(0, 0, 4);
+		return Run(15);
+	}
+
+	[Fact]
+	public void ActOneLeadsToTheNextLobbyAndActTwoToAFateAndTheResultScreen()
+	{
+		StartRun(CharacterEnum.Aeon, Difficulty.NormalMode);
+		EndTower(3);
+		Assert.Null(Run(6));
+		Assert.IsType<scr_Lobby>(scr_GameManager.Instance.currentGameState);
+		Assert.Equal(2, scr_GameManager.actIndex);
+		Assert.Null(scr_PanelManager.Instance.GetPanel("PostGameOver"));
+
+		Assert.StartsWith("Videos/AeonFate", EndActTwo());
+		scr_PostGameOver result = scr_PanelManager.Instance.GetPanel("PostGameOver").GetComponent<scr_PostGameOver>();
+		Assert.False(result.fromFirstDeath);
+		Assert.Equal("ResultScreen_TitleVictory", result.titleLabel.text);
+		Assert.True(result.leaveButton.activeSelf);
+	}
+
+	// The tutorial's run (NoobMode) has a single act: its first end plays a fate, then the plain
+	// victory panel.
+	[Fact]
+	public void NoobModeEndsAfterOneAct()
+	{
+		StartRun(CharacterEnum.Aeon, Difficulty.NormalMode, InTutorialEnum.CardsTutorial);
+		EndTower(3);
+		Assert.StartsWith("Videos/AeonFate", Run(12));
+		Assert.Equal(1, scr_GameManager.actIndex);
+		Assert.NotNull(scr_PanelManager.Instance.GetPanel("Victory"));
+		Assert.Null(scr_PanelManager.Instance.GetPanel("PostGameOver"));
+	}
+
+	// On hardcore too, act 1 leads to act 2. The fate is one of the hero's own that no unfinished
+	// achievement still locks; with none left, no video plays and the result screen comes at once.
+	[Theory]
+	[InlineData("MukaiFate1 MukaiFate3", "Videos/MukaiFate2.mp4")]
+	[InlineData("MukaiFate1 MukaiFate2 MukaiFate3", null)]
+	public void FatePlayedIsAnUnlockedOneOfTheHero(string locked, string movie)
+	{
+		StartRun(CharacterEnum.Mukai, Difficulty.HardcoreMode, lockedFates: locked);
+		EndTower(3);
+		Run(6);
+		Assert.Equal(2, scr_GameManager.actIndex);
+		Assert.Equal(movie, EndActTwo());
+		Assert.NotNull(scr_PanelManager.Instance.GetPanel("PostGameOver"));
+	}
+}
