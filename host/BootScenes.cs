@@ -41,10 +41,11 @@ public static class BootScenes
 
 	/// <summary>
 	/// The Start scene: the game manager and the managers that the game finds through their
-	/// Instance, with the prefabs they instantiate (the four heroes, the rewards manager); the game
-	/// camera; the UI root with its camera, the panel manager (its side bars, black slider, filter,
-	/// screen and tooltip), the off-screen indicators and the HUD sticks. The panels that the boot
-	/// asks for are put in the Resources. Returns the game manager.
+	/// Instance (a tower's among them), with the prefabs they instantiate (the four heroes, the
+	/// rewards manager); the game camera; the UI root with its 2D and 3D cameras, the panel manager
+	/// (its containers, side bars, black slider, filter, screens and tooltip), the off-screen
+	/// indicators and the HUD sticks. The panels that the boot asks for are put in the Resources.
+	/// Returns the game manager.
 	/// </summary>
 	public static scr_GameManager BuildStartScene(LoF.buildTypeEnum buildType = LoF.buildTypeEnum.Release)
 	{
@@ -57,10 +58,22 @@ public static class BootScenes
 		Child(main, "Analytic").AddComponent<scr_Analytic>();
 		Child(main, "GOList").AddComponent<scr_GOList>();
 		Child(main, "ResourceManager").AddComponent<scr_ResourceManager>();
-		Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
+		// The managers of a tower: pools, loot, floating texts, and the gold, trap and other cards.
+		foreach (System.Type manager in new[] { typeof(scr_Pooler), typeof(scr_LootManager), typeof(scr_FloatingTextManager), typeof(scr_TrapCardManager), typeof(scr_GoldCardManager), typeof(scr_OtherCardManager) })
+			Child(main, manager.Name.Substring(4)).AddComponent(manager);
+		// Each power of the power managers has its own name; the prices per tier.
+		scr_PowerInfoManager powers = Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
+		powers.manaPriceByTier = powers.healthPriceByTier = new[] { new Vector2(10, 20), new Vector2(20, 40), new Vector2(40, 60), new Vector2(60, 90) };
+		powers.attack.berzerk.materials = new[] { new Material((Shader)null) };
+		foreach (object manager in new object[] { powers.passive, powers.mobility, powers.attack, powers.relics })
+			foreach (System.Reflection.FieldInfo field in manager.GetType().GetFields())
+				if (field.GetValue(manager) is scr_Power)
+					((scr_Power)field.GetValue(manager)).internalName = field.Name;
 		Child(main, "StatsManager").AddComponent<scr_StatsManager>();
 		Child(main, "PermanentBuffManager").AddComponent<scr_PermanentBuffManager>();
-		Child(main, "ScoreManager").AddComponent<scr_ScoreManager>();
+		scr_ScoreManager score = Child(main, "ScoreManager").AddComponent<scr_ScoreManager>();
+		score.globalMultiplicatorPerLevel.AddRange(new float[] { 1, 1, 1, 1, 1, 1 });
+		score.pointPerLevelCompletion.AddRange(new[] { 100, 100, 100, 100, 100, 100 });
 		Child(main, "NetworkLeaderboard").AddComponent<NetworkLeaderboardManager>();
 		scr_Player player = Child(main, "Player").AddComponent<scr_Player>();
 		player.rewardManagerPrefab = Prefab("RewardsManager");
@@ -90,8 +103,10 @@ public static class BootScenes
 
 		GameObject ui = new GameObject("UI Root");
 		ui.SetActive(false);
+		ui.AddComponent<UIRoot>();
 		scr_PanelManager panels = Child(ui, "PanelManager").AddComponent<scr_PanelManager>();
 		panels.container2d = Child(ui, "Container2D");
+		panels.container3d = Child(ui, "Container3D");
 		panels.sidebars = Child(ui, "Sidebars").AddComponent<scr_Panel_Cinematic>();
 		panels.sidebars.gameObject.AddComponent<UIPanel>();
 		panels.sidebars.forSideBars = true;
@@ -102,13 +117,16 @@ public static class BootScenes
 		panels.blackSlider.slider = Child(panels.blackSlider.gameObject, "Slider").transform;
 		panels.blackFilterPanel = Child(ui, "BlackFilter").AddComponent<UIPanel>();
 		panels.blackScreenPanel = Child(ui, "BlackScreen").AddComponent<UIPanel>();
-		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = 0f;
+		panels.superBlackScreenPanel = Child(ui, "SuperBlackScreen").AddComponent<UIPanel>();
+		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = panels.superBlackScreenPanel.alpha = 0f;
 		panels.blackFilterFadeInRate = panels.blackFilterFadeOutRate = panels.blackScreenFadeInRate = panels.blackScreenFadeOutRate = 4f;
+		panels.superBlackScreenFadeInRate = panels.superBlackScreenFadeOutRate = 4f;
 		panels.toolTipPanel = Child(ui, "ToolTip").AddComponent<scr_PanelToolTip>();
 		panels.toolTipPanel.content = Child(panels.toolTipPanel.gameObject, "Content");
 		panels.toolTipPanel.label = panels.toolTipPanel.content.AddComponent<UILabel>();
 		panels.toolTipPanel.content.SetActive(false);
 		Child(ui, "UICamera2D").AddComponent<Camera>();
+		Child(ui, "UICamera3D").AddComponent<Camera>();
 		scr_OffScreen_Indicator_Manager indicators = Child(ui, "OffScreenIndicators").AddComponent<scr_OffScreen_Indicator_Manager>();
 		indicators.indicatorContainer = indicators.gameObject;
 		indicators.indicatorPrefab = Prefab("Indicator");

@@ -36,7 +36,7 @@ public class Fmod_EventPlayer : MonoBehaviour
 		
 		if (callBy == CallByEnum.OnAwake)
 		{
-			_Event.start();
+			StartEvent();
 		}
 	}
 

@@ -5,7 +5,6 @@
 public class LoF_AudioList_Musics : LoF_AudioList
 {
 	[System.NonSerialized] public LoF_AudioItem currentTrack;
-	[System.NonSerialized] public LoF_AudioItem currentPausedTrack;
 
 	public LoF_AudioItem splashMusic = Event("Music/splashMusic", true);
 	public LoF_AudioItem menuMusic = Event("Music/menuMusic", true);

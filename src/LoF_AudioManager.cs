@@ -806,14 +806,14 @@ public class LoF_AudioManager : MonoBehaviour
 
         bool alreadyPausedMusic = false;
 
-        // PAUSE THE CURRENT TRACK, BUT DONT STOP IT
+        // A PAUSED CURRENT TRACK IS RESUMED, NOT STOPPED
         if (musics.currentTrack != null && musics.currentTrack.eventInstance != null)
         {
             musics.currentTrack.eventInstance.getPaused(out alreadyPausedMusic);
 
             if (alreadyPausedMusic)
             {
-                musics.currentPausedTrack.eventInstance.setPaused(false);
+                musics.currentTrack.eventInstance.setPaused(false);
             }
         }
 
