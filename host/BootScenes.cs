@@ -41,10 +41,11 @@ public static class BootScenes
 
 	/// <summary>
 	/// The Start scene: the game manager and the managers that the game finds through their
-	/// Instance, with the prefabs they instantiate (the four heroes, the rewards manager) and the
-	/// fates with their videos; the game camera; the UI root with its camera, the panel manager (its
-	/// side bars, black slider, filter, screens and tooltip), the off-screen indicators and the HUD
-	/// sticks. The panels that the boot asks for are put in the Resources. Returns the game manager.
+	/// Instance (a tower's among them), with the prefabs they instantiate (the four heroes, the
+	/// rewards manager) and the fates with their videos; the game camera; the UI root with its 2D
+	/// and 3D cameras, the panel manager (its containers, side bars, black slider, filter, screens
+	/// and tooltip), the off-screen indicators and the HUD sticks. The panels that the boot asks for
+	/// are put in the Resources. Returns the game manager.
 	/// </summary>
 	public static scr_GameManager BuildStartScene(LoF.buildTypeEnum buildType = LoF.buildTypeEnum.Release)
 	{
@@ -57,6 +58,9 @@ public static class BootScenes
 		Child(main, "Analytic").AddComponent<scr_Analytic>();
 		Child(main, "GOList").AddComponent<scr_GOList>();
 		Child(main, "ResourceManager").AddComponent<scr_ResourceManager>();
+		// The managers of a tower: pools, loot, floating texts, and the gold, trap and other cards.
+		foreach (System.Type manager in new[] { typeof(scr_Pooler), typeof(scr_LootManager), typeof(scr_FloatingTextManager), typeof(scr_TrapCardManager), typeof(scr_GoldCardManager), typeof(scr_OtherCardManager) })
+			Child(main, manager.Name.Substring(4)).AddComponent(manager);
 		// Each power of the power managers has its own name; the prices per tier; the berserk look.
 		scr_PowerInfoManager powers = Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
 		powers.manaPriceByTier = powers.healthPriceByTier = new[] { new Vector2(10, 20), new Vector2(20, 40), new Vector2(40, 60), new Vector2(60, 90) };
@@ -67,11 +71,10 @@ public static class BootScenes
 					((scr_Power)field.GetValue(manager)).internalName = field.Name;
 		Child(main, "StatsManager").AddComponent<scr_StatsManager>();
 		Child(main, "PermanentBuffManager").AddComponent<scr_PermanentBuffManager>();
-		Child(main, "ScoreManager").AddComponent<scr_ScoreManager>();
+		scr_ScoreManager score = Child(main, "ScoreManager").AddComponent<scr_ScoreManager>();
+		score.globalMultiplicatorPerLevel.AddRange(new float[] { 1, 1, 1, 1, 1, 1 });
+		score.pointPerLevelCompletion.AddRange(new[] { 100, 100, 100, 100, 100, 100 });
 		Child(main, "NetworkLeaderboard").AddComponent<NetworkLeaderboardManager>();
-		Child(main, "TrapCardManager").AddComponent<scr_TrapCardManager>();
-		Child(main, "GoldCardManager").AddComponent<scr_GoldCardManager>();
-		Child(main, "OtherCardManager").AddComponent<scr_OtherCardManager>();
 		scr_Player player = Child(main, "Player").AddComponent<scr_Player>();
 		player.rewardManagerPrefab = Prefab("RewardsManager");
 		player.rewardManagerPrefab.AddComponent<scr_LevelUnlockManager>();
@@ -121,8 +124,10 @@ public static class BootScenes
 
 		GameObject ui = new GameObject("UI Root");
 		ui.SetActive(false);
+		ui.AddComponent<UIRoot>();
 		scr_PanelManager panels = Child(ui, "PanelManager").AddComponent<scr_PanelManager>();
 		panels.container2d = Child(ui, "Container2D");
+		panels.container3d = Child(ui, "Container3D");
 		panels.sidebars = Child(ui, "Sidebars").AddComponent<scr_Panel_Cinematic>();
 		panels.sidebars.gameObject.AddComponent<UIPanel>();
 		panels.sidebars.forSideBars = true;
@@ -142,6 +147,7 @@ public static class BootScenes
 		panels.toolTipPanel.label = panels.toolTipPanel.content.AddComponent<UILabel>();
 		panels.toolTipPanel.content.SetActive(false);
 		Child(ui, "UICamera2D").AddComponent<Camera>();
+		Child(ui, "UICamera3D").AddComponent<Camera>();
 		scr_OffScreen_Indicator_Manager indicators = Child(ui, "OffScreenIndicators").AddComponent<scr_OffScreen_Indicator_Manager>();
 		indicators.indicatorContainer = indicators.gameObject;
 		indicators.indicatorPrefab = Prefab("Indicator");
