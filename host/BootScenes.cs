@@ -57,7 +57,14 @@ public static class BootScenes
 		Child(main, "Analytic").AddComponent<scr_Analytic>();
 		Child(main, "GOList").AddComponent<scr_GOList>();
 		Child(main, "ResourceManager").AddComponent<scr_ResourceManager>();
-		Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
+		// Each power has its own name, and the berzerk its material; one price range per tier.
+		scr_PowerInfoManager powers = Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
+		powers.manaPriceByTier = powers.healthPriceByTier = new[] { new Vector2(10, 20) };
+		foreach (object manager in new object[] { powers.passive, powers.mobility, powers.attack, powers.relics })
+			foreach (System.Reflection.FieldInfo field in manager.GetType().GetFields())
+				if (field.GetValue(manager) is scr_Power)
+					((scr_Power)field.GetValue(manager)).internalName = field.Name;
+		powers.attack.berzerk.materials = new[] { new Material((Shader)null) };
 		Child(main, "StatsManager").AddComponent<scr_StatsManager>();
 		Child(main, "PermanentBuffManager").AddComponent<scr_PermanentBuffManager>();
 		Child(main, "ScoreManager").AddComponent<scr_ScoreManager>();
@@ -65,6 +72,10 @@ public static class BootScenes
 		Child(main, "TrapCardManager").AddComponent<scr_TrapCardManager>();
 		Child(main, "GoldCardManager").AddComponent<scr_GoldCardManager>();
 		Child(main, "OtherCardManager").AddComponent<scr_OtherCardManager>();
+		Child(main, "Pooler").AddComponent<scr_Pooler>();
+		scr_MiscellaneousManager misc = Child(main, "MiscellaneousManager").AddComponent<scr_MiscellaneousManager>();
+		misc.healthBarPrefabs = new[] { Prefab("HealthBar") };
+		misc.healthBarPrefabs[0].AddComponent<scr_HealthBar_V2>().fill = Child(misc.healthBarPrefabs[0], "Fill").transform;
 		scr_Player player = Child(main, "Player").AddComponent<scr_Player>();
 		player.rewardManagerPrefab = Prefab("RewardsManager");
 		player.rewardManagerPrefab.AddComponent<scr_LevelUnlockManager>();
@@ -75,7 +86,14 @@ public static class BootScenes
 		mukai.attackSpirit = Child(mukai.gameObject, "AttackSpirit");
 		mukai.attackSpirit.AddComponent<scr_MukaiAttackSpirit>().link = Child(mukai.attackSpirit, "Link");
 		player.rasimovPrefab = Avatar<scr_Avatar_Rasimov>("Rasimov").gameObject;
-		Child(main, "UserInput").AddComponent<scr_UserInput>();
+		// The movement axes, on the keys of the "Up", "Down", "Left" and "Right" controls.
+		scr_UserInput input = Child(main, "UserInput").AddComponent<scr_UserInput>();
+		input.horizontalAxis.positiveKey = "Right";
+		input.horizontalAxis.negativeKey = "Left";
+		input.verticalAxis.positiveKey = "Up";
+		input.verticalAxis.negativeKey = "Down";
+		input.horizontalAxis.activeWeight = input.verticalAxis.activeWeight = 10f;
+		input.horizontalAxis.deadWeight = input.verticalAxis.deadWeight = 10f;
 		Child(main, "ControlsPrefManager").AddComponent<ControlsPrefManager>();
 		LoF_AudioManager audio = Child(main, "AudioManager").AddComponent<LoF_AudioManager>();
 		audio.volumeParameters.musicIDString = "{7c1e5a0e-4f5d-4c3b-9a51-0a6f3b2d9e01}";
@@ -89,7 +107,17 @@ public static class BootScenes
 		camera.AddComponent<Camera>();
 		scr_CameraScript cameraScript = camera.AddComponent<scr_CameraScript>();
 		cameraScript.cursor = camera.AddComponent<scr_Cursor>();
+		cameraScript.defaultInGameOffset = new Vector3(-10f, 14f, -10f);
+		cameraScript.defaultInGameAngle = new Vector3(45f, 45f, 0f);
 		cameraScript.cursor.cursor = Child(camera, "Cursor").AddComponent<UISprite>();
+		// Its effects (bullet time, hit, death, weather...), each off until the game shows it.
+		foreach (System.Reflection.FieldInfo field in typeof(scr_CameraScript).GetFields())
+			if (field.FieldType == typeof(GameObject))
+			{
+				GameObject effect = Child(camera, field.Name);
+				effect.SetActive(false);
+				field.SetValue(cameraScript, effect);
+			}
 
 		GameObject ui = new GameObject("UI Root");
 		ui.SetActive(false);
@@ -105,8 +133,11 @@ public static class BootScenes
 		panels.blackSlider.slider = Child(panels.blackSlider.gameObject, "Slider").transform;
 		panels.blackFilterPanel = Child(ui, "BlackFilter").AddComponent<UIPanel>();
 		panels.blackScreenPanel = Child(ui, "BlackScreen").AddComponent<UIPanel>();
-		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = 0f;
+		panels.superBlackScreenPanel = Child(ui, "SuperBlackScreen").AddComponent<UIPanel>();
+		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = panels.superBlackScreenPanel.alpha = 0f;
 		panels.blackFilterFadeInRate = panels.blackFilterFadeOutRate = panels.blackScreenFadeInRate = panels.blackScreenFadeOutRate = 4f;
+		panels.superBlackScreenFadeInRate = panels.superBlackScreenFadeOutRate = 4f;
+		Child(ui, "Vignette").AddComponent<UIPanel>().gameObject.AddComponent<scr_Vigneting>();
 		panels.toolTipPanel = Child(ui, "ToolTip").AddComponent<scr_PanelToolTip>();
 		panels.toolTipPanel.content = Child(panels.toolTipPanel.gameObject, "Content");
 		panels.toolTipPanel.label = panels.toolTipPanel.content.AddComponent<UILabel>();
@@ -116,6 +147,8 @@ public static class BootScenes
 		indicators.indicatorContainer = indicators.gameObject;
 		indicators.indicatorPrefab = Prefab("Indicator");
 		indicators.indicatorPrefab.AddComponent<scr_OffScreen_Indicator>();
+		foreach (IndicatorsTypeEnum type in System.Enum.GetValues(typeof(IndicatorsTypeEnum)))
+			indicators.itemToDisplay.Add(new scr_OffScreen_Indicator_SubManager { type = type });
 		Controller(ui, "LeftController");
 		Controller(ui, "RightController");
 		foreach (string panel in new[] { "Loading", "TitleScreen", "Continue", "TesterTitleScreen" })
@@ -126,12 +159,22 @@ public static class BootScenes
 		return game;
 	}
 
-	// An avatar prefab: the hero's script and its animator.
+	// An avatar prefab: the player's body, the hero's script and its animator.
 	static T Avatar<T>(string name) where T : scr_Avatar
 	{
 		GameObject avatar = Prefab(name);
+		avatar.tag = "Player";
+		avatar.layer = LoF.Layer.Character;
+		avatar.AddComponent<CharacterController>();
 		T script = avatar.AddComponent<T>();
 		script.animator = avatar.AddComponent<Animator>();
+		script.originalMat = new Material((Shader)null);
+		script.meshes.Add(Child(avatar, "Mesh"));
+		script.meshes[0].AddComponent<MeshRenderer>().sharedMaterial = script.originalMat;
+		script.playerSpeed = 6f;
+		script.mobilityParameters.speed = 20f;
+		script.mobilityParameters.chargePerRoom = 2;
+		script.mobilityParameters.findSuitableTargetPrecision = 8;
 		return script;
 	}
 

@@ -29,6 +29,9 @@ public class scr_TitleScreen : scr_GameState
 		scr_SaveManager.instance.DeleteSaveState();
 		scr_GameManager.Instance.PrepareNewGame();
 		DrawRunCards();
+		// No character selection comes before the tutorial: the hero's powers are set up here.
+		scr_GameManager.Instance.InitializePowerStatus(scr_GOList.Instance.currentCharacter);
+		scr_GOList.Instance.GetCurrentAvatarScript().StartGame();
 		scr_GameManager.Instance.currentGameState = new scr_TutorialState();
 	}
 

@@ -277,16 +277,14 @@ public abstract class scr_TutorialManager : MonoBehaviour
 	/// </summary>
 	void TrackAggroZone(int aggroIndex, scr_AggroCylinder aggro)
 	{
-		int spawned = 0;
 		int alive = 0;
 		aggro.nmeSpawned += nme =>
 		{
-			spawned++;
 			alive++;
 			nme.onDie += (dead, explosive) =>
 			{
 				alive--;
-				if (alive == 0 && spawned >= aggro.nmeListToSpawn.Count && _AggroZones.Contains(aggro))
+				if (alive == 0 && aggro.nmeListToSpawn.Count == 0 && _AggroZones.Contains(aggro))
 					SetAggroCompletedForControlsTutorial(aggroIndex);
 			};
 		};

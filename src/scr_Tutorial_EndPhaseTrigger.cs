@@ -18,9 +18,8 @@ public class scr_Tutorial_EndPhaseTrigger : MonoBehaviour {
         if (hit.CompareTag("Player")) {
             portalToActivate.SetPlatFormActive(true);
 
-            // Indexes phases with currentPhase directly, unlike the manager's currentPhase - 1.
             if (isPhase5) {
-            	(scr_TutorialManager.Instance.phases[scr_TutorialManager.Instance.currentPhase] as scr_Tutorial_Phase5).HideArrowPart2();
+            	(scr_TutorialManager.Instance.phases[scr_TutorialManager.Instance.currentPhase - 1] as scr_Tutorial_Phase5).HideArrowPart2();
             }
 			
             _AlreadyTriggered = true;
