@@ -75,6 +75,9 @@ public static class BootScenes
 		score.globalMultiplicatorPerLevel.AddRange(new float[] { 1, 1, 1, 1, 1, 1 });
 		score.pointPerLevelCompletion.AddRange(new[] { 100, 100, 100, 100, 100, 100 });
 		Child(main, "NetworkLeaderboard").AddComponent<NetworkLeaderboardManager>();
+		scr_MiscellaneousManager misc = Child(main, "MiscellaneousManager").AddComponent<scr_MiscellaneousManager>();
+		misc.healthBarPrefabs = new[] { Prefab("HealthBar") };
+		misc.healthBarPrefabs[0].AddComponent<scr_HealthBar_V2>().fill = Child(misc.healthBarPrefabs[0], "Fill").transform;
 		scr_Player player = Child(main, "Player").AddComponent<scr_Player>();
 		player.rewardManagerPrefab = Prefab("RewardsManager");
 		player.rewardManagerPrefab.AddComponent<scr_LevelUnlockManager>();
@@ -85,9 +88,15 @@ public static class BootScenes
 		mukai.attackSpirit = Child(mukai.gameObject, "AttackSpirit");
 		mukai.attackSpirit.AddComponent<scr_MukaiAttackSpirit>().link = Child(mukai.attackSpirit, "Link");
 		player.rasimovPrefab = Avatar<scr_Avatar_Rasimov>("Rasimov").gameObject;
-		Child(main, "UserInput").AddComponent<scr_UserInput>();
+		// The movement axes, on the keys of the "Up", "Down", "Left" and "Right" controls.
+		scr_UserInput input = Child(main, "UserInput").AddComponent<scr_UserInput>();
+		input.horizontalAxis.positiveKey = "Right";
+		input.horizontalAxis.negativeKey = "Left";
+		input.verticalAxis.positiveKey = "Up";
+		input.verticalAxis.negativeKey = "Down";
+		input.horizontalAxis.activeWeight = input.verticalAxis.activeWeight = 10f;
+		input.horizontalAxis.deadWeight = input.verticalAxis.deadWeight = 10f;
 		Child(main, "ControlsPrefManager").AddComponent<ControlsPrefManager>();
-		Child(main, "MiscellaneousManager").AddComponent<scr_MiscellaneousManager>();
 		LoF_AudioManager audio = Child(main, "AudioManager").AddComponent<LoF_AudioManager>();
 		audio.volumeParameters.musicIDString = "{7c1e5a0e-4f5d-4c3b-9a51-0a6f3b2d9e01}";
 		audio.volumeParameters.sfxIDString = "{7c1e5a0e-4f5d-4c3b-9a51-0a6f3b2d9e02}";
@@ -116,9 +125,17 @@ public static class BootScenes
 		camera.AddComponent<Camera>();
 		scr_CameraScript cameraScript = camera.AddComponent<scr_CameraScript>();
 		cameraScript.cursor = camera.AddComponent<scr_Cursor>();
+		cameraScript.defaultInGameOffset = new Vector3(-10f, 14f, -10f);
+		cameraScript.defaultInGameAngle = new Vector3(45f, 45f, 0f);
 		cameraScript.cursor.cursor = Child(camera, "Cursor").AddComponent<UISprite>();
-		cameraScript.bulletTimeTorus = Child(camera, "BulletTimeTorus");
-		cameraScript.bulletTimeHighPerf = cameraScript.bulletTimeLowPerf = Child(camera, "BulletTimeFX");
+		// Its effects (bullet time, hit, death, weather...), each off until the game shows it.
+		foreach (System.Reflection.FieldInfo field in typeof(scr_CameraScript).GetFields())
+			if (field.FieldType == typeof(GameObject))
+			{
+				GameObject effect = Child(camera, field.Name);
+				effect.SetActive(false);
+				field.SetValue(cameraScript, effect);
+			}
 		cameraScript.level6Light = Prefab("Level6Light");
 		Child(cameraScript.level6Light, "Light").AddComponent<Light>();
 
@@ -142,6 +159,7 @@ public static class BootScenes
 		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = panels.superBlackScreenPanel.alpha = 0f;
 		panels.blackFilterFadeInRate = panels.blackFilterFadeOutRate = panels.blackScreenFadeInRate = panels.blackScreenFadeOutRate = 4f;
 		panels.superBlackScreenFadeInRate = panels.superBlackScreenFadeOutRate = 4f;
+		Child(ui, "Vignette").AddComponent<UIPanel>().gameObject.AddComponent<scr_Vigneting>();
 		panels.toolTipPanel = Child(ui, "ToolTip").AddComponent<scr_PanelToolTip>();
 		panels.toolTipPanel.content = Child(panels.toolTipPanel.gameObject, "Content");
 		panels.toolTipPanel.label = panels.toolTipPanel.content.AddComponent<UILabel>();
@@ -152,6 +170,8 @@ public static class BootScenes
 		indicators.indicatorContainer = indicators.gameObject;
 		indicators.indicatorPrefab = Prefab("Indicator");
 		indicators.indicatorPrefab.AddComponent<scr_OffScreen_Indicator>();
+		foreach (IndicatorsTypeEnum type in System.Enum.GetValues(typeof(IndicatorsTypeEnum)))
+			indicators.itemToDisplay.Add(new scr_OffScreen_Indicator_SubManager { type = type });
 		Controller(ui, "LeftController");
 		Controller(ui, "RightController");
 		foreach (string panel in new[] { "Loading", "TitleScreen", "Continue", "TesterTitleScreen" })
@@ -162,16 +182,25 @@ public static class BootScenes
 		return game;
 	}
 
-	// An avatar prefab: the hero's script (with its hero), its animator, its body and its teleport
-	// effect.
+	// An avatar prefab: the player's body, the hero's script (with its hero), its animator and its
+	// teleport effect.
 	static T Avatar<T>(string name) where T : scr_Avatar
 	{
 		GameObject avatar = Prefab(name);
+		avatar.tag = "Player";
+		avatar.layer = LoF.Layer.Character;
+		avatar.AddComponent<CharacterController>();
 		T script = avatar.AddComponent<T>();
 		script.currentCharacter = (LoF.CharacterEnum)System.Enum.Parse(typeof(LoF.CharacterEnum), name);
 		script.animator = avatar.AddComponent<Animator>();
-		avatar.AddComponent<CharacterController>();
 		script.teleportParameters.exitTeleportFX = Prefab(name + "TeleportFX");
+		script.originalMat = new Material((Shader)null);
+		script.meshes.Add(Child(avatar, "Mesh"));
+		script.meshes[0].AddComponent<MeshRenderer>().sharedMaterial = script.originalMat;
+		script.playerSpeed = 6f;
+		script.mobilityParameters.speed = 20f;
+		script.mobilityParameters.chargePerRoom = 2;
+		script.mobilityParameters.findSuitableTargetPrecision = 8;
 		return script;
 	}
 
