@@ -57,11 +57,28 @@ public static class BootScenes
 		Child(main, "Analytic").AddComponent<scr_Analytic>();
 		Child(main, "GOList").AddComponent<scr_GOList>();
 		Child(main, "ResourceManager").AddComponent<scr_ResourceManager>();
-		Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
-		Child(main, "StatsManager").AddComponent<scr_StatsManager>();
+		scr_PowerInfoManager powers = Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
+		powers.manaPriceByTier = new[] { new Vector2(10, 20), new Vector2(20, 40), new Vector2(40, 60), new Vector2(60, 90) };
+		powers.healthPriceByTier = new[] { new Vector2(1, 2), new Vector2(2, 3), new Vector2(3, 4), new Vector2(4, 5) };
+		powers.attack.berzerk.materials = new[] { new Material((Shader)null) };
+		// Each power's name as the inspector holds it: the name of its field.
+		foreach (object manager in new object[] { powers.passive, powers.mobility, powers.attack, powers.relics })
+			foreach (System.Reflection.FieldInfo field in manager.GetType().GetFields())
+				if (field.GetValue(manager) is scr_Power)
+					((scr_Power)field.GetValue(manager)).internalName = field.Name;
+		// The deaths counted over all runs: the first death and the first run are told by it.
+		Child(main, "StatsManager").AddComponent<scr_StatsManager>().statistics.Add(new scr_Stat { statName = "PlayerDieCount", global = true });
 		Child(main, "PermanentBuffManager").AddComponent<scr_PermanentBuffManager>();
 		Child(main, "ScoreManager").AddComponent<scr_ScoreManager>();
 		Child(main, "NetworkLeaderboard").AddComponent<NetworkLeaderboardManager>();
+		Child(main, "Pooler").AddComponent<scr_Pooler>();
+		scr_LootManager loot = Child(main, "LootManager").AddComponent<scr_LootManager>();
+		foreach (LoF.chestType type in System.Enum.GetValues(typeof(LoF.chestType)))
+			foreach (string locked in new[] { "", "Locked" })
+				loot.chestPrefabs.Add(Prefab("loot" + type + "Chest" + locked).AddComponent<scr_Loot_Chest>().gameObject);
+		scr_FloatingTextManager texts = Child(main, "FloatingTextManager").AddComponent<scr_FloatingTextManager>();
+		texts.floatingTextPrefab = Prefab("FloatingText");
+		texts.floatingTextPrefab.AddComponent<scr_FloatingText>();
 		Child(main, "TrapCardManager").AddComponent<scr_TrapCardManager>();
 		Child(main, "GoldCardManager").AddComponent<scr_GoldCardManager>();
 		Child(main, "OtherCardManager").AddComponent<scr_OtherCardManager>();
@@ -73,7 +90,10 @@ public static class BootScenes
 		scr_Avatar_Mukai mukai = Avatar<scr_Avatar_Mukai>("Mukai");
 		player.mukaiPrefab = mukai.gameObject;
 		mukai.attackSpirit = Child(mukai.gameObject, "AttackSpirit");
-		mukai.attackSpirit.AddComponent<scr_MukaiAttackSpirit>().link = Child(mukai.attackSpirit, "Link");
+		scr_MukaiAttackSpirit spirit = mukai.attackSpirit.AddComponent<scr_MukaiAttackSpirit>();
+		spirit.link = Child(mukai.attackSpirit, "Link");
+		spirit.deathFxPrefab = Prefab("SpiritDeathFX");
+		spirit.deathFxDummy = mukai.attackSpirit.transform;
 		player.rasimovPrefab = Avatar<scr_Avatar_Rasimov>("Rasimov").gameObject;
 		Child(main, "UserInput").AddComponent<scr_UserInput>();
 		Child(main, "ControlsPrefManager").AddComponent<ControlsPrefManager>();
@@ -90,11 +110,20 @@ public static class BootScenes
 		scr_CameraScript cameraScript = camera.AddComponent<scr_CameraScript>();
 		cameraScript.cursor = camera.AddComponent<scr_Cursor>();
 		cameraScript.cursor.cursor = Child(camera, "Cursor").AddComponent<UISprite>();
+		// The full-screen effects it switches on and off, off at first.
+		foreach (string fx in new[] { "bulletTimeTorus", "bulletTimeLowPerf", "bulletTimeHighPerf", "hitGrayFX", "deathGrayFX", "deathBlackFX", "hardToKillGrayFX", "timeSlowFX" })
+		{
+			GameObject effect = Child(camera, fx);
+			effect.SetActive(false);
+			typeof(scr_CameraScript).GetField(fx).SetValue(cameraScript, effect);
+		}
 
 		GameObject ui = new GameObject("UI Root");
 		ui.SetActive(false);
+		ui.AddComponent<UIRoot>();
 		scr_PanelManager panels = Child(ui, "PanelManager").AddComponent<scr_PanelManager>();
 		panels.container2d = Child(ui, "Container2D");
+		panels.container3d = Child(ui, "Container3D");
 		panels.sidebars = Child(ui, "Sidebars").AddComponent<scr_Panel_Cinematic>();
 		panels.sidebars.gameObject.AddComponent<UIPanel>();
 		panels.sidebars.forSideBars = true;
@@ -105,13 +134,17 @@ public static class BootScenes
 		panels.blackSlider.slider = Child(panels.blackSlider.gameObject, "Slider").transform;
 		panels.blackFilterPanel = Child(ui, "BlackFilter").AddComponent<UIPanel>();
 		panels.blackScreenPanel = Child(ui, "BlackScreen").AddComponent<UIPanel>();
-		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = 0f;
+		panels.superBlackScreenPanel = Child(ui, "SuperBlackScreen").AddComponent<UIPanel>();
+		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = panels.superBlackScreenPanel.alpha = 0f;
 		panels.blackFilterFadeInRate = panels.blackFilterFadeOutRate = panels.blackScreenFadeInRate = panels.blackScreenFadeOutRate = 4f;
+		panels.superBlackScreenFadeInRate = panels.superBlackScreenFadeOutRate = 4f;
 		panels.toolTipPanel = Child(ui, "ToolTip").AddComponent<scr_PanelToolTip>();
 		panels.toolTipPanel.content = Child(panels.toolTipPanel.gameObject, "Content");
 		panels.toolTipPanel.label = panels.toolTipPanel.content.AddComponent<UILabel>();
 		panels.toolTipPanel.content.SetActive(false);
 		Child(ui, "UICamera2D").AddComponent<Camera>();
+		Child(ui, "UICamera3D").AddComponent<Camera>();
+		Child(ui, "Vignette").AddComponent<UIPanel>().gameObject.AddComponent<scr_Vigneting>();
 		scr_OffScreen_Indicator_Manager indicators = Child(ui, "OffScreenIndicators").AddComponent<scr_OffScreen_Indicator_Manager>();
 		indicators.indicatorContainer = indicators.gameObject;
 		indicators.indicatorPrefab = Prefab("Indicator");
@@ -126,12 +159,16 @@ public static class BootScenes
 		return game;
 	}
 
-	// An avatar prefab: the hero's script and its animator.
+	// An avatar prefab: the hero's script, its animator, material and teleport effects.
 	static T Avatar<T>(string name) where T : scr_Avatar
 	{
 		GameObject avatar = Prefab(name);
 		T script = avatar.AddComponent<T>();
 		script.animator = avatar.AddComponent<Animator>();
+		script.originalMat = new Material((Shader)null);
+		script.teleportParameters.leftHandDummy = Child(avatar, "LeftHand");
+		script.teleportParameters.rightHandDummy = Child(avatar, "RightHand");
+		script.teleportParameters.enterTeleportFX = script.teleportParameters.exitTeleportFX = script.teleportParameters.teleportHandsFXPrefab = Prefab("TeleportFX");
 		return script;
 	}
 

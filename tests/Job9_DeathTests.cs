@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using LoF;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class Job9_DeathTests : GameTest
+{
+	[Fact]
+	public void DeathEndsTheRunAndTheRoomIsPlayedAgain()
+	{
+		scr_Level level = RunInFirstRoom(CharacterEnum.Mukai);
+		scr_Avatar avatar = scr_GOList.Instance.GetCurrentAvatarScript();
+		scr_Room room = scr_GOList.Instance.GetCurrentRoomScript();
+		scr_RoomConfig config = room.myConfig;
+		Vector3 at = room.transform.position;
+		scr_CameraScript camera = scr_GOList.Instance.GetCameraScript();
+		Assert.True(File.Exists(StatePath));
+
+		// Two hits: the first breaks Mukai's shield, the second takes his last health.
+		for (int i = 0; i < 2; i++)
+		{
+			avatar.ReceiveDamage(avatar.health, "Cultist");
+			EngineLoop.RunFor(0.5f);
+		}
+		Assert.True(avatar.GetDeath());
+		// The screen goes black: the death effect, then the black screen.
+		EngineLoop.RunFor(1f);
+		Assert.True(camera.deathBlackFX.activeSelf);
+		EngineLoop.RunFor(2.5f);
+		Assert.False(File.Exists(StatePath));
+		Assert.Equal(1, scr_StatsManager.Instance.GetStat("PlayerDieCount", achievementPeriod.Global));
+		Assert.Equal(1, scr_SaveManager.instance.GetInt("PlayerDieCount", 0, false));
+		Assert.NotNull(scr_PanelManager.Instance.GetPanel("GameOver"));
+		Assert.Equal(1f, scr_PanelManager.Instance.blackScreenPanel.alpha);
+		Assert.False(scr_PanelManager.Instance.GetPanelLevel().gameObject.activeSelf);
+		Assert.False(camera.deathGrayFX.activeSelf || camera.deathBlackFX.activeSelf);
+
+		UICamera.Click(scr_PanelManager.Instance.GetPanel("GameOver").transform.Find("RestartButton").gameObject);
+		EngineLoop.RunFor(2f);
+		WaitForStateThread();
+		Assert.Null(scr_PanelManager.Instance.GetPanel("GameOver"));
+		Assert.Equal(0f, scr_PanelManager.Instance.blackScreenPanel.alpha);
+		Assert.Equal(inGameState.CardTable, level.currentLevelState);
+		Assert.Equal(camStateEnum.onTable, camera.CameraState);
+		// The room is built again from its card, where it stood, not yet fought.
+		scr_Room again = scr_GOList.Instance.GetRoomScript(0);
+		Assert.False(room);
+		Assert.Same(config, again.myConfig);
+		Assert.False(config.visited);
+		Assert.Equal(at, again.transform.position);
+		Assert.Equal(0, level.nbRoomEntered);
+		Assert.False(avatar.GetDeath());
+		Assert.Equal(avatar.MaxHealth, avatar.health);
+		Assert.True(scr_SaveManager.instance.TryLoadState());
+		Assert.True(scr_SaveManager.instance.saveStateLoading.continueUsed);
+	}
+
+	string StatePath { get { return Path.Combine(dataPath, "Save.State"); } }
+
+	// A new run as the character selection starts it, through the lobby to the first tower, into
+	// the room of its first card.
+	static scr_Level RunInFirstRoom(CharacterEnum hero)
+	{
+		BootScenes.BuildStartScene();
+		Assets();
+		EngineLoop.RunFor(1f);
+		scr_GOList.Instance.SetAvatar(hero);
+		scr_GameManager.Instance.ChangeDifficulty((int)Difficulty.NormalMode, hero);
+		scr_GameManager.Instance.InitializePowerStatus(hero);
+		scr_TitleScreen.GoToLobby();
+		EngineLoop.RunFor(2f);
+		scr_Level level = EnterTower();
+		UICamera.Click(level.cardTable.FindCard(0).gameObject);
+		EngineLoop.RunFor(5f);
+		WaitForStateThread();
+		return level;
+	}
+
+	// The run's snapshot is written (or deleted) on a thread, started a frame or more after it is
+	// asked.
+	static void WaitForStateThread()
+	{
+		const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+		for (int i = 0; i < 60 && typeof(scr_SaveManager).GetField("_StateCo", flags).GetValue(scr_SaveManager.instance) != null; i++)
+			EngineLoop.Step();
+		System.Threading.Thread writer = (System.Threading.Thread)typeof(scr_SaveManager).GetField("_Writer", flags).GetValue(scr_SaveManager.instance);
+		Assert.True(writer == null || writer.Join(5000));
+	}
+
+	// From the lobby's table to the next tower, past its loading screen, until its cards are dealt.
+	static scr_Level EnterTower()
+	{
+		scr_Lobby.GoToNextTower();
+		EngineLoop.RunFor(3f);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		scr_Level level = (scr_Level)scr_GameManager.Instance.currentGameState;
+		for (int i = 0; i < 1000 && !(level.cardTable.arrayBuilt && level.cardTable.CardEnterable()); i++)
+			EngineLoop.Step();
+		return level;
+	}
+
+	// What the Resources folders hold for a tower and its game over: the panels and the table.
+	static void Assets()
+	{
+		scr_TalentTree tree = Wire<scr_TalentTree>(Panel("TalentTree"));
+		tree.passiveTreePrefab = tree.attackTreePrefab = tree.mobilityTreePrefab = Prefab("Tree");
+		Wire<scr_LoadingScreen>(Panel("LoadingScreen"));
+		scr_PanelLevel hud = Wire<scr_PanelLevel>(Panel("Level"));
+		hud.hudComponents.resourcesKey.Add(Child(hud.gameObject, "Key1"));
+		hud.hudComponents.resourcesKey.Add(Child(hud.gameObject, "Key2"));
+		Wire<scr_PromptTarget>(hud.gameObject);
+		foreach (scr_ExitButton exit in hud.GetComponentsInChildren<scr_ExitButton>(true))
+			exit.levelPanel = hud;
+		hud.hudMobilityScript.icon = hud.hudMobilityScript.gameObject.AddComponent<MeshRenderer>();
+		Wire<scr_PanelCard>(Panel("Card"));
+		Resources.assets["Panels/Tower_3DKit"] = TowerKit();
+		GameObject gameOver = Panel("GameOver");
+		Child(gameOver, "RestartButton").AddComponent<scr_Button_RestartRoom>().gameObject.AddComponent<BoxCollider>();
+	}
+
+	static GameObject Panel(string name)
+	{
+		GameObject panel = Prefab("Panel_" + name);
+		panel.AddComponent<UIPanel>();
+		Resources.assets["Panels/Panel_" + name] = panel;
+		return panel;
+	}
+
+	static GameObject TowerKit()
+	{
+		GameObject kit = Prefab("Tower_3DKit");
+		scr_CardTable table = Wire<scr_CardTable>(kit);
+		table.emptyCard = CardPrefab();
+		table.background.material = new Material((Shader)null);
+		table.extraCardDeck.gameObject.AddComponent<BoxCollider>();
+		for (int i = 0; i < 5; i++)
+			table.powerButtonEmplacement.Add(Child(kit, "PowerButton" + i));
+		return kit;
+	}
+
+	static GameObject CardPrefab()
+	{
+		GameObject card = Prefab("Card");
+		card.AddComponent<BoxCollider>();
+		scr_Card script = Wire<scr_Card>(card);
+		foreach (GameObject face in new[] { script.recto, script.verso, script.translucentRecto })
+		{
+			Material[] materials = new Material[5];
+			for (int i = 0; i < 5; i++)
+				materials[i] = new Material((Shader)null);
+			face.AddComponent<MeshRenderer>().sharedMaterials = materials;
+		}
+		script.card = script.cardAnimator.gameObject;
+		script.card.AddComponent<Animator>();
+		script.glyphLockPrefab = Prefab("GlyphLock");
+		Wire<scr_GlyphCard>(script.glyphLockPrefab).glyphAnimator = script.glyphLockPrefab.AddComponent<Animator>();
+		script.cardIcons_Params.iconsPosition = new Vector3[8];
+		return card;
+	}
+
+	// A prefab asset: kept out of the scene under an inactive holder, so that only its clones run.
+	static GameObject prefabs;
+	static GameObject Prefab(string name)
+	{
+		if (!prefabs)
+		{
+			prefabs = new GameObject("[assets]");
+			prefabs.SetActive(false);
+			Object.DontDestroyOnLoad(prefabs);
+		}
+		return Child(prefabs, name);
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		return child;
+	}
+
+	// The parts of the game's own that a wired component gets; any other is left unset.
+	static readonly Type[] parts = { typeof(scr_CardDeck), typeof(scr_CardCarpet), typeof(scr_Panel_MenuWrapper), typeof(scr_GlyphKey), typeof(scr_CardAnimator), typeof(scr_HUDGlyphs), typeof(scr_HUDMobility), typeof(scr_Panel_Cinematic), typeof(UITablePivot), typeof(scr_ExitButton) };
+
+	// The component as the editor leaves it in a prefab: each object it references is a child of
+	// its own, each serialized class is there, lists are empty.
+	static T Wire<T>(GameObject go) where T : Component
+	{
+		T component = go.AddComponent<T>();
+		Fill(component, go, 0);
+		return component;
+	}
+
+	static void Fill(object target, GameObject go, int depth)
+	{
+		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+					continue;
+				object value = f.GetValue(target);
+				if (value == null)
+					value = Made(f.FieldType, f.Name, go, depth);
+				else if (depth < 3 && !(value is Object) && !(value is System.Collections.IEnumerable) && f.FieldType.IsSerializable && f.FieldType.IsClass)
+					Fill(value, go, depth + 1);
+				if (value != null)
+					f.SetValue(target, value);
+			}
+	}
+
+	static object Made(Type type, string name, GameObject go, int depth)
+	{
+		if (type == typeof(string))
+			return "";
+		if (type == typeof(GameObject))
+			return Child(go, name);
+		if (typeof(Component).IsAssignableFrom(type))
+		{
+			if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
+				return null;
+			if (type == typeof(Transform))
+				return Child(go, name).transform;
+			bool own = type.Assembly == typeof(scr_Card).Assembly;
+			if (own && Array.IndexOf(parts, type) < 0)
+				return null;
+			Component made = Child(go, name).AddComponent(type);
+			if (own)
+				Fill(made, made.gameObject, depth + 1);
+			return made;
+		}
+		return null;
+	}
+}
