@@ -41,10 +41,11 @@ public static class BootScenes
 
 	/// <summary>
 	/// The Start scene: the game manager and the managers that the game finds through their
-	/// Instance, with the prefabs they instantiate (the four heroes, the rewards manager); the game
-	/// camera; the UI root with its camera, the panel manager (its side bars, black slider, filter,
-	/// screen and tooltip), the off-screen indicators and the HUD sticks. The panels that the boot
-	/// asks for are put in the Resources. Returns the game manager.
+	/// Instance, with the prefabs they instantiate (the four heroes, the rewards manager, the
+	/// chests, the floating texts); the game camera and its full-screen effects; the UI root with
+	/// its cameras, the panel manager (its side bars, black slider, filter, screens and tooltip),
+	/// the vignette, the off-screen indicators and the HUD sticks. The panels that the boot asks
+	/// for are put in the Resources. Returns the game manager.
 	/// </summary>
 	public static scr_GameManager BuildStartScene(LoF.buildTypeEnum buildType = LoF.buildTypeEnum.Release)
 	{
@@ -84,7 +85,10 @@ public static class BootScenes
 		Child(main, "OtherCardManager").AddComponent<scr_OtherCardManager>();
 		scr_Player player = Child(main, "Player").AddComponent<scr_Player>();
 		player.rewardManagerPrefab = Prefab("RewardsManager");
-		player.rewardManagerPrefab.AddComponent<scr_LevelUnlockManager>();
+		// The missions that each player level needs, and Aeon's reward for his first level: his skins.
+		player.totalMissionsForLevel.AddRange(new[] { 1, 2, 4, 6, 8, 10, 12, 15, 18, 21, 24, 27, 30 });
+		scr_UnlockColorSwap skins = ScriptableObject.CreateInstance<scr_UnlockColorSwap>();
+		player.rewardManagerPrefab.AddComponent<scr_LevelUnlockManager>().aeonRewards.Add(skins);
 		player.aeonPrefab = Avatar<scr_Avatar_Aeon>("Aeon").gameObject;
 		player.bigMoPrefab = Avatar<scr_Avatar_BigMo>("BigMo").gameObject;
 		scr_Avatar_Mukai mukai = Avatar<scr_Avatar_Mukai>("Mukai");

@@ -60,10 +60,10 @@ public class scr_Lobby : scr_GameState
 		scr_GOList.Instance.GetPlayerScript().EnableChar(true);
 		scr_GOList.Instance.GetCameraScript().SetForLobby();
 		// What covered the screen on the way here (a resumed run covers it with the super black
-		// screen and the slider) is lifted. A fade of a super black screen already clear would
-		// never end and would keep the buttons locked.
+		// screen and the slider) is lifted. The super black screen is lifted only for a resumed
+		// run: a fade of one already clear would never end and would keep the buttons locked.
 		scr_PanelManager.Instance.EnableBlackScreen(false);
-		if (scr_PanelManager.Instance.superBlackScreenPanel.alpha > 0f)
+		if (scr_SaveManager.instance.saveStateLoading)
 			scr_PanelManager.Instance.EnableSuperBlackScreen(false);
 		scr_PanelManager.Instance.blackSlider.HideSlider();
 

@@ -16,6 +16,8 @@ public class scr_PostGameOver : MonoBehaviour
 
 	void Start()
 	{
+		// While the result screen shows, the cursor is free as on the menus.
+		scr_GameManager.Instance.InPostGameOver = true;
 		titleLabel.text = Localization.Get(fromFirstDeath ? "ResultScreen_TitleDeath" : "ResultScreen_TitleVictory");
 		rewardLabel.SetActive(false);
 		leaveButton.SetActive(false);
@@ -47,6 +49,7 @@ public class scr_PostGameOver : MonoBehaviour
 			return;
 
 		LoF_AudioUtilities.PlaySFX(LoF_AudioManager.Instance.uiSFX.menuSpecialButtonClick, false);
+		scr_GameManager.Instance.InPostGameOver = false;
 		scr_GameManager.Instance.RestartGame();
 	}
 }

@@ -1,3 +1,7 @@
+// Job 9, death and game over: a run started as the character selection starts it, from the Start
+// scene through the lobby into the first room of a tower, where the avatar is hit to death; then
+// the game over and its restart of the room, or the first death's result screen and the way back
+// to the title. The test makes what the Resources and the FirstDeath scene hold for this path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,7 +22,9 @@ public class Job9_DeathTests : GameTest
 		scr_RoomConfig config = room.myConfig;
 		Vector3 at = room.transform.position;
 		scr_CameraScript camera = scr_GOList.Instance.GetCameraScript();
+		// The run is saved; the room, built without enemies, has its fight over.
 		Assert.True(File.Exists(StatePath));
+		Assert.True(config.visited);
 
 		// Two hits: the first breaks Mukai's shield, the second takes his last health.
 		for (int i = 0; i < 2; i++)
@@ -59,13 +65,83 @@ public class Job9_DeathTests : GameTest
 		Assert.True(scr_SaveManager.instance.saveStateLoading.continueUsed);
 	}
 
+	// Aeon's first death, when no run has ended in death yet: the screen clears on the FirstDeath
+	// scene and its result screen, whose leave button goes back to the title.
+	[Fact]
+	public void FirstDeathShowsTheResultAndLeadsBackToTheTitle()
+	{
+		EngineLoop.sceneBuilders["FirstDeath"] = ResultScreen;
+		RunInFirstRoom(CharacterEnum.Aeon);
+		scr_Avatar avatar = scr_GOList.Instance.GetCurrentAvatarScript();
+		avatar.ReceiveDamage(avatar.health, "Cultist");
+		EngineLoop.RunFor(4f);
+		Assert.Equal("FirstDeath", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Null(scr_PanelManager.Instance.GetPanel("GameOver"));
+		Assert.Equal(0f, scr_PanelManager.Instance.blackScreenPanel.alpha);
+		Assert.True(scr_GameManager.Instance.InPostGameOver);
+		scr_PostGameOver result = Object.FindObjectOfType<scr_PostGameOver>();
+		Assert.Equal("ResultScreen_TitleDeath", result.titleLabel.text);
+
+		EngineLoop.RunFor(3f);
+		Assert.True(result.leaveButton.activeSelf);
+		UICamera.Click(result.leaveButton);
+		EngineLoop.RunFor(2f);
+		Assert.IsType<scr_TitleScreen>(scr_GameManager.Instance.currentGameState);
+		Assert.Equal("Start", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.False(scr_GameManager.Instance.InPostGameOver);
+		Assert.NotNull(scr_PanelManager.Instance.GetPanel("TitleScreen"));
+		Assert.Empty(scr_GOList.Instance.rooms);
+		Assert.Equal(1, scr_StatsManager.Instance.GetStat("PlayerDieCount", achievementPeriod.Global));
+	}
+
+	// The FirstDeath scene: the result screen of the run, its level bar with the hero's first
+	// reward node, and its leave button.
+	static void ResultScreen()
+	{
+		GameObject go = new GameObject("Panel_PostGameOver");
+		go.SetActive(false);
+		go.AddComponent<UIPanel>();
+		scr_PostGameOver result = Wire<scr_PostGameOver>(go);
+		scr_LevelBar bar = result.levelBar;
+		bar.nodeSocketList.Add(Child(bar.gameObject, "Socket"));
+		bar.nodePrefab = Prefab("LevelNode");
+		Wire<scr_LevelNode>(bar.nodePrefab);
+		for (int i = 0; i < 4; i++)
+		{
+			bar.coloredOverdraw.Add(Child(bar.gameObject, "Overdraw" + i));
+			Child(bar.coloredOverdraw[i], "FX").AddComponent<ParticleSystem>();
+		}
+		bar.characterColors.AddRange(new[] { Color.white, Color.white, Color.white, Color.white, Color.grey });
+		result.leaveButton.AddComponent<UIButton>().onClick.Add(new EventDelegate(result, "GoToMainMenu"));
+		go.SetActive(true);
+	}
+
+	// Aeon's death is no first death after a death in an earlier session, nor in a tester build:
+	// it ends on the game over.
+	[Theory]
+	[InlineData(buildTypeEnum.Release, 1)]
+	[InlineData(buildTypeEnum.Tester, 0)]
+	public void LaterDeathsEndOnTheGameOver(buildTypeEnum build, int earlierDeaths)
+	{
+		var data = new Dictionary<string, object> { { "DataVersion", scr_SaveManager.SAVED_DATA_VERSION }, { "PlayerDieCount", earlierDeaths } };
+		using (FileStream file = File.Create(Path.Combine(dataPath, "Save.LoF")))
+			new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, data);
+		RunInFirstRoom(CharacterEnum.Aeon, build);
+		scr_Avatar avatar = scr_GOList.Instance.GetCurrentAvatarScript();
+		avatar.ReceiveDamage(avatar.health, "Cultist");
+		EngineLoop.RunFor(4f);
+		Assert.NotNull(scr_PanelManager.Instance.GetPanel("GameOver"));
+		Assert.NotEqual("FirstDeath", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal(earlierDeaths + 1, scr_StatsManager.Instance.GetStat("PlayerDieCount", achievementPeriod.Global));
+	}
+
 	string StatePath { get { return Path.Combine(dataPath, "Save.State"); } }
 
 	// A new run as the character selection starts it, through the lobby to the first tower, into
 	// the room of its first card.
-	static scr_Level RunInFirstRoom(CharacterEnum hero)
+	static scr_Level RunInFirstRoom(CharacterEnum hero, buildTypeEnum build = buildTypeEnum.Release)
 	{
-		BootScenes.BuildStartScene();
+		BootScenes.BuildStartScene(build);
 		Assets();
 		EngineLoop.RunFor(1f);
 		scr_GOList.Instance.SetAvatar(hero);
@@ -185,7 +261,7 @@ public class Job9_DeathTests : GameTest
 	}
 
 	// The parts of the game's own that a wired component gets; any other is left unset.
-	static readonly Type[] parts = { typeof(scr_CardDeck), typeof(scr_CardCarpet), typeof(scr_Panel_MenuWrapper), typeof(scr_GlyphKey), typeof(scr_CardAnimator), typeof(scr_HUDGlyphs), typeof(scr_HUDMobility), typeof(scr_Panel_Cinematic), typeof(UITablePivot), typeof(scr_ExitButton) };
+	static readonly Type[] parts = { typeof(scr_CardDeck), typeof(scr_CardCarpet), typeof(scr_Panel_MenuWrapper), typeof(scr_GlyphKey), typeof(scr_CardAnimator), typeof(scr_HUDGlyphs), typeof(scr_HUDMobility), typeof(scr_Panel_Cinematic), typeof(UITablePivot), typeof(scr_ExitButton), typeof(scr_LevelBar), typeof(scr_LevelPopup), typeof(scr_RewardAnimation) };
 
 	// The component as the editor leaves it in a prefab: each object it references is a child of
 	// its own, each serialized class is there, lists are empty.
