@@ -58,18 +58,20 @@ public static class BootScenes
 		Child(main, "Analytic").AddComponent<scr_Analytic>();
 		Child(main, "GOList").AddComponent<scr_GOList>();
 		Child(main, "ResourceManager").AddComponent<scr_ResourceManager>();
-		// The managers of a tower: pools, loot, floating texts, and the gold, trap and other cards.
-		foreach (System.Type manager in new[] { typeof(scr_Pooler), typeof(scr_LootManager), typeof(scr_FloatingTextManager), typeof(scr_TrapCardManager), typeof(scr_GoldCardManager), typeof(scr_OtherCardManager) })
+		// The managers of a tower: pools, and the gold, trap and other cards.
+		foreach (System.Type manager in new[] { typeof(scr_Pooler), typeof(scr_TrapCardManager), typeof(scr_GoldCardManager), typeof(scr_OtherCardManager) })
 			Child(main, manager.Name.Substring(4)).AddComponent(manager);
 		// Each power of the power managers has its own name; the prices per tier; the berserk look.
 		scr_PowerInfoManager powers = Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
-		powers.manaPriceByTier = powers.healthPriceByTier = new[] { new Vector2(10, 20), new Vector2(20, 40), new Vector2(40, 60), new Vector2(60, 90) };
+		powers.manaPriceByTier = new[] { new Vector2(10, 20), new Vector2(20, 40), new Vector2(40, 60), new Vector2(60, 90) };
+		powers.healthPriceByTier = new[] { new Vector2(1, 2), new Vector2(2, 3), new Vector2(3, 4), new Vector2(4, 5) };
 		powers.attack.berzerk.materials = new[] { new Material((Shader)null) };
 		foreach (object manager in new object[] { powers.passive, powers.mobility, powers.attack, powers.relics })
 			foreach (System.Reflection.FieldInfo field in manager.GetType().GetFields())
 				if (field.GetValue(manager) is scr_Power)
 					((scr_Power)field.GetValue(manager)).internalName = field.Name;
-		Child(main, "StatsManager").AddComponent<scr_StatsManager>();
+		// The deaths counted over all runs: the first death and the first run are told by it.
+		Child(main, "StatsManager").AddComponent<scr_StatsManager>().statistics.Add(new scr_Stat { statName = "PlayerDieCount", global = true });
 		Child(main, "PermanentBuffManager").AddComponent<scr_PermanentBuffManager>();
 		scr_ScoreManager score = Child(main, "ScoreManager").AddComponent<scr_ScoreManager>();
 		score.globalMultiplicatorPerLevel.AddRange(new float[] { 1, 1, 1, 1, 1, 1 });
@@ -78,15 +80,28 @@ public static class BootScenes
 		scr_MiscellaneousManager misc = Child(main, "MiscellaneousManager").AddComponent<scr_MiscellaneousManager>();
 		misc.healthBarPrefabs = new[] { Prefab("HealthBar") };
 		misc.healthBarPrefabs[0].AddComponent<scr_HealthBar_V2>().fill = Child(misc.healthBarPrefabs[0], "Fill").transform;
+		scr_LootManager loot = Child(main, "LootManager").AddComponent<scr_LootManager>();
+		foreach (LoF.chestType type in System.Enum.GetValues(typeof(LoF.chestType)))
+			foreach (string locked in new[] { "", "Locked" })
+				loot.chestPrefabs.Add(Prefab("loot" + type + "Chest" + locked).AddComponent<scr_Loot_Chest>().gameObject);
+		scr_FloatingTextManager texts = Child(main, "FloatingTextManager").AddComponent<scr_FloatingTextManager>();
+		texts.floatingTextPrefab = Prefab("FloatingText");
+		texts.floatingTextPrefab.AddComponent<scr_FloatingText>();
 		scr_Player player = Child(main, "Player").AddComponent<scr_Player>();
 		player.rewardManagerPrefab = Prefab("RewardsManager");
-		player.rewardManagerPrefab.AddComponent<scr_LevelUnlockManager>();
+		// The missions that each player level needs, and Aeon's reward for his first level: his skins.
+		player.totalMissionsForLevel.AddRange(new[] { 1, 2, 4, 6, 8, 10, 12, 15, 18, 21, 24, 27, 30 });
+		scr_UnlockColorSwap skins = ScriptableObject.CreateInstance<scr_UnlockColorSwap>();
+		player.rewardManagerPrefab.AddComponent<scr_LevelUnlockManager>().aeonRewards.Add(skins);
 		player.aeonPrefab = Avatar<scr_Avatar_Aeon>("Aeon").gameObject;
 		player.bigMoPrefab = Avatar<scr_Avatar_BigMo>("BigMo").gameObject;
 		scr_Avatar_Mukai mukai = Avatar<scr_Avatar_Mukai>("Mukai");
 		player.mukaiPrefab = mukai.gameObject;
 		mukai.attackSpirit = Child(mukai.gameObject, "AttackSpirit");
-		mukai.attackSpirit.AddComponent<scr_MukaiAttackSpirit>().link = Child(mukai.attackSpirit, "Link");
+		scr_MukaiAttackSpirit spirit = mukai.attackSpirit.AddComponent<scr_MukaiAttackSpirit>();
+		spirit.link = Child(mukai.attackSpirit, "Link");
+		spirit.deathFxPrefab = Prefab("SpiritDeathFX");
+		spirit.deathFxDummy = mukai.attackSpirit.transform;
 		player.rasimovPrefab = Avatar<scr_Avatar_Rasimov>("Rasimov").gameObject;
 		// The movement axes, on the keys of the "Up", "Down", "Left" and "Right" controls.
 		scr_UserInput input = Child(main, "UserInput").AddComponent<scr_UserInput>();
@@ -193,7 +208,9 @@ public static class BootScenes
 		T script = avatar.AddComponent<T>();
 		script.currentCharacter = (LoF.CharacterEnum)System.Enum.Parse(typeof(LoF.CharacterEnum), name);
 		script.animator = avatar.AddComponent<Animator>();
-		script.teleportParameters.exitTeleportFX = Prefab(name + "TeleportFX");
+		script.teleportParameters.leftHandDummy = Child(avatar, "LeftHand");
+		script.teleportParameters.rightHandDummy = Child(avatar, "RightHand");
+		script.teleportParameters.enterTeleportFX = script.teleportParameters.exitTeleportFX = script.teleportParameters.teleportHandsFXPrefab = Prefab(name + "TeleportFX");
 		script.originalMat = new Material((Shader)null);
 		script.meshes.Add(Child(avatar, "Mesh"));
 		script.meshes[0].AddComponent<MeshRenderer>().sharedMaterial = script.originalMat;
