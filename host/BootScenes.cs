@@ -57,7 +57,14 @@ public static class BootScenes
 		Child(main, "Analytic").AddComponent<scr_Analytic>();
 		Child(main, "GOList").AddComponent<scr_GOList>();
 		Child(main, "ResourceManager").AddComponent<scr_ResourceManager>();
-		Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
+		scr_PowerInfoManager powers = Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
+		powers.manaPriceByTier = powers.healthPriceByTier = new[] { new Vector2(10, 20) };
+		powers.attack.berzerk.materials = new[] { new Material((Shader)null) };
+		// Each power of the managers has its own name.
+		foreach (object manager in new object[] { powers.passive, powers.mobility, powers.attack, powers.relics })
+			foreach (System.Reflection.FieldInfo field in manager.GetType().GetFields())
+				if (field.GetValue(manager) is scr_Power)
+					((scr_Power)field.GetValue(manager)).internalName = field.Name;
 		Child(main, "StatsManager").AddComponent<scr_StatsManager>();
 		Child(main, "PermanentBuffManager").AddComponent<scr_PermanentBuffManager>();
 		Child(main, "ScoreManager").AddComponent<scr_ScoreManager>();
@@ -75,6 +82,10 @@ public static class BootScenes
 		mukai.attackSpirit = Child(mukai.gameObject, "AttackSpirit");
 		mukai.attackSpirit.AddComponent<scr_MukaiAttackSpirit>().link = Child(mukai.attackSpirit, "Link");
 		player.rasimovPrefab = Avatar<scr_Avatar_Rasimov>("Rasimov").gameObject;
+		Child(main, "FateManager").AddComponent<FateManager>();
+		Child(main, "LocalNotificationManager").AddComponent<LocalNotificationManager>();
+		Child(main, "Pooler").AddComponent<scr_Pooler>();
+		Child(main, "LootManager").AddComponent<scr_LootManager>();
 		Child(main, "UserInput").AddComponent<scr_UserInput>();
 		Child(main, "ControlsPrefManager").AddComponent<ControlsPrefManager>();
 		LoF_AudioManager audio = Child(main, "AudioManager").AddComponent<LoF_AudioManager>();
@@ -95,6 +106,9 @@ public static class BootScenes
 		ui.SetActive(false);
 		scr_PanelManager panels = Child(ui, "PanelManager").AddComponent<scr_PanelManager>();
 		panels.container2d = Child(ui, "Container2D");
+		// The 3D kits' container, at the UI root's scale.
+		panels.container3d = Child(ui, "Container3D");
+		panels.container3d.transform.localScale = Vector3.one * 0.002f;
 		panels.sidebars = Child(ui, "Sidebars").AddComponent<scr_Panel_Cinematic>();
 		panels.sidebars.gameObject.AddComponent<UIPanel>();
 		panels.sidebars.forSideBars = true;
@@ -105,13 +119,16 @@ public static class BootScenes
 		panels.blackSlider.slider = Child(panels.blackSlider.gameObject, "Slider").transform;
 		panels.blackFilterPanel = Child(ui, "BlackFilter").AddComponent<UIPanel>();
 		panels.blackScreenPanel = Child(ui, "BlackScreen").AddComponent<UIPanel>();
-		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = 0f;
+		panels.superBlackScreenPanel = Child(ui, "SuperBlackScreen").AddComponent<UIPanel>();
+		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = panels.superBlackScreenPanel.alpha = 0f;
 		panels.blackFilterFadeInRate = panels.blackFilterFadeOutRate = panels.blackScreenFadeInRate = panels.blackScreenFadeOutRate = 4f;
+		panels.superBlackScreenFadeInRate = panels.superBlackScreenFadeOutRate = 4f;
 		panels.toolTipPanel = Child(ui, "ToolTip").AddComponent<scr_PanelToolTip>();
 		panels.toolTipPanel.content = Child(panels.toolTipPanel.gameObject, "Content");
 		panels.toolTipPanel.label = panels.toolTipPanel.content.AddComponent<UILabel>();
 		panels.toolTipPanel.content.SetActive(false);
 		Child(ui, "UICamera2D").AddComponent<Camera>();
+		Child(ui, "UICamera3D").AddComponent<Camera>();
 		scr_OffScreen_Indicator_Manager indicators = Child(ui, "OffScreenIndicators").AddComponent<scr_OffScreen_Indicator_Manager>();
 		indicators.indicatorContainer = indicators.gameObject;
 		indicators.indicatorPrefab = Prefab("Indicator");
@@ -120,10 +137,33 @@ public static class BootScenes
 		Controller(ui, "RightController");
 		foreach (string panel in new[] { "Loading", "TitleScreen", "Continue", "TesterTitleScreen" })
 			Resources.assets["Panels/Panel_" + panel] = Prefab("Panel_" + panel).AddComponent<UIPanel>().gameObject;
+		TesterTitleScreen((GameObject)Resources.assets["Panels/Panel_TesterTitleScreen"]);
 
 		main.SetActive(true);
 		ui.SetActive(true);
 		return game;
+	}
+
+	// The tester build's title: the buttons of its flows, the Next button of the scripted run and
+	// the frame counter.
+	static void TesterTitleScreen(GameObject panel)
+	{
+		scr_Panel_TesterTitleScreen script = panel.AddComponent<scr_Panel_TesterTitleScreen>();
+		script.background = Child(panel, "Background");
+		script.titleScreen = Child(panel, "TitleScreen");
+		foreach (string flow in new[] { "StartTestLevel3", "StartTestLevel6", "StartVideo", "StartScripted", "StartNormaly" })
+			Button(script.titleScreen, flow, script);
+		script.scriptedScreen = Child(panel, "ScriptedScreen");
+		script.nextButton = Button(script.scriptedScreen, "Next", script);
+		script.frameCounter = Child(panel, "FrameCounter");
+		script.frameCounterLabel = script.frameCounter.AddComponent<UILabel>();
+	}
+
+	static GameObject Button(GameObject parent, string handler, MonoBehaviour target)
+	{
+		GameObject button = Child(parent, "Button" + handler);
+		button.AddComponent<UIButton>().onClick.Add(new EventDelegate(target, handler));
+		return button;
 	}
 
 	// An avatar prefab: the hero's script and its animator.
@@ -132,6 +172,7 @@ public static class BootScenes
 		GameObject avatar = Prefab(name);
 		T script = avatar.AddComponent<T>();
 		script.animator = avatar.AddComponent<Animator>();
+		script.originalMat = new Material((Shader)null);
 		return script;
 	}
 

@@ -1214,6 +1214,10 @@ public class scr_PanelManager : MonoBehaviour
             yield return null;
         }
 
+        // As for the black screen: a fade with nothing to do must still end after StartCoroutine
+        // has returned, or the field it clears is set again and CheckLock stays true.
+        yield return null;
+
         if (_ResetSuperBlackScreenColor)
         {
             SetSuperBlackScreenColor(Color.black);

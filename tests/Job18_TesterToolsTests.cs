@@ -1,0 +1,240 @@
+// Job 18, tester and developer tools: a tester build boots to its own title, whose scripted run
+// plays a new run step by step on Next while each room visited has its frame times recorded; its
+// test level deals the three test rooms; the cheat keys act only in cheat mode. The test makes
+// what the boot scenes, the panel prefabs and the lobby scene hold; the game does the rest.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
+using LoF;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class Job18_TesterToolsTests : GameTest
+{
+	[Fact]
+	public void ScriptedRunIsSteppedByNextIntoTheFirstTowerAndRecordsTheShopsFrameTimes()
+	{
+		scr_Panel_TesterTitleScreen tester = StartTester();
+		UICamera.Click(tester.titleScreen.transform.Find("ButtonStartScripted").gameObject);
+		EngineLoop.RunFor(2f);
+		Assert.IsType<scr_TitleScreen>(scr_GameManager.Instance.currentGameState);
+		Assert.True(tester.scriptedScreen.activeSelf && !tester.titleScreen.activeSelf);
+		// The cards' intro clip ends with its event; the run then picks Aeon on its own and waits
+		// there until Next is pressed.
+		Object.FindObjectOfType<scr_Panel_3DCards_CharacterSelection>().SendMessage("EndIntro");
+		EngineLoop.RunFor(10f);
+		Assert.IsType<scr_CharacterSelection>(scr_GameManager.Instance.currentGameState);
+		Next(tester);
+		Assert.IsType<scr_Lobby>(scr_GameManager.Instance.currentGameState);
+		Assert.Equal(CharacterEnum.Aeon, scr_GOList.Instance.currentCharacter);
+
+		Next(tester);
+		scr_Level level = Assert.IsType<scr_Level>(scr_GameManager.Instance.currentGameState);
+		Assert.Equal(1, level.levelIndex);
+		Assert.Equal(buildTypeEnum.Tester, scr_GameManager.Instance.buildType);
+		Next(tester);
+		EngineLoop.RunFor(11f);
+		Assert.Equal(specialRoom.Shop, scr_GOList.Instance.GetCurrentRoomScript().myConfig.special);
+		// Ten seconds of frames, all in the scripted run's own list, at the lowest quality.
+		List<float> frames = scr_Panel_TesterTitleScreen.listLvl1NoShadow;
+		Assert.InRange(frames.Count, 595, 600);
+		Assert.All(frames, time => Assert.Equal(EngineLoop.frameTime, time, 4));
+		Assert.Equal("60", tester.frameCounterLabel.text);
+		Assert.False(tester.frameCounter.activeSelf);
+		Assert.Equal(0, QualitySettings.GetQualityLevel());
+	}
+
+	// The test level: the three test rooms, the avatar invincible; the first one records into its
+	// own list. At its table the glyph key cheat (G) acts only in cheat mode.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void TestLevelDealsTheTestRoomsAndItsCheatKeyActsOnlyInCheatMode(bool cheatMode)
+	{
+		scr_Panel_TesterTitleScreen tester = StartTester();
+		UICamera.Click(tester.titleScreen.transform.Find("ButtonStartTestLevel3").gameObject);
+		EngineLoop.RunFor(8f);
+		scr_Level level = (scr_Level)scr_GameManager.Instance.currentGameState;
+		Assert.Equal(new[] { 3, 4, 5 }, level.roomConfigList.ConvertAll(cfg => cfg.roomID));
+		Assert.Equal(new[] { "3007_C", "3007_C", "6007_A" }, level.roomConfigList.ConvertAll(cfg => cfg.roomTemplateIndex));
+		Assert.True(scr_DevManager.Instance.cheatModeAvatar);
+
+		scr_DevManager.Instance.cheatMode = cheatMode;
+		Input.SetKey(KeyCode.G, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.G, false);
+		Assert.Equal(cheatMode ? 1 : 0, scr_GOList.Instance.GetCurrentAvatarScript().glyphKey);
+
+		UICamera.Click(level.cardTable.FindCard(3).gameObject);
+		EngineLoop.RunFor(3f);
+		Assert.NotEmpty(scr_Panel_TesterTitleScreen.listLvl3NoShadow);
+		Assert.Empty(scr_Panel_TesterTitleScreen.listLvl1NoShadow);
+	}
+
+	// The benchmark hides the title until it is closed; the normal start leaves the tester screens
+	// for the release title.
+	[Fact]
+	public void BenchmarkReturnsToTheTesterTitleAndTheNormalStartToTheReleaseTitle()
+	{
+		scr_Panel_TesterTitleScreen tester = StartTester();
+		UICamera.Click(tester.titleScreen.transform.Find("ButtonStartTestLevel6").gameObject);
+		EngineLoop.RunFor(1f);
+		Assert.False(tester.titleScreen.activeSelf);
+		UICamera.Click(GameObject.Find("ButtonReturn"));
+		EngineLoop.RunFor(1f);
+		Assert.Null(scr_PanelManager.Instance.GetPanel("TesterBenchmark"));
+		Assert.True(tester.titleScreen.activeSelf);
+
+		UICamera.Click(tester.titleScreen.transform.Find("ButtonStartNormaly").gameObject);
+		EngineLoop.RunFor(1f);
+		Assert.IsType<scr_TitleScreen>(scr_GameManager.Instance.currentGameState);
+		Assert.Equal(new[] { "Panel_TitleScreen", "Panel_3DCards_CharacterSelection" }, scr_PanelManager.Instance.panels.ConvertAll(panel => panel.name));
+	}
+
+	// The tester presses Next, and the run goes on until it shows Next again.
+	static void Next(scr_Panel_TesterTitleScreen tester)
+	{
+		UICamera.Click(tester.nextButton);
+		EngineLoop.Step();
+		for (int i = 0; i < 3000 && !tester.nextButton.activeInHierarchy; i++)
+			EngineLoop.Step();
+	}
+
+	// A tester build booted as the start program boots it, on the data an earlier session left (the
+	// cards tutorial done).
+	scr_Panel_TesterTitleScreen StartTester()
+	{
+		var data = new Dictionary<string, object> { { "DataVersion", scr_SaveManager.SAVED_DATA_VERSION }, { "CardsTutorialCompleted", 1 } };
+		using (FileStream file = File.Create(Path.Combine(dataPath, "Save.LoF")))
+			new BinaryFormatter().Serialize(file, data);
+		BootScenes.Register();
+		EngineLoop.sceneBuilders["Start"] = () =>
+		{
+			BootScenes.BuildStartScene(buildTypeEnum.Tester);
+			Prefabs();
+		};
+		EngineLoop.sceneBuilders["Lobby"] = () => Wire<scr_LobbyManager>(new GameObject("Lobby"));
+		SceneManager.Load(BootScenes.FirstScene, LoadSceneMode.Single);
+		EngineLoop.RunFor(8f);
+		return Object.FindObjectOfType<scr_Panel_TesterTitleScreen>();
+	}
+
+	// The project's prefabs that the runs reach: the panels of the title, the character
+	// selection, the benchmark, the HUD and the card table.
+	static void Prefabs()
+	{
+		Panel<scr_Panel_TitleScreen>("TitleScreen").exitTween = Wire<TweenPosition>(Prefab("Tween"));
+		scr_Panel_3DCards_CharacterSelection cards = Panel<scr_Panel_3DCards_CharacterSelection>("3DCards_CharacterSelection");
+		cards.gameObject.AddComponent<Animator>();
+		foreach (UIButton button in new[] { cards.buttonAeon, cards.buttonBigMo, cards.buttonMukai, cards.buttonRasimov })
+		{
+			button.tweenTarget = Child(button.gameObject, "Hover");
+			button.gameObject.AddComponent<UIKeyNavigation>();
+		}
+		cards.buttonAeon.onClick.Add(new EventDelegate(cards, "ClickOnAeon"));
+		scr_Panel_CharacterSelection selection = Panel<scr_Panel_CharacterSelection>("CharacterSelection");
+		GameObject go = selection.gameObject;
+		selection.tabs = new[] { Wire<scr_CharacterSelection_Tab>(Child(go, "TabUpgrades")), Wire<scr_CharacterSelection_Character>(Child(go, "TabCharacter")),
+			Wire<scr_CharacterSelection_Skins>(Child(go, "TabSkins")), Wire<scr_CharacterSelection_Story>(Child(go, "TabStory")) };
+		selection.tabButtons = Array.ConvertAll(selection.tabs, tab => Wire<UIButton>(Child(go, "Button" + tab.name)));
+		selection.entrySlide.onFinished.Add(new EventDelegate(selection, "StopTween"));
+		Panel<scr_Panel_Background>("Background");
+		Panel<scr_TalentTree>("TalentTree");
+		scr_Panel_TesterBenchmark benchmark = Panel<scr_Panel_TesterBenchmark>("TesterBenchmark");
+		Child(benchmark.gameObject, "ButtonReturn").AddComponent<UIButton>().onClick.Add(new EventDelegate(benchmark, "Return"));
+
+		Panel<scr_PanelLevel>("Level").hudComponents.resourcesKey.AddRange(new[] { Prefab("Key0"), Prefab("Key1") });
+		Panel<scr_LoadingScreen>("LoadingScreen");
+		Panel<scr_PanelCard>("Card");
+		Panel<scr_CardPowerButton>("PowerButton");
+		scr_CardTable table = Wire<scr_CardTable>(Prefab("Tower_3DKit"));
+		Resources.assets["Panels/Tower_3DKit"] = table.gameObject;
+		table.background.material = new Material((Shader)null);
+		for (int i = 0; i < 5; i++)
+			table.powerButtonEmplacement.Add(Child(table.gameObject, "PowerSlot" + i));
+		scr_Card card = Wire<scr_Card>(table.emptyCard = Prefab("Card"));
+		card.glyphLockPrefab = Wire<scr_GlyphCard>(Prefab("GlyphLock")).gameObject;
+		card.cardIcons_Params.iconsPosition = new Vector3[8];
+		card.card.AddComponent<Animator>();
+		card.cardAnimator = card.card.AddComponent<scr_CardAnimator>();
+		foreach (GameObject face in new[] { card.recto, card.verso, card.translucentRecto })
+			face.AddComponent<MeshRenderer>().sharedMaterials = Array.ConvertAll(new int[5], i => new Material((Shader)null));
+	}
+
+	// A panel prefab of the Resources folder, as the panel manager loads it.
+	static T Panel<T>(string name) where T : Component
+	{
+		GameObject panel = Prefab("Panel_" + name);
+		panel.AddComponent<UIPanel>();
+		Resources.assets["Panels/Panel_" + name] = panel;
+		return Wire<T>(panel);
+	}
+
+	// A prefab asset: kept out of the scene under an inactive holder, so that only its clones run.
+	static GameObject prefabs;
+	static GameObject Prefab(string name)
+	{
+		if (!prefabs)
+		{
+			prefabs = new GameObject("[job18 prefabs]");
+			prefabs.SetActive(false);
+			Object.DontDestroyOnLoad(prefabs);
+		}
+		return Child(prefabs, name);
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		return child;
+	}
+
+	// The component as the editor leaves it in a prefab: each object or component it references is
+	// a child of its own (for the game's own scripts, the one above it if any, else a new one wired
+	// in turn), and so are those of its serialized classes.
+	static T Wire<T>(GameObject go) where T : Component
+	{
+		T component = go.AddComponent<T>();
+		Fill(component, go, 0);
+		return component;
+	}
+
+	static void Fill(object target, GameObject go, int depth)
+	{
+		for (Type t = target.GetType(); t.Assembly == typeof(scr_Card).Assembly; t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
+					continue;
+				object value = f.GetValue(target);
+				if (value == null)
+					f.SetValue(target, Made(f.FieldType, f.Name, go, depth));
+				else if (f.FieldType.Assembly == typeof(scr_Card).Assembly && f.FieldType.IsClass && f.FieldType.IsSerializable && depth < 3)
+					Fill(value, go, depth + 1);
+			}
+	}
+
+	static object Made(Type type, string name, GameObject go, int depth)
+	{
+		if (type == typeof(GameObject))
+			return Child(go, name);
+		if (type == typeof(Transform))
+			return Child(go, name).transform;
+		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
+			return null;
+		bool own = type.Assembly == typeof(scr_Card).Assembly;
+		for (Transform up = go.transform; own && up != null; up = up.parent)
+			if (up.GetComponent(type) != null)
+				return up.GetComponent(type);
+		if (own && depth > 1)
+			return null;
+		Component made = Child(go, name).AddComponent(type);
+		Fill(made, made.gameObject, depth + 1);
+		return made;
+	}
+}
