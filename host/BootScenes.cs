@@ -111,6 +111,7 @@ public static class BootScenes
 		input.verticalAxis.negativeKey = "Down";
 		input.horizontalAxis.activeWeight = input.verticalAxis.activeWeight = 10f;
 		input.horizontalAxis.deadWeight = input.verticalAxis.deadWeight = 10f;
+		Child(main, "LocalNotificationManager").AddComponent<LocalNotificationManager>();
 		Child(main, "ControlsPrefManager").AddComponent<ControlsPrefManager>();
 		LoF_AudioManager audio = Child(main, "AudioManager").AddComponent<LoF_AudioManager>();
 		audio.volumeParameters.musicIDString = "{7c1e5a0e-4f5d-4c3b-9a51-0a6f3b2d9e01}";
@@ -159,7 +160,9 @@ public static class BootScenes
 		ui.AddComponent<UIRoot>();
 		scr_PanelManager panels = Child(ui, "PanelManager").AddComponent<scr_PanelManager>();
 		panels.container2d = Child(ui, "Container2D");
+		// The 3D kits' container, at the UI root's scale.
 		panels.container3d = Child(ui, "Container3D");
+		panels.container3d.transform.localScale = Vector3.one * 0.002f;
 		panels.sidebars = Child(ui, "Sidebars").AddComponent<scr_Panel_Cinematic>();
 		panels.sidebars.gameObject.AddComponent<UIPanel>();
 		panels.sidebars.forSideBars = true;
@@ -191,10 +194,33 @@ public static class BootScenes
 		Controller(ui, "RightController");
 		foreach (string panel in new[] { "Loading", "TitleScreen", "Continue", "TesterTitleScreen" })
 			Resources.assets["Panels/Panel_" + panel] = Prefab("Panel_" + panel).AddComponent<UIPanel>().gameObject;
+		TesterTitleScreen((GameObject)Resources.assets["Panels/Panel_TesterTitleScreen"]);
 
 		main.SetActive(true);
 		ui.SetActive(true);
 		return game;
+	}
+
+	// The tester build's title: the buttons of its flows, the Next button of the scripted run and
+	// the frame counter.
+	static void TesterTitleScreen(GameObject panel)
+	{
+		scr_Panel_TesterTitleScreen script = panel.AddComponent<scr_Panel_TesterTitleScreen>();
+		script.background = Child(panel, "Background");
+		script.titleScreen = Child(panel, "TitleScreen");
+		foreach (string flow in new[] { "StartTestLevel3", "StartTestLevel6", "StartVideo", "StartScripted", "StartNormaly" })
+			Button(script.titleScreen, flow, script);
+		script.scriptedScreen = Child(panel, "ScriptedScreen");
+		script.nextButton = Button(script.scriptedScreen, "Next", script);
+		script.frameCounter = Child(panel, "FrameCounter");
+		script.frameCounterLabel = script.frameCounter.AddComponent<UILabel>();
+	}
+
+	static GameObject Button(GameObject parent, string handler, MonoBehaviour target)
+	{
+		GameObject button = Child(parent, "Button" + handler);
+		button.AddComponent<UIButton>().onClick.Add(new EventDelegate(target, handler));
+		return button;
 	}
 
 	// An avatar prefab: the player's body, the hero's script (with its hero), its animator and its
