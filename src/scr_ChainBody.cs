@@ -87,8 +87,8 @@ public class scr_ChainBody : MonoBehaviour
             if (nme == enemyToIgnore || !nme)
                 return;
 
-            // Enemies that hold a "chain" buff are skipped.
-            if (nme.GetBuff("chain") != null)
+            // Enemies that hold a "Chain" buff are skipped.
+            if (nme.GetBuff("Chain") != null)
                 return;
 
             if(!nme.ResetBuff("chainSpike"))

@@ -30,9 +30,7 @@ public class scr_StunDartPigmy : MonoBehaviour
             masks[i].SetActive(i == randMask1);
         }
 
-        // The weapon index is drawn over the mask count, so it only matches a weapon when both
-        // lists line up; a larger index shows no weapon.
-        int randMask2 = Random.Range(0, masks.Count);
+        int randMask2 = Random.Range(0, meleeWeapons.Count);
         for (int i = 0; i < meleeWeapons.Count; i++)
         {
             meleeWeapons[i].SetActive(i == randMask2);
