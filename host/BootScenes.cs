@@ -42,9 +42,10 @@ public static class BootScenes
 	/// <summary>
 	/// The Start scene: the game manager and the managers that the game finds through their
 	/// Instance, with the prefabs they instantiate (the four heroes, the rewards manager); the game
-	/// camera; the UI root with its camera, the panel manager (its side bars, black slider, filter,
-	/// screen and tooltip), the off-screen indicators and the HUD sticks. The panels that the boot
-	/// asks for are put in the Resources. Returns the game manager.
+	/// camera and its bullet-time effects; the UI root with its cameras, the panel manager (its
+	/// containers, side bars, cinematic bars, black slider, filter, screens and tooltip), the
+	/// off-screen indicators and the HUD sticks. The panels that the boot asks for are put in the
+	/// Resources. Returns the game manager.
 	/// </summary>
 	public static scr_GameManager BuildStartScene(LoF.buildTypeEnum buildType = LoF.buildTypeEnum.Release)
 	{
@@ -65,6 +66,9 @@ public static class BootScenes
 		Child(main, "TrapCardManager").AddComponent<scr_TrapCardManager>();
 		Child(main, "GoldCardManager").AddComponent<scr_GoldCardManager>();
 		Child(main, "OtherCardManager").AddComponent<scr_OtherCardManager>();
+		Child(main, "Pooler").AddComponent<scr_Pooler>();
+		Child(main, "LootManager").AddComponent<scr_LootManager>();
+		Child(main, "CinematicManager").AddComponent<scr_CinematicManager>();
 		scr_Player player = Child(main, "Player").AddComponent<scr_Player>();
 		player.rewardManagerPrefab = Prefab("RewardsManager");
 		player.rewardManagerPrefab.AddComponent<scr_LevelUnlockManager>();
@@ -75,7 +79,12 @@ public static class BootScenes
 		mukai.attackSpirit = Child(mukai.gameObject, "AttackSpirit");
 		mukai.attackSpirit.AddComponent<scr_MukaiAttackSpirit>().link = Child(mukai.attackSpirit, "Link");
 		player.rasimovPrefab = Avatar<scr_Avatar_Rasimov>("Rasimov").gameObject;
-		Child(main, "UserInput").AddComponent<scr_UserInput>();
+		scr_UserInput input = Child(main, "UserInput").AddComponent<scr_UserInput>();
+		input.horizontalAxis.positiveKey = "Right";
+		input.horizontalAxis.negativeKey = "Left";
+		input.verticalAxis.positiveKey = "Up";
+		input.verticalAxis.negativeKey = "Down";
+		input.horizontalAxis.activeWeight = input.verticalAxis.activeWeight = input.horizontalAxis.deadWeight = input.verticalAxis.deadWeight = 10f;
 		Child(main, "ControlsPrefManager").AddComponent<ControlsPrefManager>();
 		LoF_AudioManager audio = Child(main, "AudioManager").AddComponent<LoF_AudioManager>();
 		audio.volumeParameters.musicIDString = "{7c1e5a0e-4f5d-4c3b-9a51-0a6f3b2d9e01}";
@@ -90,11 +99,16 @@ public static class BootScenes
 		scr_CameraScript cameraScript = camera.AddComponent<scr_CameraScript>();
 		cameraScript.cursor = camera.AddComponent<scr_Cursor>();
 		cameraScript.cursor.cursor = Child(camera, "Cursor").AddComponent<UISprite>();
+		cameraScript.bulletTimeTorus = Child(camera, "BulletTimeTorus");
+		cameraScript.bulletTimeHighPerf = cameraScript.bulletTimeLowPerf = Child(camera, "BulletTimeFX");
 
 		GameObject ui = new GameObject("UI Root");
 		ui.SetActive(false);
+		ui.AddComponent<UIRoot>();
 		scr_PanelManager panels = Child(ui, "PanelManager").AddComponent<scr_PanelManager>();
 		panels.container2d = Child(ui, "Container2D");
+		panels.container3d = Child(ui, "Container3D");
+		panels.cinematic = Child(ui, "CinematicBars").AddComponent<scr_Panel_Cinematic>();
 		panels.sidebars = Child(ui, "Sidebars").AddComponent<scr_Panel_Cinematic>();
 		panels.sidebars.gameObject.AddComponent<UIPanel>();
 		panels.sidebars.forSideBars = true;
@@ -105,17 +119,24 @@ public static class BootScenes
 		panels.blackSlider.slider = Child(panels.blackSlider.gameObject, "Slider").transform;
 		panels.blackFilterPanel = Child(ui, "BlackFilter").AddComponent<UIPanel>();
 		panels.blackScreenPanel = Child(ui, "BlackScreen").AddComponent<UIPanel>();
-		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = 0f;
+		panels.superBlackScreenPanel = Child(ui, "SuperBlackScreen").AddComponent<UIPanel>();
+		foreach (UIPanel screen in new[] { panels.blackScreenPanel, panels.superBlackScreenPanel })
+			Child(screen.gameObject, "Sprite").AddComponent<UISprite>();
+		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = panels.superBlackScreenPanel.alpha = 0f;
 		panels.blackFilterFadeInRate = panels.blackFilterFadeOutRate = panels.blackScreenFadeInRate = panels.blackScreenFadeOutRate = 4f;
+		panels.superBlackScreenFadeInRate = panels.superBlackScreenFadeOutRate = 4f;
 		panels.toolTipPanel = Child(ui, "ToolTip").AddComponent<scr_PanelToolTip>();
 		panels.toolTipPanel.content = Child(panels.toolTipPanel.gameObject, "Content");
 		panels.toolTipPanel.label = panels.toolTipPanel.content.AddComponent<UILabel>();
 		panels.toolTipPanel.content.SetActive(false);
 		Child(ui, "UICamera2D").AddComponent<Camera>();
+		Child(ui, "UICamera3D").AddComponent<Camera>();
 		scr_OffScreen_Indicator_Manager indicators = Child(ui, "OffScreenIndicators").AddComponent<scr_OffScreen_Indicator_Manager>();
 		indicators.indicatorContainer = indicators.gameObject;
 		indicators.indicatorPrefab = Prefab("Indicator");
 		indicators.indicatorPrefab.AddComponent<scr_OffScreen_Indicator>();
+		foreach (IndicatorsTypeEnum type in System.Enum.GetValues(typeof(IndicatorsTypeEnum)))
+			indicators.itemToDisplay.Add(new scr_OffScreen_Indicator_SubManager { type = type });
 		Controller(ui, "LeftController");
 		Controller(ui, "RightController");
 		foreach (string panel in new[] { "Loading", "TitleScreen", "Continue", "TesterTitleScreen" })
@@ -126,12 +147,15 @@ public static class BootScenes
 		return game;
 	}
 
-	// An avatar prefab: the hero's script and its animator.
+	// An avatar prefab: the hero's script, its animator, its controller and the effect of its
+	// entry in a room.
 	static T Avatar<T>(string name) where T : scr_Avatar
 	{
 		GameObject avatar = Prefab(name);
 		T script = avatar.AddComponent<T>();
 		script.animator = avatar.AddComponent<Animator>();
+		avatar.AddComponent<CharacterController>();
+		script.teleportParameters.enterTeleportFX = Prefab(name + "EnterTeleportFX");
 		return script;
 	}
 

@@ -155,9 +155,9 @@ public class scr_BossRuneSkill : MonoBehaviour
             else if (isFirstBought)
             {
                 // Nodes in the same branch as the first node taken are skipped, so the tier-2
-                // picks come from other branches; firstNodeTaken is non-null here only because the
-                // bought node was found.
-                if ((node.parentList.Count == 0 ? node.id : node.parentList[node.parentList.Count - 1]) != firstNodeTaken.id)
+                // picks come from other branches; a skill bought from outside the tree took no
+                // branch, so every branch is open.
+                if (firstNodeTaken == null || (node.parentList.Count == 0 ? node.id : node.parentList[node.parentList.Count - 1]) != firstNodeTaken.id)
                 {
                     if (CheckIfInFirst2SkillFromBranch(skillNodeDict, node))
                     {

@@ -126,8 +126,8 @@ public class scr_CinematicCylinder : MonoBehaviour
 			UpdateTrigger();
 
 		Player player = ReInput.players.GetPlayer(0);
-		// This only starts SkipCo, which still needs the button held for skipDelay and _CanSkip
-		// set before anything is skipped.
+		// This only starts SkipCo, which still needs the key, the button or the skip panel held
+		// for skipDelay and _CanSkip set before anything is skipped.
 		if (Input.GetKeyDown(KeyCode.Escape) || player.GetButtonDown(scr_UserInput.Instance.GetActionNameFromType(ActionType.MenuCancel)) || scr_HoldToSkip.shouldSkip)
 			StartCoroutine(SkipCo());
 	}
@@ -724,14 +724,14 @@ public class scr_CinematicCylinder : MonoBehaviour
 	{
 		float delay = skipDelay;
 		Player p = ReInput.players.GetPlayer(0);
-		// The button must stay held for skipDelay seconds. Releasing it, or _CanSkip being
-		// cleared, cancels the skip.
+		// The key, the button or the skip panel must stay held for skipDelay seconds. Releasing
+		// it, or _CanSkip being cleared, cancels the skip.
 		while (delay > 0)
 		{
 			delay -= Time.deltaTime;
 			bool keyboardInput = Input.GetKey(KeyCode.Escape);
 			bool gamepadInput = p.GetButton(scr_UserInput.Instance.GetActionNameFromType(ActionType.MenuCancel));
-			if (!(keyboardInput || gamepadInput) || !_CanSkip)
+			if (!(keyboardInput || gamepadInput || scr_HoldToSkip.shouldSkip) || !_CanSkip)
 				yield break;
 			yield return null;
 		}

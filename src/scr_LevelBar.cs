@@ -268,14 +268,13 @@ public class scr_LevelBar : MonoBehaviour
         _PermBuffsDone = 0;
         for (int i = 0; i < _NodeList.Count; ++i)
         {
-            // A missing reward is only logged; rewardList[i] below still reads it, and a short
-            // list throws.
+            // A missing reward is logged, and the node is given none.
             if (rewardList.Count <= i || rewardList[i] == null)
                 Debug.Log("No Reward set for that level! lvl:" + i + ", character:" + currentCharacter);
             // The lock color is index 4, so characterColors needs at least five entries.
             _NodeList[i].Init(this, isLocked ? characterColors[4] : characterColors[(int) currentCharacter], scr_Player.Instance.totalMissionsForLevel[i], (i >= scr_Player.Instance.levelNeedingHard), i);
             _NodeList[i].SetActive((i < currentLvl));
-            _NodeList[i].SetReward(rewardList[i], currentCharacter, ref _PermBuffsDone);
+            _NodeList[i].SetReward(rewardList.Count > i ? rewardList[i] : null, currentCharacter, ref _PermBuffsDone);
             _NodeList[i].SetIsCurrentGoal(currentLvl == i);
             if (_NodeList[i].isForHard) _NodeList[i].gameObject.SetActive(scr_GameManager.Instance.IsHardUnlocked(currentCharacter));
         }

@@ -1214,6 +1214,11 @@ public class scr_PanelManager : MonoBehaviour
             yield return null;
         }
 
+        // As for the black screen, a frame passes before the field is cleared: a screen already
+        // hidden would otherwise end here before EnableSuperBlackScreen keeps the handle, which
+        // would then lock the buttons for good.
+        yield return null;
+
         if (_ResetSuperBlackScreenColor)
         {
             SetSuperBlackScreenColor(Color.black);

@@ -9,7 +9,8 @@ using UnityEngine;
 /// </summary>
 public class scr_Panel_Mission : MonoBehaviour
 {
-	public scr_Mission mission;
+	// Given by the page; an unused slot holds none.
+	[System.NonSerialized] public scr_Mission mission;
 	public UIPanel panel;
 	public GameObject content;
 	public Transform mesh;

@@ -332,12 +332,12 @@ public class scr_Player : MonoBehaviour {
 		missionCount[charIdx] -= count;
 
 		bool validate = false;
-		// Step the real level down until the threshold at that level is below the new count, then
-		// step back up one. This only lowers the level. Only playerLevels changes here: the shown
-		// values and the save are left as they are.
+		// Step the real level down until the threshold at that level is reached by the new count
+		// (or no level is left), then step back up one. This only lowers the level. Only
+		// playerLevels changes here: the shown values and the save are left as they are.
 		while(!validate) {
 			playerLevels[charIdx]--;
-			if (totalMissionsForLevel[playerLevels[charIdx]] < missionCount[charIdx]) {
+			if (playerLevels[charIdx] < 0 || totalMissionsForLevel[playerLevels[charIdx]] <= missionCount[charIdx]) {
 				playerLevels[charIdx]++;
 				validate = true;
 			}

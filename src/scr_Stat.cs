@@ -33,14 +33,15 @@ public class scr_Stat : IEquatable<String>, IComparable<scr_Stat> {
     }
 
     /// <summary>
-    /// Builds one sub-stat that copies the parent's period and save flags. The sub-stat's type list
-    /// is left null.
+    /// Builds one sub-stat that copies the parent's period, save and tutorial flags. The sub-stat's
+    /// type list is left null.
     /// </summary>
     private scr_Stat(scr_Stat mainType, int subTypeIndex) {
         statName = mainType.statName + "_" + mainType.typeList[subTypeIndex];
         multipleType = false;
         saveForIndividualCharacter = mainType.saveForIndividualCharacter;
         analyticOnly = mainType.analyticOnly;
+        disableOnTutorial = mainType.disableOnTutorial;
         global = mainType.global;
         playthrough = mainType.playthrough;
         level = mainType.level;
