@@ -163,6 +163,7 @@ public static class BootScenes
 		// The 3D kits' container, at the UI root's scale.
 		panels.container3d = Child(ui, "Container3D");
 		panels.container3d.transform.localScale = Vector3.one * 0.002f;
+		panels.cinematic = Child(ui, "CinematicBars").AddComponent<scr_Panel_Cinematic>();
 		panels.sidebars = Child(ui, "Sidebars").AddComponent<scr_Panel_Cinematic>();
 		panels.sidebars.gameObject.AddComponent<UIPanel>();
 		panels.sidebars.forSideBars = true;
@@ -174,6 +175,8 @@ public static class BootScenes
 		panels.blackFilterPanel = Child(ui, "BlackFilter").AddComponent<UIPanel>();
 		panels.blackScreenPanel = Child(ui, "BlackScreen").AddComponent<UIPanel>();
 		panels.superBlackScreenPanel = Child(ui, "SuperBlackScreen").AddComponent<UIPanel>();
+		foreach (UIPanel screen in new[] { panels.blackScreenPanel, panels.superBlackScreenPanel })
+			Child(screen.gameObject, "Sprite").AddComponent<UISprite>();
 		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = panels.superBlackScreenPanel.alpha = 0f;
 		panels.blackFilterFadeInRate = panels.blackFilterFadeOutRate = panels.blackScreenFadeInRate = panels.blackScreenFadeOutRate = 4f;
 		panels.superBlackScreenFadeInRate = panels.superBlackScreenFadeOutRate = 4f;
