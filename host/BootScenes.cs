@@ -41,10 +41,10 @@ public static class BootScenes
 
 	/// <summary>
 	/// The Start scene: the game manager and the managers that the game finds through their
-	/// Instance, with the prefabs they instantiate (the four heroes, the rewards manager); the game
-	/// camera; the UI root with its camera, the panel manager (its side bars, black slider, filter,
-	/// screen and tooltip), the off-screen indicators and the HUD sticks. The panels that the boot
-	/// asks for are put in the Resources. Returns the game manager.
+	/// Instance, with the prefabs they instantiate (the four heroes, the rewards manager, a key); the
+	/// game camera; the UI root with its cameras, the panel manager (its side bars, black slider,
+	/// filter, screens, tooltip and 3D container), the off-screen indicators and the HUD sticks. The
+	/// panels that the boot asks for are put in the Resources. Returns the game manager.
 	/// </summary>
 	public static scr_GameManager BuildStartScene(LoF.buildTypeEnum buildType = LoF.buildTypeEnum.Release)
 	{
@@ -57,11 +57,16 @@ public static class BootScenes
 		Child(main, "Analytic").AddComponent<scr_Analytic>();
 		Child(main, "GOList").AddComponent<scr_GOList>();
 		Child(main, "ResourceManager").AddComponent<scr_ResourceManager>();
-		Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
+		PowerInfoManager(Child(main, "PowerInfoManager"));
 		Child(main, "StatsManager").AddComponent<scr_StatsManager>();
 		Child(main, "PermanentBuffManager").AddComponent<scr_PermanentBuffManager>();
 		Child(main, "ScoreManager").AddComponent<scr_ScoreManager>();
 		Child(main, "NetworkLeaderboard").AddComponent<NetworkLeaderboardManager>();
+		Child(main, "Pooler").AddComponent<scr_Pooler>();
+		Child(main, "MiscellaneousManager").AddComponent<scr_MiscellaneousManager>();
+		scr_LootManager loot = Child(main, "LootManager").AddComponent<scr_LootManager>();
+		loot.lootKey = Prefab("LootKey");
+		loot.lootKey.AddComponent<scr_Loot>().lootType = LoF.lootType.Key;
 		Child(main, "TrapCardManager").AddComponent<scr_TrapCardManager>();
 		Child(main, "GoldCardManager").AddComponent<scr_GoldCardManager>();
 		Child(main, "OtherCardManager").AddComponent<scr_OtherCardManager>();
@@ -74,7 +79,10 @@ public static class BootScenes
 		player.mukaiPrefab = mukai.gameObject;
 		mukai.attackSpirit = Child(mukai.gameObject, "AttackSpirit");
 		mukai.attackSpirit.AddComponent<scr_MukaiAttackSpirit>().link = Child(mukai.attackSpirit, "Link");
-		player.rasimovPrefab = Avatar<scr_Avatar_Rasimov>("Rasimov").gameObject;
+		scr_Avatar_Rasimov rasimov = Avatar<scr_Avatar_Rasimov>("Rasimov");
+		player.rasimovPrefab = rasimov.gameObject;
+		// The life essence that each of his level ups takes.
+		rasimov.baseLevelUpEssence = new[] { 10, 20, 30 };
 		Child(main, "UserInput").AddComponent<scr_UserInput>();
 		Child(main, "ControlsPrefManager").AddComponent<ControlsPrefManager>();
 		LoF_AudioManager audio = Child(main, "AudioManager").AddComponent<LoF_AudioManager>();
@@ -105,13 +113,19 @@ public static class BootScenes
 		panels.blackSlider.slider = Child(panels.blackSlider.gameObject, "Slider").transform;
 		panels.blackFilterPanel = Child(ui, "BlackFilter").AddComponent<UIPanel>();
 		panels.blackScreenPanel = Child(ui, "BlackScreen").AddComponent<UIPanel>();
-		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = 0f;
+		panels.superBlackScreenPanel = Child(ui, "SuperBlackScreen").AddComponent<UIPanel>();
+		Child(panels.blackScreenPanel.gameObject, "Sprite").AddComponent<UISprite>();
+		Child(panels.superBlackScreenPanel.gameObject, "Sprite").AddComponent<UISprite>();
+		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = panels.superBlackScreenPanel.alpha = 0f;
 		panels.blackFilterFadeInRate = panels.blackFilterFadeOutRate = panels.blackScreenFadeInRate = panels.blackScreenFadeOutRate = 4f;
+		panels.superBlackScreenFadeInRate = panels.superBlackScreenFadeOutRate = 4f;
+		panels.container3d = Child(ui, "Container3D");
 		panels.toolTipPanel = Child(ui, "ToolTip").AddComponent<scr_PanelToolTip>();
 		panels.toolTipPanel.content = Child(panels.toolTipPanel.gameObject, "Content");
 		panels.toolTipPanel.label = panels.toolTipPanel.content.AddComponent<UILabel>();
 		panels.toolTipPanel.content.SetActive(false);
-		Child(ui, "UICamera2D").AddComponent<Camera>();
+		Child(ui, "UICamera2D").AddComponent<Camera>().gameObject.AddComponent<UICamera>();
+		Child(ui, "UICamera3D").AddComponent<Camera>();
 		scr_OffScreen_Indicator_Manager indicators = Child(ui, "OffScreenIndicators").AddComponent<scr_OffScreen_Indicator_Manager>();
 		indicators.indicatorContainer = indicators.gameObject;
 		indicators.indicatorPrefab = Prefab("Indicator");
@@ -126,11 +140,35 @@ public static class BootScenes
 		return game;
 	}
 
-	// An avatar prefab: the hero's script and its animator.
+	// The powers, each named as the game knows it and with its materials, and the talent tree's
+	// prices by tier (mana, and health for Rasimov).
+	static void PowerInfoManager(GameObject go)
+	{
+		scr_PowerInfoManager powers = go.AddComponent<scr_PowerInfoManager>();
+		foreach (object manager in new object[] { powers.passive, powers.mobility, powers.attack, powers.relics })
+			foreach (System.Reflection.FieldInfo field in manager.GetType().GetFields())
+			{
+				object value = field.GetValue(manager);
+				if (value is scr_Power)
+					((scr_Power)value).internalName = field.Name;
+				else if (value is scr_Relic)
+					((scr_Relic)value).internalName = field.Name;
+				// The materials that a power holds per hero.
+				if (value != null)
+					foreach (System.Reflection.FieldInfo materials in value.GetType().GetFields())
+						if (materials.FieldType == typeof(Material[]))
+							materials.SetValue(value, new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) });
+			}
+		powers.manaPriceByTier = new[] { new Vector2(10, 10), new Vector2(20, 30), new Vector2(40, 50), new Vector2(60, 70) };
+		powers.healthPriceByTier = new[] { new Vector2(1, 1), new Vector2(2, 2), new Vector2(3, 3), new Vector2(4, 4) };
+	}
+
+	// An avatar prefab: the hero's script, its hero and its animator.
 	static T Avatar<T>(string name) where T : scr_Avatar
 	{
 		GameObject avatar = Prefab(name);
 		T script = avatar.AddComponent<T>();
+		script.currentCharacter = (LoF.CharacterEnum)System.Enum.Parse(typeof(LoF.CharacterEnum), name);
 		script.animator = avatar.AddComponent<Animator>();
 		return script;
 	}

@@ -19,7 +19,8 @@ public class TalentTreeManager
 
 	/// <summary>
 	/// The layout comes from the tree prefabs of the talent tree panel, so the nodes always match
-	/// the skill points the panel shows. A save being loaded gives back its first-buy flags.
+	/// the skill points the panel shows. A save being loaded gives back its first-buy flags, and
+	/// its power states replace the ones set here.
 	/// </summary>
 	public void Init()
 	{
@@ -50,6 +51,15 @@ public class TalentTreeManager
 				node.parentList.Add(parent.parameters.id);
 			}
 			nodes[node.id] = node;
+		}
+		// The first skill of each branch can be bought, as can a skill after one the hero already
+		// has; the others wait until the skill before them is bought.
+		foreach (SkillNode node in nodes.Values)
+		{
+			if (node.CurrentPower == null || node.CurrentPower.currentStatus != LoF.aptitudeStateEnum.Unlocked)
+				continue;
+			if (node.parentList.Count == 0 || (nodes[node.parentList[0]].CurrentPower != null && nodes[node.parentList[0]].CurrentPower.IsActive))
+				node.CurrentPower.currentStatus = LoF.aptitudeStateEnum.Purchasable;
 		}
 		return nodes;
 	}

@@ -3,13 +3,13 @@ using UnityEngine;
 
 /// <summary>
 /// The trap panel of the talent tree, where one owned skill must be given up. Each section shows a
-/// skill with the same fields as a boss rune skill entry.
+/// skill; choosing one takes it away.
 /// </summary>
 [System.Serializable]
 public class TalentTree_LoseSkillPanelParameters
 {
 	public GameObject LoseSkillPanelContainer;
-	public List<scr_BossRuneSkill> skillsSections = new List<scr_BossRuneSkill>();
+	public List<scr_LoseSkillSection> skillsSections = new List<scr_LoseSkillSection>();
 	public UITable table;
 
 	public bool debugLosableSkillList;

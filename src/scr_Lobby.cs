@@ -60,9 +60,11 @@ public class scr_Lobby : scr_GameState
 		scr_GOList.Instance.GetPlayerScript().EnableChar(true);
 		scr_GOList.Instance.GetCameraScript().SetForLobby();
 		// What covered the screen on the way here (a resumed run covers it with the super black
-		// screen and the slider) is lifted.
+		// screen and the slider) is lifted. The super black screen's fade ends on the frame it
+		// starts when there is nothing to lift, and would then keep the buttons locked.
 		scr_PanelManager.Instance.EnableBlackScreen(false);
-		scr_PanelManager.Instance.EnableSuperBlackScreen(false);
+		if (scr_PanelManager.Instance.superBlackScreenPanel.alpha > 0f)
+			scr_PanelManager.Instance.EnableSuperBlackScreen(false);
 		scr_PanelManager.Instance.blackSlider.HideSlider();
 
 		scr_SaveManager.instance.SaveCurrentState();

@@ -85,14 +85,14 @@ public class scr_PermanentBuffManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets the count to 10 even for a character whose cap is 11. Buffs are reapplied only when in
-    /// a level and the named character is the current avatar.
+    /// Sets the count to the character's cap. Buffs are reapplied only when in a level and the
+    /// named character is the current avatar.
     /// </summary>
     public void UnlockAll(string character)
     {
         int charIdx = scr_CharacterUtils.CharIdxFromString(character);
         _AllUnlockedList[charIdx] = true;
-        unlockedPowerQtys[charIdx] = 10;
+        unlockedPowerQtys[charIdx] = _maxPermaBuff[charIdx];
         if (scr_GameManager.Instance.currentGameState.currentLevelState == inGameState.NotInLevel)
         {//they were not in a level, we're done
             return;

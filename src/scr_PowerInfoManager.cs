@@ -68,6 +68,10 @@ public class scr_PowerInfoManager : MonoBehaviour
 		passive.SaveState(ref save.passives);
 		attack.SaveState(ref save.attackPowers);
 		relics.SaveState(save);
+		// Whether a first skill was bought in each tree, which TalentTreeManager gives back.
+		save.hasBoughtPassiveSkill = TalentTreeManager.Instance.hasBoughtPassiveSkill;
+		save.hasBoughtAttackSkill = TalentTreeManager.Instance.hasBoughtAttackSkill;
+		save.hasBoughtMobilitySkill = TalentTreeManager.Instance.hasBoughtMobilitySkill;
 	}
 
 	public void LoadStrate(scr_SaveState save)

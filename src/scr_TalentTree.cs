@@ -632,7 +632,7 @@ public class scr_TalentTree : MonoBehaviour
     public void ClickOnBackToPause()
     {
         // The coroutine runs on the panel manager, so it keeps going after this panel is deleted.
-        scr_PanelManager.Instance.StartCoroutine(BackToGameCo());
+        scr_PanelManager.Instance.StartCoroutine(BackToPauseCo());
     }
     
     private IEnumerator BackToPauseCo()
@@ -1733,10 +1733,10 @@ public class scr_TalentTree : MonoBehaviour
         }
         else
         {
-            // The tree was locked just above, so this early return leaves it locked.
             if (!_MyDisplayedSkillpoint.HaveEnoughResources())
             {
                 LoF_AudioUtilities.PlaySFX(LoF_AudioManager.Instance.uiSFX.invalidTarget, false);
+                UnlockTree();
                 return;
             }
         
@@ -1770,10 +1770,11 @@ public class scr_TalentTree : MonoBehaviour
     private IEnumerator DoBuy()
     {
         // Only Purchasable or Active powers go through. Any other state plays the invalid sound
-        // and ends here with the tree still locked, because nothing calls UnlockTree on this path.
+        // and ends here.
         if (_MyDisplayedSkillpoint._MyPower.currentStatus != aptitudeStateEnum.Purchasable && _MyDisplayedSkillpoint._MyPower.currentStatus != aptitudeStateEnum.Active)
         {
         	LoF_AudioUtilities.PlaySFX(LoF_AudioManager.Instance.uiSFX.invalidTarget, false);            
+            UnlockTree();
             yield break;
         }
 

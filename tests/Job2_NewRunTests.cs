@@ -235,6 +235,7 @@ public class Job2_NewRunTests : GameTest
 		panels.sidebars = Add<scr_Panel_Cinematic>(ui, "Sidebars");
 		Add<UIPanel>(panels.sidebars.gameObject);
 		panels.blackScreenPanel = Add<UIPanel>(ui, "BlackScreen");
+		panels.superBlackScreenPanel = Add<UIPanel>(ui, "SuperBlackScreen");
 		Add<UISprite>(panels.blackScreenPanel.gameObject, "Sprite");
 		scr_OffScreen_Indicator_Manager indicators = Add<scr_OffScreen_Indicator_Manager>(ui, "OffScreenIndicators");
 		indicators.indicatorContainer = indicators.gameObject;

@@ -13,6 +13,8 @@ public abstract class UITweener : MonoBehaviour
 	public float delay;
 	public float duration = 1f;
 	public bool ignoreTimeScale = true;
+	/// <summary>The group that a UIPlayTween plays.</summary>
+	public int tweenGroup = 0;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	bool mStarted;

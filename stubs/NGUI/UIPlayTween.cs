@@ -1,6 +1,6 @@
 // Stand-in for NGUI: UIPlayTween. On click it plays the tweens of its target (its own object when
-// none is set), with those of the children when includeChildren is set, and runs onFinished once
-// they have all finished.
+// none is set), with those of the children when includeChildren is set, the ones of its tween group
+// only, and runs onFinished once they have all finished.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,6 +8,7 @@ public class UIPlayTween : MonoBehaviour
 {
 	public GameObject tweenTarget;
 	public bool includeChildren;
+	public int tweenGroup = 0;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	UITweener[] mTweens = new UITweener[0];
@@ -18,7 +19,7 @@ public class UIPlayTween : MonoBehaviour
 	public void Play(bool forward)
 	{
 		GameObject go = tweenTarget != null ? tweenTarget : gameObject;
-		mTweens = includeChildren ? go.GetComponentsInChildren<UITweener>() : go.GetComponents<UITweener>();
+		mTweens = System.Array.FindAll(includeChildren ? go.GetComponentsInChildren<UITweener>() : go.GetComponents<UITweener>(), tween => tween.tweenGroup == tweenGroup);
 		mActive = mTweens.Length;
 		foreach (UITweener tween in mTweens)
 		{
