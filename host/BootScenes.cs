@@ -61,15 +61,7 @@ public static class BootScenes
 		// The managers of a tower: pools, and the gold, trap and other cards.
 		foreach (System.Type manager in new[] { typeof(scr_Pooler), typeof(scr_TrapCardManager), typeof(scr_GoldCardManager), typeof(scr_OtherCardManager) })
 			Child(main, manager.Name.Substring(4)).AddComponent(manager);
-		// Each power of the power managers has its own name; the prices per tier; the berserk look.
-		scr_PowerInfoManager powers = Child(main, "PowerInfoManager").AddComponent<scr_PowerInfoManager>();
-		powers.manaPriceByTier = new[] { new Vector2(10, 20), new Vector2(20, 40), new Vector2(40, 60), new Vector2(60, 90) };
-		powers.healthPriceByTier = new[] { new Vector2(1, 2), new Vector2(2, 3), new Vector2(3, 4), new Vector2(4, 5) };
-		powers.attack.berzerk.materials = new[] { new Material((Shader)null) };
-		foreach (object manager in new object[] { powers.passive, powers.mobility, powers.attack, powers.relics })
-			foreach (System.Reflection.FieldInfo field in manager.GetType().GetFields())
-				if (field.GetValue(manager) is scr_Power)
-					((scr_Power)field.GetValue(manager)).internalName = field.Name;
+		PowerInfoManager(Child(main, "PowerInfoManager"));
 		// The deaths counted over all runs: the first death and the first run are told by it.
 		Child(main, "StatsManager").AddComponent<scr_StatsManager>().statistics.Add(new scr_Stat { statName = "PlayerDieCount", global = true });
 		Child(main, "PermanentBuffManager").AddComponent<scr_PermanentBuffManager>();
@@ -84,6 +76,8 @@ public static class BootScenes
 		foreach (LoF.chestType type in System.Enum.GetValues(typeof(LoF.chestType)))
 			foreach (string locked in new[] { "", "Locked" })
 				loot.chestPrefabs.Add(Prefab("loot" + type + "Chest" + locked).AddComponent<scr_Loot_Chest>().gameObject);
+		loot.lootKey = Prefab("LootKey");
+		loot.lootKey.AddComponent<scr_Loot>().lootType = LoF.lootType.Key;
 		scr_FloatingTextManager texts = Child(main, "FloatingTextManager").AddComponent<scr_FloatingTextManager>();
 		texts.floatingTextPrefab = Prefab("FloatingText");
 		texts.floatingTextPrefab.AddComponent<scr_FloatingText>();
@@ -102,7 +96,10 @@ public static class BootScenes
 		spirit.link = Child(mukai.attackSpirit, "Link");
 		spirit.deathFxPrefab = Prefab("SpiritDeathFX");
 		spirit.deathFxDummy = mukai.attackSpirit.transform;
-		player.rasimovPrefab = Avatar<scr_Avatar_Rasimov>("Rasimov").gameObject;
+		scr_Avatar_Rasimov rasimov = Avatar<scr_Avatar_Rasimov>("Rasimov");
+		player.rasimovPrefab = rasimov.gameObject;
+		// The life essence that each of his level ups takes.
+		rasimov.baseLevelUpEssence = new[] { 10, 20, 30 };
 		// The movement axes, on the keys of the "Up", "Down", "Left" and "Right" controls.
 		scr_UserInput input = Child(main, "UserInput").AddComponent<scr_UserInput>();
 		input.horizontalAxis.positiveKey = "Right";
@@ -185,7 +182,7 @@ public static class BootScenes
 		panels.toolTipPanel.content = Child(panels.toolTipPanel.gameObject, "Content");
 		panels.toolTipPanel.label = panels.toolTipPanel.content.AddComponent<UILabel>();
 		panels.toolTipPanel.content.SetActive(false);
-		Child(ui, "UICamera2D").AddComponent<Camera>();
+		Child(ui, "UICamera2D").AddComponent<Camera>().gameObject.AddComponent<UICamera>();
 		Child(ui, "UICamera3D").AddComponent<Camera>();
 		scr_OffScreen_Indicator_Manager indicators = Child(ui, "OffScreenIndicators").AddComponent<scr_OffScreen_Indicator_Manager>();
 		indicators.indicatorContainer = indicators.gameObject;
@@ -224,6 +221,29 @@ public static class BootScenes
 		GameObject button = Child(parent, "Button" + handler);
 		button.AddComponent<UIButton>().onClick.Add(new EventDelegate(target, handler));
 		return button;
+	}
+
+	// The powers, each named as the game knows it and with its materials, and the talent tree's
+	// prices by tier (mana, and health for Rasimov).
+	static void PowerInfoManager(GameObject go)
+	{
+		scr_PowerInfoManager powers = go.AddComponent<scr_PowerInfoManager>();
+		foreach (object manager in new object[] { powers.passive, powers.mobility, powers.attack, powers.relics })
+			foreach (System.Reflection.FieldInfo field in manager.GetType().GetFields())
+			{
+				object value = field.GetValue(manager);
+				if (value is scr_Power)
+					((scr_Power)value).internalName = field.Name;
+				else if (value is scr_Relic)
+					((scr_Relic)value).internalName = field.Name;
+				// The materials that a power holds per hero.
+				if (value != null)
+					foreach (System.Reflection.FieldInfo materials in value.GetType().GetFields())
+						if (materials.FieldType == typeof(Material[]))
+							materials.SetValue(value, new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) });
+			}
+		powers.manaPriceByTier = new[] { new Vector2(10, 10), new Vector2(20, 30), new Vector2(40, 50), new Vector2(60, 70) };
+		powers.healthPriceByTier = new[] { new Vector2(1, 1), new Vector2(2, 2), new Vector2(3, 3), new Vector2(4, 4) };
 	}
 
 	// An avatar prefab: the player's body, the hero's script (with its hero), its animator and its
