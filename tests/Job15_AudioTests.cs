@@ -8,6 +8,7 @@ using FMOD.Studio;
 using LoF;
 using UnityEngine;
 using Xunit;
+using static TestScenes;
 using Object = UnityEngine.Object;
 
 public class Job15_AudioTests : GameTest
@@ -213,20 +214,6 @@ public class Job15_AudioTests : GameTest
 		EngineLoop.RunFor(2f);
 	}
 
-	// From the lobby's table to the next tower, past its loading screen, until its cards are dealt.
-	static scr_Level EnterTower()
-	{
-		scr_Lobby.GoToNextTower();
-		EngineLoop.RunFor(3f);
-		Input.SetMouseButton(0, true);
-		EngineLoop.Step();
-		Input.SetMouseButton(0, false);
-		scr_Level level = (scr_Level)scr_GameManager.Instance.currentGameState;
-		for (int i = 0; i < 1000 && !(level.cardTable.arrayBuilt && level.cardTable.CardEnterable()); i++)
-			EngineLoop.Step();
-		return level;
-	}
-
 	static void Enter(scr_Level level, int card)
 	{
 		UICamera.Click(level.cardTable.FindCard(card).gameObject);
@@ -234,106 +221,13 @@ public class Job15_AudioTests : GameTest
 		Assert.Equal(inGameState.Room, level.currentLevelState);
 	}
 
-	static GameObject TowerKit()
-	{
-		GameObject kit = Prefab("Tower_3DKit");
-		scr_CardTable table = Wire<scr_CardTable>(kit);
-		table.emptyCard = Prefab("Card", typeof(BoxCollider));
-		scr_Card card = Wire<scr_Card>(table.emptyCard);
-		foreach (GameObject face in new[] { card.recto, card.verso, card.translucentRecto })
-		{
-			Material[] materials = new Material[5];
-			for (int i = 0; i < 5; i++)
-				materials[i] = new Material((Shader)null);
-			face.AddComponent<MeshRenderer>().sharedMaterials = materials;
-		}
-		card.card = card.cardAnimator.gameObject;
-		card.card.AddComponent<Animator>();
-		card.glyphLockPrefab = Prefab("GlyphLock");
-		Wire<scr_GlyphCard>(card.glyphLockPrefab).glyphAnimator = card.glyphLockPrefab.AddComponent<Animator>();
-		card.cardIcons_Params.iconsPosition = new Vector3[8];
-		table.background.material = new Material((Shader)null);
-		table.extraCardDeck.gameObject.AddComponent<BoxCollider>();
-		for (int i = 0; i < 5; i++)
-			table.powerButtonEmplacement.Add(Child(kit, "PowerButton" + i));
-		return kit;
-	}
-
-	// A prefab asset: kept out of the scene under an inactive holder, so that only its clones run.
-	static GameObject prefabs;
-	static GameObject Prefab(string name, params Type[] components)
-	{
-		if (prefabs == null)
-		{
-			prefabs = new GameObject("[prefabs]");
-			prefabs.SetActive(false);
-			Object.DontDestroyOnLoad(prefabs);
-		}
-		GameObject go = Child(prefabs, name);
-		foreach (Type t in components)
-			Wire(go, t);
-		return go;
-	}
-
 	// A panel of the Resources folder.
 	static GameObject Panel(string name, Type script)
 	{
-		GameObject panel = Prefab("Panel_" + name, typeof(UIPanel), script);
+		GameObject panel = Prefab("Panel_" + name);
+		panel.AddComponent<UIPanel>();
+		Wire(panel, script);
 		Resources.assets["Panels/Panel_" + name] = panel;
 		return panel;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
-	}
-
-	static T Wire<T>(GameObject go) where T : Component
-	{
-		return (T)Wire(go, typeof(T));
-	}
-
-	// The component as the editor leaves it in a prefab: each object it references is a child of
-	// its own (the game's own components two levels deep), each serialized class filled in turn.
-	static Component Wire(GameObject go, Type type)
-	{
-		Component component = go.AddComponent(type);
-		if (type.Assembly == typeof(scr_Card).Assembly)
-			Fill(component, go, 0);
-		return component;
-	}
-
-	static void Fill(object target, GameObject go, int depth)
-	{
-		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
-					continue;
-				object value = f.GetValue(target);
-				if (value == null)
-					f.SetValue(target, Made(f.FieldType, f.Name, go, depth));
-				else if (depth < 3 && value.GetType().Assembly == typeof(scr_Card).Assembly && value.GetType().IsClass && !(value is Object))
-					Fill(value, go, depth + 1);
-			}
-	}
-
-	static object Made(Type type, string name, GameObject go, int depth)
-	{
-		if (type == typeof(GameObject))
-			return Child(go, name);
-		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
-			return null;
-		if (type == typeof(Transform))
-			return Child(go, name).transform;
-		bool own = type.Assembly == typeof(scr_Card).Assembly;
-		if (own && depth >= 2)
-			return null;
-		Component made = Child(go, name).AddComponent(type);
-		if (own)
-			Fill(made, made.gameObject, depth + 1);
-		return made;
 	}
 }

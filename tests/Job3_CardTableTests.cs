@@ -8,6 +8,7 @@ using System.Reflection;
 using LoF;
 using UnityEngine;
 using Xunit;
+using static TestScenes;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 
@@ -160,20 +161,6 @@ public class Job3_CardTableTests : GameTest
 	// Seeds whose layouts put a locked mystery card, and the skip card, in the second row.
 	const int SEED_MAIN = 5, SEED_POWERS = 6, SEED_TRAPS = 1;
 
-	// From the lobby's table to the next tower, past its loading screen, until its cards are dealt.
-	static scr_Level EnterTower()
-	{
-		scr_Lobby.GoToNextTower();
-		EngineLoop.RunFor(3f);
-		Input.SetMouseButton(0, true);
-		EngineLoop.Step();
-		Input.SetMouseButton(0, false);
-		scr_Level level = (scr_Level)scr_GameManager.Instance.currentGameState;
-		for (int i = 0; i < 1000 && !(level.cardTable.arrayBuilt && level.cardTable.CardEnterable()); i++)
-			EngineLoop.Step();
-		return level;
-	}
-
 	// A click on a power button or a card, then yes on the confirmation it opens.
 	static void Confirm(Component button, string panel)
 	{
@@ -286,19 +273,6 @@ public class Job3_CardTableTests : GameTest
 		EngineLoop.Run(2);
 	}
 
-	static GameObject TowerKit()
-	{
-		GameObject kit = Prefab("Tower_3DKit");
-		scr_CardTable table = Wire<scr_CardTable>(kit);
-		table.emptyCard = CardPrefab();
-		table.background.material = new Material((Shader)null);
-		table.extraCardDeck.gameObject.AddComponent<BoxCollider>();
-		table.powerButtonEmplacement = new List<GameObject>();
-		for (int i = 0; i < 5; i++)
-			table.powerButtonEmplacement.Add(Child(kit, "PowerButton" + i));
-		return kit;
-	}
-
 	static GameObject PowerButton()
 	{
 		GameObject prefab = Prefab("Panel_PowerButton", typeof(BoxCollider));
@@ -309,25 +283,6 @@ public class Job3_CardTableTests : GameTest
 			fx.SetActive(false);
 		}
 		return prefab;
-	}
-
-	static GameObject CardPrefab()
-	{
-		GameObject card = Prefab("Card", typeof(BoxCollider));
-		scr_Card script = Wire<scr_Card>(card);
-		foreach (GameObject face in new[] { script.recto, script.verso, script.translucentRecto })
-		{
-			Material[] materials = new Material[5];
-			for (int i = 0; i < 5; i++)
-				materials[i] = new Material((Shader)null);
-			face.AddComponent<MeshRenderer>().sharedMaterials = materials;
-		}
-		script.card = script.cardAnimator.gameObject;
-		script.card.AddComponent<Animator>();
-		script.glyphLockPrefab = Prefab("GlyphLock");
-		Wire<scr_GlyphCard>(script.glyphLockPrefab).glyphAnimator = script.glyphLockPrefab.AddComponent<Animator>();
-		script.cardIcons_Params.iconsPosition = new Vector3[8];
-		return card;
 	}
 
 	// A manager of the scene, under the session's root: inactive while its fields are set, then
@@ -344,17 +299,10 @@ public class Job3_CardTableTests : GameTest
 		return component;
 	}
 
-	// A prefab asset: kept out of the scene under an inactive holder, so that only its clones run.
-	static GameObject prefabs;
+	// A prefab asset of the shared holder, its components wired.
 	static GameObject Prefab(string name, params Type[] components)
 	{
-		if (prefabs == null)
-		{
-			prefabs = new GameObject("[prefabs]");
-			prefabs.SetActive(false);
-			Object.DontDestroyOnLoad(prefabs);
-		}
-		GameObject go = Child(prefabs, name);
+		GameObject go = TestScenes.Prefab(name);
 		foreach (Type t in components)
 			Wire(go, t);
 		return go;
@@ -365,81 +313,5 @@ public class Job3_CardTableTests : GameTest
 		GameObject panel = Prefab("Panel_" + name, typeof(UIPanel));
 		Wire(panel, script);
 		return panel;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
-	}
-
-	// The parts of the game's own that a wired component gets; any other is left unset.
-	static readonly Type[] parts = { typeof(scr_Cursor), typeof(scr_Panel_BlackSlider), typeof(scr_Panel_Cinematic),
-		typeof(scr_CardDeck), typeof(scr_CardCarpet), typeof(scr_Panel_MenuWrapper), typeof(scr_GlyphKey), typeof(scr_CardAnimator) };
-
-	static T Wire<T>(GameObject go) where T : Component
-	{
-		return (T)Wire(go, typeof(T));
-	}
-
-	// The component as the editor leaves it in a scene or prefab: each object it references is a
-	// child of its own, each serialized class is there, lists are empty.
-	static Component Wire(GameObject go, Type type)
-	{
-		Component component = go.AddComponent(type);
-		if (type.Assembly == typeof(scr_Card).Assembly)
-			Fill(component, go, 0);
-		return component;
-	}
-
-	static void Fill(object target, GameObject go, int depth)
-	{
-		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
-					continue;
-				object value = f.GetValue(target);
-				// A serialized class of the game's that the engine made with the component gets its
-				// references too.
-				if (value != null && f.FieldType.IsClass && f.FieldType.IsSerializable && f.FieldType.Assembly == typeof(scr_Card).Assembly && depth < 3)
-					Fill(value, go, depth + 1);
-				else if (value == null && (value = Made(f.FieldType, f.Name, go, depth)) != null)
-					f.SetValue(target, value);
-			}
-	}
-
-	static object Made(Type type, string name, GameObject go, int depth)
-	{
-		if (type == typeof(string))
-			return "";
-		if (type == typeof(GameObject))
-			return Child(go, name);
-		if (typeof(Component).IsAssignableFrom(type))
-		{
-			if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
-				return null;
-			if (type == typeof(Transform))
-				return Child(go, name).transform;
-			bool own = type.Assembly == typeof(scr_Card).Assembly;
-			if (own && Array.IndexOf(parts, type) < 0)
-				return null;
-			Component made = Child(go, name).AddComponent(type);
-			if (own)
-				Fill(made, made.gameObject, depth + 1);
-			return made;
-		}
-		if (type.IsArray)
-			return Array.CreateInstance(type.GetElementType(), 0);
-		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-			return Activator.CreateInstance(type);
-		if (type.IsClass && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type) && depth < 3 && type.GetConstructor(Type.EmptyTypes) != null)
-		{
-			object made = Activator.CreateInstance(type);
-			Fill(made, go, depth + 1);
-			return made;
-		}
-		return null;
 	}
 }

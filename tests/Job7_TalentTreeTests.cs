@@ -11,6 +11,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using LoF;
 using UnityEngine;
 using Xunit;
+using static TestScenes;
 using Object = UnityEngine.Object;
 
 public class Job7_TalentTreeTests : GameTest
@@ -275,7 +276,9 @@ public class Job7_TalentTreeTests : GameTest
 		talentMan.collider = talentMan.gameObject.AddComponent<BoxCollider>();
 		Resources.assets["Panels/Panel_Pause"] = Panel("Pause");
 		Resources.assets["Panels/Panel_Card"] = Panel("Card", typeof(scr_PanelCard));
-		Resources.assets["Panels/Tower_3DKit"] = TowerKit();
+		GameObject kit = TowerKit();
+		kit.GetComponent<scr_CardTable>().cardThrownSpeed = 400f;
+		Resources.assets["Panels/Tower_3DKit"] = kit;
 		Resources.assets["Panels/Panel_Altar0"] = Panel("Altar0", typeof(scr_AltarShopButton));
 	}
 
@@ -378,39 +381,6 @@ public class Job7_TalentTreeTests : GameTest
 		return kit;
 	}
 
-	static GameObject TowerKit()
-	{
-		GameObject kit = Prefab("Tower_3DKit");
-		scr_CardTable table = (scr_CardTable)Wire(kit, typeof(scr_CardTable));
-		table.emptyCard = CardPrefab();
-		table.cardThrownSpeed = 400f;
-		table.background.material = new Material((Shader)null);
-		table.extraCardDeck.gameObject.AddComponent<BoxCollider>();
-		for (int i = 0; i < 5; i++)
-			table.powerButtonEmplacement.Add(Child(kit, "PowerButton" + i));
-		return kit;
-	}
-
-	static GameObject CardPrefab()
-	{
-		GameObject card = Prefab("Card");
-		card.AddComponent<BoxCollider>();
-		scr_Card script = (scr_Card)Wire(card, typeof(scr_Card));
-		foreach (GameObject face in new[] { script.recto, script.verso, script.translucentRecto })
-		{
-			Material[] materials = new Material[5];
-			for (int i = 0; i < 5; i++)
-				materials[i] = new Material((Shader)null);
-			face.AddComponent<MeshRenderer>().sharedMaterials = materials;
-		}
-		script.card = script.cardAnimator.gameObject;
-		script.card.AddComponent<Animator>();
-		script.glyphLockPrefab = Prefab("GlyphLock");
-		((scr_GlyphCard)Wire(script.glyphLockPrefab, typeof(scr_GlyphCard))).glyphAnimator = script.glyphLockPrefab.AddComponent<Animator>();
-		script.cardIcons_Params.iconsPosition = new Vector3[8];
-		return card;
-	}
-
 	static List<EventDelegate> Button(GameObject go)
 	{
 		return go.AddComponent<UIButton>().onClick;
@@ -421,19 +391,6 @@ public class Job7_TalentTreeTests : GameTest
 		list.Add(new EventDelegate(target, method));
 	}
 
-	// A prefab asset: kept out of the scene under an inactive holder, so that only its clones run.
-	static GameObject prefabs;
-	static GameObject Prefab(string name)
-	{
-		if (prefabs == null)
-		{
-			prefabs = new GameObject("[prefabs]");
-			prefabs.SetActive(false);
-			Object.DontDestroyOnLoad(prefabs);
-		}
-		return Child(prefabs, name);
-	}
-
 	static GameObject Panel(string name, Type script = null)
 	{
 		GameObject panel = Prefab("Panel_" + name);
@@ -441,56 +398,5 @@ public class Job7_TalentTreeTests : GameTest
 		if (script != null)
 			Wire(panel, script);
 		return panel;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
-	}
-
-	// The game's own parts that a wired component gets; any other is left unset.
-	static readonly Type[] parts = { typeof(scr_HUDGlyphs), typeof(scr_HUDMobility), typeof(scr_Panel_Cinematic), typeof(scr_CardDeck), typeof(scr_CardCarpet), typeof(scr_Panel_MenuWrapper), typeof(scr_GlyphKey), typeof(scr_CardAnimator) };
-
-	// The component as the editor leaves it in a prefab: each object, engine or NGUI component it
-	// references is a child of its own, in its serialized classes too.
-	static Component Wire(GameObject go, Type type)
-	{
-		Component component = go.AddComponent(type);
-		Fill(component, go, 0);
-		return component;
-	}
-
-	static void Fill(object target, GameObject go, int depth)
-	{
-		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
-					continue;
-				object value = f.GetValue(target);
-				Type type = f.FieldType;
-				if (value != null && !(value is Object))
-				{
-					if (depth < 3 && type.IsSerializable && type.IsClass && !(value is System.Collections.IEnumerable))
-						Fill(value, go, depth + 1);
-					continue;
-				}
-				if ((Object)value != null)
-					continue;
-				if (type == typeof(GameObject))
-					f.SetValue(target, Child(go, f.Name));
-				else if (type == typeof(Transform))
-					f.SetValue(target, Child(go, f.Name).transform);
-				else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour)
-					&& (type.Assembly != typeof(scr_Card).Assembly || Array.IndexOf(parts, type) >= 0))
-				{
-					Component made = Child(go, f.Name).AddComponent(type);
-					if (type.Assembly == typeof(scr_Card).Assembly)
-						Fill(made, made.gameObject, depth + 1);
-					f.SetValue(target, made);
-				}
-			}
 	}
 }

@@ -9,6 +9,7 @@ using System.Reflection;
 using LoF;
 using UnityEngine;
 using Xunit;
+using static TestScenes;
 using Object = UnityEngine.Object;
 
 public class Job9_DeathTests : GameTest
@@ -167,20 +168,6 @@ public class Job9_DeathTests : GameTest
 		Assert.True(writer == null || writer.Join(5000));
 	}
 
-	// From the lobby's table to the next tower, past its loading screen, until its cards are dealt.
-	static scr_Level EnterTower()
-	{
-		scr_Lobby.GoToNextTower();
-		EngineLoop.RunFor(3f);
-		Input.SetMouseButton(0, true);
-		EngineLoop.Step();
-		Input.SetMouseButton(0, false);
-		scr_Level level = (scr_Level)scr_GameManager.Instance.currentGameState;
-		for (int i = 0; i < 1000 && !(level.cardTable.arrayBuilt && level.cardTable.CardEnterable()); i++)
-			EngineLoop.Step();
-		return level;
-	}
-
 	// What the Resources folders hold for a tower and its game over: the panels and the table.
 	static void Assets()
 	{
@@ -206,109 +193,5 @@ public class Job9_DeathTests : GameTest
 		panel.AddComponent<UIPanel>();
 		Resources.assets["Panels/Panel_" + name] = panel;
 		return panel;
-	}
-
-	static GameObject TowerKit()
-	{
-		GameObject kit = Prefab("Tower_3DKit");
-		scr_CardTable table = Wire<scr_CardTable>(kit);
-		table.emptyCard = CardPrefab();
-		table.background.material = new Material((Shader)null);
-		table.extraCardDeck.gameObject.AddComponent<BoxCollider>();
-		for (int i = 0; i < 5; i++)
-			table.powerButtonEmplacement.Add(Child(kit, "PowerButton" + i));
-		return kit;
-	}
-
-	static GameObject CardPrefab()
-	{
-		GameObject card = Prefab("Card");
-		card.AddComponent<BoxCollider>();
-		scr_Card script = Wire<scr_Card>(card);
-		foreach (GameObject face in new[] { script.recto, script.verso, script.translucentRecto })
-		{
-			Material[] materials = new Material[5];
-			for (int i = 0; i < 5; i++)
-				materials[i] = new Material((Shader)null);
-			face.AddComponent<MeshRenderer>().sharedMaterials = materials;
-		}
-		script.card = script.cardAnimator.gameObject;
-		script.card.AddComponent<Animator>();
-		script.glyphLockPrefab = Prefab("GlyphLock");
-		Wire<scr_GlyphCard>(script.glyphLockPrefab).glyphAnimator = script.glyphLockPrefab.AddComponent<Animator>();
-		script.cardIcons_Params.iconsPosition = new Vector3[8];
-		return card;
-	}
-
-	// A prefab asset: kept out of the scene under an inactive holder, so that only its clones run.
-	static GameObject prefabs;
-	static GameObject Prefab(string name)
-	{
-		if (!prefabs)
-		{
-			prefabs = new GameObject("[assets]");
-			prefabs.SetActive(false);
-			Object.DontDestroyOnLoad(prefabs);
-		}
-		return Child(prefabs, name);
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
-	}
-
-	// The parts of the game's own that a wired component gets; any other is left unset.
-	static readonly Type[] parts = { typeof(scr_CardDeck), typeof(scr_CardCarpet), typeof(scr_Panel_MenuWrapper), typeof(scr_GlyphKey), typeof(scr_CardAnimator), typeof(scr_HUDGlyphs), typeof(scr_HUDMobility), typeof(scr_Panel_Cinematic), typeof(UITablePivot), typeof(scr_ExitButton), typeof(scr_LevelBar), typeof(scr_LevelPopup), typeof(scr_RewardAnimation) };
-
-	// The component as the editor leaves it in a prefab: each object it references is a child of
-	// its own, each serialized class is there, lists are empty.
-	static T Wire<T>(GameObject go) where T : Component
-	{
-		T component = go.AddComponent<T>();
-		Fill(component, go, 0);
-		return component;
-	}
-
-	static void Fill(object target, GameObject go, int depth)
-	{
-		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
-					continue;
-				object value = f.GetValue(target);
-				if (value == null)
-					value = Made(f.FieldType, f.Name, go, depth);
-				else if (depth < 3 && !(value is Object) && !(value is System.Collections.IEnumerable) && f.FieldType.IsSerializable && f.FieldType.IsClass)
-					Fill(value, go, depth + 1);
-				if (value != null)
-					f.SetValue(target, value);
-			}
-	}
-
-	static object Made(Type type, string name, GameObject go, int depth)
-	{
-		if (type == typeof(string))
-			return "";
-		if (type == typeof(GameObject))
-			return Child(go, name);
-		if (typeof(Component).IsAssignableFrom(type))
-		{
-			if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
-				return null;
-			if (type == typeof(Transform))
-				return Child(go, name).transform;
-			bool own = type.Assembly == typeof(scr_Card).Assembly;
-			if (own && Array.IndexOf(parts, type) < 0)
-				return null;
-			Component made = Child(go, name).AddComponent(type);
-			if (own)
-				Fill(made, made.gameObject, depth + 1);
-			return made;
-		}
-		return null;
 	}
 }

@@ -1,0 +1,211 @@
+// Setup helpers that several job tests share: prefab assets and their wiring, the tower's card
+// table, and the way into a tower.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static class TestScenes
+{
+	// A prefab asset: kept out of the scene under an inactive holder, so that only its clones run.
+	static GameObject prefabs;
+	public static GameObject Prefab(string name)
+	{
+		if (!prefabs)
+		{
+			prefabs = new GameObject("[prefabs]");
+			prefabs.SetActive(false);
+			Object.DontDestroyOnLoad(prefabs);
+		}
+		return Child(prefabs, name);
+	}
+
+	public static GameObject Child(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		return child;
+	}
+
+	public static T Add<T>(GameObject parent, string name) where T : Component
+	{
+		return Child(parent, name).AddComponent<T>();
+	}
+
+	// From the lobby's table to the next tower, past its loading screen, until its cards are dealt.
+	public static scr_Level EnterTower()
+	{
+		scr_Lobby.GoToNextTower();
+		EngineLoop.RunFor(3f);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		scr_Level level = (scr_Level)scr_GameManager.Instance.currentGameState;
+		for (int i = 0; i < 1000 && !(level.cardTable.arrayBuilt && level.cardTable.CardEnterable()); i++)
+			EngineLoop.Step();
+		return level;
+	}
+
+	// ---- the tower's card table and its card, wired by Wire below
+
+	public static GameObject TowerKit()
+	{
+		GameObject kit = Prefab("Tower_3DKit");
+		scr_CardTable table = Wire<scr_CardTable>(kit);
+		table.emptyCard = CardPrefab();
+		table.background.material = new Material((Shader)null);
+		table.extraCardDeck.gameObject.AddComponent<BoxCollider>();
+		for (int i = 0; i < 5; i++)
+			table.powerButtonEmplacement.Add(Child(kit, "PowerButton" + i));
+		return kit;
+	}
+
+	public static GameObject CardPrefab()
+	{
+		GameObject card = Prefab("Card");
+		card.AddComponent<BoxCollider>();
+		scr_Card script = Wire<scr_Card>(card);
+		foreach (GameObject face in new[] { script.recto, script.verso, script.translucentRecto })
+		{
+			Material[] materials = new Material[5];
+			for (int i = 0; i < 5; i++)
+				materials[i] = new Material((Shader)null);
+			face.AddComponent<MeshRenderer>().sharedMaterials = materials;
+		}
+		script.card = script.cardAnimator.gameObject;
+		script.card.AddComponent<Animator>();
+		script.glyphLockPrefab = Prefab("GlyphLock");
+		Wire<scr_GlyphCard>(script.glyphLockPrefab).glyphAnimator = script.glyphLockPrefab.AddComponent<Animator>();
+		script.cardIcons_Params.iconsPosition = new Vector3[8];
+		return card;
+	}
+
+	// ---- wiring as the editor leaves a component in a scene or prefab
+
+	// The parts of the game's own that a wired component gets; any other is left unset.
+	static readonly Type[] parts = { typeof(scr_Cursor), typeof(scr_Panel_BlackSlider), typeof(scr_Panel_Cinematic),
+		typeof(scr_CardDeck), typeof(scr_CardCarpet), typeof(scr_Panel_MenuWrapper), typeof(scr_GlyphKey), typeof(scr_CardAnimator),
+		typeof(scr_HUDGlyphs), typeof(scr_HUDMobility), typeof(UITablePivot), typeof(scr_ExitButton), typeof(scr_LevelBar),
+		typeof(scr_LevelPopup), typeof(scr_RewardAnimation) };
+
+	public static T Wire<T>(GameObject go) where T : Component
+	{
+		return (T)Wire(go, typeof(T));
+	}
+
+	// Each object it references is a child of its own, each serialized class is there, lists are
+	// empty.
+	public static Component Wire(GameObject go, Type type)
+	{
+		Component component = go.AddComponent(type);
+		if (type.Assembly == typeof(scr_Card).Assembly)
+			Fill(component, go, 0);
+		return component;
+	}
+
+	static void Fill(object target, GameObject go, int depth)
+	{
+		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+					continue;
+				object value = f.GetValue(target);
+				// A serialized class of the game's that the engine made with the component gets its
+				// references too.
+				if (value != null && f.FieldType.IsClass && f.FieldType.IsSerializable && f.FieldType.Assembly == typeof(scr_Card).Assembly && depth < 3)
+					Fill(value, go, depth + 1);
+				else if (value == null && (value = Made(f.FieldType, f.Name, go, depth)) != null)
+					f.SetValue(target, value);
+			}
+	}
+
+	static object Made(Type type, string name, GameObject go, int depth)
+	{
+		if (type == typeof(string))
+			return "";
+		if (type == typeof(GameObject))
+			return Child(go, name);
+		if (typeof(Component).IsAssignableFrom(type))
+		{
+			if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
+				return null;
+			if (type == typeof(Transform))
+				return Child(go, name).transform;
+			bool own = type.Assembly == typeof(scr_Card).Assembly;
+			if (own && Array.IndexOf(parts, type) < 0)
+				return null;
+			Component made = Child(go, name).AddComponent(type);
+			if (own)
+				Fill(made, made.gameObject, depth + 1);
+			return made;
+		}
+		if (type.IsArray)
+			return Array.CreateInstance(type.GetElementType(), 0);
+		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			return Activator.CreateInstance(type);
+		if (type.IsClass && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type) && depth < 3 && type.GetConstructor(Type.EmptyTypes) != null)
+		{
+			object made = Activator.CreateInstance(type);
+			Fill(made, go, depth + 1);
+			return made;
+		}
+		return null;
+	}
+
+	// ---- wiring a prefab's references as its author would (scenes built by hand)
+
+	// A panel prefab of the Resources folder, as the panel manager loads it.
+	public static T Panel<T>(string name, int depth = 2) where T : Component
+	{
+		GameObject go = Prefab("Panel_" + name);
+		if (typeof(T) != typeof(UIPanel))
+			go.AddComponent<UIPanel>();
+		Resources.assets["Panels/Panel_" + name] = go;
+		return Wire(go.AddComponent<T>(), depth);
+	}
+
+	public static T Wire<T>(T component, int depth = 2) where T : Component
+	{
+		WireFields(component, component.gameObject, depth);
+		return component;
+	}
+
+	static Component Above(GameObject owner, Type type)
+	{
+		for (Transform t = owner.transform; t != null; t = t.parent)
+			if (t.GetComponent(type) != null)
+				return t.GetComponent(type);
+		return null;
+	}
+
+	// Each reference field left empty gets the component above it, or a child holding that
+	// component (or a bare child for a GameObject); the game's own scripts made so are wired in turn.
+	public static void WireFields(object target, GameObject owner, int depth)
+	{
+		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true) || f.IsNotSerialized || f.IsInitOnly)
+					continue;
+				object value = f.GetValue(target);
+				Type ft = f.FieldType;
+				if (value == null && ft == typeof(GameObject))
+					f.SetValue(target, Child(owner, f.Name));
+				else if (value == null && typeof(Component).IsAssignableFrom(ft) && Above(owner, ft) != null)
+					f.SetValue(target, Above(owner, ft));
+				else if (value == null && typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Transform) && ft != typeof(Camera))
+				{
+					Component c = Child(owner, f.Name).AddComponent(ft);
+					f.SetValue(target, c);
+					if (c is Renderer)
+						((Renderer)c).sharedMaterial = new Material((Shader)null);
+					if (depth > 1 && ft.Assembly == typeof(scr_Avatar).Assembly)
+						WireFields(c, c.gameObject, depth - 1);
+				}
+				else if (value != null && ft.IsClass && ft.Assembly == typeof(scr_Avatar).Assembly && !typeof(Object).IsAssignableFrom(ft) && depth > 0)
+					WireFields(value, owner, depth);
+			}
+	}
+}
