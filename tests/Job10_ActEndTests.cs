@@ -5,33 +5,10 @@ using System;
 using LoF;
 using UnityEngine;
 using Xunit;
+using static TestScenes;
 
 public class Job10_ActEndTests : GameTest
 {
-	static GameObject prefabs;
-	static GameObject Prefab(string name)
-	{
-		if (!prefabs)
-		{
-			prefabs = new GameObject("[prefabs]");
-			prefabs.SetActive(false);
-			UnityEngine.Object.DontDestroyOnLoad(prefabs);
-		}
-		return Child(prefabs, name);
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent.transform, false);
-		return go;
-	}
-
-	static T Add<T>(GameObject parent, string name) where T : Component
-	{
-		return Child(parent, name).AddComponent<T>();
-	}
-
 	// The lobby scene: the avatar's spawn point and the exit-tower scene of floor 6 (its door, the
 	// NPC at its place per hero, the walk's end, the camera move and the trigger at the door).
 	static void BuildLobby()

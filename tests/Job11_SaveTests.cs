@@ -8,6 +8,7 @@ using System.Threading;
 using LoF;
 using UnityEngine;
 using Xunit;
+using static TestScenes;
 
 public class Job11_SaveTests : GameTest
 {
@@ -156,31 +157,13 @@ public class Job11_SaveTests : GameTest
 		return new GameObject("SaveManager", typeof(scr_SaveManager)).GetComponent<scr_SaveManager>();
 	}
 
-	static GameObject prefabs;
+	// A prefab asset of the shared holder, with bare components.
 	static GameObject Prefab(string name, params Type[] components)
 	{
-		if (!prefabs)
-		{
-			prefabs = new GameObject("[prefabs]");
-			prefabs.SetActive(false);
-			UnityEngine.Object.DontDestroyOnLoad(prefabs);
-		}
-		GameObject go = Child(prefabs, name);
+		GameObject go = TestScenes.Prefab(name);
 		foreach (Type type in components)
 			go.AddComponent(type);
 		return go;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent.transform, false);
-		return go;
-	}
-
-	static T Add<T>(GameObject parent, string name) where T : Component
-	{
-		return Child(parent, name).AddComponent<T>();
 	}
 
 	// What the Start scene holds for this job: the managers, the camera, the sticks, the UI root

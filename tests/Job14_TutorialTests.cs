@@ -10,6 +10,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using LoF;
 using UnityEngine;
 using Xunit;
+using static TestScenes;
 
 public class Job14_TutorialTests : GameTest
 {
@@ -176,7 +177,7 @@ public class Job14_TutorialTests : GameTest
 		tree.passiveTreePrefab = tree.attackTreePrefab = tree.mobilityTreePrefab = Prefab("Tree");
 		scr_PanelLevel level = Panel<scr_PanelLevel>("Level");
 		level.gameObject.AddComponent<scr_AggroPanel>().aggroInfo = Child(level.gameObject, "AggroInfo");
-		Wire(level.gameObject.AddComponent<scr_PromptTarget>(), level.gameObject, 2);
+		WireFields(level.gameObject.AddComponent<scr_PromptTarget>(), level.gameObject, 2);
 		level.endRoomComponents.leftExitButton.side = controllerType.Left;
 		level.endRoomComponents.rightExitButton.side = controllerType.Right;
 		level.endRoomComponents.bothExitButton.side = controllerType.Both;
@@ -286,10 +287,10 @@ public class Job14_TutorialTests : GameTest
 		nme.AddComponent<Rigidbody>().isKinematic = true;
 		nme.AddComponent<CapsuleCollider>();
 		scr_NmeMain nmeMain = nme.AddComponent<scr_NmeMain>();
-		Wire(nmeMain, nme, 2);
+		WireFields(nmeMain, nme, 2);
 		nmeMain.healthParameters.healths.AddRange(new[] { 3f, 3f, 3f });
 		scr_BehaviorState behavior = nme.AddComponent<scr_BehaviorState>();
-		Wire(behavior, nme, 2);
+		WireFields(behavior, nme, 2);
 		nmeMain.behaviorList.Add(behavior);
 	}
 
@@ -319,70 +320,5 @@ public class Job14_TutorialTests : GameTest
 		box.isTrigger = true;
 		box.size = new Vector3(2, 4, 2);
 		return go;
-	}
-
-	// ---- prefabs
-
-	static GameObject prefabs;
-	static GameObject Prefab(string name)
-	{
-		if (prefabs == null || !prefabs)
-		{
-			prefabs = new GameObject("[prefabs]");
-			prefabs.SetActive(false);
-			UnityEngine.Object.DontDestroyOnLoad(prefabs);
-		}
-		return Child(prefabs, name);
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
-	}
-
-	// A panel prefab of the Resources folder, its references set as its author set them.
-	static T Panel<T>(string name) where T : Component
-	{
-		GameObject go = Prefab("Panel_" + name);
-		if (typeof(T) != typeof(UIPanel)) go.AddComponent<UIPanel>();
-		Resources.assets["Panels/Panel_" + name] = go;
-		T c = go.AddComponent<T>();
-		Wire(c, go, 2);
-		return c;
-	}
-
-	static Component Above(GameObject owner, Type type)
-	{
-		for (Transform t = owner.transform; t != null; t = t.parent)
-			if (t.GetComponent(type) != null) return t.GetComponent(type);
-		return null;
-	}
-
-	// Each reference field left empty gets a child holding that component (or a bare child for a
-	// GameObject); the game's own scripts made so are wired in turn.
-	static void Wire(object target, GameObject owner, int depth)
-	{
-		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true) || f.IsNotSerialized || f.IsInitOnly) continue;
-				object value = f.GetValue(target);
-				Type ft = f.FieldType;
-				if (value == null && ft == typeof(GameObject))
-					f.SetValue(target, Child(owner, f.Name));
-				else if (value == null && typeof(Component).IsAssignableFrom(ft) && Above(owner, ft) != null)
-					f.SetValue(target, Above(owner, ft));
-				else if (value == null && typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Transform) && ft != typeof(Camera))
-				{
-					Component c = Child(owner, f.Name).AddComponent(ft);
-					f.SetValue(target, c);
-					if (c is Renderer) ((Renderer)c).sharedMaterial = new Material((Shader)null);
-					if (depth > 1 && ft.Assembly == typeof(scr_Avatar).Assembly) Wire(c, c.gameObject, depth - 1);
-				}
-				else if (value != null && ft.IsClass && ft.Assembly == typeof(scr_Avatar).Assembly && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && depth > 0)
-					Wire(value, owner, depth);
-			}
 	}
 }

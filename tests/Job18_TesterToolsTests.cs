@@ -11,6 +11,7 @@ using LoF;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static TestScenes;
 using Object = UnityEngine.Object;
 
 public class Job18_TesterToolsTests : GameTest
@@ -172,26 +173,6 @@ public class Job18_TesterToolsTests : GameTest
 		panel.AddComponent<UIPanel>();
 		Resources.assets["Panels/Panel_" + name] = panel;
 		return Wire<T>(panel);
-	}
-
-	// A prefab asset: kept out of the scene under an inactive holder, so that only its clones run.
-	static GameObject prefabs;
-	static GameObject Prefab(string name)
-	{
-		if (!prefabs)
-		{
-			prefabs = new GameObject("[job18 prefabs]");
-			prefabs.SetActive(false);
-			Object.DontDestroyOnLoad(prefabs);
-		}
-		return Child(prefabs, name);
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
 	}
 
 	// The component as the editor leaves it in a prefab: each object or component it references is

@@ -5,6 +5,7 @@ using System.Reflection;
 using LoF;
 using UnityEngine;
 using Xunit;
+using static TestScenes;
 
 public class Job6_LootTests : GameTest
 {
@@ -142,77 +143,6 @@ public class Job6_LootTests : GameTest
 
 	// ---- what the Start scene and the prefabs hold for this job
 
-	static GameObject prefabs;
-	static GameObject Prefab(string name)
-	{
-		if (prefabs == null || !prefabs)
-		{
-			prefabs = new GameObject("[prefabs]");
-			prefabs.SetActive(false);
-			UnityEngine.Object.DontDestroyOnLoad(prefabs);
-		}
-		return Child(prefabs, name);
-	}
-
-	static GameObject Prefab<T>(string name) where T : Component
-	{
-		GameObject go = Prefab(name);
-		Wire(go.AddComponent<T>());
-		return go;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
-	}
-
-	static T Add<T>(GameObject parent, string name) where T : Component
-	{
-		return Child(parent, name).AddComponent<T>();
-	}
-
-	// A prefab's references, set as its author would: each reference field left empty gets a child
-	// holding that component (or a bare child for a GameObject), and the game's own scripts made
-	// so are wired in turn.
-	static T Wire<T>(T component, int depth = 2) where T : Component
-	{
-		WireFields(component, component.gameObject, depth);
-		return component;
-	}
-
-	static Component Above(GameObject owner, Type type)
-	{
-		for (Transform t = owner.transform; t != null; t = t.parent)
-			if (t.GetComponent(type) != null) return t.GetComponent(type);
-		return null;
-	}
-
-	static void WireFields(object target, GameObject owner, int depth)
-	{
-		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true) || f.IsNotSerialized || f.IsInitOnly) continue;
-				object value = f.GetValue(target);
-				Type ft = f.FieldType;
-				if (value == null && ft == typeof(GameObject))
-					f.SetValue(target, Child(owner, f.Name));
-				else if (value == null && typeof(Component).IsAssignableFrom(ft) && Above(owner, ft) != null)
-					f.SetValue(target, Above(owner, ft));
-				else if (value == null && typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Transform) && ft != typeof(Camera))
-				{
-					Component c = Child(owner, f.Name).AddComponent(ft);
-					f.SetValue(target, c);
-					if (c is Renderer) ((Renderer)c).sharedMaterial = new Material((Shader)null);
-					if (depth > 1 && ft.Assembly == typeof(scr_Avatar).Assembly) WireFields(c, c.gameObject, depth - 1);
-				}
-				else if (value != null && ft.IsClass && ft.Assembly == typeof(scr_Avatar).Assembly && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && depth > 0)
-					WireFields(value, owner, depth);
-			}
-	}
-
 	static void StartScene()
 	{
 		// a new start of the game: the statics a quit leaves behind are as at launch
@@ -302,7 +232,7 @@ public class Job6_LootTests : GameTest
 		Panel<scr_CardPowerButton>("PowerButton");
 		Panel<scr_TalentTree>("TalentTree", 1);
 		scr_PanelLevel hud = Panel<scr_PanelLevel>("Level", 3);
-		hud.hudComponents.resourcesKey.AddRange(new[] { Child(prefabs, "Key0"), Child(prefabs, "Key1") });
+		hud.hudComponents.resourcesKey.AddRange(new[] { Prefab("Key0"), Prefab("Key1") });
 		hud.endRoomComponents.leftExitButton.side = controllerType.Left;
 		hud.endRoomComponents.rightExitButton.side = controllerType.Right;
 		hud.endRoomComponents.bothExitButton.side = controllerType.Both;
@@ -319,15 +249,6 @@ public class Job6_LootTests : GameTest
 		card.cardAnimator = card.card.AddComponent<scr_CardAnimator>();
 		foreach (GameObject face in new[] { card.recto, card.verso, card.translucentRecto })
 			face.AddComponent<Renderer>().sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) };
-	}
-
-	// A panel prefab of the Resources folder, as the panel manager loads it.
-	static T Panel<T>(string name, int depth = 2) where T : Component
-	{
-		GameObject go = Prefab("Panel_" + name);
-		if (typeof(T) != typeof(UIPanel)) go.AddComponent<UIPanel>();
-		Resources.assets["Panels/Panel_" + name] = go;
-		return Wire(go.AddComponent<T>(), depth);
 	}
 
 	static GameObject Loot<T>(lootType type, string name = null) where T : scr_Loot

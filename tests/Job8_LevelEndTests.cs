@@ -9,6 +9,7 @@ using LoF;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static TestScenes;
 
 public class Job8_LevelEndTests : GameTest
 {
@@ -268,7 +269,7 @@ public class Job8_LevelEndTests : GameTest
 		Panel<scr_LoadingScreen>("LoadingScreen");
 		Panel<scr_PanelCard>("Card");
 		scr_PanelLevel hud = Panel<scr_PanelLevel>("Level", 3);
-		hud.hudComponents.resourcesKey.AddRange(new[] { Child(prefabs, "Key0"), Child(prefabs, "Key1") });
+		hud.hudComponents.resourcesKey.AddRange(new[] { Prefab("Key0"), Prefab("Key1") });
 		Wire(hud.gameObject.AddComponent<scr_PromptTarget>());
 		hud.gameObject.AddComponent<scr_AggroPanel>();
 		Wire(Add<scr_HoldToSkip>(Panel<UIPanel>("PressToSkip").gameObject, "HoldToSkip"));
@@ -334,74 +335,5 @@ public class Job8_LevelEndTests : GameTest
 		card.cardAnimator = card.card.AddComponent<scr_CardAnimator>();
 		foreach (GameObject face in new[] { card.recto, card.verso, card.translucentRecto })
 			face.AddComponent<Renderer>().sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) };
-	}
-
-	// A panel prefab of the Resources folder, as the panel manager loads it.
-	static T Panel<T>(string name, int depth = 2) where T : Component
-	{
-		GameObject go = Prefab("Panel_" + name);
-		if (typeof(T) != typeof(UIPanel))
-			go.AddComponent<UIPanel>();
-		Resources.assets["Panels/Panel_" + name] = go;
-		return Wire(go.AddComponent<T>(), depth);
-	}
-
-	// A prefab asset: kept out of the scene under an inactive holder, so that only its clones run.
-	static GameObject prefabs;
-	static GameObject Prefab(string name)
-	{
-		if (!prefabs)
-		{
-			prefabs = new GameObject("[prefabs]");
-			prefabs.SetActive(false);
-			UnityEngine.Object.DontDestroyOnLoad(prefabs);
-		}
-		return Child(prefabs, name);
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
-	}
-
-	static T Add<T>(GameObject parent, string name) where T : Component
-	{
-		return Child(parent, name).AddComponent<T>();
-	}
-
-	// A prefab's references, set as its author would: each reference field left empty gets a child
-	// holding that component (or a bare child for a GameObject), and the game's own scripts made
-	// so are wired in turn.
-	static T Wire<T>(T component, int depth = 2) where T : Component
-	{
-		WireFields(component, component.gameObject, depth);
-		return component;
-	}
-
-	static void WireFields(object target, GameObject owner, int depth)
-	{
-		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true) || f.IsNotSerialized || f.IsInitOnly)
-					continue;
-				object value = f.GetValue(target);
-				Type ft = f.FieldType;
-				if (value == null && ft == typeof(GameObject))
-					f.SetValue(target, Child(owner, f.Name));
-				else if (value == null && typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Transform) && ft != typeof(Camera))
-				{
-					Component c = Child(owner, f.Name).AddComponent(ft);
-					f.SetValue(target, c);
-					if (c is Renderer)
-						((Renderer)c).sharedMaterial = new Material((Shader)null);
-					if (depth > 1 && ft.Assembly == typeof(scr_Avatar).Assembly)
-						WireFields(c, c.gameObject, depth - 1);
-				}
-				else if (value != null && ft.IsClass && ft.Assembly == typeof(scr_Avatar).Assembly && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && depth > 0)
-					WireFields(value, owner, depth);
-			}
 	}
 }

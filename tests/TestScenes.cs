@@ -21,6 +21,14 @@ public static class TestScenes
 		return Child(prefabs, name);
 	}
 
+	// A prefab asset holding a component of the game's, wired.
+	public static GameObject Prefab<T>(string name) where T : Component
+	{
+		GameObject go = Prefab(name);
+		Wire(go.AddComponent<T>());
+		return go;
+	}
+
 	public static GameObject Child(GameObject parent, string name)
 	{
 		GameObject child = new GameObject(name);
