@@ -4,6 +4,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static TestScenes;
 
 public class Job12_PauseOptionsTests : GameTest
 {
@@ -115,16 +116,16 @@ public class Job12_PauseOptionsTests : GameTest
 		SceneManager.Load(BootScenes.FirstScene, LoadSceneMode.Single);
 		EngineLoop.RunFor(8f);
 
-		GameObject pause = Prefab("Pause");
+		GameObject pause = PanelPrefab("Pause");
 		Child<scr_OptionsButton>(pause, "Options");
 		Child<scr_ButtonQuit>(pause, "Quit").pause = true;
 
-		scr_PanelConfirmation confirm = Prefab("Confirm").AddComponent<scr_PanelConfirmation>();
+		scr_PanelConfirmation confirm = PanelPrefab("Confirm").AddComponent<scr_PanelConfirmation>();
 		confirm.buttonYes = Child<UIButton>(confirm.gameObject, "Yes");
 		confirm.buttonNo = Child<UIButton>(confirm.gameObject, "No");
 		confirm.label = Child<UILabel>(confirm.gameObject, "Label");
 
-		GameObject options = Prefab("Options");
+		GameObject options = PanelPrefab("Options");
 		scr_PanelVolumes volumes = options.AddComponent<scr_PanelVolumes>();
 		volumes.musicVolumeSlider = Slider(options, volumes, "ProcessMusicVolume");
 		volumes.sfxVolumeSlider = Slider(options, volumes, "ProcessSfxVolume");
@@ -143,7 +144,7 @@ public class Job12_PauseOptionsTests : GameTest
 		volumes.quickCastToolTip = Child<Transform>(options, "QuickCastToolTip").gameObject;
 		Child<UIButton>(options, "Video").onClick.Add(new EventDelegate(volumes, "OpenVideoSettings"));
 
-		GameObject videoPanel = Prefab("VideoSettings");
+		GameObject videoPanel = PanelPrefab("VideoSettings");
 		scr_PanelVideoSettings video = videoPanel.AddComponent<scr_PanelVideoSettings>();
 		video.presetsValues.Add(new scr_PanelVideoSettings.PresetSettings { name = "Low" });
 		video.presetsValues.Add(new scr_PanelVideoSettings.PresetSettings { name = "High", antiAliasingDefault = true, PostEffectsDefault = 2, fog = true, shadow = true, vsync = true });
@@ -174,27 +175,6 @@ public class Job12_PauseOptionsTests : GameTest
 	static T Panel<T>(string name) where T : Component
 	{
 		return scr_PanelManager.Instance.GetPanel(name).GetComponent<T>();
-	}
-
-	// A panel's prefab, under Resources/Panels: kept out of the scene under an inactive holder.
-	static GameObject prefabs;
-	static GameObject Prefab(string name)
-	{
-		if (prefabs == null)
-		{
-			prefabs = new GameObject("[panels]");
-			prefabs.SetActive(false);
-		}
-		GameObject panel = Child<UIPanel>(prefabs, "Panel_" + name).gameObject;
-		Resources.assets["Panels/Panel_" + name] = panel;
-		return panel;
-	}
-
-	static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child.GetComponent<T>() ?? child.AddComponent<T>();
 	}
 
 	static UISlider Slider(GameObject panel, MonoBehaviour handler, string method)

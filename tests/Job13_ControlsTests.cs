@@ -5,6 +5,7 @@ using System;
 using Rewired;
 using UnityEngine;
 using Xunit;
+using static TestScenes;
 
 public class Job13_ControlsTests : GameTest
 {
@@ -104,8 +105,8 @@ public class Job13_ControlsTests : GameTest
 		// The PC build's interface, as its dev manager is set.
 		scr_DevManager.Instance.forcePcInterface = true;
 		EngineLoop.RunFor(1f);
-		Prefab("Options");
-		scr_PanelConfirmation confirm = Prefab("Confirm").AddComponent<scr_PanelConfirmation>();
+		PanelPrefab("Options");
+		scr_PanelConfirmation confirm = PanelPrefab("Confirm").AddComponent<scr_PanelConfirmation>();
 		confirm.buttonYes = Child<UIButton>(confirm.gameObject, "Yes");
 		confirm.buttonNo = Child<UIButton>(confirm.gameObject, "No");
 		confirm.label = Child<UILabel>(confirm.gameObject, "Label");
@@ -167,7 +168,7 @@ public class Job13_ControlsTests : GameTest
 	// horizontal invert toggle; the default and back buttons (back also on the pad's cancel).
 	static void PadPagePrefab()
 	{
-		GameObject page = Prefab("ControlsSettingsForController");
+		GameObject page = PanelPrefab("ControlsSettingsForController");
 		ControllerInputAssignementManager manager = page.AddComponent<ControllerInputAssignementManager>();
 		manager.CheckForConflict = true;
 		UIAtlas atlas = Child<UIAtlas>(page, "Atlas");
@@ -198,7 +199,7 @@ public class Job13_ControlsTests : GameTest
 	// key's prompt; the default and back buttons.
 	static void KeyboardPagePrefab()
 	{
-		GameObject page = Prefab("ControlsSettings");
+		GameObject page = PanelPrefab("ControlsSettings");
 		scr_PanelControlsSettings panel = page.AddComponent<scr_PanelControlsSettings>();
 		panel.controllerToolTip = Child<scr_ToolTip_Zone>(page, "ControllerToolTip");
 		foreach (KeyboardControlAction action in Enum.GetValues(typeof(KeyboardControlAction)))
@@ -214,26 +215,5 @@ public class Job13_ControlsTests : GameTest
 		UIButton back = Child<UIButton>(page, "Back");
 		back.onClick.Add(new EventDelegate(panel, "BackButton"));
 		panel.backButton = back.gameObject;
-	}
-
-	// A panel's prefab, under Resources/Panels: kept out of the scene under an inactive holder.
-	static GameObject prefabs;
-	static GameObject Prefab(string name)
-	{
-		if (prefabs == null)
-		{
-			prefabs = new GameObject("[panels]");
-			prefabs.SetActive(false);
-		}
-		GameObject panel = Child<UIPanel>(prefabs, "Panel_" + name).gameObject;
-		Resources.assets["Panels/Panel_" + name] = panel;
-		return panel;
-	}
-
-	static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child.GetComponent<T>() ?? child.AddComponent<T>();
 	}
 }

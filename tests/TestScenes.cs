@@ -216,4 +216,27 @@ public static class TestScenes
 					WireFields(value, owner, depth);
 			}
 	}
+
+	// ---- panel prefabs built by hand from NGUI parts
+
+	// A panel's prefab, under Resources/Panels: kept out of the scene under an inactive holder.
+	static GameObject panels;
+	public static GameObject PanelPrefab(string name)
+	{
+		if (panels == null)
+		{
+			panels = new GameObject("[panels]");
+			panels.SetActive(false);
+		}
+		GameObject panel = Child<UIPanel>(panels, "Panel_" + name).gameObject;
+		Resources.assets["Panels/Panel_" + name] = panel;
+		return panel;
+	}
+
+	public static T Child<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		return child.GetComponent<T>() ?? child.AddComponent<T>();
+	}
 }
