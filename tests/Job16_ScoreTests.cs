@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static TestScenes;
 
 public class Job16_ScoreTests : GameTest
 {
@@ -81,12 +82,5 @@ public class Job16_ScoreTests : GameTest
 		foreach (scr_EmailListPart part in Object.FindObjectsOfType<scr_EmailListPart>())
 			shown.Add(part.label.text);
 		return shown;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
 	}
 }

@@ -5,6 +5,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using LoF;
 using UnityEngine;
 using Xunit;
+using static TestScenes;
 
 // Job 2, a new run: from the 3D character cards of the title, through the character selection,
 // to the lobby. The tests build what the Start scene, the panel prefabs and the lobby scene hold
@@ -13,12 +14,6 @@ public class Job2_NewRunTests : GameTest
 {
 	static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
 	static T Add<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
-	}
 
 	// The project's assets (prefabs, and what its Resources folders hold) are kept out of the scene
 	// under an inactive holder, so that only their copies run.

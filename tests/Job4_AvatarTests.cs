@@ -6,6 +6,7 @@ using System.Reflection;
 using LoF;
 using UnityEngine;
 using Xunit;
+using static TestScenes;
 
 public class Job4_AvatarTests : GameTest
 {
@@ -506,13 +507,6 @@ public class Job4_AvatarTests : GameTest
 	static Material Mat()
 	{
 		return new Material((Shader)null);
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
 	}
 
 	// A component as a scene or prefab holds it: the engine's serializer leaves no serialized
