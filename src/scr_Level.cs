@@ -1556,8 +1556,13 @@ public class scr_Level : scr_GameState {
 
 	protected virtual void CreateTable() {
 		scr_PanelManager.Instance.DeleteTable();
-		GameObject table = scr_PanelManager.Instance.AddTable(false);
-		cardTable = scr_PanelManager.Instance.Get3DKit("Tower").GetComponent<scr_CardTable>();
+		// The cards tutorial is played on the tutorial's table, which its manager follows.
+		bool cardsTutorial = scr_GameManager.Instance.inTutorial == LoF.InTutorialEnum.CardsTutorial;
+		GameObject table = scr_PanelManager.Instance.AddTable(cardsTutorial);
+		cardTable = scr_PanelManager.Instance.Get3DKit(cardsTutorial ? "TowerTutorial" : "Tower").GetComponent<scr_CardTable>();
+		if(cardsTutorial && scr_TutorialManager.Instance == null) {
+			scr_GameManager.Instance.InstanciateTutorialManager();
+		}
 		
 		if(table != null) {
 			table.SetActive(true);

@@ -15,7 +15,7 @@ public class scr_Lobby : scr_GameState
 	}
 
 	/// <summary>
-	/// fromTutorial ends the tutorial as the lobby starts.
+	/// fromTutorial: the lobby after the controls tutorial; the cards tutorial that follows keeps its flag.
 	/// </summary>
 	public scr_Lobby(bool fromTutorial)
 	{
@@ -31,8 +31,6 @@ public class scr_Lobby : scr_GameState
 	public override void Start()
 	{
 		base.Start();
-		if (_FromTutorial)
-			scr_GameManager.Instance.inTutorial = LoF.InTutorialEnum.NotInTutorial;
 		scr_GameManager.Instance.StartCoroutine(LoadLobby());
 	}
 

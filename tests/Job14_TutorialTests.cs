@@ -70,9 +70,38 @@ public class Job14_TutorialTests : GameTest
 		WalkTo(100);
 		EngineLoop.RunFor(3);
 		Assert.IsType<scr_Lobby>(scr_GameManager.Instance.currentGameState);
-		Assert.Equal(InTutorialEnum.NotInTutorial, scr_GameManager.Instance.inTutorial);
+		Assert.Equal(InTutorialEnum.CardsTutorial, scr_GameManager.Instance.inTutorial);
 		Assert.True(scr_SaveManager.instance.GetBool("ControlsTutorialCompleted", false, false));
 		Assert.Equal(0, Panels("Phase "));
+	}
+
+	// The cards tutorial follows the controls tutorial: the lobby's table leads to the tutorial's
+	// tower, whose table brings the tutorial manager for the cards; entering a card starts its step.
+	[Fact]
+	public void CardsTutorialFollowsOnTheTutorialTable()
+	{
+		StartTutorial();
+		scr_TutorialManager.Instance.currentPhase = 4;
+		scr_TutorialManager.Instance.StartNextPhase_ControlsPhase();
+		EngineLoop.RunFor(3);
+		Panel<scr_LoadingScreen>("LoadingScreen");
+		Panel<scr_PanelCard>("Card");
+		GameObject kit = Prefab("TowerTutorial_3DKit");
+		scr_CardTable table = Wire<scr_CardTableForTuto>(kit);
+		table.emptyCard = CardPrefab();
+		table.background.material = new Material((Shader)null);
+		table.extraCardDeck.gameObject.AddComponent<BoxCollider>();
+		Resources.assets["Panels/TowerTutorial_3DKit"] = kit;
+		Resources.assets["TutorialManager"] = Prefab<scr_TutorialManager_PC>("TutorialManager");
+		scr_Level level = EnterTower();
+		Assert.Equal(InTutorialEnum.CardsTutorial, scr_GameManager.Instance.inTutorial);
+		Assert.IsType<scr_CardTableForTuto>(level.cardTable);
+		Panel<UIPanel>("CardsTutorial_FirstRoom");
+		Panel<UIPanel>("CardsTutorial_Step0");
+		UICamera.Click(level.cardTable.FindCard(0).gameObject);
+		EngineLoop.RunFor(1);
+		Assert.True(scr_TutorialManager.Instance.getTutoRoomCompleted[0]);
+		Assert.Equal("0", scr_SaveManager.instance.GetString("CardTutorial_CompletedRooms", string.Empty, false));
 	}
 
 	// The phase's help button: held, it pauses the phase and shows its tooltip; let go, the phase
