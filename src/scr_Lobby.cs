@@ -8,8 +8,6 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class scr_Lobby : scr_GameState
 {
-	bool _FromTutorial;
-
 	public scr_Lobby() : this(false)
 	{
 	}
@@ -24,8 +22,6 @@ public class scr_Lobby : scr_GameState
 
 		currentGlobalState = LoF.globalState.inGame;
 		currentLevelState = LoF.inGameState.Lobby;
-
-		_FromTutorial = fromTutorial;
 	}
 
 	public override void Start()

@@ -229,15 +229,7 @@ public class Job7_TalentTreeTests : GameTest
 		EngineLoop.RunFor(3f);
 		// The towers before this floor's were climbed.
 		scr_GameManager.levelIndex = floor - 1;
-		scr_Lobby.GoToNextTower();
-		EngineLoop.RunFor(3f);
-		Input.SetMouseButton(0, true);
-		EngineLoop.Step();
-		Input.SetMouseButton(0, false);
-		scr_Level level = (scr_Level)scr_GameManager.Instance.currentGameState;
-		for (int i = 0; i < 3000 && !(level.cardTable.arrayBuilt && level.cardTable.CardEnterable()); i++)
-			EngineLoop.Step();
-		return level;
+		return EnterTower();
 	}
 
 	// The tower's upgrade card, turned over as the tester's tools turn one, then chosen.

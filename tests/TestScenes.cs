@@ -50,7 +50,7 @@ public static class TestScenes
 		EngineLoop.Step();
 		Input.SetMouseButton(0, false);
 		scr_Level level = (scr_Level)scr_GameManager.Instance.currentGameState;
-		for (int i = 0; i < 1000 && !(level.cardTable.arrayBuilt && level.cardTable.CardEnterable()); i++)
+		for (int i = 0; i < 3000 && !(level.cardTable.arrayBuilt && level.cardTable.CardEnterable()); i++)
 			EngineLoop.Step();
 		return level;
 	}
