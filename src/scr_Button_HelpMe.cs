@@ -61,7 +61,7 @@ public class scr_Button_HelpMe : MonoBehaviour
         // Phase 4 owns a dedicated panel that must not outlive this button.
         if (scr_TutorialManager.Instance.currentPhase == 4)
         {
-            scr_PanelManager.Instance.DeletePanel("Phase_4");
+            scr_PanelManager.Instance.DeletePanel("Phase 4");
         }
         
     }
@@ -230,7 +230,6 @@ public class scr_Button_HelpMe : MonoBehaviour
             if (scr_TutorialManager.Instance.currentPhase == 4 || scr_TutorialManager.Instance.currentPhase == 0)
             {
                 scr_TutorialManager.Instance.HelpingHands_GlyphFXActivation(false);
-                // The key here is "Phase 4", while OnDisable deletes "Phase_4".
                 if(scr_TutorialManager.Instance.currentPhase == 4)
                     scr_PanelManager.Instance.GetOrAddPanel("Phase 4").GetComponent<scr_PanelPhase_Phase4>().StopAllCoroutines();
                 scr_PanelTutorial tuto = scr_PanelManager.Instance.GetOrAddPanel("Tuto").GetComponent<scr_PanelTutorial>();

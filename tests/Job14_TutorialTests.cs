@@ -123,6 +123,26 @@ public class Job14_TutorialTests : GameTest
 		Assert.Equal(2, scr_TutorialManager.Instance.currentPhase);
 	}
 
+	// The help of the last fight: let go, it brings the phase's panel, which goes with the button.
+	[Fact]
+	public void HelpButtonOfTheLastFightTakesItsPanelAway()
+	{
+		StartTutorial();
+		scr_TutorialManager tuto = scr_TutorialManager.Instance;
+		tuto.currentPhase = 3;
+		tuto.StartNextPhase_ControlsPhase();
+		EngineLoop.RunFor(1);
+		GameObject help = scr_PanelManager.Instance.GetPanel("Tuto").GetComponent<scr_PanelTutorial>().helpButton;
+		UICamera.Notify(help, "OnPress", true);
+		Assert.Equal(0f, Time.timeScale);
+		UICamera.Notify(help, "OnPress", false);
+		Assert.NotNull(scr_PanelManager.Instance.GetPanel("Phase 4"));
+
+		tuto.HideHelpButton();
+		EngineLoop.Step();
+		Assert.Null(scr_PanelManager.Instance.GetPanel("Phase 4"));
+	}
+
 	// A death in a fight: the avatar comes back at the phase's respawn point and the phase starts
 	// again, without the zone already cleared.
 	[Fact]
@@ -213,28 +233,36 @@ public class Job14_TutorialTests : GameTest
 		scr_PanelTutorial tuto = Panel<scr_PanelTutorial>("Tuto");
 		tuto.myHand.AddComponent<Animator>();
 		tuto.myHand.AddComponent<scr_HandHelper_Wrapper>();
+		HelpButton(tuto.helpButton, 4);
 		PhasePanel<scr_PanelPhase>(1);
 		PhasePanel<scr_PanelPhase_Phase3>(2);
 		PhasePanel<scr_PanelPhase>(3);
+		PhasePanel<scr_PanelPhase_Phase4>(4);
 	}
 
 	// A phase's panel: its help button with the tooltip, and its pop-ups, each closed by its button.
 	static void PhasePanel<T>(int phase) where T : scr_PanelPhase
 	{
 		T panel = Panel<T>("Phase " + phase);
-		scr_Button_HelpMe help = panel.helpMeButton.gameObject.AddComponent<scr_Button_HelpMe>();
-		help.phase = phase;
-		panel.helpMeButton.gameObject.AddComponent<BoxCollider>();
-		help.tooltipsPanel = Child(panel.gameObject, "Tooltips");
-		help.tooltipsPanel.AddComponent<TweenPosition>();
-		help.tooltipsPanel.AddComponent<TweenScale>();
-		help.tooltipsPanel.SetActive(false);
+		HelpButton(panel.helpMeButton.gameObject, phase);
 		for (int i = 0; i < 2; i++)
 		{
 			panel.popUps.Add(Child(panel.gameObject, "PopUp" + i));
 			panel.popUps[i].SetActive(false);
 			Child(panel.popUps[i], "ButtonOK").AddComponent<UIButton>().onClick.Add(new EventDelegate(panel, "ClosePopUps"));
 		}
+	}
+
+	// A help button of the given phase, with its tooltip.
+	static void HelpButton(GameObject button, int phase)
+	{
+		scr_Button_HelpMe help = button.AddComponent<scr_Button_HelpMe>();
+		help.phase = phase;
+		button.AddComponent<BoxCollider>();
+		help.tooltipsPanel = Child(button.transform.parent.gameObject, "Tooltips");
+		help.tooltipsPanel.AddComponent<TweenPosition>();
+		help.tooltipsPanel.AddComponent<TweenScale>();
+		help.tooltipsPanel.SetActive(false);
 	}
 
 	// ---- the Tutorial_PC scene: the tutorial manager, its four phases and the course
