@@ -79,8 +79,11 @@ public static class BootScenes
 		loot.lootKey = Prefab("LootKey");
 		loot.lootKey.AddComponent<scr_Loot>().lootType = LoF.lootType.Key;
 		scr_FloatingTextManager texts = Child(main, "FloatingTextManager").AddComponent<scr_FloatingTextManager>();
+		texts.parameters.myPanel = Child(main, "FloatingTexts").AddComponent<UIPanel>();
 		texts.floatingTextPrefab = Prefab("FloatingText");
-		texts.floatingTextPrefab.AddComponent<scr_FloatingText>();
+		scr_FloatingText text = texts.floatingTextPrefab.AddComponent<scr_FloatingText>();
+		text.label = Child(text.gameObject, "Label").AddComponent<UILabel>();
+		text.sprite = Child(text.gameObject, "Sprite").AddComponent<UISprite>();
 		scr_Player player = Child(main, "Player").AddComponent<scr_Player>();
 		player.rewardManagerPrefab = Prefab("RewardsManager");
 		// The missions that each player level needs, and Aeon's reward for his first level: his skins.

@@ -451,6 +451,8 @@ public class scr_Level : scr_GameState {
 			return CreateRoomsConfigurationForVideo();
 		} else if(_TestMode) {
 			return CreateRoomsConfigurationForTest();
+		} else if(scr_GameManager.Instance.inTutorial == LoF.InTutorialEnum.CardsTutorial) {
+			return CreateRoomsConfigurationForTutorial();
 		}
 		
 		scr_DevManager.Instance.testAllCombat = false;
@@ -764,6 +766,47 @@ public class scr_Level : scr_GameState {
 		combatRooms.Add(room);
 		
 		AssignShopRoom(1);
+		
+		return true;
+	}
+	
+	/// <summary>
+	/// The tutorial's tower: twelve cards, all face up (no card turns those below it in the
+	/// tutorial), each its own step of the cards tutorial. Combat rooms but the upgrade (3), the
+	/// mystery (5) and the shop (11); the last-hit room is 7 and the boss rune waits in the last
+	/// room, 9.
+	/// </summary>
+	protected virtual bool CreateRoomsConfigurationForTutorial() {
+		roomConfigList = new List<scr_RoomConfig>();
+		
+		_CardRowNb = 5;
+		
+		for(int i = 0; i < 12; i++) {
+			scr_RoomConfig room = new scr_RoomConfig(i);
+			room.m_Step = i;
+			room.faceDown = false;
+			room.colorType = LoF.colorType.lvl1;
+			room.roomType = LoF.roomTypeEnum.Combat;
+			room.combat = LoF.combatType.Easy;
+			room.reward = LoF.rewardType.Small;
+			roomConfigList.Add(room);
+		}
+		
+		scr_RoomConfig upgrade = FindRoom(3);
+		upgrade.roomType = LoF.roomTypeEnum.Upgrade;
+		upgrade.special = LoF.specialRoom.Upgrade;
+		upgrade.containUpgrade = true;
+		upgrade.upgrade = (LoF.upgradeType)scr_RoomConfig.ChooseUpgradeCardType();
+		
+		FindRoom(5).ConfigureMystery(false, -1);
+		
+		scr_RoomConfig shop = FindRoom(11);
+		shop.roomType = LoF.roomTypeEnum.Shop;
+		shop.special = LoF.specialRoom.Shop;
+		shop.containShop = true;
+		
+		FindRoom(9).combat = LoF.combatType.Medium;
+		FindRoom(9).containBossRune = true;
 		
 		return true;
 	}

@@ -24,9 +24,19 @@ public class scr_Lobby : scr_GameState
 		currentLevelState = LoF.inGameState.Lobby;
 	}
 
+	/// <summary>
+	/// Back from the tutorial's tower once its last room is done, the tutorial is over: the game
+	/// goes on out of it, without the tutorial manager.
+	/// </summary>
 	public override void Start()
 	{
 		base.Start();
+		scr_TutorialManager tutorial = scr_TutorialManager.Instance;
+		if (tutorial != null && tutorial.lastRoomTutoAlreadyCompleted)
+		{
+			scr_GameManager.Instance.inTutorial = LoF.InTutorialEnum.NotInTutorial;
+			Object.Destroy(tutorial.gameObject);
+		}
 		scr_GameManager.Instance.StartCoroutine(LoadLobby());
 	}
 

@@ -76,9 +76,11 @@ public class Job14_TutorialTests : GameTest
 	}
 
 	// The cards tutorial follows the controls tutorial: the lobby's table leads to the tutorial's
-	// tower, whose table brings the tutorial manager for the cards; entering a card starts its step.
+	// tower, whose table brings the tutorial manager for the cards; entering a card starts its step,
+	// the last-hit room its own tutorial. The tower ended after its last room, the game goes on out
+	// of the tutorial.
 	[Fact]
-	public void CardsTutorialFollowsOnTheTutorialTable()
+	public void CardsTutorialFollowsOnTheTutorialTableAndEndsInTheGame()
 	{
 		StartTutorial();
 		scr_TutorialManager.Instance.currentPhase = 4;
@@ -92,16 +94,49 @@ public class Job14_TutorialTests : GameTest
 		table.background.material = new Material((Shader)null);
 		table.extraCardDeck.gameObject.AddComponent<BoxCollider>();
 		Resources.assets["Panels/TowerTutorial_3DKit"] = kit;
-		Resources.assets["TutorialManager"] = Prefab<scr_TutorialManager_PC>("TutorialManager");
+		scr_Tutorial_CardsStep03_EnableComponent shopHint = Child(kit, "ShopHint").AddComponent<scr_Tutorial_CardsStep03_EnableComponent>();
+		shopHint.panel = Child(shopHint.gameObject, "Panel");
+		shopHint.waitTime = 1;
+		scr_TutorialManager manager = Wire(Prefab<scr_TutorialManager_PC>("TutorialManager").GetComponent<scr_TutorialManager>());
+		manager.lastHitManagerPrefab = Prefab<scr_LastHit_Tutorial_Manager>("LastHitManager");
+		Resources.assets["TutorialManager"] = manager.gameObject;
+		Panel<scr_Panel_LastHit_Tutorial>("LastHit_Tuto");
+		Panel<UIPanel>("CardsTutorial_FirstRoom");
+		Panel<UIPanel>("CardsTutorial_BossRoom");
+		for (int step = 0; step < 12; step++)
+			Panel<UIPanel>("CardsTutorial_Step" + step);
 		scr_Level level = EnterTower();
 		Assert.Equal(InTutorialEnum.CardsTutorial, scr_GameManager.Instance.inTutorial);
 		Assert.IsType<scr_CardTableForTuto>(level.cardTable);
-		Panel<UIPanel>("CardsTutorial_FirstRoom");
-		Panel<UIPanel>("CardsTutorial_Step0");
-		UICamera.Click(level.cardTable.FindCard(0).gameObject);
-		EngineLoop.RunFor(1);
-		Assert.True(scr_TutorialManager.Instance.getTutoRoomCompleted[0]);
-		Assert.Equal("0", scr_SaveManager.instance.GetString("CardTutorial_CompletedRooms", string.Empty, false));
+
+		// Each card its own step: the first room, the last-hit room, whose end ends its tutorial
+		// and brings the shop's hint, then the last room, which stays shut until room 6 is done.
+		Enter(level, 0);
+		Assert.True(scr_TutorialManager.Instance.firstRoomTutoAlreadyCompleted);
+		UICamera.Click(level.cardTable.FindCard(7).gameObject);
+		EngineLoop.RunFor(3);
+		Assert.True(scr_TutorialManager.Instance.m_IsLastHitTuto);
+		Assert.NotNull(scr_PanelManager.Instance.GetPanel("LastHit_Tuto"));
+		level.EndCurrentRoom(true, true);
+		EngineLoop.RunFor(3);
+		Assert.False(scr_TutorialManager.Instance.m_IsLastHitTuto);
+		Assert.True(scr_LastHit_Tutorial_Manager.Instance == null);
+		Assert.Null(scr_PanelManager.Instance.GetPanel("LastHit_Tuto"));
+		Assert.True(level.cardTable.GetComponentInChildren<scr_Tutorial_CardsStep03_EnableComponent>().panel.activeSelf);
+		UICamera.Click(level.cardTable.FindCard(9).gameObject);
+		EngineLoop.RunFor(3);
+		Assert.Equal(inGameState.CardTable, level.currentLevelState);
+		Enter(level, 6);
+		Enter(level, 9);
+		Assert.Equal("0,6,7,9", scr_SaveManager.instance.GetString("CardTutorial_CompletedRooms", string.Empty, false));
+
+		// The boss rune taken, the tower's end leads back to the game, out of the tutorial.
+		scr_PanelManager.Instance.StartCoroutine(level.EndingOnTableCo(1f));
+		EngineLoop.RunFor(3);
+		Assert.IsType<scr_Lobby>(scr_GameManager.Instance.currentGameState);
+		Assert.Equal(InTutorialEnum.NotInTutorial, scr_GameManager.Instance.inTutorial);
+		Assert.True(scr_TutorialManager.Instance == null);
+		Assert.True(scr_SaveManager.instance.GetBool("CardsTutorialCompleted", false, false));
 	}
 
 	// The phase's help button: held, it pauses the phase and shows its tooltip; let go, the phase
@@ -162,6 +197,16 @@ public class Job14_TutorialTests : GameTest
 		WalkTo(30);
 		KillAll();
 		Assert.True(scr_TutorialManager.Instance._AggroZone2_Phase3_Completed);
+	}
+
+	// A card of the table entered, its room ended as the avatar leaves it.
+	static void Enter(scr_Level level, int card)
+	{
+		UICamera.Click(level.cardTable.FindCard(card).gameObject);
+		EngineLoop.RunFor(3);
+		Assert.Equal(card, scr_GOList.Instance.GetCurrentRoomScript().myConfig.roomID);
+		level.EndCurrentRoom(true, true);
+		EngineLoop.RunFor(3);
 	}
 
 	static scr_Avatar Avatar()
