@@ -145,7 +145,7 @@ public class Job14_TutorialTests : GameTest
 	public void HelpButtonHoldsThePhaseWhilePressed()
 	{
 		StartTutorial();
-		scr_Button_HelpMe help = UnityEngine.Object.FindObjectOfType<scr_Button_HelpMe>();
+		scr_Button_HelpMe help = scr_PanelManager.Instance.GetPanel("Phase 1").GetComponent<scr_PanelPhase>().helpMeButton.GetComponent<scr_Button_HelpMe>();
 		UICamera.Notify(help.gameObject, "OnPress", true);
 		WalkTo(11);
 		Assert.Equal(0f, Time.timeScale);
