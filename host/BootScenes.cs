@@ -177,7 +177,8 @@ public static class BootScenes
 		panels.blackFilterPanel.alpha = panels.blackScreenPanel.alpha = panels.superBlackScreenPanel.alpha = 0f;
 		panels.blackFilterFadeInRate = panels.blackFilterFadeOutRate = panels.blackScreenFadeInRate = panels.blackScreenFadeOutRate = 4f;
 		panels.superBlackScreenFadeInRate = panels.superBlackScreenFadeOutRate = 4f;
-		Child(ui, "Vignette").AddComponent<UIPanel>().gameObject.AddComponent<scr_Vigneting>();
+		panels.vignetingPanel = Child(ui, "Vignette").AddComponent<UIPanel>();
+		panels.vignetingPanel.gameObject.AddComponent<scr_Vigneting>();
 		panels.toolTipPanel = Child(ui, "ToolTip").AddComponent<scr_PanelToolTip>();
 		panels.toolTipPanel.content = Child(panels.toolTipPanel.gameObject, "Content");
 		panels.toolTipPanel.label = panels.toolTipPanel.content.AddComponent<UILabel>();

@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// One room of the level, built from its card's config. A combat room fights until every aggro
 /// zone is cleared and no enemy is left; it is then marked visited, its reward spawned and the exit
-/// opened. Other rooms open their exit as soon as they are entered.
+/// opened. Other rooms open their exit as soon as the avatar has landed in them.
 /// </summary>
 public class scr_Room : MonoBehaviour
 {
@@ -70,7 +70,8 @@ public class scr_Room : MonoBehaviour
 		_Started = true;
 		if (!IsInCombat())
 		{
-			ActivateEndButton();
+			// Shown before the avatar lands, the exit buttons would give it back its paused controls.
+			scr_GOList.Instance.GetCurrentAvatarScript().onRoomArrival += OpenOnArrival;
 			return;
 		}
 		roomChallenge = myConfig.containChallenge ? CreateChallenge(myConfig.challengeType) : null;
@@ -117,6 +118,12 @@ public class scr_Room : MonoBehaviour
 			roomChallenge.EndRoom();
 		}
 		scr_LootManager.instance.SpawnRoomLoot(this);
+		ActivateEndButton();
+	}
+
+	void OpenOnArrival()
+	{
+		scr_GOList.Instance.GetCurrentAvatarScript().onRoomArrival -= OpenOnArrival;
 		ActivateEndButton();
 	}
 

@@ -30,7 +30,7 @@ public class scr_RoomTester : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
-        
+        ConfigureDev();
     }
     
     /// <summary>

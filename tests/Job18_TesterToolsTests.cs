@@ -1,7 +1,8 @@
 // Job 18, tester and developer tools: a tester build boots to its own title, whose scripted run
 // plays a new run step by step on Next while each room visited has its frame times recorded; its
-// test level deals the three test rooms; the cheat keys act only in cheat mode. The test makes
-// what the boot scenes, the panel prefabs and the lobby scene hold; the game does the rest.
+// test level deals the three test rooms; the cheat keys act only in cheat mode; a room tester in
+// the scene sets a tower up to test one room. The test makes what the boot scenes, the panel and
+// room prefabs and the lobby scene hold; the game does the rest.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,7 +18,7 @@ using Object = UnityEngine.Object;
 public class Job18_TesterToolsTests : GameTest
 {
 	[Fact]
-	public void ScriptedRunIsSteppedByNextIntoTheFirstTowerAndRecordsTheShopsFrameTimes()
+	public void ScriptedRunIsSteppedByNextThroughTheFirstTowersShopAndRecordsItsFrameTimes()
 	{
 		scr_Panel_TesterTitleScreen tester = StartTester();
 		UICamera.Click(tester.titleScreen.transform.Find("ButtonStartScripted").gameObject);
@@ -37,26 +38,47 @@ public class Job18_TesterToolsTests : GameTest
 		scr_Level level = Assert.IsType<scr_Level>(scr_GameManager.Instance.currentGameState);
 		Assert.Equal(1, level.levelIndex);
 		Assert.Equal(buildTypeEnum.Tester, scr_GameManager.Instance.buildType);
+		// In the shop it waits for the avatar; on Next it buys the altar's glyph key with half the
+		// karma it gave.
 		Next(tester);
-		EngineLoop.RunFor(11f);
 		Assert.Equal(specialRoom.Shop, scr_GOList.Instance.GetCurrentRoomScript().myConfig.special);
+		scr_Avatar avatar = scr_GOList.Instance.GetCurrentAvatarScript();
+		Next(tester);
+		Assert.Equal(50, scr_Player.Instance.karma.karma);
+		Assert.Equal(1, avatar.glyphKey);
 		// Ten seconds of frames, all in the scripted run's own list, at the lowest quality.
+		EngineLoop.RunFor(10f);
 		List<float> frames = scr_Panel_TesterTitleScreen.listLvl1NoShadow;
 		Assert.InRange(frames.Count, 595, 600);
 		Assert.All(frames, time => Assert.Equal(EngineLoop.frameTime, time, 4));
 		Assert.Equal("60", tester.frameCounterLabel.text);
 		Assert.False(tester.frameCounter.activeSelf);
 		Assert.Equal(0, QualitySettings.GetQualityLevel());
+
+		// It leaves the shop and spends the key on the glyph card of the extra cards.
+		Next(tester);
+		Assert.Equal(inGameState.CardTable, level.currentLevelState);
+		Next(tester);
+		Assert.Equal(inGameState.UpgradeCard, level.currentLevelState);
+		Assert.Equal(0, avatar.glyphKey);
 	}
 
 	// The test level: the three test rooms, the avatar invincible; the first one records into its
-	// own list. At its table the glyph key cheat (G) acts only in cheat mode.
+	// own list. At its table the glyph key cheat (G) and the capture's UI hiding (F1, the UI
+	// cameras off once in a room) act only in cheat mode.
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
-	public void TestLevelDealsTheTestRoomsAndItsCheatKeyActsOnlyInCheatMode(bool cheatMode)
+	public void TestLevelDealsTheTestRoomsAndItsCheatKeysActOnlyInCheatMode(bool cheatMode)
 	{
-		scr_Panel_TesterTitleScreen tester = StartTester();
+		// The Start scene also holds the capture helper, the UI effects camera and the cinematic one.
+		scr_Panel_TesterTitleScreen tester = StartTester(scene: () =>
+		{
+			GameObject main = GameObject.Find("Main");
+			Child(main, "VideoCapture").AddComponent<scr_VideoCaptureHudSettings>();
+			Child(GameObject.Find("UI Root"), "UICamera3DFX").AddComponent<Camera>();
+			Child(Child(main, "CinematicCamera"), "Camera").AddComponent<Camera>();
+		});
 		UICamera.Click(tester.titleScreen.transform.Find("ButtonStartTestLevel3").gameObject);
 		EngineLoop.RunFor(8f);
 		scr_Level level = (scr_Level)scr_GameManager.Instance.currentGameState;
@@ -66,18 +88,21 @@ public class Job18_TesterToolsTests : GameTest
 
 		scr_DevManager.Instance.cheatMode = cheatMode;
 		Input.SetKey(KeyCode.G, true);
+		Input.SetKey(KeyCode.F1, true);
 		EngineLoop.Step();
 		Input.SetKey(KeyCode.G, false);
+		Input.SetKey(KeyCode.F1, false);
 		Assert.Equal(cheatMode ? 1 : 0, scr_GOList.Instance.GetCurrentAvatarScript().glyphKey);
 
 		UICamera.Click(level.cardTable.FindCard(3).gameObject);
 		EngineLoop.RunFor(3f);
+		Assert.Equal(!cheatMode, scr_GOList.Instance.uiCamera2d.activeSelf);
 		Assert.NotEmpty(scr_Panel_TesterTitleScreen.listLvl3NoShadow);
 		Assert.Empty(scr_Panel_TesterTitleScreen.listLvl1NoShadow);
 	}
 
-	// The benchmark hides the title until it is closed; the normal start leaves the tester screens
-	// for the release title.
+	// The benchmark draws its graphs and hides the title until it is closed; the normal start
+	// leaves the tester screens for the release title.
 	[Fact]
 	public void BenchmarkReturnsToTheTesterTitleAndTheNormalStartToTheReleaseTitle()
 	{
@@ -85,6 +110,7 @@ public class Job18_TesterToolsTests : GameTest
 		UICamera.Click(tester.titleScreen.transform.Find("ButtonStartTestLevel6").gameObject);
 		EngineLoop.RunFor(1f);
 		Assert.False(tester.titleScreen.activeSelf);
+		Assert.NotNull(Drawing.lineTex);
 		UICamera.Click(GameObject.Find("ButtonReturn"));
 		EngineLoop.RunFor(1f);
 		Assert.Null(scr_PanelManager.Instance.GetPanel("TesterBenchmark"));
@@ -94,6 +120,24 @@ public class Job18_TesterToolsTests : GameTest
 		EngineLoop.RunFor(1f);
 		Assert.IsType<scr_TitleScreen>(scr_GameManager.Instance.currentGameState);
 		Assert.Equal(new[] { "Panel_TitleScreen", "Panel_3DCards_CharacterSelection" }, scr_PanelManager.Instance.panels.ConvertAll(panel => panel.name));
+	}
+
+	// A room tester in the scene sets the towers up for its room: the level of its first digit,
+	// every combat room its own, cheat mode on.
+	[Fact]
+	public void RoomTesterSetsTheTowerUpForItsRoom()
+	{
+		StartTester(buildTypeEnum.Release, () => Child(GameObject.Find("Main"), "RoomTester").AddComponent<scr_RoomTester>().Configure("3007_C", "B", 2));
+		scr_GOList.Instance.SetAvatar(CharacterEnum.Aeon);
+		scr_GameManager.Instance.InitializePowerStatus(CharacterEnum.Aeon);
+		scr_TitleScreen.GoToLobby();
+		EngineLoop.RunFor(2f);
+		scr_Level level = EnterTower();
+		Assert.Equal(3, level.levelIndex);
+		List<scr_RoomConfig> combat = level.roomConfigList.FindAll(cfg => cfg.roomType == roomTypeEnum.Combat);
+		Assert.NotEmpty(combat);
+		Assert.All(combat, cfg => Assert.Equal("3007_C/B", cfg.roomTemplateIndex + "/" + cfg.nmeConfig));
+		Assert.True(scr_DevManager.Instance.cheatMode);
 	}
 
 	// The tester presses Next, and the run goes on until it shows Next again.
@@ -107,7 +151,7 @@ public class Job18_TesterToolsTests : GameTest
 
 	// A tester build booted as the start program boots it, on the data an earlier session left (the
 	// cards tutorial done).
-	scr_Panel_TesterTitleScreen StartTester()
+	scr_Panel_TesterTitleScreen StartTester(buildTypeEnum build = buildTypeEnum.Tester, Action scene = null)
 	{
 		var data = new Dictionary<string, object> { { "DataVersion", scr_SaveManager.SAVED_DATA_VERSION }, { "CardsTutorialCompleted", 1 } };
 		using (FileStream file = File.Create(Path.Combine(dataPath, "Save.LoF")))
@@ -115,8 +159,9 @@ public class Job18_TesterToolsTests : GameTest
 		BootScenes.Register();
 		EngineLoop.sceneBuilders["Start"] = () =>
 		{
-			BootScenes.BuildStartScene(buildTypeEnum.Tester);
+			BootScenes.BuildStartScene(build);
 			Prefabs();
+			scene?.Invoke();
 		};
 		EngineLoop.sceneBuilders["Lobby"] = () => Wire<scr_LobbyManager>(new GameObject("Lobby"));
 		SceneManager.Load(BootScenes.FirstScene, LoadSceneMode.Single);
@@ -124,10 +169,23 @@ public class Job18_TesterToolsTests : GameTest
 		return Object.FindObjectOfType<scr_Panel_TesterTitleScreen>();
 	}
 
-	// The project's prefabs that the runs reach: the panels of the title, the character
-	// selection, the benchmark, the HUD and the card table.
+	// The project's prefabs that the runs reach: the shop room, its altar's page and the glyph key
+	// it sells (drawn in from afar, held by the loot manager); the panels of the title, the
+	// character selection, the benchmark and the HUD; the card table with its carpet's slots.
 	static void Prefabs()
 	{
+		GameObject shop = Prefab("Shop");
+		Resources.assets["Rooms/Shop"] = shop;
+		scr_ShopAltar altar = Child(shop, "Altar").AddComponent<scr_ShopAltar>();
+		altar.transform.localPosition = new Vector3(0, 0, 5);
+		altar.priceType = resourceType.Karma;
+		altar.itemEntry = new[] { (int)shopAltarItemType.GlyphKey, 1, 0, 50, 50 };
+		Panel<scr_AltarShopButton>("Altar0");
+		scr_Loot glyphKey = Prefab("LootGlyphKey").AddComponent<scr_Loot>();
+		glyphKey.lootType = lootType.GlyphKey;
+		glyphKey.vacuumRadius = 10f;
+		Object.FindObjectOfType<scr_LootManager>().lootGlyphKey = glyphKey.gameObject;
+
 		Panel<scr_Panel_TitleScreen>("TitleScreen").exitTween = Wire<TweenPosition>(Prefab("Tween"));
 		scr_Panel_3DCards_CharacterSelection cards = Panel<scr_Panel_3DCards_CharacterSelection>("3DCards_CharacterSelection");
 		cards.gameObject.AddComponent<Animator>();
@@ -148,7 +206,10 @@ public class Job18_TesterToolsTests : GameTest
 		scr_Panel_TesterBenchmark benchmark = Panel<scr_Panel_TesterBenchmark>("TesterBenchmark");
 		Child(benchmark.gameObject, "ButtonReturn").AddComponent<UIButton>().onClick.Add(new EventDelegate(benchmark, "Return"));
 
-		Panel<scr_PanelLevel>("Level").hudComponents.resourcesKey.AddRange(new[] { Prefab("Key0"), Prefab("Key1") });
+		scr_PanelLevel hud = Panel<scr_PanelLevel>("Level");
+		hud.hudComponents.resourcesKey.AddRange(new[] { Prefab("Key0"), Prefab("Key1") });
+		Wire<scr_PromptTarget>(hud.gameObject);
+		Wire<scr_AggroPanel>(hud.gameObject);
 		Panel<scr_LoadingScreen>("LoadingScreen");
 		Panel<scr_PanelCard>("Card");
 		Panel<scr_CardPowerButton>("PowerButton");
@@ -157,6 +218,7 @@ public class Job18_TesterToolsTests : GameTest
 		table.background.material = new Material((Shader)null);
 		for (int i = 0; i < 5; i++)
 			table.powerButtonEmplacement.Add(Child(table.gameObject, "PowerSlot" + i));
+		table.cardCarpet.cardPos = Array.ConvertAll(new int[4], i => Child(table.cardCarpet.gameObject, "Slot").transform);
 		scr_Card card = Wire<scr_Card>(table.emptyCard = Prefab("Card"));
 		card.glyphLockPrefab = Wire<scr_GlyphCard>(Prefab("GlyphLock")).gameObject;
 		card.cardIcons_Params.iconsPosition = new Vector3[8];

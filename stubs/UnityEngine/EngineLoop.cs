@@ -1,5 +1,5 @@
 // Stand-in for the engine (UnityEngine): the frame loop that the engine runs. It keeps every live
-// object, sends Start, FixedUpdate, Update and LateUpdate, runs coroutines and Invokes, loads
+// object, sends Start, FixedUpdate, Update, LateUpdate and OnGUI, runs coroutines and Invokes, loads
 // scenes and destroys what was marked. Time is virtual: each frame lasts frameTime seconds, so a
 // run is the same on every machine. The start program and the tests drive it.
 using System;
@@ -83,6 +83,7 @@ namespace UnityEngine
 			Resume(Phase.Update);
 			RunInvokes();
 			foreach (MonoBehaviour mb in Live()) Call(mb, "LateUpdate");
+			foreach (MonoBehaviour mb in Live()) Call(mb, "OnGUI");
 			Resume(Phase.EndOfFrame);
 			RunDestroys();
 			SceneManagement.SceneManager.ProcessPendingLoad();
