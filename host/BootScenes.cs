@@ -75,11 +75,18 @@ public static class BootScenes
 		scr_LootManager loot = Child(main, "LootManager").AddComponent<scr_LootManager>();
 		foreach (LoF.chestType type in System.Enum.GetValues(typeof(LoF.chestType)))
 			foreach (string locked in new[] { "", "Locked" })
-				loot.chestPrefabs.Add(Prefab("loot" + type + "Chest" + locked).AddComponent<scr_Loot_Chest>().gameObject);
+			{
+				scr_Loot_Chest chest = Prefab("loot" + type + "Chest" + locked).AddComponent<scr_Loot_Chest>();
+				chest.type = type;
+				loot.chestPrefabs.Add(chest.gameObject);
+			}
 		loot.lootKey = Prefab("LootKey");
 		loot.lootKey.AddComponent<scr_Loot>().lootType = LoF.lootType.Key;
 		scr_FloatingTextManager texts = Child(main, "FloatingTextManager").AddComponent<scr_FloatingTextManager>();
 		texts.parameters.myPanel = Child(main, "FloatingTexts").AddComponent<UIPanel>();
+		// A text per resource, shown for a second.
+		foreach (LoF.resourceType type in System.Enum.GetValues(typeof(LoF.resourceType)))
+			texts.floatingTextType.Add(new FloatingResourcesParameters { myType = type, myDuration = 1f });
 		texts.floatingTextPrefab = Prefab("FloatingText");
 		scr_FloatingText text = texts.floatingTextPrefab.AddComponent<scr_FloatingText>();
 		text.label = Child(text.gameObject, "Label").AddComponent<UILabel>();
@@ -101,8 +108,13 @@ public static class BootScenes
 		spirit.deathFxDummy = mukai.attackSpirit.transform;
 		scr_Avatar_Rasimov rasimov = Avatar<scr_Avatar_Rasimov>("Rasimov");
 		player.rasimovPrefab = rasimov.gameObject;
-		// The life essence that each of his level ups takes.
+		// The life essence that each of his level ups takes; his shadow trail, his big shot's mesh
+		// and charged effect, and his flames.
 		rasimov.baseLevelUpEssence = new[] { 10, 20, 30 };
+		rasimov.shadowTrail = Child(rasimov.gameObject, "ShadowTrail");
+		rasimov.chargingBigMesh = Child(rasimov.gameObject, "BigShot");
+		rasimov.chargedBigFx = Child(rasimov.gameObject, "BigShotCharged");
+		rasimov.basicAttackParameters.muzzle = Child(rasimov.gameObject, "Muzzle").AddComponent<ParticleSystem>();
 		// The movement axes, on the keys of the "Up", "Down", "Left" and "Right" controls.
 		scr_UserInput input = Child(main, "UserInput").AddComponent<scr_UserInput>();
 		input.horizontalAxis.positiveKey = "Right";
@@ -136,6 +148,10 @@ public static class BootScenes
 			videos.videoPaths[i] = "Videos/" + fate.uniqueName + ".mp4";
 			fates.fateList.Add(fate);
 		}
+
+		// The capture helper (its keys act in cheat mode only) and the cinematic camera.
+		Child(main, "VideoCapture").AddComponent<scr_VideoCaptureHudSettings>();
+		Child(Child(main, "CinematicCamera"), "Camera").AddComponent<Camera>();
 
 		GameObject camera = Child(main, "GameCamera");
 		camera.AddComponent<Camera>();
@@ -188,6 +204,7 @@ public static class BootScenes
 		panels.toolTipPanel.content.SetActive(false);
 		Child(ui, "UICamera2D").AddComponent<Camera>().gameObject.AddComponent<UICamera>();
 		Child(ui, "UICamera3D").AddComponent<Camera>();
+		Child(ui, "UICamera3DFX").AddComponent<Camera>();
 		scr_OffScreen_Indicator_Manager indicators = Child(ui, "OffScreenIndicators").AddComponent<scr_OffScreen_Indicator_Manager>();
 		indicators.indicatorContainer = indicators.gameObject;
 		indicators.indicatorPrefab = Prefab("Indicator");

@@ -1,6 +1,6 @@
 // The start: plays the engine's part for the boot scenes and runs the stand-in's frame loop until
-// the game quits or the frame count given as the first argument is reached. Each change of the
-// game state or of the panels shown is logged.
+// the game quits or the frame count given as the first argument is reached, when it quits the
+// game. Each change of the game state or of the panels shown is logged.
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -21,7 +21,10 @@ static class Program
 			if (State() != shown)
 				Debug.Log("[host] frame " + run + ": " + (shown = State()));
 		}
-		Debug.Log("[host] stopped after " + run + " frames (" + (EngineLoop.quitRequested ? "quit" : "frame count reached") + "), scene " + SceneManager.GetActiveScene().name);
+		bool quit = EngineLoop.quitRequested;
+		// At the frame count, the window is closed: the game quits as the engine makes it.
+		Application.Quit();
+		Debug.Log("[host] stopped after " + run + " frames (" + (quit ? "quit" : "frame count reached") + "), scene " + SceneManager.GetActiveScene().name);
 		return 0;
 	}
 

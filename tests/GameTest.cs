@@ -1,6 +1,7 @@
 // Each test starts the game as a new process would: a fresh engine stand-in, a fresh data folder
 // (PlayerPrefs and saves), and the game's static fields back at their first values. The engine is
-// one per process, so tests run one at a time.
+// one per process, so tests run one at a time. A test fails when the engine logged an exception
+// while it ran (the engine's teardown between starts aside).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,6 +16,7 @@ public abstract class GameTest : IDisposable
 {
 	protected readonly string dataPath;
 	static Dictionary<FieldInfo, object> firstValues;
+	static readonly List<string> exceptions = new List<string>();
 
 	protected GameTest()
 	{
@@ -27,14 +29,26 @@ public abstract class GameTest : IDisposable
 	/// <summary>A new start of the game on the same data folder.</summary>
 	protected static void NewStart()
 	{
+		Application.logMessageReceived -= Record;
 		EngineLoop.Reset();
 		RestoreStatics();
+		Application.logMessageReceived += Record;
+	}
+
+	static void Record(string condition, string stackTrace, LogType type)
+	{
+		if (type == LogType.Exception) exceptions.Add(condition + "\n" + stackTrace);
 	}
 
 	public virtual void Dispose()
 	{
+		Application.logMessageReceived -= Record;
 		EngineLoop.Reset();
 		try { Directory.Delete(dataPath, true); } catch (IOException) { }
+		string[] logged = exceptions.ToArray();
+		exceptions.Clear();
+		System.IO.File.AppendAllText("/tmp/exc.log", "=== " + GetType().Name + "\n" + string.Join("\n", logged) + "\n");
+		Assert.True(logged.Length == 0, logged.Length + " exceptions logged, the first:\n" + (logged.Length > 0 ? logged[0] : ""));
 	}
 
 	// The first time, the game's static fields are read as the process starts them; each later

@@ -53,7 +53,7 @@ public class Job10_ActEndTests : GameTest
 	{
 		scr_TalentTree tree = Panel("TalentTree").AddComponent<scr_TalentTree>();
 		tree.passiveTreePrefab = tree.attackTreePrefab = tree.mobilityTreePrefab = Prefab("Tree");
-		Panel("Level");
+		HudPanel();
 		Panel("Victory");
 		scr_SubtitlesManager subs = Panel("NPCSubs").AddComponent<scr_SubtitlesManager>();
 		subs.subtitleLabel = subs.gameObject.AddComponent<UILabel>();
@@ -134,17 +134,19 @@ public class Job10_ActEndTests : GameTest
 		return Run(15);
 	}
 
+	// Rasimov, as the Start scene holds him: the next act's lobby saves the run.
 	[Fact]
 	public void ActOneLeadsToTheNextLobbyAndActTwoToAFateAndTheResultScreen()
 	{
-		StartRun(CharacterEnum.Aeon, Difficulty.NormalMode);
+		StartRun(CharacterEnum.Rasimov, Difficulty.NormalMode);
 		EndTower(3);
 		Assert.Null(Run(6));
 		Assert.IsType<scr_Lobby>(scr_GameManager.Instance.currentGameState);
 		Assert.Equal(2, scr_GameManager.actIndex);
 		Assert.Null(scr_PanelManager.Instance.GetPanel("PostGameOver"));
+		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(dataPath, "Save.State")));
 
-		Assert.StartsWith("Videos/AeonFate", EndActTwo());
+		Assert.StartsWith("Videos/RasimovFate", EndActTwo());
 		scr_PostGameOver result = scr_PanelManager.Instance.GetPanel("PostGameOver").GetComponent<scr_PostGameOver>();
 		Assert.False(result.fromFirstDeath);
 		Assert.Equal("ResultScreen_TitleVictory", result.titleLabel.text);

@@ -240,8 +240,9 @@ public class Job11_SaveTests : GameTest
 		tree.attackTreePrefab = Prefab("AttackTree");
 		tree.mobilityTreePrefab = Prefab("MobilityTree");
 		Resources.assets["Panels/Panel_TalentTree"] = tree.gameObject;
-		foreach (string name in new[] { "Level", "Loading", "TitleScreen" })
+		foreach (string name in new[] { "Loading", "TitleScreen" })
 			Resources.assets["Panels/Panel_" + name] = Prefab("Panel_" + name, typeof(UIPanel));
+		HudPanel();
 		root.SetActive(true);
 		EngineLoop.Run(10);
 	}

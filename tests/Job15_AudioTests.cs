@@ -198,7 +198,7 @@ public class Job15_AudioTests : GameTest
 		tree.passiveTreePrefab = tree.attackTreePrefab = tree.mobilityTreePrefab = Prefab("Tree");
 		Panel("Background", typeof(scr_Panel_Background));
 		Panel("LoadingScreen", typeof(scr_LoadingScreen));
-		Panel("Level", typeof(scr_PanelLevel));
+		HudPanel();
 		Panel("Card", typeof(scr_PanelCard));
 		Resources.assets["Panels/Tower_3DKit"] = TowerKit();
 		EngineLoop.RunFor(1f);

@@ -71,14 +71,7 @@ public class Job18_TesterToolsTests : GameTest
 	[InlineData(true)]
 	public void TestLevelDealsTheTestRoomsAndItsCheatKeysActOnlyInCheatMode(bool cheatMode)
 	{
-		// The Start scene also holds the capture helper, the UI effects camera and the cinematic one.
-		scr_Panel_TesterTitleScreen tester = StartTester(scene: () =>
-		{
-			GameObject main = GameObject.Find("Main");
-			Child(main, "VideoCapture").AddComponent<scr_VideoCaptureHudSettings>();
-			Child(GameObject.Find("UI Root"), "UICamera3DFX").AddComponent<Camera>();
-			Child(Child(main, "CinematicCamera"), "Camera").AddComponent<Camera>();
-		});
+		scr_Panel_TesterTitleScreen tester = StartTester();
 		UICamera.Click(tester.titleScreen.transform.Find("ButtonStartTestLevel3").gameObject);
 		EngineLoop.RunFor(8f);
 		scr_Level level = (scr_Level)scr_GameManager.Instance.currentGameState;

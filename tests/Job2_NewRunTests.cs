@@ -241,7 +241,7 @@ public class Job2_NewRunTests : GameTest
 		Add<scr_Panel_Background>(Panel("Background")).sigil = Child(Resources.assets["Panels/Panel_Background"] as GameObject, "Sigil");
 		scr_TalentTree tree = Add<scr_TalentTree>(Panel("TalentTree"));
 		tree.passiveTreePrefab = tree.attackTreePrefab = tree.mobilityTreePrefab = Child(prefabs, "Tree");
-		Panel("Level");
+		HudPanel();
 		Build3DCards();
 		BuildCharacterSelection();
 		main.SetActive(true);

@@ -263,7 +263,7 @@ public class Job3_CardTableTests : GameTest
 		});
 
 		Resources.assets["Panels/Panel_LoadingScreen"] = Panel("LoadingScreen", typeof(scr_LoadingScreen));
-		Resources.assets["Panels/Panel_Level"] = Panel("Level", typeof(scr_PanelLevel));
+		HudPanel();
 		Resources.assets["Panels/Panel_Card"] = Panel("Card", typeof(scr_PanelCard));
 		Resources.assets["Panels/Tower_3DKit"] = TowerKit();
 

@@ -260,7 +260,7 @@ public class Job7_TalentTreeTests : GameTest
 		Resources.assets["Panels/Panel_TalentTree"] = TalentTreePanel();
 		Resources.assets["Panels/TalentTree_3DKit"] = TalentTreeKit();
 		Resources.assets["Panels/Panel_LoadingScreen"] = Panel("LoadingScreen", typeof(scr_LoadingScreen));
-		Resources.assets["Panels/Panel_Level"] = Panel("Level", typeof(scr_PanelLevel));
+		HudPanel();
 		scr_PanelLevel hud = ((GameObject)Resources.assets["Panels/Panel_Level"]).GetComponent<scr_PanelLevel>();
 		hud.hudComponents.resourcesKey.Add(Child(hud.gameObject, "Key1"));
 		hud.hudComponents.resourcesKey.Add(Child(hud.gameObject, "Key2"));

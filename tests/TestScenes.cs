@@ -95,7 +95,7 @@ public static class TestScenes
 	static readonly Type[] parts = { typeof(scr_Cursor), typeof(scr_Panel_BlackSlider), typeof(scr_Panel_Cinematic),
 		typeof(scr_CardDeck), typeof(scr_CardCarpet), typeof(scr_Panel_MenuWrapper), typeof(scr_GlyphKey), typeof(scr_CardAnimator),
 		typeof(scr_HUDGlyphs), typeof(scr_HUDMobility), typeof(UITablePivot), typeof(scr_ExitButton), typeof(scr_LevelBar),
-		typeof(scr_LevelPopup), typeof(scr_RewardAnimation) };
+		typeof(scr_LevelPopup), typeof(scr_RewardAnimation), typeof(scr_HudXpSouls) };
 
 	public static T Wire<T>(GameObject go) where T : Component
 	{
@@ -172,6 +172,20 @@ public static class TestScenes
 			go.AddComponent<UIPanel>();
 		Resources.assets["Panels/Panel_" + name] = go;
 		return Wire(go.AddComponent<T>(), depth);
+	}
+
+	// The HUD, as the game's prefab holds it: its two key slots, the exit buttons of each side,
+	// the target prompt and the aggro panel.
+	public static scr_PanelLevel HudPanel()
+	{
+		scr_PanelLevel hud = Panel<scr_PanelLevel>("Level", 3);
+		hud.hudComponents.resourcesKey.AddRange(new[] { Child(hud.gameObject, "Key0"), Child(hud.gameObject, "Key1") });
+		hud.endRoomComponents.leftExitButton.side = LoF.controllerType.Left;
+		hud.endRoomComponents.rightExitButton.side = LoF.controllerType.Right;
+		hud.endRoomComponents.bothExitButton.side = LoF.controllerType.Both;
+		Wire(hud.gameObject.AddComponent<scr_PromptTarget>());
+		hud.gameObject.AddComponent<scr_AggroPanel>().aggroInfo = Child(hud.gameObject, "AggroInfo");
+		return hud;
 	}
 
 	public static T Wire<T>(T component, int depth = 2) where T : Component
