@@ -36,6 +36,10 @@ public class State_RangedAttack : scr_BehaviorState
 
 		if (!shootByAnimEvent)
 		{
+			if (!dontLookAtDuringState)
+			{
+				LookAtTarget();
+			}
 			Shoot();
 		}
 	}

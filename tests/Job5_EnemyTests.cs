@@ -317,6 +317,23 @@ public class Job5_EnemyTests : GameTest
 		Assert.NotNull(zone.transform.parent.GetComponentInChildren<scr_Ragdoll>());
 	}
 
+	// Without the animation event the shot leaves as the attack starts, toward the avatar
+	// whatever the enemy's heading.
+	[Fact]
+	public void RangedAttack_ShootsTowardTheAvatar()
+	{
+		BuildScene();
+		scr_AggroCylinder zone = Room();
+		Enemy(zone, new Vector3(-8f, 0f, 0f), typeof(State_RangedAttack));
+		scr_Avatar avatar = EnterRoom(zone);
+		Vector3 aim = avatar.tr.position - scr_GOList.Instance.nmes[0].transform.position;
+		aim.y = 0f;
+		scr_Projectile[] shots = UnityEngine.Object.FindObjectsOfType<scr_Projectile>();
+		Assert.NotEmpty(shots);
+		foreach (scr_Projectile shot in shots)
+			Assert.InRange(Vector3.Angle(aim, shot.transform.forward), 0f, 1f);
+	}
+
 	[Fact]
 	public void StateMachine_SkipsAStateThatCannotRun_AndStartsTheStateAnEndingOneHandsOverTo()
 	{
