@@ -53,7 +53,10 @@ public class scr_ShopAltar : MonoBehaviour
 		item.GetBought();
 		// Shop kinds and loot kinds share their names (one spelt differently), not their numbers.
 		lootType loot = (lootType)Enum.Parse(typeof(lootType), item.type.ToString().Replace("Sacrificial", "Sacrifical"));
-		scr_LootManager.instance.SpawnLoot(loot, transform.position, loot == lootType.Relic ? item.relic : item.qty);
+		// Mana and health take the quantity as their value; other loot drops once per unit.
+		int drops = loot == lootType.Mana || loot == lootType.Health || loot == lootType.Relic ? 1 : item.qty;
+		for (int i = 0; i < drops; i++)
+			scr_LootManager.instance.SpawnLoot(loot, transform.position, loot == lootType.Relic ? item.relic : item.qty);
 		return true;
 	}
 }

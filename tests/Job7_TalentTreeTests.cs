@@ -128,7 +128,7 @@ public class Job7_TalentTreeTests : GameTest
 	}
 
 	// A shop altar's price, drawn in its range (here 20), grows with the floor, (floor + 3) / 4, and
-	// is halved on a gold shop card; the item bought is paid and dropped.
+	// is halved on a gold shop card; the item bought is paid and dropped, Key x2 as two keys.
 	[Theory]
 	[InlineData(1, false, 20)]
 	[InlineData(3, false, 30)]
@@ -137,7 +137,7 @@ public class Job7_TalentTreeTests : GameTest
 	{
 		GameObject shop = Prefab("Shop");
 		scr_ShopAltar altar = Child(shop, "Altar").AddComponent<scr_ShopAltar>();
-		altar.itemEntry = new[] { (int)shopAltarItemType.Key, 1, 0, 20, 20 };
+		altar.itemEntry = new[] { (int)shopAltarItemType.Key, 2, 0, 20, 20 };
 		Resources.assets["Rooms/Shop"] = shop;
 		scr_Level level = StartRun(CharacterEnum.Aeon, SEED_PASSIVE_ALTAR, floor, gold);
 		scr_Avatar avatar = scr_GOList.Instance.GetCurrentAvatarScript();
@@ -153,7 +153,7 @@ public class Job7_TalentTreeTests : GameTest
 		UICamera.Click(scr_PanelManager.Instance.GetPanel("Altar0").GetComponentInChildren<scr_AltarShopButton>().gameObject);
 		EngineLoop.RunFor(2f);
 		Assert.Equal(100 - price, avatar.mana);
-		Assert.Equal(keys + 1, avatar.keys);
+		Assert.Equal(keys + 2, avatar.keys);
 	}
 
 	// A permanent buff won by the hero's level is applied at each run's start, once; unlocking them
