@@ -284,6 +284,7 @@ public class Job7_TalentTreeTests : GameTest
 		tree.prefabPassiveEnergy = tree.prefabAttackEnergy = tree.prefabMobilityEnergy = Prefab("EnergyLine");
 		tree.prefabPassiveEnergy.AddComponent<scr_EnergyLine_Stretcher_TalentMan>().fillTime = 0.5f;
 		TalentTree_ButtonParamaters buttons = tree.buttonParams;
+		buttons.notEnoughManaWarningPanel.SetActive(false);
 		buttons.buttonResume = tree.resumeButton;
 		buttons.buttonResume.AddComponent<scr_UIKeyBindingRewired>();
 		foreach (UIButton button in new[] { buttons.mainTreeButton.passiveButton, buttons.mainTreeButton.basicButton, buttons.mainTreeButton.mobilityButton, buttons.mainTreeButton.relicButton })
