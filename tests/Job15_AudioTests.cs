@@ -31,6 +31,9 @@ public class Job15_AudioTests : GameTest
 		Assert.Same(musics.lvl1Music, musics.currentTrack);
 		AssertPlaying(musics.lvl1Music, "combat_status", 2);
 		Assert.Null(musics.menuMusic.eventInstance);
+		// The fight's end, as the boss cinematic resets it, reaches the level music.
+		LoF_AudioUtilities.ChangeCombatStatusParametersValue(0);
+		AssertPlaying(musics.lvl1Music, "combat_status", 0);
 
 		// Out through the room's exit, back to the table, into the shop.
 		level.EndCurrentRoom(true, true);
