@@ -113,6 +113,7 @@ public class scr_PlayAndKillAudioItem : MonoBehaviour {
 
     public void OnClick()
     {
-        LoF_AudioUtilities.PlaySFX(audioItem);
+        if (playOnClick)
+            LoF_AudioUtilities.PlaySFX(audioItem);
     }
 }

@@ -129,7 +129,7 @@ public class Job15_AudioTests : GameTest
 	}
 
 	// An event player set to play on awake plays its event until stopped; an item player plays
-	// its item while its object is enabled.
+	// its item while its object is enabled, and not on a click unless set to.
 	[Fact]
 	public void EventComponentsPlayAndStop()
 	{
@@ -151,6 +151,10 @@ public class Job15_AudioTests : GameTest
 		player.StopEvent();
 		Assert.True(player.HasFinished());
 		torch.SetActive(false);
+		Assert.Null(item.audioItem.eventInstance);
+		item.playOnEnable = false;
+		torch.SetActive(true);
+		UICamera.Click(torch);
 		Assert.Null(item.audioItem.eventInstance);
 	}
 
