@@ -315,5 +315,6 @@ public class scr_ScoreManager : MonoBehaviour
             scoreList.Add(new Score(players[players.Count - 1], scores[scores.Count - 1]));
             i++;
         }
+        scoreList.Sort();
     }
 }

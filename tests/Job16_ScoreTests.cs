@@ -26,7 +26,7 @@ public class Job16_ScoreTests : GameTest
 
 		// The game loads the scores a second time when it prepares the first game again.
 		scr_ScoreManager.instance.Load();
-		Assert.Equal(new[] { "ann@x:120", "bob@x:450", "cid@x:300" }, scr_ScoreManager.instance.scoreList.ConvertAll(s => s.player + ":" + s.score));
+		Assert.Equal(new[] { "bob@x:450", "cid@x:300", "ann@x:120" }, scr_ScoreManager.instance.scoreList.ConvertAll(s => s.player + ":" + s.score));
 	}
 
 	// A run's score at death becomes the high score, kept in the save, only when it is higher.
