@@ -272,7 +272,7 @@ public class scr_UnlockCharacter : scr_Unlock
 			// <name>FirstReveal.
 			scr_SaveManager.instance.SetBool(SelectedValue + "FirstUnlock", true, false);
 			scr_SaveManager.instance.SetBool(SelectedValue + "FirstReveal", true, false);
-			scr_SaveManager.instance.SetInt("LastCharacterPLayed", selectedIndex, false);
+			scr_SaveManager.instance.SetInt("LastCharacterPlayed", selectedIndex, false);
 		}
 	}
 }

@@ -335,7 +335,8 @@ public class Job2_NewRunTests : GameTest
 		EngineLoop.RunFor(3);
 
 		Assert.IsType<scr_CharacterSelection>(scr_GameManager.Instance.currentGameState);
-		Assert.Equal(-1, scr_SaveManager.instance.GetInt("LastCharacterPlayed", -1, false));
+		// The last hero stays the one just unlocked, as its first unlock saved it.
+		Assert.Equal((int)CharacterEnum.BigMo, scr_SaveManager.instance.GetInt("LastCharacterPlayed", -1, false));
 		Assert.Equal(100, scr_Player.Instance.karma.karma);
 	}
 }
