@@ -233,8 +233,7 @@ public class scr_PerformanceManager : MonoBehaviour
         QualitySettings.SetQualityLevel(qualitySetting);
     }
     /// <summary>
-    /// VSync is always turned off and the frame rate fixed at 30 here, whatever the stored VSync
-    /// flag or frame limit holds.
+    /// Applies the stored VSync flag and frame limit.
     /// </summary>
     private void SetQualitySetting()
     {
@@ -249,8 +248,8 @@ public class scr_PerformanceManager : MonoBehaviour
             qualitySetting = 0;
         }
         QualitySettings.SetQualityLevel(qualitySetting);
-        QualitySettings.vSyncCount = 0;
-        Application.targetFrameRate = 30;
+        QualitySettings.vSyncCount = _VSyncActive ? 1 : 0;
+        Application.targetFrameRate = _FrameLimit;
     }
 
     /// <summary>
@@ -263,9 +262,8 @@ public class scr_PerformanceManager : MonoBehaviour
         _FogActive = scr_SaveManager.instance.GetBool("FogActive", true, true);
         _VSyncActive = scr_SaveManager.instance.GetBool("VSyncActive", true, true);
         isLowPerformance = scr_SaveManager.instance.GetBool("IsLowPerf", false, true);
-        // Shadows are derived from the low-performance flag on load. The value SetShadow saves
-        // under "ShadowActive" is not read back here.
-        _ShadowActive = !isLowPerformance;
+        // Without a saved shadow flag, shadows follow the low-performance flag.
+        _ShadowActive = scr_SaveManager.instance.GetBool("ShadowActive", !isLowPerformance, true);
         _FrameLimit = scr_SaveManager.instance.GetInt("FrameLimit", 30, true);
         SetQualitySetting();
     }
@@ -319,11 +317,9 @@ public class scr_PerformanceManager : MonoBehaviour
         this.SetFrameLimit(newLimit);
     }
 
-    /// <summary>
-    /// Only stored and remembered; it is not applied to Application.targetFrameRate here.
-    /// </summary>
     public void SetFrameLimit(int limit) {
         this._FrameLimit = limit;
+        SetQualitySetting();
         scr_SaveManager.instance.SetInt("FrameLimit", limit, true);
     }
 

@@ -24,12 +24,13 @@ public class Job12_PauseOptionsTests : GameTest
 		UICamera.Click(volumes.transform.Find("Video").gameObject);
 		EngineLoop.Run(3);
 		scr_PanelVideoSettings video = Panel<scr_PanelVideoSettings>("VideoSettings");
+		Assert.Equal(1, QualitySettings.vSyncCount);
 		video.presetSettingsDropDown.value = "Low";
 		video.resolutionDropDown.value = "1280x720(60)";
 		EngineLoop.Run(3);
 		video.frameLimiterDropDown.value = "60";
 		Assert.Equal(0.4f, LoF_AudioManager.Instance.volumeParameters.GetMusicVolume(), 3);
-		Assert.Equal(new[] { 1280, 720, 0 }, new[] { Screen.width, Screen.height, QualitySettings.GetQualityLevel() });
+		Assert.Equal(new[] { 1280, 720, 0, 0, 60 }, new[] { Screen.width, Screen.height, QualitySettings.GetQualityLevel(), QualitySettings.vSyncCount, Application.targetFrameRate });
 
 		UICamera.Click(video.backButton);
 		EngineLoop.Run(2);
@@ -46,7 +47,8 @@ public class Job12_PauseOptionsTests : GameTest
 		scr_PerformanceManager performance = scr_PerformanceManager.instance;
 		Assert.Equal(0.4f, LoF_AudioManager.Instance.volumeParameters.GetMusicVolume(), 3);
 		Assert.Equal(new[] { 1280, 720, 0, 60 }, new[] { Screen.width, Screen.height, performance.GetPostEffectQuality(), performance.GetFrameLimit() });
-		Assert.False(performance.GetVSync());
+		Assert.False(performance.GetVSync() || performance.GetShadow());
+		Assert.Equal(60, Application.targetFrameRate);
 	}
 
 	// Losing focus pauses as the button does; getting it back leaves the game paused until the
