@@ -19,7 +19,7 @@ public  class ConnectionClient
 
 	bool _connected;
 
-	// where the request is sent; a test points it at this machine
+	// where the request is sent: the broadcast address unless set
 	public static IPAddress requestAddress = IPAddress.Broadcast;
 
 	public ConnectionClient()
