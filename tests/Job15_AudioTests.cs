@@ -31,6 +31,9 @@ public class Job15_AudioTests : GameTest
 		Assert.Same(musics.lvl1Music, musics.currentTrack);
 		AssertPlaying(musics.lvl1Music, "combat_status", 2);
 		Assert.Null(musics.menuMusic.eventInstance);
+		// The fight's end, as the boss cinematic resets it, reaches the level music.
+		LoF_AudioUtilities.ChangeCombatStatusParametersValue(0);
+		AssertPlaying(musics.lvl1Music, "combat_status", 0);
 
 		// Out through the room's exit, back to the table, into the shop.
 		level.EndCurrentRoom(true, true);
@@ -126,7 +129,7 @@ public class Job15_AudioTests : GameTest
 	}
 
 	// An event player set to play on awake plays its event until stopped; an item player plays
-	// its item while its object is enabled.
+	// its item while its object is enabled, and not on a click unless set to.
 	[Fact]
 	public void EventComponentsPlayAndStop()
 	{
@@ -148,6 +151,10 @@ public class Job15_AudioTests : GameTest
 		player.StopEvent();
 		Assert.True(player.HasFinished());
 		torch.SetActive(false);
+		Assert.Null(item.audioItem.eventInstance);
+		item.playOnEnable = false;
+		torch.SetActive(true);
+		UICamera.Click(torch);
 		Assert.Null(item.audioItem.eventInstance);
 	}
 
