@@ -47,7 +47,6 @@ public abstract class GameTest : IDisposable
 		try { Directory.Delete(dataPath, true); } catch (IOException) { }
 		string[] logged = exceptions.ToArray();
 		exceptions.Clear();
-		System.IO.File.AppendAllText("/tmp/exc.log", "=== " + GetType().Name + "\n" + string.Join("\n", logged) + "\n");
 		Assert.True(logged.Length == 0, logged.Length + " exceptions logged, the first:\n" + (logged.Length > 0 ? logged[0] : ""));
 	}
 

@@ -195,7 +195,8 @@ public class Job18_TesterToolsTests : GameTest
 		selection.tabButtons = Array.ConvertAll(selection.tabs, tab => Wire<UIButton>(Child(go, "Button" + tab.name)));
 		selection.entrySlide.onFinished.Add(new EventDelegate(selection, "StopTween"));
 		Panel<scr_Panel_Background>("Background");
-		Panel<scr_TalentTree>("TalentTree");
+		Resources.assets["Panels/Panel_TalentTree"] = TalentTreePanel();
+		Resources.assets["Panels/TalentTree_3DKit"] = TalentTreeKit();
 		scr_Panel_TesterBenchmark benchmark = Panel<scr_Panel_TesterBenchmark>("TesterBenchmark");
 		Child(benchmark.gameObject, "ButtonReturn").AddComponent<UIButton>().onClick.Add(new EventDelegate(benchmark, "Return"));
 

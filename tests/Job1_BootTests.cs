@@ -9,13 +9,13 @@ using Xunit;
 
 public class Job1_BootTests : GameTest
 {
+	// The start program run for 600 frames, which quits the game at their end: its data is saved.
 	[Fact]
 	public void BootsFromTheLoaderToTheTitle()
 	{
-		BootScenes.Register();
-		SceneManager.Load(BootScenes.FirstScene, LoadSceneMode.Single);
-		EngineLoop.RunFor(8f);
+		typeof(BootScenes).Assembly.GetType("Program").GetMethod("Main", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { new[] { "600" } });
 
+		Assert.True(File.Exists(Path.Combine(dataPath, "Save.LoF")));
 		Assert.Equal("Start", SceneManager.GetActiveScene().name);
 		Assert.IsType<scr_TitleScreen>(scr_GameManager.Instance.currentGameState);
 		Assert.Equal(new[] { "Panel_TitleScreen" }, scr_PanelManager.Instance.panels.ConvertAll(panel => panel.name));

@@ -159,7 +159,7 @@ public class Job3_CardTableTests : GameTest
 	}
 
 	// Seeds whose layouts put a locked mystery card, and the skip card, in the second row.
-	const int SEED_MAIN = 5, SEED_POWERS = 6, SEED_TRAPS = 1;
+	const int SEED_MAIN = 1, SEED_POWERS = 3, SEED_TRAPS = 1;
 
 	// A click on a power button or a card, then yes on the confirmation it opens.
 	static void Confirm(Component button, string panel)
@@ -199,78 +199,24 @@ public class Job3_CardTableTests : GameTest
 		System.Threading.Thread.Sleep(200);
 	}
 
-	// What the Start scene holds for a run in the lobby: the session's root and its managers, the
-	// avatar having stood in the lobby.
+	// The Start scene booted to the title, with the prefabs of the Resources that a tower reaches;
+	// then a run as Aeon on the difficulty, as the character selection starts it, in the lobby.
 	static void BuildStartScene(Difficulty difficulty)
 	{
-		main = null;
-		main = Manager<scr_main>("Main").gameObject;
-		Manager<scr_GameManager>("GameManager", g =>
-		{
-			g.buildType = buildTypeEnum.Release;
-			g.currentDifficulty = difficulty;
-			// Its Start is the boot (job 1), which has run before a tower is entered.
-			g.enabled = false;
-		});
-		Manager<scr_DevManager>("DevManager");
-		Manager<scr_SaveManager>("SaveManager");
-		Manager<scr_StatsManager>("StatsManager");
-		Manager<scr_ScoreManager>("ScoreManager", s =>
-		{
-			s.globalMultiplicatorPerLevel = new List<float> { 1, 1, 1, 1, 1, 1 };
-			s.pointPerLevelCompletion = new List<int> { 100, 100, 100, 100, 100, 100 };
-		});
-		Manager<scr_Analytic>("Analytic");
-		Manager<scr_PerformanceManager>("PerformanceManager");
-		Manager<scr_RenderSettings>("RenderSettings", r => r.brightnessPerLevel = new List<float> { .5f, .5f, .5f, .5f, .5f, .5f, .5f });
-		Manager<scr_Pooler>("Pooler");
-		Manager<scr_FloatingTextManager>("FloatingTextManager", f =>
-		{
-			f.floatingTextPrefab = Prefab("FloatingText", typeof(scr_FloatingText));
-			f.floatingTextType.Add(new FloatingResourcesParameters { myType = resourceType.Key });
-		});
-		Manager<scr_LootManager>("LootManager");
-		Manager<scr_OffScreen_Indicator_Manager>("OffScreenIndicators");
-		Manager<LoF_AudioManager>("AudioManager");
-		Manager<scr_UserInput>("UserInput");
-		Manager<scr_PowerInfoManager>("PowerInfoManager", p =>
-		{
-			// Each power of the prefab has its own name.
-			foreach (object manager in new object[] { p.passive, p.mobility, p.attack })
-				foreach (FieldInfo f in manager.GetType().GetFields())
-					if (f.GetValue(manager) is scr_Power)
-						((scr_Power)f.GetValue(manager)).internalName = f.Name;
-		});
-		Manager<scr_ResourceManager>("ResourceManager");
-		Manager<scr_TrapCardManager>("TrapCardManager");
-		Manager<scr_GoldCardManager>("GoldCardManager");
-		Manager<scr_OtherCardManager>("OtherCardManager");
-		// Its scene objects are found by name.
-		Manager<scr_GOList>("GOList", null, false);
-		Manager<scr_CameraScript>("GameCamera", c => c.gameObject.AddComponent<Camera>());
-		Manager<scr_PanelManager>("UI Root", p =>
-		{
-			p.gameObject.AddComponent<UIRoot>();
-			Child(p.gameObject, "UICamera2D").AddComponent<Camera>();
-			Child(p.gameObject, "UICamera3D").AddComponent<Camera>();
-			p.blackScreenFadeInRate = p.blackScreenFadeOutRate = p.superBlackScreenFadeInRate = p.superBlackScreenFadeOutRate = 4f;
-			p.blackFilterFadeInRate = p.blackFilterFadeOutRate = 4f;
-		});
-		Manager<scr_Player>("Player", p =>
-		{
-			p.rewardManagerPrefab = Prefab("RewardManager", typeof(scr_LevelUnlockManager));
-			p.aeonPrefab = p.bigMoPrefab = p.mukaiPrefab = p.rasimovPrefab = Prefab("Avatar", typeof(CharacterController), typeof(scr_Avatar_Aeon));
-		});
-
+		BootScenes.BuildStartScene();
 		Resources.assets["Panels/Panel_LoadingScreen"] = Panel("LoadingScreen", typeof(scr_LoadingScreen));
 		HudPanel();
 		Resources.assets["Panels/Panel_Card"] = Panel("Card", typeof(scr_PanelCard));
 		Resources.assets["Panels/Tower_3DKit"] = TowerKit();
-
-		// What the boot (job 1) loaded, and the avatar shown in the lobby.
-		scr_Player.Instance.LoadData();
-		scr_Player.Instance.EnableChar(true);
-		EngineLoop.Run(2);
+		scr_TalentTree tree = (scr_TalentTree)Wire(Panel("TalentTree", typeof(UIPanel)), typeof(scr_TalentTree));
+		Resources.assets["Panels/Panel_TalentTree"] = tree.gameObject;
+		tree.passiveTreePrefab = tree.attackTreePrefab = tree.mobilityTreePrefab = TestScenes.Prefab("Tree");
+		EngineLoop.RunFor(1f);
+		scr_GOList.Instance.SetAvatar(CharacterEnum.Aeon);
+		scr_GameManager.Instance.ChangeDifficulty((int)difficulty, CharacterEnum.Aeon);
+		scr_GameManager.Instance.InitializePowerStatus(CharacterEnum.Aeon);
+		scr_TitleScreen.GoToLobby();
+		EngineLoop.RunFor(2f);
 	}
 
 	static GameObject PowerButton()
@@ -283,20 +229,6 @@ public class Job3_CardTableTests : GameTest
 			fx.SetActive(false);
 		}
 		return prefab;
-	}
-
-	// A manager of the scene, under the session's root: inactive while its fields are set, then
-	// awake.
-	static GameObject main;
-	static T Manager<T>(string name, Action<T> set = null, bool wired = true) where T : Component
-	{
-		GameObject go = main ? Child(main, name) : new GameObject(name);
-		go.SetActive(false);
-		T component = wired ? Wire<T>(go) : go.AddComponent<T>();
-		if (set != null)
-			set(component);
-		go.SetActive(true);
-		return component;
 	}
 
 	// A prefab asset of the shared holder, its components wired.

@@ -209,6 +209,10 @@ public class Job4_AvatarTests : GameTest
 		PanelManager(Child(main, "PanelManager"));
 		FloatingTextManager(Child(main, "FloatingTextManager"));
 		Add<UIPanel>(Child(main, "Vignette")).gameObject.AddComponent<scr_Vigneting>();
+		scr_OffScreen_Indicator_Manager indicators = Add<scr_OffScreen_Indicator_Manager>(Child(main, "OffScreenIndicators"));
+		indicators.indicatorContainer = indicators.gameObject;
+		indicators.indicatorPrefab = Prefab("Indicator");
+		Add<scr_OffScreen_Indicator>(indicators.indicatorPrefab);
 		UserInput(Child(main, "UserInput"));
 		Camera(Child(main, "Camera"));
 		main.SetActive(true);

@@ -64,7 +64,8 @@ public class Job5_EnemyTests : GameTest
 		scr_NmeMain._LastTime = 0f;
 		GameObject managers = Inactive("Managers");
 		Add<scr_main>(managers);
-		Add<scr_GameManager>(managers);
+		// The game manager's Start is the boot (job 1), which has run before a room is entered.
+		Add<scr_GameManager>(managers).enabled = false;
 		Add<scr_GOList>(managers);
 		Add<scr_DevManager>(managers);
 		Add<scr_ResourceManager>(managers);

@@ -231,12 +231,7 @@ public class Job6_LootTests : GameTest
 		Panel<scr_PanelCard>("Card");
 		Panel<scr_CardPowerButton>("PowerButton");
 		Panel<scr_TalentTree>("TalentTree", 1);
-		scr_PanelLevel hud = Panel<scr_PanelLevel>("Level", 3);
-		hud.hudComponents.resourcesKey.AddRange(new[] { Prefab("Key0"), Prefab("Key1") });
-		hud.endRoomComponents.leftExitButton.side = controllerType.Left;
-		hud.endRoomComponents.rightExitButton.side = controllerType.Right;
-		hud.endRoomComponents.bothExitButton.side = controllerType.Both;
-		Wire(hud.gameObject.AddComponent<scr_PromptTarget>());
+		HudPanel();
 		GameObject tower = Prefab("Tower_3DKit");
 		Resources.assets["Panels/Tower_3DKit"] = tower;
 		scr_CardTable table = Wire(tower.AddComponent<scr_CardTable>());

@@ -262,8 +262,6 @@ public class Job7_TalentTreeTests : GameTest
 		Resources.assets["Panels/Panel_LoadingScreen"] = Panel("LoadingScreen", typeof(scr_LoadingScreen));
 		HudPanel();
 		scr_PanelLevel hud = ((GameObject)Resources.assets["Panels/Panel_Level"]).GetComponent<scr_PanelLevel>();
-		hud.hudComponents.resourcesKey.Add(Child(hud.gameObject, "Key1"));
-		hud.hudComponents.resourcesKey.Add(Child(hud.gameObject, "Key2"));
 		scr_Button_HUD_TalentMan talentMan = hud.hudComponents.talentMenButton.AddComponent<scr_Button_HUD_TalentMan>();
 		talentMan.collider = talentMan.gameObject.AddComponent<BoxCollider>();
 		Resources.assets["Panels/Panel_Pause"] = Panel("Pause");
@@ -272,116 +270,6 @@ public class Job7_TalentTreeTests : GameTest
 		kit.GetComponent<scr_CardTable>().cardThrownSpeed = 400f;
 		Resources.assets["Panels/Tower_3DKit"] = kit;
 		Resources.assets["Panels/Panel_Altar0"] = Panel("Altar0", typeof(scr_AltarShopButton));
-	}
-
-	static GameObject TalentTreePanel()
-	{
-		GameObject panel = Panel("TalentTree", typeof(scr_TalentTree));
-		scr_TalentTree tree = panel.GetComponent<scr_TalentTree>();
-		tree.passiveTreePrefab = SkillTree(TalentTree_SectionEnum.Passive, aptitudeCategoryEnum.Passive, "maxHealth1", "maxHealth2", null, "speedIncrease");
-		tree.attackTreePrefab = SkillTree(TalentTree_SectionEnum.Basicattack, aptitudeCategoryEnum.BasicAttack, "extraDamage", "extraRange", null, "piercing");
-		tree.mobilityTreePrefab = SkillTree(TalentTree_SectionEnum.Mobility, aptitudeCategoryEnum.Mobility, "jump", null, "bait");
-		tree.prefabPassiveEnergy = tree.prefabAttackEnergy = tree.prefabMobilityEnergy = Prefab("EnergyLine");
-		tree.prefabPassiveEnergy.AddComponent<scr_EnergyLine_Stretcher_TalentMan>().fillTime = 0.5f;
-		TalentTree_ButtonParamaters buttons = tree.buttonParams;
-		buttons.notEnoughManaWarningPanel.SetActive(false);
-		buttons.buttonResume = tree.resumeButton;
-		buttons.buttonResume.AddComponent<scr_UIKeyBindingRewired>();
-		foreach (UIButton button in new[] { buttons.mainTreeButton.passiveButton, buttons.mainTreeButton.basicButton, buttons.mainTreeButton.mobilityButton, buttons.mainTreeButton.relicButton })
-			button.gameObject.AddComponent<BoxCollider>();
-		On(buttons.mainTreeButton.passiveButton.onClick, tree, "ClickOnPassive");
-		On(buttons.mainTreeButton.basicButton.onClick, tree, "ClickOnBasic");
-		On(buttons.mainTreeButton.mobilityButton.onClick, tree, "ClickOnMobility");
-		On(buttons.mainTreeButton.relicButton.onClick, tree, "ClickOnRelic");
-		On(tree.shopPanel_Params.shopScript.upgradeButton.onClick, tree, "BuyThisPower");
-		On(tree.shopPanel_Params.shopScript.upgradeButtonDesactivated.onClick, tree, "ClickOnDisabledButton");
-		On(tree.shopPanel_Params.shopScript.freeUpgradeButton.onClick, tree, "BuyFreeThisPower");
-		// The tween players: the talent man's moves, then the section shown.
-		foreach (UIPlayTween move in new[] { buttons.tweenPassive, buttons.tweenAttack, buttons.tweenMobility })
-			On(move.onFinished, tree, "TweenChakraFinished");
-		TalentTree_SectionEnum section = TalentTree_SectionEnum.Passive;
-		foreach (UIPlayTween show in new[] { buttons.tweenShowPassive, buttons.tweenShowAttack, buttons.tweenShowMobility })
-		{
-			show.tweenTarget = tree.ui2D_Params.ui2dContainer;
-			show.includeChildren = true;
-			show.tweenGroup = (int)section++;
-		}
-		On(buttons.tweenShowPassive.onFinished, tree, "AutoSelectPassive");
-		On(buttons.tweenShowAttack.onFinished, tree, "AutoSelectBasic");
-		On(buttons.tweenShowMobility.onFinished, tree, "AutoSelectMobility");
-		foreach (UIPlayTween shown in new[] { buttons.tweenShowPassive, buttons.tweenShowAttack, buttons.tweenShowMobility, buttons.tweenShowRelic, buttons.tweenBackToFull })
-			On(shown.onFinished, tree, "UnlockTree");
-		On(buttons.tweenBackToFull.onFinished, tree, "ShowMainTreeButtons");
-		On(Button(tree.resumeButton), tree, "ClickOnBackToGame");
-		On(Button(buttons.backToMainTreeButton.gameObject), tree, "ClickOnBackButton");
-		On(Button(buttons.buttonBackToPause), tree, "ClickOnBackToPause");
-		// The relic section's buttons: the next relic owned and the one shown equipped.
-		On(Button(Child(tree.relicPanel_Params.relicPanelContainer, "Up")), tree, "ClickOnButtonUp");
-		On(Button(Child(tree.relicPanel_Params.relicPanelContainer, "Equip")), tree, "EquipThisRelic");
-		// The trap's panel: three skills to choose from.
-		for (int i = 0; i < 3; i++)
-		{
-			GameObject go = Child(tree.losePanel_Params.LoseSkillPanelContainer, "Skill" + i);
-			scr_LoseSkillSection skill = (scr_LoseSkillSection)Wire(go, typeof(scr_LoseSkillSection));
-			On(Button(go), skill, "LoseButton");
-			tree.losePanel_Params.skillsSections.Add(skill);
-		}
-		return panel;
-	}
-
-	// A section's tree, faded in by its group's tween: one skill point per power, each after the
-	// one before it; null starts a new branch.
-	static GameObject SkillTree(TalentTree_SectionEnum section, aptitudeCategoryEnum type, params string[] powers)
-	{
-		GameObject root = Prefab(section + "Tree");
-		root.AddComponent<UIPanel>();
-		TweenAlpha fade = root.AddComponent<TweenAlpha>();
-		fade.from = 0f;
-		fade.duration = 0.3f;
-		fade.tweenGroup = (int)section;
-		fade.enabled = false;
-		root.AddComponent<UISkillTree>().powerType = type;
-		scr_SkillPoint previous = null;
-		for (int i = 0; i < powers.Length; i++)
-		{
-			if (powers[i] == null)
-			{
-				previous = null;
-				continue;
-			}
-			GameObject go = Child(root, powers[i]);
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<scr_UIKeyNavigationOverride>();
-			scr_SkillPoint point = (scr_SkillPoint)Wire(go, typeof(scr_SkillPoint));
-			point.upgradeType = type;
-			point.powerInternalName = powers[i];
-			point.parameters.id = i;
-			point.parameters.myPreviousSkillPoint = previous;
-			point.cachedElements.fxEnergyLineStartDummy.gameObject.AddComponent<scr_UIGameObjectWrapper>();
-			previous = point;
-		}
-		return root;
-	}
-
-	static GameObject TalentTreeKit()
-	{
-		GameObject kit = Prefab("TalentTree_3DKit");
-		scr_TalentTree_Kit3D_Wrapper wrapper = (scr_TalentTree_Kit3D_Wrapper)Wire(kit, typeof(scr_TalentTree_Kit3D_Wrapper));
-		wrapper.talentMan.AddComponent<Animator>();
-		wrapper.talentManMesh = Child(wrapper.talentMan, "Mesh").AddComponent<MeshRenderer>();
-		wrapper.talentManMesh.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) };
-		wrapper.background = new Material((Shader)null);
-		return kit;
-	}
-
-	static List<EventDelegate> Button(GameObject go)
-	{
-		return go.AddComponent<UIButton>().onClick;
-	}
-
-	static void On(List<EventDelegate> list, MonoBehaviour target, string method)
-	{
-		list.Add(new EventDelegate(target, method));
 	}
 
 	static GameObject Panel(string name, Type script = null)

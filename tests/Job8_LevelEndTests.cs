@@ -268,10 +268,7 @@ public class Job8_LevelEndTests : GameTest
 		Panel<UIPanel>("Background");
 		Panel<scr_LoadingScreen>("LoadingScreen");
 		Panel<scr_PanelCard>("Card");
-		scr_PanelLevel hud = Panel<scr_PanelLevel>("Level", 3);
-		hud.hudComponents.resourcesKey.AddRange(new[] { Prefab("Key0"), Prefab("Key1") });
-		Wire(hud.gameObject.AddComponent<scr_PromptTarget>());
-		hud.gameObject.AddComponent<scr_AggroPanel>();
+		HudPanel();
 		Wire(Add<scr_HoldToSkip>(Panel<UIPanel>("PressToSkip").gameObject, "HoldToSkip"));
 		Panel<scr_SubtitlesManager>("NPCSubs");
 		scr_Panel_BossRuneFound runeFound = Panel<scr_Panel_BossRuneFound>("BossRuneFound");

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using LoF;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -87,6 +88,121 @@ public static class TestScenes
 		Wire<scr_GlyphCard>(script.glyphLockPrefab).glyphAnimator = script.glyphLockPrefab.AddComponent<Animator>();
 		script.cardIcons_Params.iconsPosition = new Vector3[8];
 		return card;
+	}
+
+	// The talent tree's 3D kit: the talent man and his materials, the background.
+	public static GameObject TalentTreeKit()
+	{
+		GameObject kit = Prefab("TalentTree_3DKit");
+		scr_TalentTree_Kit3D_Wrapper wrapper = Wire<scr_TalentTree_Kit3D_Wrapper>(kit);
+		wrapper.talentMan.AddComponent<Animator>();
+		wrapper.talentManMesh = Child(wrapper.talentMan, "Mesh").AddComponent<MeshRenderer>();
+		wrapper.talentManMesh.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) };
+		wrapper.background = new Material((Shader)null);
+		return kit;
+	}
+
+	// The talent tree's panel: a tree per section with its skills, its buttons and tweens wired
+	// to the tree, the relic section's and the trap's panels.
+	public static GameObject TalentTreePanel()
+	{
+		GameObject panel = Prefab("Panel_TalentTree");
+		panel.AddComponent<UIPanel>();
+		Wire(panel, typeof(scr_TalentTree));
+		scr_TalentTree tree = panel.GetComponent<scr_TalentTree>();
+		tree.passiveTreePrefab = SkillTree(TalentTree_SectionEnum.Passive, aptitudeCategoryEnum.Passive, "maxHealth1", "maxHealth2", null, "speedIncrease");
+		tree.attackTreePrefab = SkillTree(TalentTree_SectionEnum.Basicattack, aptitudeCategoryEnum.BasicAttack, "extraDamage", "extraRange", null, "piercing");
+		tree.mobilityTreePrefab = SkillTree(TalentTree_SectionEnum.Mobility, aptitudeCategoryEnum.Mobility, "jump", null, "bait");
+		tree.prefabPassiveEnergy = tree.prefabAttackEnergy = tree.prefabMobilityEnergy = Prefab("EnergyLine");
+		tree.prefabPassiveEnergy.AddComponent<scr_EnergyLine_Stretcher_TalentMan>().fillTime = 0.5f;
+		TalentTree_ButtonParamaters buttons = tree.buttonParams;
+		buttons.notEnoughManaWarningPanel.SetActive(false);
+		buttons.buttonResume = tree.resumeButton;
+		buttons.buttonResume.AddComponent<scr_UIKeyBindingRewired>();
+		foreach (UIButton button in new[] { buttons.mainTreeButton.passiveButton, buttons.mainTreeButton.basicButton, buttons.mainTreeButton.mobilityButton, buttons.mainTreeButton.relicButton })
+			button.gameObject.AddComponent<BoxCollider>();
+		On(buttons.mainTreeButton.passiveButton.onClick, tree, "ClickOnPassive");
+		On(buttons.mainTreeButton.basicButton.onClick, tree, "ClickOnBasic");
+		On(buttons.mainTreeButton.mobilityButton.onClick, tree, "ClickOnMobility");
+		On(buttons.mainTreeButton.relicButton.onClick, tree, "ClickOnRelic");
+		On(tree.shopPanel_Params.shopScript.upgradeButton.onClick, tree, "BuyThisPower");
+		On(tree.shopPanel_Params.shopScript.upgradeButtonDesactivated.onClick, tree, "ClickOnDisabledButton");
+		On(tree.shopPanel_Params.shopScript.freeUpgradeButton.onClick, tree, "BuyFreeThisPower");
+		// The tween players: the talent man's moves, then the section shown.
+		foreach (UIPlayTween move in new[] { buttons.tweenPassive, buttons.tweenAttack, buttons.tweenMobility })
+			On(move.onFinished, tree, "TweenChakraFinished");
+		TalentTree_SectionEnum section = TalentTree_SectionEnum.Passive;
+		foreach (UIPlayTween show in new[] { buttons.tweenShowPassive, buttons.tweenShowAttack, buttons.tweenShowMobility })
+		{
+			show.tweenTarget = tree.ui2D_Params.ui2dContainer;
+			show.includeChildren = true;
+			show.tweenGroup = (int)section++;
+		}
+		On(buttons.tweenShowPassive.onFinished, tree, "AutoSelectPassive");
+		On(buttons.tweenShowAttack.onFinished, tree, "AutoSelectBasic");
+		On(buttons.tweenShowMobility.onFinished, tree, "AutoSelectMobility");
+		foreach (UIPlayTween shown in new[] { buttons.tweenShowPassive, buttons.tweenShowAttack, buttons.tweenShowMobility, buttons.tweenShowRelic, buttons.tweenBackToFull })
+			On(shown.onFinished, tree, "UnlockTree");
+		On(buttons.tweenBackToFull.onFinished, tree, "ShowMainTreeButtons");
+		On(Button(tree.resumeButton), tree, "ClickOnBackToGame");
+		On(Button(buttons.backToMainTreeButton.gameObject), tree, "ClickOnBackButton");
+		On(Button(buttons.buttonBackToPause), tree, "ClickOnBackToPause");
+		// The relic section's buttons: the next relic owned and the one shown equipped.
+		On(Button(Child(tree.relicPanel_Params.relicPanelContainer, "Up")), tree, "ClickOnButtonUp");
+		On(Button(Child(tree.relicPanel_Params.relicPanelContainer, "Equip")), tree, "EquipThisRelic");
+		// The trap's panel: three skills to choose from.
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject go = Child(tree.losePanel_Params.LoseSkillPanelContainer, "Skill" + i);
+			scr_LoseSkillSection skill = (scr_LoseSkillSection)Wire(go, typeof(scr_LoseSkillSection));
+			On(Button(go), skill, "LoseButton");
+			tree.losePanel_Params.skillsSections.Add(skill);
+		}
+		return panel;
+	}
+
+	// A section's tree, faded in by its group's tween: one skill point per power, each after the
+	// one before it; null starts a new branch.
+	public static GameObject SkillTree(TalentTree_SectionEnum section, aptitudeCategoryEnum type, params string[] powers)
+	{
+		GameObject root = Prefab(section + "Tree");
+		root.AddComponent<UIPanel>();
+		TweenAlpha fade = root.AddComponent<TweenAlpha>();
+		fade.from = 0f;
+		fade.duration = 0.3f;
+		fade.tweenGroup = (int)section;
+		fade.enabled = false;
+		root.AddComponent<UISkillTree>().powerType = type;
+		scr_SkillPoint previous = null;
+		for (int i = 0; i < powers.Length; i++)
+		{
+			if (powers[i] == null)
+			{
+				previous = null;
+				continue;
+			}
+			GameObject go = Child(root, powers[i]);
+			go.AddComponent<BoxCollider>();
+			go.AddComponent<scr_UIKeyNavigationOverride>();
+			scr_SkillPoint point = (scr_SkillPoint)Wire(go, typeof(scr_SkillPoint));
+			point.upgradeType = type;
+			point.powerInternalName = powers[i];
+			point.parameters.id = i;
+			point.parameters.myPreviousSkillPoint = previous;
+			point.cachedElements.fxEnergyLineStartDummy.gameObject.AddComponent<scr_UIGameObjectWrapper>();
+			previous = point;
+		}
+		return root;
+	}
+
+	public static List<EventDelegate> Button(GameObject go)
+	{
+		return go.AddComponent<UIButton>().onClick;
+	}
+
+	public static void On(List<EventDelegate> list, MonoBehaviour target, string method)
+	{
+		list.Add(new EventDelegate(target, method));
 	}
 
 	// ---- wiring as the editor leaves a component in a scene or prefab
