@@ -208,9 +208,7 @@ public class Job3_CardTableTests : GameTest
 		HudPanel();
 		Resources.assets["Panels/Panel_Card"] = Panel("Card", typeof(scr_PanelCard));
 		Resources.assets["Panels/Tower_3DKit"] = TowerKit();
-		scr_TalentTree tree = (scr_TalentTree)Wire(Panel("TalentTree", typeof(UIPanel)), typeof(scr_TalentTree));
-		Resources.assets["Panels/Panel_TalentTree"] = tree.gameObject;
-		tree.passiveTreePrefab = tree.attackTreePrefab = tree.mobilityTreePrefab = TestScenes.Prefab("Tree");
+		Resources.assets["Panels/Panel_TalentTree"] = TalentTreePanel();
 		EngineLoop.RunFor(1f);
 		scr_GOList.Instance.SetAvatar(CharacterEnum.Aeon);
 		scr_GameManager.Instance.ChangeDifficulty((int)difficulty, CharacterEnum.Aeon);
