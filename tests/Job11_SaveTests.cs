@@ -176,7 +176,7 @@ public class Job11_SaveTests : GameTest
 		Add<scr_main>(root, "Main");
 		Add<scr_PerformanceManager>(root, "PerformanceManager");
 		Add<LoF_AudioManager>(root, "AudioManager");
-		Add<scr_RenderSettings>(root, "RenderSettings");
+		Add<scr_RenderSettings>(root, "RenderSettings").brightnessPerLevel.AddRange(new[] { 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f });
 		Add<scr_DevManager>(root, "DevManager");
 		Add<scr_DataManager>(root, "DataManager");
 		Add<scr_GameManager>(root, "GameManager").buildType = buildTypeEnum.Release;

@@ -210,6 +210,8 @@ public class Job2_NewRunTests : GameTest
 			typeof(scr_VideoManager), typeof(scr_ScoreManager), typeof(scr_ResourceManager), typeof(scr_TrapCardManager), typeof(scr_GoldCardManager), typeof(scr_OtherCardManager),
 			typeof(LocalNotificationManager), typeof(ControlsPrefManager) })
 			main.AddComponent(manager);
+		// The ambient brightness of the title, the controls tutorial and each level: neutral.
+		main.GetComponent<scr_RenderSettings>().brightnessPerLevel.AddRange(new[] { 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f });
 		GameObject camera = new GameObject("GameCamera", typeof(Camera));
 		camera.SetActive(false);
 		Add<scr_CameraScript>(camera).cursor = Add<scr_Cursor>(camera, "Cursor");
