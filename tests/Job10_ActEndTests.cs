@@ -9,34 +9,6 @@ using static TestScenes;
 
 public class Job10_ActEndTests : GameTest
 {
-	// The lobby scene: the avatar's spawn point and the exit-tower scene of floor 6 (its door, the
-	// NPC at its place per hero, the walk's end, the camera move and the trigger at the door).
-	static void BuildLobby()
-	{
-		GameObject lobby = new GameObject("Lobby");
-		lobby.SetActive(false);
-		Add<wrp_SpawnPoint>(lobby, "SpawnPoint");
-		GameObject end = Child(lobby, "PLaythrough_End@Playthrough_End");
-		scr_Ending ending = Add<scr_Ending>(end, "Ending");
-		ending.doorAnimator = end.AddComponent<Animator>();
-		ending.npc = Child(end, "Npc");
-		ending.npcAnimator = ending.npc.AddComponent<Animator>();
-		ending.disappearFx = Child(end, "DisappearFx");
-		ending.aeonNpcPosition = ending.bigMoNpcPosition = ending.mukaiNpcPosition = ending.rasimovNpcPosition = Child(end, "NpcPosition").transform;
-		ending.destination = Child(end, "Destination").transform;
-		ending.destination.position = new Vector3(0, 0, 8);
-		ending.walkSpeed = 4;
-		ending.camEvent = Add<scr_CameraEvent>(end, "CamEvent");
-		ending.camEvent.steps = new[] { new CameraEvent_Steps { movementWaypoint = Child(end, "CamWaypoint") } };
-		ending.camEvent.lookAt = ending.npc;
-		ending.camEvent.stopByScript = true;
-		BoxCollider door = Add<BoxCollider>(end, "Trigger");
-		door.isTrigger = true;
-		door.transform.position = new Vector3(0, 0, 4);
-		door.gameObject.AddComponent<scr_EndingTrigger>().endingScript = ending;
-		lobby.SetActive(true);
-	}
-
 	// A panel prefab in the Resources.
 	static GameObject Panel(string name)
 	{
@@ -47,8 +19,7 @@ public class Job10_ActEndTests : GameTest
 	}
 
 	// The panels that the lobby and the act's end show: the talent tree, the HUD, the subtitles,
-	// and the victory panels: the plain one, and the result screen with its level bar (a node per
-	// socket, a colour and an overdraw per hero).
+	// and the victory panels: the plain one, and the result screen.
 	static void Panels()
 	{
 		scr_TalentTree tree = Panel("TalentTree").AddComponent<scr_TalentTree>();
@@ -57,22 +28,7 @@ public class Job10_ActEndTests : GameTest
 		Panel("Victory");
 		scr_SubtitlesManager subs = Panel("NPCSubs").AddComponent<scr_SubtitlesManager>();
 		subs.subtitleLabel = subs.gameObject.AddComponent<UILabel>();
-		scr_PostGameOver result = Panel("PostGameOver").AddComponent<scr_PostGameOver>();
-		result.titleLabel = Add<UILabel>(result.gameObject, "Title");
-		result.rewardLabel = Child(result.gameObject, "RewardLabel");
-		result.leaveButton = Child(result.gameObject, "LeaveButton");
-		scr_LevelBar bar = result.levelBar = Add<scr_LevelBar>(result.gameObject, "LevelBar");
-		bar.lvlCountLabel = Add<UILabel>(bar.gameObject, "Count");
-		bar.bloodSplat = Child(bar.gameObject, "BloodSplat");
-		bar.nodeSocketList.Add(Child(bar.gameObject, "Socket"));
-		scr_LevelNode node = Prefab("LevelNode").AddComponent<scr_LevelNode>();
-		node.rewardSprite = node.selectedSprite2 = node.selectedSprite3 = node.gameObject.AddComponent<UISprite>();
-		node.buttonScale = node.gameObject.AddComponent<UIButtonScale>();
-		node.selectedCircle = Child(node.gameObject, "Selected");
-		bar.nodePrefab = node.gameObject;
-		for (int hero = 0; hero < 4; hero++)
-			bar.coloredOverdraw.Add(Add<ParticleSystem>(bar.gameObject, "Overdraw" + hero).gameObject);
-		bar.characterColors.AddRange(new[] { Color.blue, Color.red, Color.green, Color.magenta, Color.grey });
+		ResultScreenPanel();
 	}
 
 	// The game booted to the title (each of the locked fates won by an achievement not yet
@@ -89,7 +45,7 @@ public class Job10_ActEndTests : GameTest
 			achievement.unlockable1.selectedIndex = Array.IndexOf(FateManager.Instance.GetAllFateNames(), fate);
 			scr_StatsManager.Instance.achievements.Add(achievement);
 		}
-		EngineLoop.sceneBuilders["Lobby"] = BuildLobby;
+		EngineLoop.sceneBuilders["Lobby"] = EndingLobby;
 		Panels();
 		// The player's levels as the scene holds them: the missions the first one needs, and the
 		// hero's colours that it brings.

@@ -18,9 +18,9 @@ using Object = UnityEngine.Object;
 public class Job18_TesterToolsTests : GameTest
 {
 	[Fact]
-	public void ScriptedRunIsSteppedByNextThroughTheFirstTowersShopAndRecordsItsFrameTimes()
+	public void ScriptedRunIsSteppedByNextFromTheTitleToTheEndingAndRecordsEachRoomsFrameTimes()
 	{
-		scr_Panel_TesterTitleScreen tester = StartTester();
+		scr_Panel_TesterTitleScreen tester = StartTester(buildTypeEnum.Tester, BossRoom);
 		UICamera.Click(tester.titleScreen.transform.Find("ButtonStartScripted").gameObject);
 		EngineLoop.RunFor(2f);
 		Assert.IsType<scr_TitleScreen>(scr_GameManager.Instance.currentGameState);
@@ -61,6 +61,57 @@ public class Job18_TesterToolsTests : GameTest
 		Next(tester);
 		Assert.Equal(inGameState.UpgradeCard, level.currentLevelState);
 		Assert.Equal(0, avatar.glyphKey);
+		// The glyph card's talent tree: the mobility page, then its first skill free.
+		Next(tester);
+		scr_TalentTree tree = scr_PanelManager.Instance.GetPanel("TalentTree").GetComponent<scr_TalentTree>();
+		Next(tester);
+		Assert.False(tree);
+		Assert.True(scr_PowerInfoManager.instance.mobility.jump.IsActive);
+		Assert.Equal(inGameState.CardTable, level.currentLevelState);
+
+		// The boss card, on one health and no longer invincible: the room's enemy kills the avatar.
+		// The scene's pathfinder has its graph over the boss room.
+		AstarPath pathfinder = Child(GameObject.Find("Main"), "Astar 1").AddComponent<AstarPath>();
+		pathfinder.graphs[0].width = pathfinder.graphs[0].depth = 40;
+		pathfinder.graphs[0].center = scr_GOList.Instance.rooms.Find(room => room.myConfig.HaveBoss).transform.position;
+		Next(tester);
+		Assert.True(avatar.GetDeath());
+		Assert.NotNull(scr_PanelManager.Instance.GetPanel("GameOver"));
+		// Restarted, the room is entered again, the avatar invincible, and its recording starts
+		// over; its enemies are killed.
+		Next(tester);
+		Assert.Equal("BossRoom", scr_GOList.Instance.GetCurrentRoomScript().myConfig.roomTemplateIndex);
+		Assert.True(scr_DevManager.Instance.cheatModeAvatar);
+		Assert.InRange(frames.Count, 1, 300);
+		Assert.NotEmpty(scr_GOList.Instance.nmes);
+		Next(tester);
+		Assert.Empty(scr_GOList.Instance.nmes);
+		// The zones left are woken and the room ended; the avatar walks to the pillar.
+		Next(tester);
+		Assert.True(scr_GOList.Instance.GetCurrentRoomScript().endButtonActivated);
+		Assert.All(Object.FindObjectsOfType<scr_AggroCylinder>(), zone => Assert.True(zone.IsAlreadyAggroed()));
+		Next(tester);
+		Assert.NotNull(scr_PanelManager.Instance.GetPanel("BossRuneFound"));
+		// The rune's skill taken as on the last tower, back in the lobby its missions are completed
+		// and the ending plays, to the result screen.
+		Next(tester);
+		Assert.IsType<scr_Lobby>(scr_GameManager.Instance.currentGameState);
+		// The lobby shows its missions page (what opens it is not among the project's classes).
+		scr_PanelManager.Instance.GetOrAddPanel("NextMissions");
+		EngineLoop.RunFor(1f);
+		scr_Mission mission = scr_StatsManager.Instance.missions[0];
+		Assert.False(mission.completed);
+		Next(tester);
+		Assert.True(mission.completed);
+		Assert.NotNull(scr_PanelManager.Instance.GetPanel("PostGameOver"));
+		// On Next, back to the tester build's title; the boss room's ten seconds of frames are kept.
+		UICamera.Click(tester.nextButton);
+		EngineLoop.RunFor(3f);
+		Assert.IsType<scr_TesterState>(scr_GameManager.Instance.currentGameState);
+		Assert.True(Object.FindObjectOfType<scr_Panel_TesterTitleScreen>().titleScreen.activeSelf);
+		Assert.False(scr_Panel_TesterTitleScreen.scriptedSequenceActive);
+		Assert.InRange(frames.Count, 595, 600);
+		Assert.All(frames, time => Assert.Equal(EngineLoop.frameTime, time, 4));
 	}
 
 	// The test level: the three test rooms, the avatar invincible; the first one records into its
@@ -156,10 +207,53 @@ public class Job18_TesterToolsTests : GameTest
 			Prefabs();
 			scene?.Invoke();
 		};
-		EngineLoop.sceneBuilders["Lobby"] = () => Wire<scr_LobbyManager>(new GameObject("Lobby"));
+		EngineLoop.sceneBuilders["Lobby"] = () =>
+		{
+			EndingLobby();
+			Wire<scr_LobbyManager>(new GameObject("Lobby"));
+		};
 		SceneManager.Load(BootScenes.FirstScene, LoadSceneMode.Single);
 		EngineLoop.RunFor(8f);
 		return Object.FindObjectOfType<scr_Panel_TesterTitleScreen>();
+	}
+
+	// The tower's combat rooms: its boss room, with the rune's pillar, an aggro zone at the way in
+	// whose enemy comes to hurt the avatar at a touch, and an empty one further on.
+	static void BossRoom()
+	{
+		scr_DevManager.Instance.useSpecificRoom = true;
+		scr_DevManager.Instance.roomForTest = "BossRoom";
+		FirstTowerMission();
+		GameObject room = RuneRoom("BossRoom");
+		GameObject nme = Child(Zone(room, Vector3.zero), "Enemy");
+		nme.transform.localPosition = new Vector3(0, 0, 6);
+		nme.tag = "nme";
+		nme.layer = Layer.EnemyGround;
+		nme.AddComponent<CapsuleCollider>().isTrigger = true;
+		nme.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
+		nme.AddComponent<Animator>();
+		scr_NmeMain enemy = TestScenes.Wire<scr_NmeMain>(nme);
+		enemy.healthParameters.healths = new List<float> { 30f, 30f, 30f };
+		enemy.movingParameters.damageByCollider = true;
+		enemy.movingParameters.speedByDifficulty.Add(new DifficultyToFloat { difficulty = Difficulty.NormalMode, value = 2f });
+		enemy.generalParameters.meleeDamageDealedByDifficulty.Add(new DifficultyToInt { difficulty = Difficulty.NormalMode, value = 1 });
+		// It walks up to the avatar.
+		State_BurstCombatInArea chase = (State_BurstCombatInArea)TestScenes.Wire(nme, typeof(State_BurstCombatInArea));
+		chase.burstMoveParameters.minRangeAroundAvatar = 0f;
+		chase.burstMoveParameters.maxRangeAroundAvatar = 0.5f;
+		enemy.behaviorList.Add(chase);
+		Zone(room, new Vector3(0, 0, 20));
+	}
+
+	static GameObject Zone(GameObject room, Vector3 at)
+	{
+		GameObject zone = Child(room, "AggroZone");
+		zone.transform.localPosition = at;
+		CapsuleCollider area = zone.AddComponent<CapsuleCollider>();
+		area.isTrigger = true;
+		area.radius = 3f;
+		zone.AddComponent<scr_AggroCylinder>();
+		return zone;
 	}
 
 	// The project's prefabs that the runs reach: the shop room, its altar's page and the glyph key
@@ -178,6 +272,13 @@ public class Job18_TesterToolsTests : GameTest
 		glyphKey.lootType = lootType.GlyphKey;
 		glyphKey.vacuumRadius = 10f;
 		Object.FindObjectOfType<scr_LootManager>().lootGlyphKey = glyphKey.gameObject;
+		// The mana an enemy drops, the effects of the jump.
+		Object.FindObjectOfType<scr_LootManager>().lootManaHighPerf = Prefab("LootMana");
+		Wire<scr_Loot_Mana>(Object.FindObjectOfType<scr_LootManager>().lootManaHighPerf);
+		scr_MobilityJump jump = Object.FindObjectOfType<scr_PowerInfoManager>().mobility.jump;
+		jump.startFX = Prefab("JumpStartFX");
+		jump.dynamicFX = Prefab("JumpFX");
+		jump.landFX = Prefab("JumpLandFX");
 
 		Panel<scr_Panel_TitleScreen>("TitleScreen").exitTween = Wire<TweenPosition>(Prefab("Tween"));
 		scr_Panel_3DCards_CharacterSelection cards = Panel<scr_Panel_3DCards_CharacterSelection>("3DCards_CharacterSelection");
@@ -195,6 +296,10 @@ public class Job18_TesterToolsTests : GameTest
 		selection.tabButtons = Array.ConvertAll(selection.tabs, tab => Wire<UIButton>(Child(go, "Button" + tab.name)));
 		selection.entrySlide.onFinished.Add(new EventDelegate(selection, "StopTween"));
 		Panel<scr_Panel_Background>("Background");
+		LevelEndPanels();
+		AeonsFirstPillarLine();
+		GameOverPanel();
+		ResultScreenPanel();
 		Resources.assets["Panels/Panel_TalentTree"] = TalentTreePanel();
 		Resources.assets["Panels/TalentTree_3DKit"] = TalentTreeKit();
 		scr_Panel_TesterBenchmark benchmark = Panel<scr_Panel_TesterBenchmark>("TesterBenchmark");

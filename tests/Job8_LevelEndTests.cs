@@ -206,14 +206,9 @@ public class Job8_LevelEndTests : GameTest
 		scr_Player player = scr_Player.Instance;
 		player.aeonPrefab.GetComponent<scr_Avatar>().playerSpeed = 6f;
 		scr_StatsManager stats = scr_StatsManager.Instance;
-		stats.statistics.Add(new scr_Stat { statName = "LevelComplete", multipleType = true, typeList = new List<string> { "1", "2", "3", "4", "5", "6" }, global = true, playthrough = true, saveForIndividualCharacter = true, disableOnTutorial = true });
+		FirstTowerMission();
 		stats.statistics.Add(new scr_Stat { statName = "RoomCleared_Any", global = true, playthrough = true, level = true });
 		stats.statistics.Add(new scr_Stat { statName = "CompletionTimeMilliSecond", global = true, defaultIsMax = true });
-		scr_Mission mission = new scr_Mission(1) { rank = 1 };
-		mission.stats[0].statName = "LevelComplete";
-		mission.stats[0].subStatName = "1";
-		mission.stats[0].goal = 1;
-		stats.missions.Add(mission);
 		stats.achievements.Add(Achievement(2, "LevelComplete_1", 1, achievementPeriod.Global));
 		stats.achievements[0].unlockable1 = Unlock<scr_UnlockCharacter>(CharacterEnum.BigMo);
 		stats.achievements.Add(Achievement(3, "RoomCleared_Any", 4, achievementPeriod.Global));
@@ -226,10 +221,7 @@ public class Job8_LevelEndTests : GameTest
 		player.rewardsManager.aeonRewards.Add(Unlock<scr_UnlockCharacter>(CharacterEnum.Mukai));
 		for (int i = 1; i <= 6; i++)
 			player.karma.levelReachedKarma.Add(new DifficultyInt { normalMode = 10 * i });
-		AvatarText aeonLines = new AvatarText();
-		aeonLines.texts.Add(new LevelText());
-		aeonLines[0].texts.Add(new CinematicText { audioItem = new LoF_AudioItem(), name = "Cinematic_Aeon_Level1", duration = 3f, mainText = true });
-		scr_CinematicManager.Instance.texts.Add(aeonLines);
+		AeonsFirstPillarLine();
 		scr_ScoreManager.instance.globalMultiplicatorPerLevel.AddRange(new[] { 1f, 1f, 1f, 1f, 1f, 1f });
 		scr_ScoreManager.instance.pointPerLevelCompletion.AddRange(new[] { 100, 100, 100, 100, 100, 100 });
 		scr_PowerInfoManager powers = scr_PowerInfoManager.instance;
@@ -269,51 +261,9 @@ public class Job8_LevelEndTests : GameTest
 		Panel<scr_LoadingScreen>("LoadingScreen");
 		Panel<scr_PanelCard>("Card");
 		HudPanel();
-		Wire(Add<scr_HoldToSkip>(Panel<UIPanel>("PressToSkip").gameObject, "HoldToSkip"));
-		Panel<scr_SubtitlesManager>("NPCSubs");
-		scr_Panel_BossRuneFound runeFound = Panel<scr_Panel_BossRuneFound>("BossRuneFound");
-		for (int i = 0; i < 3; i++)
-		{
-			scr_BossRuneSkill entry = Wire(Add<scr_BossRuneSkill>(runeFound.gameObject, "Skill" + i));
-			entry.button.onClick.Add(new EventDelegate(entry, "UpgradeButton"));
-		}
-		scr_Panel_NextMissions missions = Panel<scr_Panel_NextMissions>("NextMissions");
-		missions.tableContent.AddComponent<UIPanel>();
-		for (int i = 0; i < 2; i++)
-		{
-			scr_Panel_Mission slot = Wire(Add<scr_Panel_Mission>(missions.gameObject, "Mission" + i));
-			slot.mesh = Child(slot.gameObject, "Mesh").transform;
-			missions.missionPanels.Add(slot);
-		}
-		missions.missionSelectionRules.levelsSlot1.Add(new scr_Panel_NextMissions.MissionRanks { availableRanks = new List<int> { 1 } });
-		missions.missionSelectionRules.levelsSlot2.Add(new scr_Panel_NextMissions.MissionRanks());
+		LevelEndPanels();
 		TowerKit();
-		RuneRoom();
-	}
-
-	// The combat rooms' prefab: the spawn point, and the boss rune's pillar a few steps ahead with
-	// its bar, its lights, its camera moves and a short cinematic.
-	static void RuneRoom()
-	{
-		GameObject room = Prefab("RuneRoom");
-		Resources.assets["Rooms/RuneRoom"] = room;
-		room.AddComponent<scr_Room>();
-		Child(room, "SpawnPoint").AddComponent<wrp_SpawnPoint>();
-		scr_CinematicCylinder pillar = Wire(Add<scr_CinematicCylinder>(room, "Pillar"));
-		pillar.transform.localPosition = new Vector3(2f, 0f, 2f);
-		pillar.fxStartPos = Child(pillar.gameObject, "FxStart").transform;
-		pillar.fxEndPos = Child(pillar.gameObject, "FxEnd").transform;
-		pillar.spotLights.Add(Add<Light>(pillar.gameObject, "Spot"));
-		pillar.triggerRange = 1.5f;
-		pillar.triggerDuration = pillar.skipDelay = 1f;
-		pillar.lightFadeInDuration = pillar.lightFadeOutDuration = pillar.whiteScreenDuration = 0.5f;
-		pillar.delayBeforeConversation = pillar.cinematicBarDuration = 0.5f;
-		pillar.whiteScreenDelay = 5f;
-		foreach (scr_CameraEvent camEvent in new[] { pillar.zoomCamEvent, pillar.conversationCamEvent, pillar.endCamEvent })
-			camEvent.steps = new[] { new CameraEvent_Steps { movementWaypoint = Child(camEvent.gameObject, "Waypoint") } };
-		pillar.triggeringBarPrefab = Prefab("TriggerBar");
-		scr_HealthBar_V2 bar = Add<scr_HealthBar_V2>(pillar.triggeringBarPrefab, "Bar");
-		bar.fill = Child(bar.gameObject, "Fill").transform;
+		RuneRoom("RuneRoom");
 	}
 
 	static void TowerKit()

@@ -183,8 +183,7 @@ public class Job9_DeathTests : GameTest
 		hud.hudMobilityScript.icon = hud.hudMobilityScript.gameObject.AddComponent<MeshRenderer>();
 		Wire<scr_PanelCard>(Panel("Card"));
 		Resources.assets["Panels/Tower_3DKit"] = TowerKit();
-		GameObject gameOver = Panel("GameOver");
-		Child(gameOver, "RestartButton").AddComponent<scr_Button_RestartRoom>().gameObject.AddComponent<BoxCollider>();
+		GameOverPanel();
 	}
 
 	static GameObject Panel(string name)

@@ -1,5 +1,5 @@
 // Setup helpers that several job tests share: prefab assets and their wiring, the tower's card
-// table, and the way into a tower.
+// table, the way into a tower, and the pages and scenes of its end.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -54,6 +54,142 @@ public static class TestScenes
 		for (int i = 0; i < 3000 && !(level.cardTable.arrayBuilt && level.cardTable.CardEnterable()); i++)
 			EngineLoop.Step();
 		return level;
+	}
+
+	// ---- a tower's end, a death and the run's end
+
+	// A combat room's prefab: the spawn point, and the boss rune's pillar a few steps ahead with
+	// its bar, its lights, its camera moves and a short cinematic.
+	public static GameObject RuneRoom(string name)
+	{
+		GameObject room = Prefab(name);
+		Resources.assets["Rooms/" + name] = room;
+		room.AddComponent<scr_Room>();
+		Child(room, "SpawnPoint").AddComponent<wrp_SpawnPoint>();
+		scr_CinematicCylinder pillar = Wire(Add<scr_CinematicCylinder>(room, "Pillar"));
+		pillar.transform.localPosition = new Vector3(2f, 0f, 2f);
+		pillar.fxStartPos = Child(pillar.gameObject, "FxStart").transform;
+		pillar.fxEndPos = Child(pillar.gameObject, "FxEnd").transform;
+		pillar.spotLights.Add(Add<Light>(pillar.gameObject, "Spot"));
+		pillar.triggerRange = 1.5f;
+		pillar.triggerDuration = pillar.skipDelay = 1f;
+		pillar.lightFadeInDuration = pillar.lightFadeOutDuration = pillar.whiteScreenDuration = 0.5f;
+		pillar.delayBeforeConversation = pillar.cinematicBarDuration = 0.5f;
+		pillar.whiteScreenDelay = 5f;
+		foreach (scr_CameraEvent camEvent in new[] { pillar.zoomCamEvent, pillar.conversationCamEvent, pillar.endCamEvent })
+			camEvent.steps = new[] { new CameraEvent_Steps { movementWaypoint = Child(camEvent.gameObject, "Waypoint") } };
+		pillar.triggeringBarPrefab = Prefab("TriggerBar");
+		scr_HealthBar_V2 bar = Add<scr_HealthBar_V2>(pillar.triggeringBarPrefab, "Bar");
+		bar.fill = Child(bar.gameObject, "Fill").transform;
+		return room;
+	}
+
+
+	// The stat of the towers completed, and a mission to complete the first.
+	public static void FirstTowerMission()
+	{
+		scr_StatsManager stats = scr_StatsManager.Instance;
+		stats.statistics.Add(new scr_Stat { statName = "LevelComplete", multipleType = true, typeList = new List<string> { "1", "2", "3", "4", "5", "6" }, global = true, playthrough = true, saveForIndividualCharacter = true, disableOnTutorial = true });
+		scr_Mission mission = new scr_Mission(1) { rank = 1 };
+		mission.stats[0].statName = "LevelComplete";
+		mission.stats[0].subStatName = "1";
+		mission.stats[0].goal = 1;
+		stats.missions.Add(mission);
+	}
+
+	// The cinematic manager's line for Aeon at the first tower's pillar.
+	public static void AeonsFirstPillarLine()
+	{
+		AvatarText aeonLines = new AvatarText();
+		aeonLines.texts.Add(new LevelText());
+		aeonLines[0].texts.Add(new CinematicText { audioItem = new LoF_AudioItem(), name = "Cinematic_Aeon_Level1", duration = 3f, mainText = true });
+		scr_CinematicManager.Instance.texts.Add(aeonLines);
+	}
+
+	// The pages of a tower's end: the cinematic's skip button and subtitles, the boss rune's three
+	// skills, and the lobby's missions page with its two slots.
+	public static void LevelEndPanels()
+	{
+		Wire(Add<scr_HoldToSkip>(Panel<UIPanel>("PressToSkip").gameObject, "HoldToSkip"));
+		Panel<scr_SubtitlesManager>("NPCSubs");
+		scr_Panel_BossRuneFound runeFound = Panel<scr_Panel_BossRuneFound>("BossRuneFound");
+		for (int i = 0; i < 3; i++)
+		{
+			scr_BossRuneSkill entry = Wire(Add<scr_BossRuneSkill>(runeFound.gameObject, "Skill" + i));
+			entry.button.onClick.Add(new EventDelegate(entry, "UpgradeButton"));
+		}
+		scr_Panel_NextMissions missions = Panel<scr_Panel_NextMissions>("NextMissions");
+		missions.tableContent.AddComponent<UIPanel>();
+		for (int i = 0; i < 2; i++)
+		{
+			scr_Panel_Mission slot = Wire(Add<scr_Panel_Mission>(missions.gameObject, "Mission" + i));
+			slot.mesh = Child(slot.gameObject, "Mesh").transform;
+			missions.missionPanels.Add(slot);
+		}
+		missions.missionSelectionRules.levelsSlot1.Add(new scr_Panel_NextMissions.MissionRanks { availableRanks = new List<int> { 1 } });
+		missions.missionSelectionRules.levelsSlot2.Add(new scr_Panel_NextMissions.MissionRanks());
+	}
+
+	// The game over page and its button that plays the room again.
+	public static void GameOverPanel()
+	{
+		GameObject gameOver = Panel<UIPanel>("GameOver").gameObject;
+		Child(gameOver, "RestartButton").AddComponent<scr_Button_RestartRoom>().gameObject.AddComponent<BoxCollider>();
+	}
+
+	// The lobby scene: the avatar's spawn point and the exit-tower scene of floor 6 (its door, the
+	// NPC at its place per hero, the walk's end, the camera move and the trigger at the door).
+	public static void EndingLobby()
+	{
+		GameObject lobby = new GameObject("Lobby");
+		lobby.SetActive(false);
+		Add<wrp_SpawnPoint>(lobby, "SpawnPoint");
+		GameObject end = Child(lobby, "PLaythrough_End@Playthrough_End");
+		scr_Ending ending = Add<scr_Ending>(end, "Ending");
+		ending.doorAnimator = end.AddComponent<Animator>();
+		ending.npc = Child(end, "Npc");
+		ending.npcAnimator = ending.npc.AddComponent<Animator>();
+		ending.disappearFx = Child(end, "DisappearFx");
+		ending.aeonNpcPosition = ending.bigMoNpcPosition = ending.mukaiNpcPosition = ending.rasimovNpcPosition = Child(end, "NpcPosition").transform;
+		ending.destination = Child(end, "Destination").transform;
+		ending.destination.position = new Vector3(0, 0, 8);
+		ending.walkSpeed = 4;
+		ending.camEvent = Add<scr_CameraEvent>(end, "CamEvent");
+		ending.camEvent.steps = new[] { new CameraEvent_Steps { movementWaypoint = Child(end, "CamWaypoint") } };
+		ending.camEvent.lookAt = ending.npc;
+		ending.camEvent.stopByScript = true;
+		BoxCollider door = Add<BoxCollider>(end, "Trigger");
+		door.isTrigger = true;
+		door.transform.position = new Vector3(0, 0, 4);
+		door.gameObject.AddComponent<scr_EndingTrigger>().endingScript = ending;
+		lobby.SetActive(true);
+	}
+
+
+	// The result screen of a run's end, with its level bar (its missions count, a node per socket,
+	// a colour and an overdraw per hero).
+	public static void ResultScreenPanel()
+	{
+		GameObject panel = Prefab("Panel_PostGameOver");
+		panel.AddComponent<UIPanel>();
+		Resources.assets["Panels/Panel_PostGameOver"] = panel;
+		scr_PostGameOver result = panel.AddComponent<scr_PostGameOver>();
+		result.titleLabel = Add<UILabel>(result.gameObject, "Title");
+		result.rewardLabel = Child(result.gameObject, "RewardLabel");
+		result.leaveButton = Child(result.gameObject, "LeaveButton");
+		scr_LevelBar bar = result.levelBar = Add<scr_LevelBar>(result.gameObject, "LevelBar");
+		bar.lvlCountLabel = Add<UILabel>(bar.gameObject, "Count");
+		bar.missionUpTween = bar.lvlCountLabel.gameObject.AddComponent<TweenScale>();
+		bar.bloodSplat = Child(bar.gameObject, "BloodSplat");
+		bar.nodeSocketList.Add(Child(bar.gameObject, "Socket"));
+		scr_LevelNode node = Prefab("LevelNode").AddComponent<scr_LevelNode>();
+		node.rewardSprite = node.selectedSprite2 = node.selectedSprite3 = node.gameObject.AddComponent<UISprite>();
+		node.buttonScale = node.gameObject.AddComponent<UIButtonScale>();
+		node.selectedCircle = Child(node.gameObject, "Selected");
+		bar.nodePrefab = node.gameObject;
+		for (int hero = 0; hero < 4; hero++)
+			bar.coloredOverdraw.Add(Add<ParticleSystem>(bar.gameObject, "Overdraw" + hero).gameObject);
+		bar.characterColors.AddRange(new[] { Color.blue, Color.red, Color.green, Color.magenta, Color.grey });
 	}
 
 	// ---- the tower's card table and its card, wired by Wire below
