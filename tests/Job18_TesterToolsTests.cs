@@ -2,11 +2,11 @@
 // plays a new run step by step on Next while each room visited has its frame times recorded; its
 // test level deals the three test rooms; the cheat keys act only in cheat mode; a room tester in
 // the scene sets a tower up to test one room. The test makes what the boot scenes, the panel and
-// room prefabs and the lobby scene hold; the game does the rest.
+// room prefabs and the lobby scene hold (the pathfinder's graph laid over the boss room); the game
+// does the rest.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using LoF;
 using UnityEngine;
@@ -232,13 +232,13 @@ public class Job18_TesterToolsTests : GameTest
 		nme.AddComponent<CapsuleCollider>().isTrigger = true;
 		nme.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
 		nme.AddComponent<Animator>();
-		scr_NmeMain enemy = TestScenes.Wire<scr_NmeMain>(nme);
+		scr_NmeMain enemy = Wire<scr_NmeMain>(nme);
 		enemy.healthParameters.healths = new List<float> { 30f, 30f, 30f };
 		enemy.movingParameters.damageByCollider = true;
 		enemy.movingParameters.speedByDifficulty.Add(new DifficultyToFloat { difficulty = Difficulty.NormalMode, value = 2f });
 		enemy.generalParameters.meleeDamageDealedByDifficulty.Add(new DifficultyToInt { difficulty = Difficulty.NormalMode, value = 1 });
 		// It walks up to the avatar.
-		State_BurstCombatInArea chase = (State_BurstCombatInArea)TestScenes.Wire(nme, typeof(State_BurstCombatInArea));
+		State_BurstCombatInArea chase = (State_BurstCombatInArea)Wire(nme, typeof(State_BurstCombatInArea));
 		chase.burstMoveParameters.minRangeAroundAvatar = 0f;
 		chase.burstMoveParameters.maxRangeAroundAvatar = 0.5f;
 		enemy.behaviorList.Add(chase);
@@ -257,8 +257,10 @@ public class Job18_TesterToolsTests : GameTest
 	}
 
 	// The project's prefabs that the runs reach: the shop room, its altar's page and the glyph key
-	// it sells (drawn in from afar, held by the loot manager); the panels of the title, the
-	// character selection, the benchmark and the HUD; the card table with its carpet's slots.
+	// it sells (drawn in from afar, held by the loot manager), the enemies' mana and the jump's
+	// effects; the panels of the title, the character selection, the tower's end, the game over,
+	// the result, the talent tree, the benchmark and the HUD; the card table with its carpet's
+	// slots.
 	static void Prefabs()
 	{
 		GameObject shop = Prefab("Shop");
@@ -305,78 +307,13 @@ public class Job18_TesterToolsTests : GameTest
 		scr_Panel_TesterBenchmark benchmark = Panel<scr_Panel_TesterBenchmark>("TesterBenchmark");
 		Child(benchmark.gameObject, "ButtonReturn").AddComponent<UIButton>().onClick.Add(new EventDelegate(benchmark, "Return"));
 
-		scr_PanelLevel hud = Panel<scr_PanelLevel>("Level");
-		hud.hudComponents.resourcesKey.AddRange(new[] { Prefab("Key0"), Prefab("Key1") });
-		Wire<scr_PromptTarget>(hud.gameObject);
-		Wire<scr_AggroPanel>(hud.gameObject);
+		HudPanel();
 		Panel<scr_LoadingScreen>("LoadingScreen");
 		Panel<scr_PanelCard>("Card");
 		Panel<scr_CardPowerButton>("PowerButton");
-		scr_CardTable table = Wire<scr_CardTable>(Prefab("Tower_3DKit"));
-		Resources.assets["Panels/Tower_3DKit"] = table.gameObject;
-		table.background.material = new Material((Shader)null);
-		for (int i = 0; i < 5; i++)
-			table.powerButtonEmplacement.Add(Child(table.gameObject, "PowerSlot" + i));
-		table.cardCarpet.cardPos = Array.ConvertAll(new int[4], i => Child(table.cardCarpet.gameObject, "Slot").transform);
-		scr_Card card = Wire<scr_Card>(table.emptyCard = Prefab("Card"));
-		card.glyphLockPrefab = Wire<scr_GlyphCard>(Prefab("GlyphLock")).gameObject;
-		card.cardIcons_Params.iconsPosition = new Vector3[8];
-		card.card.AddComponent<Animator>();
-		card.cardAnimator = card.card.AddComponent<scr_CardAnimator>();
-		foreach (GameObject face in new[] { card.recto, card.verso, card.translucentRecto })
-			face.AddComponent<MeshRenderer>().sharedMaterials = Array.ConvertAll(new int[5], i => new Material((Shader)null));
-	}
-
-	// A panel prefab of the Resources folder, as the panel manager loads it.
-	static T Panel<T>(string name) where T : Component
-	{
-		GameObject panel = Prefab("Panel_" + name);
-		panel.AddComponent<UIPanel>();
-		Resources.assets["Panels/Panel_" + name] = panel;
-		return Wire<T>(panel);
-	}
-
-	// The component as the editor leaves it in a prefab: each object or component it references is
-	// a child of its own (for the game's own scripts, the one above it if any, else a new one wired
-	// in turn), and so are those of its serialized classes.
-	static T Wire<T>(GameObject go) where T : Component
-	{
-		T component = go.AddComponent<T>();
-		Fill(component, go, 0);
-		return component;
-	}
-
-	static void Fill(object target, GameObject go, int depth)
-	{
-		for (Type t = target.GetType(); t.Assembly == typeof(scr_Card).Assembly; t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
-					continue;
-				object value = f.GetValue(target);
-				if (value == null)
-					f.SetValue(target, Made(f.FieldType, f.Name, go, depth));
-				else if (f.FieldType.Assembly == typeof(scr_Card).Assembly && f.FieldType.IsClass && f.FieldType.IsSerializable && depth < 3)
-					Fill(value, go, depth + 1);
-			}
-	}
-
-	static object Made(Type type, string name, GameObject go, int depth)
-	{
-		if (type == typeof(GameObject))
-			return Child(go, name);
-		if (type == typeof(Transform))
-			return Child(go, name).transform;
-		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
-			return null;
-		bool own = type.Assembly == typeof(scr_Card).Assembly;
-		for (Transform up = go.transform; own && up != null; up = up.parent)
-			if (up.GetComponent(type) != null)
-				return up.GetComponent(type);
-		if (own && depth > 1)
-			return null;
-		Component made = Child(go, name).AddComponent(type);
-		Fill(made, made.gameObject, depth + 1);
-		return made;
+		GameObject kit = TowerKit();
+		Resources.assets["Panels/Tower_3DKit"] = kit;
+		scr_CardCarpet carpet = kit.GetComponent<scr_CardTable>().cardCarpet;
+		carpet.cardPos = Array.ConvertAll(new int[4], i => Child(carpet.gameObject, "Slot").transform);
 	}
 }
