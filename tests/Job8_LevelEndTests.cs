@@ -4,7 +4,6 @@
 // run, deals the tower and ends it.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using LoF;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -196,8 +195,8 @@ public class Job8_LevelEndTests : GameTest
 
 	// The PC build's controls and Aeon's speed; the test tower's rooms; the stats, a mission and an
 	// achievement (unlocking BigMo) on the first tower, achievements on the rooms cleared per
-	// period; the mission levels and their rewards; the pillar's line; the score of a tower; the
-	// karma of the towers reached; the powers' names and prices.
+	// period; the mission levels and their rewards; the pillar's line; the karma of the towers
+	// reached.
 	static void StartSceneData()
 	{
 		scr_DevManager dev = scr_DevManager.Instance;
@@ -222,15 +221,6 @@ public class Job8_LevelEndTests : GameTest
 		for (int i = 1; i <= 6; i++)
 			player.karma.levelReachedKarma.Add(new DifficultyInt { normalMode = 10 * i });
 		AeonsFirstPillarLine();
-		scr_ScoreManager.instance.globalMultiplicatorPerLevel.AddRange(new[] { 1f, 1f, 1f, 1f, 1f, 1f });
-		scr_ScoreManager.instance.pointPerLevelCompletion.AddRange(new[] { 100, 100, 100, 100, 100, 100 });
-		scr_PowerInfoManager powers = scr_PowerInfoManager.instance;
-		powers.manaPriceByTier = powers.healthPriceByTier = new[] { new Vector2(10, 20), new Vector2(20, 40), new Vector2(40, 60), new Vector2(60, 90) };
-		powers.attack.berzerk.materials = new[] { new Material((Shader)null) };
-		foreach (object manager in new object[] { powers.passive, powers.mobility, powers.attack, powers.relics })
-			foreach (FieldInfo f in manager.GetType().GetFields())
-				if (f.GetValue(manager) is scr_Power)
-					((scr_Power)f.GetValue(manager)).internalName = f.Name;
 		Prefabs();
 	}
 
