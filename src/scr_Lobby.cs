@@ -37,6 +37,9 @@ public class scr_Lobby : scr_GameState
 			scr_GameManager.Instance.inTutorial = LoF.InTutorialEnum.NotInTutorial;
 			Object.Destroy(tutorial.gameObject);
 		}
+		// The run's missions page, kept when the last lobby left it open; it closes itself where
+		// missions don't apply.
+		scr_PanelManager.Instance.GetOrAddPanel("NextMissions");
 		scr_GameManager.Instance.StartCoroutine(LoadLobby());
 	}
 

@@ -25,6 +25,7 @@ public class Job10_ActEndTests : GameTest
 		scr_TalentTree tree = Panel("TalentTree").AddComponent<scr_TalentTree>();
 		tree.passiveTreePrefab = tree.attackTreePrefab = tree.mobilityTreePrefab = Prefab("Tree");
 		HudPanel();
+		MissionsPage();
 		Panel("Victory");
 		scr_SubtitlesManager subs = Panel("NPCSubs").AddComponent<scr_SubtitlesManager>();
 		subs.subtitleLabel = subs.gameObject.AddComponent<UILabel>();

@@ -40,6 +40,10 @@ public class Job11_SaveTests : GameTest
 		Assert.False(GameObject.Find("Panel_Continue"));
 		Assert.Equal(0f, scr_PanelManager.Instance.superBlackScreenPanel.alpha);
 		Assert.Equal(new Vector3(0, 2000, 0), scr_PanelManager.Instance.blackSlider.slider.localPosition);
+		// The lobby's missions page shows the mission the run saved.
+		scr_Panel_NextMissions missions = scr_PanelManager.Instance.GetPanel("NextMissions").GetComponent<scr_Panel_NextMissions>();
+		Assert.True(missions.FirstLobbyWithSaveStateLoaded);
+		Assert.Equal(1, missions.missionPanels[0].mission.uniqueID);
 	}
 
 	// A run that is not resumed is deleted at the next start: a dead one is not offered, a live
@@ -243,7 +247,9 @@ public class Job11_SaveTests : GameTest
 		foreach (string name in new[] { "Loading", "TitleScreen" })
 			Resources.assets["Panels/Panel_" + name] = Prefab("Panel_" + name, typeof(UIPanel));
 		HudPanel();
+		MissionsPage();
 		root.SetActive(true);
+		FirstTowerMission();
 		EngineLoop.Run(10);
 	}
 

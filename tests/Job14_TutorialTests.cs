@@ -275,6 +275,7 @@ public class Job14_TutorialTests : GameTest
 		level.endRoomComponents.leftExitButton.side = controllerType.Left;
 		level.endRoomComponents.rightExitButton.side = controllerType.Right;
 		level.endRoomComponents.bothExitButton.side = controllerType.Both;
+		MissionsPage();
 		scr_PanelTutorial tuto = Panel<scr_PanelTutorial>("Tuto");
 		tuto.myHand.AddComponent<Animator>();
 		tuto.myHand.AddComponent<scr_HandHelper_Wrapper>();

@@ -206,6 +206,7 @@ public class Job15_AudioTests : GameTest
 		Panel("Background", typeof(scr_Panel_Background));
 		Panel("LoadingScreen", typeof(scr_LoadingScreen));
 		HudPanel();
+		MissionsPage();
 		Panel("Card", typeof(scr_PanelCard));
 		Resources.assets["Panels/Tower_3DKit"] = TowerKit();
 		EngineLoop.RunFor(1f);

@@ -96,10 +96,8 @@ public class Job18_TesterToolsTests : GameTest
 		// and the ending plays, to the result screen.
 		Next(tester);
 		Assert.IsType<scr_Lobby>(scr_GameManager.Instance.currentGameState);
-		// The lobby shows its missions page (what opens it is not among the project's classes).
-		scr_PanelManager.Instance.GetOrAddPanel("NextMissions");
-		EngineLoop.RunFor(1f);
 		scr_Mission mission = scr_StatsManager.Instance.missions[0];
+		Assert.Same(mission, scr_PanelManager.Instance.GetPanel("NextMissions").GetComponent<scr_Panel_NextMissions>().missionPanels[0].mission);
 		Assert.False(mission.completed);
 		Next(tester);
 		Assert.True(mission.completed);
@@ -223,7 +221,9 @@ public class Job18_TesterToolsTests : GameTest
 	{
 		scr_DevManager.Instance.useSpecificRoom = true;
 		scr_DevManager.Instance.roomForTest = "BossRoom";
+		// The mission on the lobby's page asks for the second tower, which the run doesn't reach.
 		FirstTowerMission();
+		scr_StatsManager.Instance.missions[0].stats[0].subStatName = "2";
 		GameObject room = RuneRoom("BossRoom");
 		GameObject nme = Child(Zone(room, Vector3.zero), "Enemy");
 		nme.transform.localPosition = new Vector3(0, 0, 6);

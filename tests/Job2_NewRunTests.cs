@@ -244,6 +244,7 @@ public class Job2_NewRunTests : GameTest
 		scr_TalentTree tree = Add<scr_TalentTree>(Panel("TalentTree"));
 		tree.passiveTreePrefab = tree.attackTreePrefab = tree.mobilityTreePrefab = Child(prefabs, "Tree");
 		HudPanel();
+		MissionsPage();
 		Build3DCards();
 		BuildCharacterSelection();
 		main.SetActive(true);

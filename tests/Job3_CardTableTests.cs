@@ -206,6 +206,7 @@ public class Job3_CardTableTests : GameTest
 		BootScenes.BuildStartScene();
 		Resources.assets["Panels/Panel_LoadingScreen"] = Panel("LoadingScreen", typeof(scr_LoadingScreen));
 		HudPanel();
+		MissionsPage();
 		Resources.assets["Panels/Panel_Card"] = Panel("Card", typeof(scr_PanelCard));
 		Resources.assets["Panels/Tower_3DKit"] = TowerKit();
 		Resources.assets["Panels/Panel_TalentTree"] = TalentTreePanel();

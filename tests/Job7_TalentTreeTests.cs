@@ -261,6 +261,7 @@ public class Job7_TalentTreeTests : GameTest
 		Resources.assets["Panels/TalentTree_3DKit"] = TalentTreeKit();
 		Resources.assets["Panels/Panel_LoadingScreen"] = Panel("LoadingScreen", typeof(scr_LoadingScreen));
 		HudPanel();
+		MissionsPage();
 		scr_PanelLevel hud = ((GameObject)Resources.assets["Panels/Panel_Level"]).GetComponent<scr_PanelLevel>();
 		scr_Button_HUD_TalentMan talentMan = hud.hudComponents.talentMenButton.AddComponent<scr_Button_HUD_TalentMan>();
 		talentMan.collider = talentMan.gameObject.AddComponent<BoxCollider>();

@@ -162,15 +162,12 @@ public class Job8_LevelEndTests : GameTest
 		EngineLoop.RunFor(8f);
 	}
 
-	// A new run as Aeon, as the character selection starts it; the lobby shows its missions (what
-	// opens that page is not among the project's classes).
+	// A new run as Aeon, as the character selection starts it.
 	static void NewRunInTheLobby()
 	{
 		scr_GameManager.Instance.InitializePowerStatus(CharacterEnum.Aeon);
 		scr_TitleScreen.GoToLobby();
-		EngineLoop.RunFor(2f);
-		scr_PanelManager.Instance.GetOrAddPanel("NextMissions");
-		EngineLoop.RunFor(1f);
+		EngineLoop.RunFor(3f);
 	}
 
 	// Past the tower's loading screen until its cards are dealt; the boss rune's card is then

@@ -184,6 +184,7 @@ public class Job9_DeathTests : GameTest
 		Wire<scr_PanelCard>(Panel("Card"));
 		Resources.assets["Panels/Tower_3DKit"] = TowerKit();
 		GameOverPanel();
+		MissionsPage();
 	}
 
 	static GameObject Panel(string name)

@@ -107,7 +107,7 @@ public static class TestScenes
 	}
 
 	// The pages of a tower's end: the cinematic's skip button and subtitles, the boss rune's three
-	// skills, and the lobby's missions page with its two slots.
+	// skills, and the lobby's missions page.
 	public static void LevelEndPanels()
 	{
 		Wire(Add<scr_HoldToSkip>(Panel<UIPanel>("PressToSkip").gameObject, "HoldToSkip"));
@@ -118,6 +118,13 @@ public static class TestScenes
 			scr_BossRuneSkill entry = Wire(Add<scr_BossRuneSkill>(runeFound.gameObject, "Skill" + i));
 			entry.button.onClick.Add(new EventDelegate(entry, "UpgradeButton"));
 		}
+		MissionsPage();
+	}
+
+	// The missions page that the lobby opens, with its two slots: rank 1 missions in the first,
+	// none in the second.
+	public static void MissionsPage()
+	{
 		scr_Panel_NextMissions missions = Panel<scr_Panel_NextMissions>("NextMissions");
 		missions.tableContent.AddComponent<UIPanel>();
 		for (int i = 0; i < 2; i++)
