@@ -115,14 +115,7 @@ public static class BootScenes
 		rasimov.chargingBigMesh = Child(rasimov.gameObject, "BigShot");
 		rasimov.chargedBigFx = Child(rasimov.gameObject, "BigShotCharged");
 		rasimov.basicAttackParameters.muzzle = Child(rasimov.gameObject, "Muzzle").AddComponent<ParticleSystem>();
-		// The movement axes, on the keys of the "Up", "Down", "Left" and "Right" controls.
-		scr_UserInput input = Child(main, "UserInput").AddComponent<scr_UserInput>();
-		input.horizontalAxis.positiveKey = "Right";
-		input.horizontalAxis.negativeKey = "Left";
-		input.verticalAxis.positiveKey = "Up";
-		input.verticalAxis.negativeKey = "Down";
-		input.horizontalAxis.activeWeight = input.verticalAxis.activeWeight = 10f;
-		input.horizontalAxis.deadWeight = input.verticalAxis.deadWeight = 10f;
+		UserInput(Child(main, "UserInput"));
 		Child(main, "LocalNotificationManager").AddComponent<LocalNotificationManager>();
 		Child(main, "ControlsPrefManager").AddComponent<ControlsPrefManager>();
 		LoF_AudioManager audio = Child(main, "AudioManager").AddComponent<LoF_AudioManager>();
@@ -224,6 +217,19 @@ public static class BootScenes
 
 	// The tester build's title: the buttons of its flows, the Next button of the scripted run and
 	// the frame counter.
+	// The movement axes, on the keys of the "Up", "Down", "Left" and "Right" controls.
+	public static scr_UserInput UserInput(GameObject go)
+	{
+		scr_UserInput input = go.AddComponent<scr_UserInput>();
+		input.horizontalAxis.positiveKey = "Right";
+		input.horizontalAxis.negativeKey = "Left";
+		input.verticalAxis.positiveKey = "Up";
+		input.verticalAxis.negativeKey = "Down";
+		input.horizontalAxis.activeWeight = input.verticalAxis.activeWeight = 10f;
+		input.horizontalAxis.deadWeight = input.verticalAxis.deadWeight = 10f;
+		return input;
+	}
+
 	static void TesterTitleScreen(GameObject panel)
 	{
 		scr_Panel_TesterTitleScreen script = panel.AddComponent<scr_Panel_TesterTitleScreen>();

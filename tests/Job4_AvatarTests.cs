@@ -323,13 +323,7 @@ public class Job4_AvatarTests : GameTest
 
 	static void UserInput(GameObject go)
 	{
-		scr_UserInput input = Add<scr_UserInput>(go);
-		input.horizontalAxis.positiveKey = "Right";
-		input.horizontalAxis.negativeKey = "Left";
-		input.verticalAxis.positiveKey = "Up";
-		input.verticalAxis.negativeKey = "Down";
-		input.horizontalAxis.activeWeight = input.verticalAxis.activeWeight = 10f;
-		input.horizontalAxis.deadWeight = input.verticalAxis.deadWeight = 10f;
+		Deserialize(BootScenes.UserInput(go), 0);
 		foreach (string side in new[] { "LeftController", "RightController" })
 		{
 			ControllerScript stick = Add<ControllerScript>(Child(go, side));
