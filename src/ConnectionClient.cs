@@ -131,7 +131,15 @@ public  class ConnectionClient
 				Debug.Log("ip received : " +ipReceived);
 				if (!_connected)
 				{
+				try
+				{
 				_tcpClient= new TcpClient(ipReceived,11112);
+				}
+				catch (SocketException e)
+				{
+				Debug.LogWarning("Connection failed : " + e.Message);
+				continue;
+				}
 				_connected=true;
 				return;
 				}

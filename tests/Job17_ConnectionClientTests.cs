@@ -98,6 +98,20 @@ public class Job17_ConnectionClientTests : GameTest
 		}
 	}
 
+	// Nothing listens on 127.0.0.2:11112 (the test's server is bound to 127.0.0.1): the refused
+	// connection leaves the client listening, and the next reply connects.
+	[Fact]
+	public void AReplyNamingAHostThatRefusesLeavesTheSearchOpen()
+	{
+		IPEndPoint clientEndPoint = StartSearch();
+		Reply(clientEndPoint, token + "_REPLY09127.0.0.2");
+		Thread.Sleep(500);
+		Assert.Null(client.GetServerConnection());
+		Reply(clientEndPoint, token + "_REPLY09127.0.0.1");
+		Assert.True(server.Server.Poll(5000000, SelectMode.SelectRead), "no TCP connection on 11112");
+		Assert.Null(threadError);
+	}
+
 	[Fact]
 	public void BadRepliesAreIgnoredAndDisconnectStopsTheSearch()
 	{
