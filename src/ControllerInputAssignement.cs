@@ -228,7 +228,7 @@ public class ControllerInputAssignement : MonoBehaviour
                     // Each conflicting action gets the old element of this action, so the two
                     // bindings are swapped instead of one being dropped.
                     ElementAssignment conflictedAssignement = new ElementAssignment(controller.type,
-                        aem.elementType, aem.elementIdentifierId, AssignedAxisRange, aem.keyCode, ModifierKeyFlags.None, caem.actionId, caem.axisContribution, Inverted, caem.id);
+                        aem.elementType, aem.elementIdentifierId, aem.axisRange, aem.keyCode, ModifierKeyFlags.None, caem.actionId, caem.axisContribution, caem.invert, caem.id);
                     
                     //Display Warning Icon
                     ControllerInputAssignement other = _inputAssignementManager.GetInputByActionId(caem.actionId);

@@ -27,7 +27,7 @@ namespace Rewired
 	public sealed class ActionElementMap
 	{
 		internal ControllerMap controllerMap;
-		internal AxisRange axisRange;
+		public AxisRange axisRange { get; internal set; }
 
 		internal ActionElementMap(int id) { this.id = id; }
 
