@@ -33,9 +33,13 @@ public class FateManager : MonoBehaviour
 		}
 		else
 		{
+			bool alreadyInitialised = _instance == this;
 			_instance = this;
 			DontDestroyOnLoad(gameObject);
-			Init();
+			if (!alreadyInitialised)
+			{
+				Init();
+			}
 		}
 	}
 	
