@@ -48,16 +48,15 @@ public class LoF_AudioManager_VolumeParameters
             {
                 _MusicVCA.setFaderLevel(currentMusicVolume);
             }
+        }
 
-            // The path fallback is reached only when the GUID lookup left the handle null.
-            if (_MusicVCA == null)
+        // The path fallback is reached only when the GUID lookup left the handle null.
+        if (_MusicVCA == null)
+        {
+            if (LoF_AudioUtilities.ERRCHECK(FMODUnity.RuntimeManager.StudioSystem.getVCA("vca:/music", out _MusicVCA)) == FMOD.RESULT.OK)
             {
-                if (LoF_AudioUtilities.ERRCHECK(FMODUnity.RuntimeManager.StudioSystem.getVCA("vca:/music", out _MusicVCA)) == FMOD.RESULT.OK)
-                {
-                    _MusicVCA.setFaderLevel(currentMusicVolume);
-                }
+                _MusicVCA.setFaderLevel(currentMusicVolume);
             }
-
         }
 
         if (LoF_AudioUtilities.ERRCHECK(FMOD.Studio.Util.ParseID(sfxIDString, out _sfxId)) == FMOD.RESULT.OK)
@@ -66,11 +65,11 @@ public class LoF_AudioManager_VolumeParameters
             {
                 _SFXVCA.setFaderLevel(currentSFXVolume);
             }
+        }
 
-            else if (LoF_AudioUtilities.ERRCHECK(FMODUnity.RuntimeManager.StudioSystem.getVCA("vca:/sfx", out _SFXVCA)) == FMOD.RESULT.OK)
-            {
-                _SFXVCA.setFaderLevel(currentSFXVolume);
-            }
+        if (_SFXVCA == null && LoF_AudioUtilities.ERRCHECK(FMODUnity.RuntimeManager.StudioSystem.getVCA("vca:/sfx", out _SFXVCA)) == FMOD.RESULT.OK)
+        {
+            _SFXVCA.setFaderLevel(currentSFXVolume);
         }
 
         // Every other method requires both VCAs, and returns early or reports a volume of 0 until
