@@ -53,6 +53,8 @@ public class LoF_AudioUtilities
 
     public static int combatParam = 0;
 
+    static bool playingWithParam = false;
+
     public static void StopAllCurrentSounds()
     {
         // The list is cleared afterwards rather than edited inside the loop, so the cached count
@@ -160,7 +162,7 @@ public class LoF_AudioUtilities
         // Combat-aware effects are sent through the combat-param path, which calls back here with
         // the parameter set. That call is not music, so this branch must only run on the first
         // entry to avoid recursing forever.
-        if (audioItem.affectedByCombatStatus && !isMusic)
+        if (audioItem.affectedByCombatStatus && !isMusic && !playingWithParam)
         {
             PlaySFX_withCombatParam(audioItem);
 
@@ -219,9 +221,12 @@ public class LoF_AudioUtilities
 			if (eventV == null || eventV.Equals(null) || !eventV.isValid())
 				return;
 
-			// The instance is created before this check, so a rejected play leaves it unreleased.
+			// The instance is created before this check, so a rejected play releases it.
 			if (audioItem.minimumTimeBetweenSounds > (Time.time - audioItem.LastFiredTime))
+			{
+				eventV.release();
 				return;
+			}
 
 			audioItem.LastFiredTime = Time.time;
 
@@ -277,7 +282,15 @@ public class LoF_AudioUtilities
             // The parameter is set before PlaySFX, so a restart or resume uses the new value.
             LoF_AudioUtilities.ERRCHECK(audioItem.eventInstance.setParameterValue(paramName, parameter));
 
-            PlaySFX(audioItem);
+            playingWithParam = true;
+            try
+            {
+                PlaySFX(audioItem);
+            }
+            finally
+            {
+                playingWithParam = false;
+            }
 		}
 		else
 		{
@@ -287,7 +300,10 @@ public class LoF_AudioUtilities
                 return;
 
             if (audioItem.minimumTimeBetweenSounds > (Time.time - audioItem.LastFiredTime))
+            {
+                eventV.release();
                 return;
+            }
 
             audioItem.LastFiredTime = Time.time;
 

@@ -128,6 +128,18 @@ public class Job15_AudioTests : GameTest
 		AssertPlaying(Audio.musics.tutorialMusic, "tutorial_progression", 2);
 	}
 
+	// A remembered effect that follows the combat status plays with the status as its parameter.
+	[Fact]
+	public void ACombatAwareEffectPlaysWithTheCombatStatus()
+	{
+		Boot();
+		LoF_AudioUtilities.ChangeCombatStatusParametersValue(2);
+		LoF_AudioItem item = new LoF_AudioItem { eventAsset = ScriptableObject.CreateInstance<FMODAsset>(), playWithMemories = true, affectedByCombatStatus = true };
+		item.eventAsset.path = "event:/Ambiance/fire";
+		LoF_AudioUtilities.PlaySFX(item);
+		AssertPlaying(item, "combat_status", 2);
+	}
+
 	// An event player set to play on awake plays its event until stopped; an item player plays
 	// its item while its object is enabled, and not on a click unless set to.
 	[Fact]
