@@ -1254,7 +1254,13 @@ public class scr_BehaviorState : MonoBehaviour
 			return;
 		}
 
-		DealDamage(GetTarget());
+		GameObject target = GetTarget();
+		if(!target)
+		{
+			return;
+		}
+
+		DealDamage(target);
 	}
 
 	// returns true if he dealt damage
