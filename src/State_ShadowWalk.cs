@@ -46,6 +46,7 @@ public class State_ShadowWalk : scr_BehaviorState
     float _RadiusForSphereCast;
 
     Material _NormalMat;
+    Material _NormalMatSecond;
     float _SqrAttackRadius;
 
     public State_ShadowWalk() { }
@@ -133,9 +134,10 @@ public class State_ShadowWalk : scr_BehaviorState
 
             _MyParentNmeScript.movingParameters.avatarCollider.enabled = false;
 
-            // The material is read before the swap so EndShadowWalk can restore it; reading
+            // The materials are read before the swap so EndShadowWalk can restore them; reading
             // .material gives a per-renderer instance.
             _NormalMat = _MyParentNmeScript.MyMeshRenderer[0].material;
+            _NormalMatSecond = _MyParentNmeScript.MyMeshRenderer[1].material;
             SetMaterial(shadowWalkMat);
 
             _MyParentNmeScript.Play_NmeSound(10);
@@ -225,7 +227,8 @@ public class State_ShadowWalk : scr_BehaviorState
             shadowWalkTrail.SetActive(false);
         }
 
-        SetMaterial(_NormalMat);
+        _MyParentNmeScript.MyMeshRenderer[0].material = _NormalMat;
+        _MyParentNmeScript.MyMeshRenderer[1].material = _NormalMatSecond;
         foreach (var collider in _MyParentNmeScript.myCapsuleColliders)
         {
             collider.enabled = true;
