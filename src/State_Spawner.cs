@@ -107,7 +107,7 @@ public class State_Spawner : scr_BehaviorState
 
                 if (!myNmesList[i].Dead)
                 {
-                    Destroy(myNmesList[i]);
+                    Destroy(myNmesList[i].gameObject);
                 }
             }
             _CanKillAllMinion = false;
