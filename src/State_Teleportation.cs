@@ -49,6 +49,7 @@ public class State_Teleportation : scr_BehaviorState
 
         _MyParentNmeScript.RemoveIndicator();
         _FindDestinationTry = 0;
+        _AngleTested = angle;
         // With dependOnAnimation the move waits for the Teleport animation event.
         _CanTeleport = !dependOnAnimation;
 
