@@ -95,6 +95,10 @@ public class scr_BasicAttackProjectile_BigMo : scr_BasicAttackProjectile {
                     float multiplier = Mathf.Abs(i - 3);
 
                     switch(multiplier) {
+                        case 0:
+                            y = radius;
+                            yoffset = radius;
+                            break;
                         case 1:
                             x = radius * 0.5f;
                             // Points at 30, 45 and 90 degrees on a circle of this radius, pushed
