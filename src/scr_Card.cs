@@ -138,7 +138,7 @@ public class scr_Card : MonoBehaviour
             fxToToggle = Instantiate(fxPrefab, tr.position, tr.rotation) as GameObject;
             fxToToggle.transform.parent = tr;
             fxToToggle.transform.localScale = Vector3.one;
-            _FxList.Add(fxPrefab, fxToToggle);
+            _FxList[fxPrefab] = fxToToggle;
         }
         else if (!enable && fxToToggle)
         {
@@ -226,6 +226,7 @@ public class scr_Card : MonoBehaviour
 
         // If golden
         SetFxActive(goldenFX, config.isGold && !config.visited);
+        SetFxActive(trapCardConstantFX, trapRevealed && !config.visited);
 
         CheckTranslucence();
 
