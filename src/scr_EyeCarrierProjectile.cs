@@ -6,7 +6,7 @@ using UnityEngine;
 public class scr_EyeCarrierProjectile : scr_Projectile
 {
 	public float upwardAngle = 45f;
-	public float rotationTowardBottomSpeed = -5f;
+	public float rotationTowardBottomSpeed = 5f;
 	public float targetY = 1f;
 	public bool startTargetingAtApex;
 	private bool _BalisticMode = true;
