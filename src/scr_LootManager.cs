@@ -936,15 +936,19 @@ public class scr_LootManager : MonoBehaviour {
                 else if (possibleChestHits.ContainsKey(hit.distance) == false)
                 {
                     // Closer hits are kept keyed by distance, 1 unit short of the obstacle, and
-                    // repeated distances are dropped. chestPos is only set by the break above, so
-                    // when no direction qualifies the chest falls back to the nearest ground below
-                    // the origin.
+                    // repeated distances are dropped. When no direction qualifies, the farthest of
+                    // these candidates is used.
                     possibleChestHits.Add(hit.distance, initialPos + chestDir * (hit.distance - 1.0f));
                 }
             }  
 		}
 
 		
+		if (chestPos == Vector3.zero && possibleChestHits.Count > 0)
+		{
+			chestPos = possibleChestHits.Values[possibleChestHits.Count - 1];
+		}
+
 		chestPos = LoF.Utils.FindNearestGround(chestPos);
 		
         return chestPos;
