@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using LoF;
 using Rewired;
@@ -329,11 +330,11 @@ public class scr_Panel_3DCards_CharacterSelection : MonoBehaviour {
 
 	/// <summary>
 	/// Called from animation events with "scale|frames", e.g. "1.2|15" tweens to scale 1.2 over
-	/// 15/30 = 0.5 s. Parsing uses the current culture and throws on a malformed string.
+	/// 15/30 = 0.5 s. Parsing uses the invariant culture and throws on a malformed string.
 	/// </summary>
 	public void SetAeonScale(string textParameters) {
 		string[] parameterList = textParameters.Split('|');
-		float scaleValue = float.Parse(parameterList[0]);
+		float scaleValue = float.Parse(parameterList[0], CultureInfo.InvariantCulture);
 		int durationValue = int.Parse(parameterList[1]);
 		tweenScaleAeon.to = Vector3.one * scaleValue;
 		// The tween starts from the current scale so it continues smoothly from wherever a
@@ -346,7 +347,7 @@ public class scr_Panel_3DCards_CharacterSelection : MonoBehaviour {
 
 	public void SetBigMoScale(string textParameters) {
 		string[] parameterList = textParameters.Split('|');
-		float scaleValue = float.Parse(parameterList[0]);
+		float scaleValue = float.Parse(parameterList[0], CultureInfo.InvariantCulture);
 		int durationValue = int.Parse(parameterList[1]);
 		tweenScaleBigMo.to = Vector3.one * scaleValue;
 		tweenScaleBigMo.from = cardBigMo.transform.localScale;
@@ -357,7 +358,7 @@ public class scr_Panel_3DCards_CharacterSelection : MonoBehaviour {
 
 	public void SetMukaiScale(string textParameters) {
 		string[] parameterList = textParameters.Split('|');
-		float scaleValue = float.Parse(parameterList[0]);
+		float scaleValue = float.Parse(parameterList[0], CultureInfo.InvariantCulture);
 		int durationValue = int.Parse(parameterList[1]);
 		tweenScaleMukai.to = Vector3.one * scaleValue;
 		tweenScaleMukai.from = cardMukai.transform.localScale;
@@ -368,7 +369,7 @@ public class scr_Panel_3DCards_CharacterSelection : MonoBehaviour {
 
 	public void SetRasimovScale(string textParameters) {
 		string[] parameterList = textParameters.Split('|');
-		float scaleValue = float.Parse(parameterList[0]);
+		float scaleValue = float.Parse(parameterList[0], CultureInfo.InvariantCulture);
 		int durationValue = int.Parse(parameterList[1]);
 		tweenScaleRasimov.to = Vector3.one * scaleValue;
 		tweenScaleRasimov.from = cardRasimov.transform.localScale;
