@@ -294,6 +294,7 @@ public class scr_Panel_CollectionPages : MonoBehaviour {
 
         LoF_AudioUtilities.PlaySFX(LoF_AudioManager.Instance.uiSFX.menuButton, false);
         ResetPanelState();
+        scr_SaveManager.instance.SetInt("LastCollectionSection", (int)SectionNames.Stats, true);
 
         //Stats are permanent, only clear/update features need to live
         statsSection.ClearSection();
@@ -313,6 +314,7 @@ public class scr_Panel_CollectionPages : MonoBehaviour {
         LoF_AudioUtilities.PlaySFX(LoF_AudioManager.Instance.uiSFX.menuButton, false);
 
         ResetPanelState();
+        scr_SaveManager.instance.SetInt("LastCollectionSection", (int)SectionNames.ComingSoon, true);
         comingSoonSection.SetSectionActive(true);
     }
 
