@@ -199,7 +199,7 @@ public class scr_Panel_NextMissions : MonoBehaviour
                 if(endLevel && scr_PanelManager.Instance.onEnteringTable)
                     _MissionsEventsQueue.Clear();
 
-                if(outCard)
+                if(outCard && _MissionsEventsQueue.Count > 0)
                 {
                     if(_CurrentMissionEvent != null)
                         _CurrentMissionEvent.StopFading();
