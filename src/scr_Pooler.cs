@@ -104,7 +104,8 @@ public class scr_Pooler : MonoBehaviour {
 
     private void OnDestroy()
     {
-        _Instance = null;
+        if (_Instance == this)
+            _Instance = null;
     }
 
     #region public functions
