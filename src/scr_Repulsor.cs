@@ -94,7 +94,7 @@ public class scr_Repulsor : MonoBehaviour {
             // Enemy projectiles are looked up on a parent, while ally ones are looked up on the
             // hit object itself.
             scr_Projectile proj = projectile.GetComponentInParent<scr_Projectile>();
-            if ((bool)proj)
+            if ((bool)proj && !_AllProjs.Contains(proj.gameObject))
             {
                 _AllProjs.Add(proj.gameObject);
                 _Projs.Add(proj);
@@ -134,10 +134,18 @@ public class scr_Repulsor : MonoBehaviour {
     /// </summary>
     void OnTriggerExit(Collider projectile)
     {
+        GameObject obj = projectile.gameObject;
+        if (!_AllProjs.Contains(obj))
+        {
+            scr_Projectile parentProj = projectile.GetComponentInParent<scr_Projectile>();
+            if ((bool)parentProj)
+                obj = parentProj.gameObject;
+        }
+
         bool contain = false;
         for(int i = 0; i < _AllProjs.Count; i++)
         {
-            if(_AllProjs[i] == projectile.gameObject)
+            if(_AllProjs[i] == obj)
             {
                 _AllProjs.RemoveAt(i);
                 contain = true;
@@ -150,7 +158,7 @@ public class scr_Repulsor : MonoBehaviour {
 
         for(int i = 0; i < _Projs.Count; i++)
         {
-            if(_Projs[i].gameObject == projectile.gameObject)
+            if(_Projs[i].gameObject == obj)
             {
                 _Projs.RemoveAt(i);
                 return;
@@ -159,7 +167,7 @@ public class scr_Repulsor : MonoBehaviour {
 
         for (int i = 0; i < _BasicProjs.Count; i++)
         {
-            if (_BasicProjs[i].gameObject == projectile.gameObject)
+            if (_BasicProjs[i].gameObject == obj)
             {
                 _BasicProjs.RemoveAt(i);
                 return;
