@@ -243,6 +243,9 @@ public class scr_SkillPoint : MonoBehaviour {
 		//GOLD IS DEPRECATED
 		bool forceTest = isGold;
 
+		//Clear the FX spawned by a previous call
+		foreach (Transform child in cachedElements.fxSocket.transform) { Destroy(child.gameObject); }
+
 		/********ACTIVE*************/ 
 		if (_MyPower.currentStatus == LoF.aptitudeStateEnum.Active && !isGold) {
 			//Inactive Circle around node
@@ -262,7 +265,8 @@ public class scr_SkillPoint : MonoBehaviour {
 				case LoF.aptitudeCategoryEnum.Mobility: energyPrefab = TalentTreeScript.prefabMobilityEnergy; break;
 				case LoF.aptitudeCategoryEnum.Passive: energyPrefab = TalentTreeScript.prefabPassiveEnergy; break;
 			}
-			// A filled line is created on every call, each replacing the myFXEnergyLine reference.
+			// A filled line is created on every call, replacing the previous line.
+			if (cachedElements.myFXEnergyLine != null) { Destroy(cachedElements.myFXEnergyLine.gameObject); }
 			ShowEnergyLineFilled(energyPrefab);
 		}
 		/********PURCHASABLE*************/
