@@ -99,10 +99,11 @@ public class scr_StolenPowerMover : MonoBehaviour {
 				transform.position = newPos;
 			}
 
-			// Arrival actions run on every frame from here on. Destroy is deferred to the end of
-			// the frame, so attachOnArrival still applies that frame.
+			// Arrival actions other than the notice run on every frame from here on. Destroy is
+			// deferred to the end of the frame, so attachOnArrival still applies that frame.
 			if (ratio >= 1) {
 				if (noticeOnArrival) {
+					noticeOnArrival = false;
 					SendCallback();
 				}
 
