@@ -8,6 +8,7 @@ public class scr_TellMyMotherImDeath : MonoBehaviour {
 
 	public scr_NmeMain _NmeScript;
 	State_Spawner _MotherSpawner;
+	bool _killedByMother;
 
 	public GameObject deathFxByMotherPrefab;
 	public float deathFxByMotherDuration;
@@ -20,7 +21,8 @@ public class scr_TellMyMotherImDeath : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if (!_MotherSpawner || !_MotherSpawner.GetParent() || _MotherSpawner.GetParent().Dead) {
+		if (!_killedByMother && (!_MotherSpawner || !_MotherSpawner.GetParent() || _MotherSpawner.GetParent().Dead)) {
+			_killedByMother = true;
 
 			if (deathFxByMotherPrefab != null) {
 				scr_Pooler.instance.InstantiateFXFromPool(deathFxByMotherPrefab,
