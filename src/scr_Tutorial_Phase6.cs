@@ -74,6 +74,7 @@ public class scr_Tutorial_Phase6 : scr_Tutorial_PhaseBase {
 	
 	protected override IEnumerator StarPhaseCo()
 	{
+		yield return StartCoroutine(Pre_StartPhaseCo());
 		yield return null;
 		_AvatarScr.ResetCharges();
 		StartCoroutine(scr_TutorialManager.Instance.CreateAggroZonesForControlsTutorial(nmesConfig));
