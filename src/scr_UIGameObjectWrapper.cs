@@ -63,6 +63,8 @@ public class scr_UIGameObjectWrapper : UIWidget
 		{
 			return false;
 		}
+		_MainMaterialIndex = -1;
+		_HaveObject = false;
 		// Reading .material on each renderer gives it its own material instance, so changing
 		// render queues later does not touch shared assets.
 		Renderer[] rends = GetComponentsInChildren<Renderer>();
