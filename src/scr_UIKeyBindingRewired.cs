@@ -186,7 +186,7 @@ public class scr_UIKeyBindingRewired : UIKeyBinding
         ActionElementMap actionMap = rewiredPlayer.controllers.maps.GetFirstElementMapWithAction(_userInput.GetActionNameFromType(rewiredAction), true);
         Controller lastActiveController = rewiredPlayer.controllers.GetLastActiveController(ControllerType.Joystick);
 
-        if (lastActiveController == null) return;
+        if (lastActiveController == null || actionMap == null) return;
         
         // Controller names with "playstation" or "xbox"/"xinput" choose that sprite set; anything
         // else uses "default".
