@@ -107,7 +107,7 @@ public class scr_UIKeyNavigationOverride : UIKeyNavigation
 			message = null;
 		}
 
-		if (clickOnSelect)
+		if (clickOnSelect && go != null)
 		{
 			message = StartCoroutine(DelayedMessage());
 		}
