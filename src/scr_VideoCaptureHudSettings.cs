@@ -200,6 +200,8 @@ public class scr_VideoCaptureHudSettings : MonoBehaviour {
         needChange = scr_OffScreen_Indicator_Manager.Instance.gameObject.activeInHierarchy;
         if (hideIndicators && needChange)
             return true;
+        if (_IsIndicatorsForceHidden && !hideIndicators && !needChange)
+            return true;
 
         needChange = scr_PanelManager.Instance.vignetingPanel.gameObject.activeInHierarchy;
         if (hideVigneting && needChange)
@@ -231,8 +233,14 @@ public class scr_VideoCaptureHudSettings : MonoBehaviour {
     public void IndicatorsRefresh() {
         bool needChange;
         needChange = scr_OffScreen_Indicator_Manager.Instance.gameObject.activeInHierarchy;
-        if (hideIndicators && needChange)
+        if (hideIndicators && needChange) {
             scr_OffScreen_Indicator_Manager.Instance.gameObject.SetActive(false);
+            _IsIndicatorsForceHidden = true;
+        }
+        else if (_IsIndicatorsForceHidden && !hideIndicators && !needChange) {
+            scr_OffScreen_Indicator_Manager.Instance.gameObject.SetActive(true);
+            _IsIndicatorsForceHidden = false;
+        }
     }
 
     public void VignetingRefresh() {
