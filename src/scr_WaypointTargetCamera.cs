@@ -89,11 +89,10 @@ public class scr_WaypointTargetCamera : MonoBehaviour {
         _WaypointCounter++;
         _IsFollowing = false;
 
-        // The destination uses the index before the increment, which is the step just entered.
-        _WaypointDestination = steps[_WaypointCounter - 1].movementWaypoint.transform.position;
-
         if (_WaypointCounter < steps.Length)
         {
+            // The destination uses the index after the increment, which is the step just entered.
+            _WaypointDestination = steps[_WaypointCounter].movementWaypoint.transform.position;
             StartCoroutine(ChangeStep(steps[_WaypointCounter].stepDuration));
         }
     }
@@ -126,8 +125,18 @@ public class scr_WaypointTargetCamera : MonoBehaviour {
 
     public void SetActive(bool enable)
     {
+        if (enable && !_Active && _Tr != null && steps.Length > 0)
+            RestartSteps();
         _Active = enable;
         _ReallyActive = 42;
+    }
+
+    void RestartSteps()
+    {
+        ResetWaypoint();
+        _IsFollowing = false;
+        _WaypointDestination = steps[_WaypointCounter].movementWaypoint.transform.position;
+        StartCoroutine(ChangeStep(steps[_WaypointCounter].stepDuration));
     }
 
     /// <summary>
