@@ -12,10 +12,16 @@ public class scr_textureOffset : MonoBehaviour {
 	
 	public bool resetOnEnable;
 
+	private float _ResetTime;
+
+	private float _BaseOffset;
+
 	void OnEnable()
 	{
 		if (resetOnEnable)
 		{
+			_ResetTime = Time.time;
+			_BaseOffset = startingOffset;
 			if (!yAxis) {
 				GetComponent<Renderer> ().material.mainTextureOffset = new Vector2 (startingOffset, 0);
 			} else {
@@ -27,7 +33,7 @@ public class scr_textureOffset : MonoBehaviour {
 	void Update () {
 		// The offset comes from total time, not an accumulated sum, so a speed change jumps the
 		// texture. At 10 s, going from 0.5 to 1 moves the offset from 5 to 10.
-		float offset = Time.time * scrollSpeed;
+		float offset = _BaseOffset + (Time.time - _ResetTime) * scrollSpeed;
 
 		if (!yAxis)
 		{
