@@ -45,7 +45,7 @@ public class scr_DroneProjectile : scr_Projectile
 	{
 		// Uses 9.8 units per second squared, scaled by the projectile's time ratio.
 		_VerticalSpeed -= 9.8f * Time.deltaTime * _TimeRatio;
-		base.transform.position += Vector3.up * Time.deltaTime * _TimeRatio * _VerticalSpeed;
+		transform.position += Vector3.up * Time.deltaTime * _TimeRatio * _VerticalSpeed;
 	}
 	private void StartRocket()
 	{
@@ -65,21 +65,21 @@ public class scr_DroneProjectile : scr_Projectile
 	{
 		// Turn rate grows by one times the base rate each second after launch, so homing tightens
 		// over time.
-		float num = 1f + (_Timer - rocketStartTime) * 1f;
-		Vector3 vector = targetPos - base.transform.position;
-		vector.Normalize();
-		float num2 = Mathf.Acos(Mathf.Clamp(Vector3.Dot(tr.forward, vector), -1f, 1f)) * 57.29578f;
+		float turnRate = 1f + (_Timer - rocketStartTime) * 1f;
+		Vector3 dir = targetPos - transform.position;
+		dir.Normalize();
+		float angle = Mathf.Acos(Mathf.Clamp(Vector3.Dot(tr.forward, dir), -1f, 1f)) * Mathf.Rad2Deg;
 		// The sign of the cross product's y picks a left or right turn around the up axis.
-		float num3 = ((!(Vector3.Cross(base.transform.forward, vector).y > 0f)) ? (-1f) : 1f);
+		float side = Vector3.Cross(transform.forward, dir).y > 0f ? 1f : -1f;
 		// Steps are capped at the frame's allowed turn; a smaller remaining angle snaps straight
 		// onto the target.
-		if (rotateTowardTarget && num2 > GetRotationSpeed() * num * Time.deltaTime * _TimeRatio)
+		if (rotateTowardTarget && angle > GetRotationSpeed() * turnRate * Time.deltaTime * _TimeRatio)
 		{
-			tr.Rotate(Vector3.up * num3, GetRotationSpeed() * num * Time.deltaTime * _TimeRatio);
+			tr.Rotate(Vector3.up * side, GetRotationSpeed() * turnRate * Time.deltaTime * _TimeRatio);
 		}
 		else
 		{
-			tr.Rotate(Vector3.up * num3, num2);
+			tr.Rotate(Vector3.up * side, angle);
 		}
 	}
 }
