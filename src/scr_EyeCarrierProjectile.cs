@@ -14,23 +14,23 @@ public class scr_EyeCarrierProjectile : scr_Projectile
 	protected override void Start()
 	{
 		base.Start();
-		target = scr_GOList.Instance.GetAvatarOrBait(base.transform.position).transform;
+		target = scr_GOList.Instance.GetAvatarOrBait(transform.position).transform;
 		Vector3 position = target.position;
 		position.y = tr.position.y;
-		Vector3 vector = position - base.transform.position;
-		vector.Normalize();
-		float num = Mathf.Acos(Mathf.Clamp(Vector3.Dot(tr.forward, vector), -1f, 1f)) * 57.29578f;
-		float y = Vector3.Cross(base.transform.forward, vector).y;
+		Vector3 dir = position - transform.position;
+		dir.Normalize();
+		float angle = Mathf.Acos(Mathf.Clamp(Vector3.Dot(tr.forward, dir), -1f, 1f)) * Mathf.Rad2Deg;
+		float y = Vector3.Cross(transform.forward, dir).y;
 		// The axis is the unnormalized cross product's y, so only its sign matters here.
-		tr.Rotate(Vector3.up * y, num);
+		tr.Rotate(Vector3.up * y, angle);
 		movementType = LoF.projectileMovement.Forward;
-		tr.Rotate(Vector3.right, 0f - upwardAngle);
+		tr.Rotate(Vector3.right, -upwardAngle);
 		// It can't hurt others until it descends (with startTargetingAtApex) or lands.
 		friendlyFire = false;
 	}
 	protected override void Update()
 	{
-		if (_BalisticMode && (bool)target)
+		if (_BalisticMode && target)
 		{
 			tr.Rotate(Vector3.right, rotationTowardBottomSpeed * Time.deltaTime);
 			if (tr.forward.y < 0f && startTargetingAtApex)
@@ -49,7 +49,7 @@ public class scr_EyeCarrierProjectile : scr_Projectile
 		else if (_ReturnStraight)
 		{
 			// Pitches back up four times faster until level, then flattens forward.
-			tr.Rotate(Vector3.right, (0f - rotationTowardBottomSpeed) * 4f * Time.deltaTime);
+			tr.Rotate(Vector3.right, -rotationTowardBottomSpeed * 4f * Time.deltaTime);
 			if (tr.forward.y > 0f)
 			{
 				Vector3 forward = tr.forward;
