@@ -44,9 +44,9 @@ public class scr_BoomerangProjectile : scr_Projectile
 		_MiniBladeData = new ProjectileBasicData(relic.miniBladeSpeed, relic.miniBladeDamage, relic.useSpecialDeath, relic.useExplosiveDeath, relic.usePushBack, relic.miniBladeDuration, destroyable: true);
 		DataLoader(projectileBasicData);
 		_FirstDestination = destination;
-		_FirstDestination.y = base.transform.position.y;
-		base.transform.LookAt(_FirstDestination);
-		mainDirection = base.transform.forward;
+		_FirstDestination.y = transform.position.y;
+		transform.LookAt(_FirstDestination);
+		mainDirection = transform.forward;
 		_FirstMainDirection = mainDirection;
 		_DelayBetweenDamage = scr_GOList.Instance.GetCurrentAvatarScript().relics.relicBoomerang.delayBetweenDamage;
 		_DistanceToBackSquared = relic.minDistanceToBack * relic.minDistanceToBack;
@@ -84,11 +84,11 @@ public class scr_BoomerangProjectile : scr_Projectile
 		_MinibladeShootingAngle += UnityEngine.Random.Range(_MiniBladeShootingRotation[0], _MiniBladeShootingRotation[1]);
 		Quaternion quaternion = Quaternion.Euler(0f, _MinibladeShootingAngle, 0f);
 		// Mini blades spawn 0.3 units out from the centre along the rotating shooting angle.
-		Vector3 vector = quaternion * new Vector3(0.3f, 0f, 0f);
-		GameObject obj = UnityEngine.Object.Instantiate(miniBlade, tr.position + vector, quaternion) as GameObject;
-		scr_Projectile component = obj.GetComponent<scr_Projectile>();
-		component.DataLoader(_MiniBladeData);
-		component.endCallback = delegate(scr_Projectile callbackProjectile)
+		Vector3 offset = quaternion * new Vector3(0.3f, 0f, 0f);
+		GameObject blade = UnityEngine.Object.Instantiate(miniBlade, tr.position + offset, quaternion) as GameObject;
+		scr_Projectile bladeProjectile = blade.GetComponent<scr_Projectile>();
+		bladeProjectile.DataLoader(_MiniBladeData);
+		bladeProjectile.endCallback = delegate(scr_Projectile callbackProjectile)
 		{
 			// Mini blade damage is added to this boomerang's total when each mini blade ends.
 			TotalDamage += callbackProjectile.TotalDamage;
@@ -114,7 +114,7 @@ public class scr_BoomerangProjectile : scr_Projectile
 		if (!_IsRunScrewed)
 		{
 			_IsRunScrewed = true;
-			base.transform.forward = mainDirection;
+			transform.forward = mainDirection;
 			movementType = projectileMovement.Forward;
 		}
 		base.Affect(force);
@@ -128,9 +128,9 @@ public class scr_BoomerangProjectile : scr_Projectile
 		}
 		if (_FirstTrajectory)
 		{
-			float num = Vector3.SqrMagnitude(base.transform.position - _FirstDestination);
+			float sqrDistance = Vector3.SqrMagnitude(transform.position - _FirstDestination);
 			// The return starts inside minDistanceToBack of the target point, not on reaching it.
-			if (num < _DistanceToBackSquared)
+			if (sqrDistance < _DistanceToBackSquared)
 			{
 				_FirstTrajectory = false;
 				damageName = "ReturningBoomerang";
@@ -144,22 +144,22 @@ public class scr_BoomerangProjectile : scr_Projectile
 				_ReturnTimeFraction = _ReturnTimer * _ReturnTimeReverseFraction;
 			}
 			Vector3 position = scr_GOList.Instance.GetCurrentAvatar().transform.position;
-			position.y = base.transform.position.y;
-			base.transform.LookAt(position);
+			position.y = transform.position.y;
+			transform.LookAt(position);
 			if (_ReturnTimeFraction < 1f)
 			{
-				mainDirection = Vector3.Lerp(_FirstMainDirection, base.transform.forward, _ReturnTimeFraction);
+				mainDirection = Vector3.Lerp(_FirstMainDirection, transform.forward, _ReturnTimeFraction);
 				// Speed scale runs 1 → 0.25 → 1 as the fraction goes 0 → 0.5 → 1, so the blade
 				// slows at the turn.
 				mainDirection *= 1.5f * Mathf.Abs(0.5f - _ReturnTimeFraction) + 0.25f;
 			}
 			else
 			{
-				mainDirection = base.transform.forward;
+				mainDirection = transform.forward;
 			}
-			float num2 = Vector3.SqrMagnitude(base.transform.position - position);
+			float sqrDistance = Vector3.SqrMagnitude(transform.position - position);
 			// Caught within 0.5 units of the avatar (0.25 is the squared distance).
-			if (num2 < 0.25f)
+			if (sqrDistance < 0.25f)
 			{
 				LoF_AudioUtilities.StopSFX(LoF_AudioManager.Instance.powers.glyphs.boomerangLoop);
 				SelfDestruct();
