@@ -66,42 +66,42 @@ public class scr_BasicAttackProjectile_Mukai : scr_BasicAttackProjectile
 	/// </summary>
 	private void CheckCollision()
 	{
-		List<GameObject> list = new List<GameObject>();
-		List<GameObject> list2 = new List<GameObject>();
-		List<Collider> list3 = new List<Collider>();
+		List<GameObject> hitObjects = new List<GameObject>();
+		List<GameObject> reflectedProjectiles = new List<GameObject>();
+		List<Collider> hitColliders = new List<Collider>();
 		if (scr_BasicAttackProjectile.powers.mukaiReflectiveAttack.IsActive)
 		{
 			// The angle is captured once, so every shot reflected by this slash uses the same
 			// direction.
-			_AttackAngle = Utils.GetHorizontalAngle(Vector3.forward, base.transform.forward);
+			_AttackAngle = Utils.GetHorizontalAngle(Vector3.forward, transform.forward);
 		}
 		// With extra range active, every sphere and the slash effect are pushed forward along the
 		// dummy's facing by the added range.
-		Vector3 vector = (!scr_PowerInfoManager.instance.attack.extraRange.IsActive) ? Vector3.zero : (scr_PowerInfoManager.instance.attack.extraRange.GetAddedRange(this) * slashFxDummy.forward);
+		Vector3 rangeOffset = (!scr_PowerInfoManager.instance.attack.extraRange.IsActive) ? Vector3.zero : (scr_PowerInfoManager.instance.attack.extraRange.GetAddedRange(this) * slashFxDummy.forward);
 		for (int i = 0; i < sphereColliders.Length; i++)
 		{
-			Vector3 position = tr.position + base.transform.rotation * sphereColliders[i].center + vector;
+			Vector3 position = tr.position + transform.rotation * sphereColliders[i].center + rangeOffset;
 			float radius = sphereColliders[i].radius;
-			Collider[] array = Physics.OverlapSphere(position, radius, LayerMask);
-			for (int j = 0; j < array.Length; j++)
+			Collider[] overlaps = Physics.OverlapSphere(position, radius, LayerMask);
+			for (int j = 0; j < overlaps.Length; j++)
 			{
 				// Solid enemy colliders are skipped; enemies are hit only through their trigger
 				// colliders.
-				if (array[j].CompareTag("nme") && !array[j].isTrigger)
+				if (overlaps[j].CompareTag("nme") && !overlaps[j].isTrigger)
 				{
 					continue;
 				}
-				if (!list.Contains(array[j].gameObject))
+				if (!hitObjects.Contains(overlaps[j].gameObject))
 				{
-					list.Add(array[j].gameObject);
-					if (array[j].CompareTag("Amplifier"))
+					hitObjects.Add(overlaps[j].gameObject);
+					if (overlaps[j].CompareTag("Amplifier"))
 					{
 						// Amplifiers amplify the attack instead of taking a hit.
-						GetAmplified(array[j]);
+						GetAmplified(overlaps[j]);
 					}
 					else
 					{
-						list3.Add(array[j]);
+						hitColliders.Add(overlaps[j]);
 					}
 				}
 			}
@@ -112,24 +112,24 @@ public class scr_BasicAttackProjectile_Mukai : scr_BasicAttackProjectile
 				{
 					// Separate list from the collider one, so a projectile in two spheres is
 					// reflected only once.
-					if (list2.Contains(item))
+					if (reflectedProjectiles.Contains(item))
 					{
 						continue;
 					}
-					list2.Add(item);
-					scr_Projectile component = item.GetComponent<scr_Projectile>();
-					if ((bool)component)
+					reflectedProjectiles.Add(item);
+					scr_Projectile projectile = item.GetComponent<scr_Projectile>();
+					if (projectile)
 					{
-						scr_BasicAttackProjectile.powers.mukaiReflectiveAttack.ProcessProjectile(component, _AttackAngle);
+						scr_BasicAttackProjectile.powers.mukaiReflectiveAttack.ProcessProjectile(projectile, _AttackAngle);
 					}
 				}
 			}
 		}
-		for (int k = 0; k < list3.Count; k++)
+		for (int k = 0; k < hitColliders.Count; k++)
 		{
-			CollideWith(list3[k]);
+			CollideWith(hitColliders[k]);
 		}
-		InitializeSlashFX(vector);
+		InitializeSlashFX(rangeOffset);
 	}
 	protected override void HitShield(Collider otherCollider)
 	{
@@ -159,15 +159,15 @@ public class scr_BasicAttackProjectile_Mukai : scr_BasicAttackProjectile
 	{
 		if (target is CapsuleCollider)
 		{
-			SetHitPos(target.transform.position - base.transform.forward * (target as CapsuleCollider).radius);
+			SetHitPos(target.transform.position - transform.forward * (target as CapsuleCollider).radius);
 		}
 		else if (target is SphereCollider)
 		{
-			SetHitPos(target.transform.position - base.transform.forward * (target as SphereCollider).radius);
+			SetHitPos(target.transform.position - transform.forward * (target as SphereCollider).radius);
 		}
 		else
 		{
-			SetHitPos(target.transform.position - base.transform.forward * 0.25f);
+			SetHitPos(target.transform.position - transform.forward * 0.25f);
 		}
 	}
 }
