@@ -45,8 +45,8 @@ public class scr_BasicAttackProjectile_RasimovBig : scr_BasicAttackProjectile
 	{
 		// The first pierce costs no damage. For example at the third hit the penalty is 2 ×
 		// damageLossPerPierce.
-		int num = ((!scr_BasicAttackProjectile.powers.piercing.IsActive) ? (_PiercingCount - 1) : 0);
-		return (float)GetParam().damage - (float)damageLossPerPierce * (float)num;
+		int lostPierces = scr_BasicAttackProjectile.powers.piercing.IsActive ? 0 : _PiercingCount - 1;
+		return GetParam().damage - damageLossPerPierce * lostPierces;
 	}
 	protected override string GetDamageName()
 	{
@@ -127,7 +127,7 @@ public class scr_BasicAttackProjectile_RasimovBig : scr_BasicAttackProjectile
 		{
 			SetProj(0);
 		}
-		if ((bool)piercingFX && piercingFX.activeSelf != scr_BasicAttackProjectile.powers.piercing.IsActive)
+		if (piercingFX && piercingFX.activeSelf != scr_BasicAttackProjectile.powers.piercing.IsActive)
 		{
 			piercingFX.SetActive(scr_BasicAttackProjectile.powers.piercing.IsActive);
 		}
