@@ -57,7 +57,7 @@ namespace LoF
             direction = direction.normalized;
 
             // Find angle from 2 normalized direction (don't even need a Vector3.Angle call here!)
-            float forwardAngle = Mathf.Acos(Mathf.Clamp(Vector3.Dot(forward, direction), -1f, 1f)) * 57.29578f;
+            float forwardAngle = Mathf.Acos(Mathf.Clamp(Vector3.Dot(forward, direction), -1f, 1f)) * Mathf.Rad2Deg;
 
             // The dot product is a commutative operation, thus the sign of the angle is still
             // ambiguous. Let's find it with a cross product
