@@ -269,12 +269,7 @@ public class Job14_TutorialTests : GameTest
 		Panel<UIPanel>("Background");
 		scr_TalentTree tree = Panel<scr_TalentTree>("TalentTree");
 		tree.passiveTreePrefab = tree.attackTreePrefab = tree.mobilityTreePrefab = Prefab("Tree");
-		scr_PanelLevel level = Panel<scr_PanelLevel>("Level");
-		level.gameObject.AddComponent<scr_AggroPanel>().aggroInfo = Child(level.gameObject, "AggroInfo");
-		WireFields(level.gameObject.AddComponent<scr_PromptTarget>(), level.gameObject, 2);
-		level.endRoomComponents.leftExitButton.side = controllerType.Left;
-		level.endRoomComponents.rightExitButton.side = controllerType.Right;
-		level.endRoomComponents.bothExitButton.side = controllerType.Both;
+		HudPanel();
 		MissionsPage();
 		scr_PanelTutorial tuto = Panel<scr_PanelTutorial>("Tuto");
 		tuto.myHand.AddComponent<Animator>();
