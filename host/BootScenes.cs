@@ -215,8 +215,6 @@ public static class BootScenes
 		return game;
 	}
 
-	// The tester build's title: the buttons of its flows, the Next button of the scripted run and
-	// the frame counter.
 	// The movement axes, on the keys of the "Up", "Down", "Left" and "Right" controls.
 	public static scr_UserInput UserInput(GameObject go)
 	{
@@ -230,6 +228,8 @@ public static class BootScenes
 		return input;
 	}
 
+	// The tester build's title: the buttons of its flows, the Next button of the scripted run and
+	// the frame counter.
 	static void TesterTitleScreen(GameObject panel)
 	{
 		scr_Panel_TesterTitleScreen script = panel.AddComponent<scr_Panel_TesterTitleScreen>();
