@@ -84,7 +84,6 @@ public static class TestScenes
 		return room;
 	}
 
-
 	// The stat of the towers completed, and a mission to complete the first.
 	public static void FirstTowerMission()
 	{
@@ -171,7 +170,6 @@ public static class TestScenes
 		door.gameObject.AddComponent<scr_EndingTrigger>().endingScript = ending;
 		lobby.SetActive(true);
 	}
-
 
 	// The result screen of a run's end, with its level bar (its missions count, a node per socket,
 	// a colour and an overdraw per hero).
