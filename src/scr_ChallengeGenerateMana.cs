@@ -33,6 +33,11 @@ public class scr_ChallengeGenerateMana : scr_Challenge
 
         scr_LootManager.instance.manaSpawned += OnManaSpawn;
     }
+    protected override void InternalEnd()
+    {
+        scr_LootManager.instance.manaSpawned -= OnManaSpawn;
+        base.InternalEnd();
+    }
     protected override bool CheckForSucess()
     {
         if(_ManaCounter >= _ManaGoal)

@@ -47,6 +47,29 @@ public class Job6_LootTests : GameTest
 		Assert.True(scr_ResourceManager.Instance.currentLevel.cardTable.gameObject.activeInHierarchy);
 	}
 
+	// A mana challenge lets go of the loot manager when its room ends, though a room that holds
+	// the boss rune spawns no reward (whose end clears the loot manager's listeners).
+	[Fact]
+	public void ManaChallengeLetsGoOfTheLootManagerWhenItsRoomEnds()
+	{
+		StartScene();
+		Add<Camera>(scr_GOList.Instance.transform.parent.gameObject, "UICamera2D");
+		scr_DevManager.Instance.useChallenge = true;
+		scr_DevManager.Instance.challenge = challengeTypeEnum.ManaGenerator;
+		new GameObject("ChallengeData").AddComponent<scr_ChallengeData>();
+		Panel<scr_SecretRoom_PopUp>("SecretRoom");
+		Child((GameObject)Resources.assets["Rooms/Job6Room"], "NmeManager").AddComponent<scr_EnemyManager>();
+		EnterFirstRoom();
+		scr_Room room = scr_GOList.Instance.GetCurrentRoomScript();
+		Assert.IsType<scr_ChallengeGenerateMana>(room.roomChallenge);
+		room.myConfig.containBossRune = true;
+		Assert.True(room.GetComponentInChildren<scr_NmeMain>().ReceiveDamage(new HitData(false, 5, sourceType: "BasicAttack")));
+		EngineLoop.RunFor(1.5f);
+		Assert.True(room.endButtonActivated);
+		Assert.True(room.roomChallenge.ended);
+		Assert.DoesNotContain(scr_LootManager.instance.manaSpawned.GetInvocationList(), listener => listener.Target == room.roomChallenge);
+	}
+
 	[Theory]
 	[InlineData(lootType.Key)]
 	[InlineData(lootType.CardPowerBypass)]
