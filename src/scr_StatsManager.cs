@@ -311,9 +311,10 @@ public class scr_StatsManager : MonoBehaviour
             {
                 for (int i = 0; i < load.recentlyCompletedMissionsID.Count; i++)
                 {
-                    // Find returns null for an ID with no matching mission, and that null is still
-                    // enqueued.
-                    recentlyCompletedMissions.Enqueue(missions.Find(m=>m.uniqueID == load.recentlyCompletedMissionsID[i]));
+                    // An ID with no matching mission is dropped.
+                    scr_Mission mission = missions.Find(m=>m.uniqueID == load.recentlyCompletedMissionsID[i]);
+                    if (mission != null)
+                        recentlyCompletedMissions.Enqueue(mission);
                 }
             }
         }

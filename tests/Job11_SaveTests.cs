@@ -2,6 +2,7 @@
 // migration, the run snapshot (Save.State) written on a thread, and the Continue panel that resumes
 // the saved run at the next start or deletes it.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -44,6 +45,18 @@ public class Job11_SaveTests : GameTest
 		scr_Panel_NextMissions missions = scr_PanelManager.Instance.GetPanel("NextMissions").GetComponent<scr_Panel_NextMissions>();
 		Assert.True(missions.FirstLobbyWithSaveStateLoaded);
 		Assert.Equal(1, missions.missionPanels[0].mission.uniqueID);
+	}
+
+	// A saved run naming a mission the game no longer holds is read back without it, so the next
+	// snapshot is written.
+	[Fact]
+	public void MissionNoLongerHeldIsDroppedFromTheSavedRun()
+	{
+		StartScene();
+		scr_SaveState state = new scr_SaveState { stats = new List<scr_SaveState.SavedStat>(), recentlyCompletedMissionsID = new List<int> { 1, 999 } };
+		scr_StatsManager.Instance.LoadState(state, achievementPeriod.Playthrough);
+		scr_StatsManager.Instance.SaveState(state);
+		Assert.Equal(new List<int> { 1 }, state.recentlyCompletedMissionsID);
 	}
 
 	// A run that is not resumed is deleted at the next start: a dead one is not offered, a live
