@@ -66,6 +66,10 @@ public class Fmod_EventPlayer : MonoBehaviour
 
 	void CacheEventParameters()
 	{
+		if (this._Event == null)
+		{
+			return;
+		}
 		int paramCount;
 		this._Event.getParameterCount (out paramCount);
 		this._SoundEventParams = new FMOD.Studio.ParameterInstance[paramCount];
@@ -195,6 +199,10 @@ public class Fmod_EventPlayer : MonoBehaviour
 	
 	void OnDisable()
 	{
+		if (this._Event == null)
+		{
+			return;
+		}
 		this._Event.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
 		this._Event.release();
 	}

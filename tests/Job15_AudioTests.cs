@@ -168,6 +168,11 @@ public class Job15_AudioTests : GameTest
 		torch.SetActive(true);
 		UICamera.Click(torch);
 		Assert.Null(item.audioItem.eventInstance);
+
+		// an event player with no event set only reports it, and can be disabled
+		GameObject bare = new GameObject("Bare", typeof(Fmod_EventPlayer));
+		EngineLoop.Step();
+		bare.SetActive(false);
 	}
 
 	static void AssertPlaying(LoF_AudioItem item, string parameter = null, float value = 0f)
