@@ -47,8 +47,8 @@ public class Job6_LootTests : GameTest
 		Assert.True(scr_ResourceManager.Instance.currentLevel.cardTable.gameObject.activeInHierarchy);
 	}
 
-	// A mana challenge lets go of the loot manager when its room ends, though a room that holds
-	// the boss rune spawns no reward (whose end clears the loot manager's listeners).
+	// A mana challenge lets go of the loot manager when its room ends, also in a room that holds
+	// the boss rune, whose end does not clear the loot manager's listeners.
 	[Fact]
 	public void ManaChallengeLetsGoOfTheLootManagerWhenItsRoomEnds()
 	{
